@@ -1,0 +1,15 @@
+using Prism.Mvvm;
+
+namespace Prirebex.ViewModel
+{
+    /// <summary>
+    /// Passes the title text through from the table view model it refers to.
+    /// </summary>
+    class TableHeader : BindableBase, ITableHeaderModel
+    {
+        private ITableViewModel table;
+
+        public string Title { get { return table.Title; } }
+        public string TitleWithId { get { return table.TitleWithId; } }
+    }
+}

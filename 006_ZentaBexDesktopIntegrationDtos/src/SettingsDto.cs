@@ -1,0 +1,7 @@
+namespace ZentaBex.DesktopIntegration.Dtos
+{
+    public class SettingsDto
+    {
+        public bool LockDataFromDTO { get; set; }
+    }
+}

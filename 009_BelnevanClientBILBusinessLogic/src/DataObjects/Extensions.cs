@@ -1,0 +1,36 @@
+using System.Linq.Expressions;
+using System.Xml;
+using System.Windows;
+
+namespace Belnevan.Client.BIL.BusinessLogic.DataObjects
+{
+    public static class Extensions
+    {
+        public static void WriteSimpleItem (this XmlWriter writer, string ItemName, string ItemValue )
+        {
+            writer.WriteStartElement ( ItemName );
+            writer.WriteValue ( ItemValue );                    
+            writer.WriteEndElement ();
+        }
+
+        /// <summary>
+        /// An empty or self-closing element yields an empty Value without reading past the content
+        /// and end tag. Only non-empty values consume both.
+        /// </summary>
+        public static string ReadSimpleItem ( this XmlReader reader, string ItemName )
+        {
+            reader.ReadStartElement ( ItemName );
+
+            string Retval = reader.Value;
+
+            if ( !string.IsNullOrEmpty ( Retval ) )
+            {
+                reader.ReadContentAsString ();
+                reader.ReadEndElement ();                                
+            }
+
+            return Retval;
+        }
+
+    }
+}

@@ -1,0 +1,8 @@
+namespace Belnevan.Client.Common
+{
+    public enum UdoEditMode
+    {
+        Edit,
+        Replicate
+    }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+
+namespace Solrotec.LossReserving.UI.Views
+{
+    [Export("SelectElementForExport_AggregationOptions")]
+    [PartCreationPolicy(System.ComponentModel.Composition.CreationPolicy.NonShared)]
+    public partial class SelectElementForExport_AggregationOptions: UserControl
+    {
+        /// <summary>
+        /// The contract type is this class itself, not UserControl. Each import gets a new
+        /// instance.
+        /// </summary>
+        public SelectElementForExport_AggregationOptions()
+        {
+            InitializeComponent();
+        }
+    }
+}

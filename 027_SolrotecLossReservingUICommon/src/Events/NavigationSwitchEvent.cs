@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace Solrotec.LossReserving.UI.Common.Events
+{
+    /// <summary>
+    /// Payload is the navigation mode being switched to.
+    /// </summary>
+    public class NavigationSwitchEvent : PubSubEvent<NavigationMode>
+    {
+    }
+}

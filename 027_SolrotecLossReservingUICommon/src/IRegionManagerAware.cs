@@ -1,0 +1,12 @@
+namespace Solrotec.LossReserving.UI.Common
+{
+    using Prism.Regions;
+
+    public interface IRegionManagerAware
+    {
+        /// <summary>
+        /// Set by the host so the object can use a scoped region manager.
+        /// </summary>
+        IRegionManager RegionManager { get; set; }
+    }
+}

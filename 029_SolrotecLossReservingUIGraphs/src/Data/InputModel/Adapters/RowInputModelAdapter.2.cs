@@ -1,0 +1,3 @@
+namespace Solrotec.LossReserving.UI.Graphs.Data.InputModel.Adapters
+{
+}

@@ -1,0 +1,11 @@
+namespace Solrotec.LossReserving.UI.ViewModel.Export
+{
+	/// <summary>
+	/// This selects whether an Excel export keeps the display formatting.
+	/// </summary>
+	public enum ExportToExcelFormattingOption
+	{
+		WithFormatting,
+		WithoutFormatting
+	}
+}

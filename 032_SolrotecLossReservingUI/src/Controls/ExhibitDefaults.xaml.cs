@@ -1,0 +1,25 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Solrotec.LossReserving.UI.Controls
+{
+	[Export("ExhibitDefaulSelections", typeof (UserControl))]
+	[PartCreationPolicy(CreationPolicy.NonShared)]
+	public partial class ExhibitDefaults : UserControl
+	{
+		/// <summary>
+		/// NonShared export means each dialog opening gets a fresh control with no state kept from
+		/// the last use.
+		/// </summary>
+		public ExhibitDefaults()
+		{
+			this.InitializeComponent();
+		}
+
+		#region Event Handler
+
+		#endregion
+
+	}
+}

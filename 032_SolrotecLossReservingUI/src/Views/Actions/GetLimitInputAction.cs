@@ -1,0 +1,36 @@
+using CommonNet.Contracts;
+using Prism.Interactivity.InteractionRequest;
+using Microsoft.Practices.ServiceLocation;
+using Microsoft.Win32;
+using Solrotec.LossReserving.UI.ViewModel.Interactions;
+using Solrotec.LossReserving.UI.ViewModel.Model;
+using Solrotec.LossReserving.UI.Views.Dialogs;
+using System.Windows;
+using System.Windows.Interactivity;
+using Solrotec.LossReserving.UI.Controls;
+using Solrotec.LossReserving.UI.Views.MapDataToTables;
+using System.Collections.Generic;
+using Solrotec.LossReserving.UI.Views.MapDataToTables.ViewModels;
+using Solrotec.LossReserving.UI.Controls.BasicControls;
+
+namespace Solrotec.LossReserving.UI.Views.Actions
+{
+    public class GetLimitInputAction : TriggerAction<FrameworkElement>
+    {
+        protected override void Invoke(object parameter)
+        {
+            // The context must be a Confirmation, or the cast throws.
+            InteractionRequestedEventArgs interaction = (InteractionRequestedEventArgs)parameter;
+
+            var confirmation = (Confirmation)interaction.Context;
+            LimitInputDialog dialog = new LimitInputDialog();
+            confirmation.Confirmed = dialog.ShowDialog().GetValueOrDefault();
+            // Content is set from the dialog even when it was cancelled, so the requester should
+            // check Confirmed before using it.
+            confirmation.Content = dialog.GetLimitValue();
+            interaction.Callback();
+        }
+
+
+    }
+}

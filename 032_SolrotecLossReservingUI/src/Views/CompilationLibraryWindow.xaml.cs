@@ -1,0 +1,33 @@
+using System.ComponentModel.Composition;
+using Solrotec.LossReserving.UI.Common;
+using System.Windows.Controls;
+using System.Windows;
+
+namespace Solrotec.LossReserving.UI.Views
+{
+    [Export(typeof(CompilationLibraryWindow))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public class CompilationLibraryWindow : TableLibraryWindow
+    {
+
+        #region Constructor
+
+        /// <summary>
+        /// Reuses the table library window with only the third ribbon bar shown, and no project
+        /// information or search.
+        /// </summary>
+        public CompilationLibraryWindow()
+        {
+            Title = "Compilation Library";
+            IsCompilationWindow = true;
+            StackPanelRibbonBar.Visibility = Visibility.Visible;
+            RibbonBar1.Visibility = Visibility.Collapsed;
+            RibbonBar2.Visibility = Visibility.Collapsed;
+            RibbonBar3.Visibility = Visibility.Visible;
+            ProjectInformationBarPanel.Visibility = Visibility.Collapsed;
+            RibbonBarSearch.Visibility = Visibility.Collapsed;
+        }
+
+        #endregion Constrctor
+    }
+}

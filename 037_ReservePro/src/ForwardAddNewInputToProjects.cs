@@ -1,0 +1,24 @@
+using Prirebex.Model.Interface;
+using Solrotec.ReservePro.ObjectModel;
+using Belnevan.Client.Common;
+using System;
+using System.Collections.Generic;
+
+class ForwardAddNewInputToProjects : ForwardAddTable
+{
+    private Int32 m_id;
+    private String m_name;
+    private String m_shortName;
+    private ValueShape m_shape;
+    private DisplayType m_dispType;
+    private Int16 m_decimals;
+    private IList<FormulaToken> m_formula;
+    private Boolean m_isResizable;
+
+    public override CatalogItem Execute(Project project)
+    {
+        // Each project receives identical input parameters, so all of them should assign the same
+        // id.
+        return project.AddNewInput(this.m_id, this.m_name, this.m_shortName, this.m_shape, this.m_dispType, this.m_decimals, this.m_formula, this.m_isResizable);
+    }
+}

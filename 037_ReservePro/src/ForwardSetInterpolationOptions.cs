@@ -1,0 +1,13 @@
+using Solrotec.ReservePro.ObjectModel;
+
+internal class ForwardSetInterpolationOptions : ProjectForwardBase
+{
+	public override int Execute(Project project)
+	{
+		// The same options object is saved into each project.
+		project.SaveInterpolationOptions(this.m_options);
+		return 0;
+	}
+
+	private InterpolationOptions m_options;
+}

@@ -1,0 +1,14 @@
+using Prirebex.Model.Interface;
+using Solrotec.ReservePro.ObjectModel;
+
+internal class ForwardSetStatOptions : ProjectForwardBase
+{
+	public override int Execute(Project project)
+	{
+		// The same StatOptions instance is handed to every project.
+		project.SetStatOptions(this.m_options);
+		return 0;
+	}
+
+	private StatOptions m_options;
+}

@@ -1,0 +1,16 @@
+using Prirebex.Model.Interface;
+using Solrotec.ReservePro.ObjectModel;
+
+internal class ForwardStatisticsFlags : ProjectForwardBase
+{
+	public override int Execute(Project project)
+	{
+		// Both flags are applied together, so a project never holds one changed without the other.
+		project.SetStatisticsFlags(this.m_bExcludeAPInStat, this.m_bAbbrevStat);
+		return 0;
+	}
+
+	private bool m_bExcludeAPInStat;
+
+	private bool m_bAbbrevStat;
+}

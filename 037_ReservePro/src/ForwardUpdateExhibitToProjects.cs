@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using Prirebex.Model.Interface;
+using Solrotec.ReservePro.ObjectModel;
+
+internal class ForwardUpdateExhibitToProjects : ProjectForwardBase
+{
+	public override int Execute(Project project)
+	{
+		// Same arguments as adding an exhibit, but this returns 0 in place of an item.
+		project.UpdateExhibit(this.m_id, this.m_name, this.m_shortName, this.m_dispType, this.m_decimals, this.m_hasSdf, this.m_formula, this.m_exhibitType);
+		return 0;
+	}
+
+	private int m_id;
+
+	private string m_name;
+
+	private string m_shortName;
+
+	private DisplayType m_dispType;
+
+	private short m_decimals;
+
+	private bool m_hasSdf;
+
+	private IList<FormulaToken> m_formula;
+
+	private ExhibitType m_exhibitType;
+}
