@@ -47,6 +47,23 @@ namespace Solrotec.LossReserving.ML.Interface
         public object Value { get; set; }
     }
 
+    /// <summary>
+    /// One operation the worker is asked to run: the id its answers carry, the operation's name and
+    /// its input values.
+    /// </summary>
+    [DataContract]
+    public class Request
+    {
+        [DataMember]
+        public string Id { get; set; }
+
+        [DataMember]
+        public string Operation { get; set; }
+
+        [DataMember]
+        public DataHolder[] Data { get; set; }
+    }
+
     [ServiceContract]
     public interface IWcfOperationRequestSource
     {

@@ -1,4 +1,3 @@
-using Solrotec.LossReserving.UI.Common;
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
