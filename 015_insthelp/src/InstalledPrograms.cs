@@ -46,6 +46,10 @@ namespace insthelp
 			// Open the key in using so it will be automatically cleaned up
 			using (RegistryKey unistkey = key.OpenSubKey(subkey))
 			{
+				// Without the Uninstall key there is nothing installed to report.
+				if (unistkey == null)
+					yield break;
+
 				// Loop over each subkey and get the properties
 				foreach (var keyname in unistkey.GetSubKeyNames())
 				{
