@@ -13,7 +13,7 @@ namespace LicenseServer
       Uri address;
       if (args.Length == 1 && int.TryParse( args[0], out port ))
         address = new Uri( $"http://127.0.0.1:{port}/LicenseService" );
-      else if (args.Length != 1 || !Uri.TryCreate( args[0], UriKind.Absolute, out address ))
+      else if (args.Length != 1 || !Uri.TryCreate( args[0], UriKind.Absolute, out address ) || !address.IsLoopback)
       {
         Console.Error.WriteLine( "usage: LicenseServer.exe <port | http://127.0.0.1:<port>/path>" );
         return 2;
