@@ -9,6 +9,8 @@ using MathWorks.MATLAB.NET.Utility;
 
 #endregion
 
+namespace LossReservingIRVM;
+
 /// <summary>
 /// LossReservingIRVM implements IRVM on top of LossReserving,
 /// converting arguments and results between native .NET types
