@@ -8,7 +8,18 @@ namespace Prirebex.Model
         HasData = 1,
         IsCalculated = 2,
         Reserved = 3,
-        Locked = 4
+        Locked = 4,
+        IsLocked = Locked,
+        Input_Manual = 5,
+        OK = 6,
+        Absent = 7,
+        Computed = 8,
+        Current = 9,
+        EditableUserDefined = 10,
+        Final = 11,
+        InsufficientData = 12,
+        NonDeletableStandard = 13,
+        Stale = 14
     }
 
     public enum DataObjectType
@@ -23,7 +34,90 @@ namespace Prirebex.Model
         Scalar = 4000,
         None = 0,
         Model = -1,
-        Collection = -2
+        Collection = -2,
+
+        /// <summary>
+        /// The engine-side names for the same codes; the lookups in the engine glue pass these codes as
+        /// numbers (1000 for an input, 5000 for an exhibit, 6000 for a method).
+        /// </summary>
+        DO_NONE = None,
+        DO_CINPUT = Triangle,
+        DO_CSCALAR = Scalar,
+        DO_EXHIBIT = Exhibit,
+        DO_METHOD = Method,
+        DO_REPORT = Report,
+        Input = Triangle,
+
+        Unknown = 1,
+        Undefined = 2,
+        Unspecified = 3,
+        Any = 4,
+        SummaryReport = 5,
+        Rsvpro = 6,
+        Local = 7,
+        Global = 8,
+        Data = 9,
+        DataAlternate = 10,
+        Table = 11,
+        Assumption = 12,
+        Assumptions = 13,
+        Chart = 14,
+        ChartCategory = 15,
+        Curve = 16,
+        Dashboard = 17,
+        DataQualityScreen = 18,
+        DataTable = 19,
+        Documentation = 20,
+        ExhibitDefinition = 21,
+        ExhibitDefinitionObject = 22,
+        ExhibitLinked = 23,
+        ExhibitRetro = 24,
+        Exhibits = 25,
+        ExposureData = 26,
+        DerivedInitialExpectedLossRatioWeight = 27,
+        InitialExpectedLossRatio = 28,
+        Formula = 29,
+        FunctionMethodDefinition = 30,
+        MethodDefinition = 31,
+        Hierarchy = 32,
+        Summary = 33,
+        Workspace = 34,
+        InputObject = 35,
+        InputSeriesObject = 36,
+        Inputs = 37,
+        Line = 38,
+        LookupTable = 39,
+        LossInput = 40,
+        MethodTable = 41,
+        Methods = 42,
+        OldMorphedObject = 43,
+        PlainMethod = 44,
+        ProjectedPaymentsTable = 45,
+        Projection = 46,
+        ReportColumn = 47,
+        ReportMethod = 48,
+        ReportTable = 49,
+        Reports = 50,
+        Reserve = 51,
+        ReservePro_Exhibit = 52,
+        ReservePro_FDUltimate_Loss = 53,
+        ReservePro_InputVM = 54,
+        ReservePro_Method = 55,
+        ReservePro_Scale = 56,
+        Results = 57,
+        RpUltimateColumn = 58,
+        RunReportObject = 59,
+        ScalarInput = 60,
+        TableData = 61,
+        UserInput = 62,
+        UsrIndex = 63,
+        ArrayDescription = 64,
+        CalculatedOutputData = 65,
+        FactorWeightedData = 66,
+        PaidAndIncurredData = 67,
+        IncurredData = 68,
+        GenericData = 69,
+        UserDefinedObject = 70
     }
 
     /// <summary>
@@ -34,7 +128,9 @@ namespace Prirebex.Model
     {
         None = 0,
         Selected = 1,
-        Interpolated = 2
+        Interpolated = 2,
+        ZscFactors = Selected,
+        InterpolatedFactors = Interpolated
     }
 
     public enum PeriodEnum

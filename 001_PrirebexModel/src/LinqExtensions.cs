@@ -23,6 +23,14 @@ namespace Prirebex.Model
         }
 
         /// <summary>
+        /// Pads a sequence with default(T) values, without end.
+        /// </summary>
+        public static IEnumerable<T> Pad<T>(this IEnumerable<T> source)
+        {
+            return source.Pad(default(T));
+        }
+
+        /// <summary>
         /// Creates an infinite sequence with a repeated value
         /// </summary>
         /// <param name="value">The value to repeat</param>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prirebex.Model.ReservePro;
-using Prirebex.Model.ReservePro.Regression;
 using Newtonsoft.Json;
 
 namespace Prirebex.Model.Interface

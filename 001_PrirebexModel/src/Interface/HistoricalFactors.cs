@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq; 
-using Arius.Core;
 using Prirebex.Model.ReservePro;
 using Newtonsoft.Json;
 

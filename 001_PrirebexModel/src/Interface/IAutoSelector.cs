@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Arius.Core.Diagnostics;
 using Prirebex.Model.ReservePro; 
 
 namespace Prirebex.Model.Interface

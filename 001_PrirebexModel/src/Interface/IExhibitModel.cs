@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Arius.Core.Diagnostics;
 using Prirebex.Model.ReservePro;
 
 namespace Prirebex.Model.Interface

@@ -1,4 +1,3 @@
-using Arius.Core;
 
 namespace Prirebex.Model.Interface
 {

@@ -14,7 +14,17 @@ namespace Prirebex.Model.Interface
         Normal = 0,
         Hidden = 1,
         Weight = 2,
-        Factors = 3
+        Factors = 3,
+        ManualWeight = 4,
+        Actual = 5,
+        Unweighted = 6,
+        Secondary = 7,
+        Regular = 8,
+        ManualFactor = 9,
+        Input = 10,
+        Informative = 11,
+        Reserve = 12,
+        AverageWeights = 13
     }
 
     /// <summary>
@@ -25,7 +35,17 @@ namespace Prirebex.Model.Interface
         NotIncluded = 0,
         FirstCell = 1,
         MiddleCell = 2,
-        LastCell = 3
+        LastCell = 3,
+
+        // The names the model and the views use for the same positions.
+        None = NotIncluded,
+        NoSmootingRange = NotIncluded,
+        Left = FirstCell,
+        BeginningOfSmoothingRange = FirstCell,
+        Middle = MiddleCell,
+        MiddleOfSmoothingRange = MiddleCell,
+        Right = LastCell,
+        EndOfSmoothingRange = LastCell
     }
 
     public enum StatWeightEnum
@@ -33,14 +53,21 @@ namespace Prirebex.Model.Interface
         None = 0,
         Volume = 1,
         Time = 2,
-        User = 3
+        User = 3,
+        Weighted = Volume,
+        VolumeWeighted = Volume,
+        TimeWeighted = Time,
+        UserWeighted = User
     }
 
     public enum TFACurveType
     {
         InversePower = 0,
         Exponential = 1,
-        Weibull = 2
+        Weibull = 2,
+        Inverse_Power = InversePower,
+        Inverse = InversePower,
+        Power = 3
     }
 
     /// <summary>
@@ -54,6 +81,50 @@ namespace Prirebex.Model.Interface
         MATRIX_VALUE = 3,
         DEFAULT = 4,
         ADJUSTMENT = 5,
-        FORMULA_DRIVEN_COMP_OF_ULT = 6
+        FORMULA_DRIVEN_COMP_OF_ULT = 6,
+        TrendIndex = 7,
+        Comparison = 8,
+        Ultimate = 9,
+        UltimateRow = 10,
+        Column = 11,
+        Row = 12,
+        Scalar = 13,
+        Triangle = 14,
+        Matrix = 15,
+        Arbitrary = 16,
+        Array = 17,
+        Box = 18,
+        Cumulative = 19,
+        Cumulative_upper_triangular = 20,
+        DevelopmentMap = 21,
+        Diagonal = 22,
+        Formula = 23,
+        Full = 24,
+        FullDevelopmentArray = 25,
+        Generic = 26,
+        Grid = 27,
+        Incremental = 28,
+        Node = 29,
+        OneD = 30,
+        OneDLeftAlign = 31,
+        OneDRightAlign = 32,
+        OneDTopAlign = 33,
+        PaidAndReported = 34,
+        Rectangular_1_Column = 35,
+        Rectangular_2_Column = 36,
+        RowRange = 37,
+        ShapeEst = 38,
+        TriangleIndex = 39,
+        TwoD = 40,
+        Unknown = 41,
+        Vector = 42,
+        YearEndSnapshot = 43,
+        ScalarObject = 44,
+        MULTIDIMENSIONAL = 45,
+        XCELL_NDIM = 46,
+        STRING = 47,
+        ROW_ARRAY = 48,
+        COL_ARRAY = 49,
+        MATRIX = 50
     }
 }

@@ -1,4 +1,3 @@
-using Arius.Core.Diagnostics;
 
 namespace Prirebex.Model.Interface
 {

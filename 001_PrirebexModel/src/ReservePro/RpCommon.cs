@@ -12,7 +12,16 @@ namespace Prirebex.Model.ReservePro
         Total = 1,
         LTrend = 2,
         Average = 4,
-        ExpCurve = 8
+        ExpCurve = 8,
+        Sum = Total,
+        SUM = Total,
+        Mean = Average,
+        Linear = LTrend,
+        Exponential = ExpCurve,
+        MIN = 16,
+        MAX = 32,
+        BITWISE_OR = 64,
+        SingleSeriesRecordedTotal = 128
     };
 }
 
@@ -26,6 +35,15 @@ namespace Prirebex.Model.Interface
         Average = 1,
         LinearTrend = 2,
         ExponentialCurve = 4,
-        SeasonalAverage = 8
+        SeasonalAverage = 8,
+        Wtd = Average,
+        Linear = LinearTrend,
+        Trend = LinearTrend,
+        Exponential = ExponentialCurve,
+        Xpo = ExponentialCurve,
+        Curve = ExponentialCurve,
+        Fixed = 16,
+        Regular = 32,
+        Count = 64
     }
 }

@@ -18,7 +18,8 @@ namespace Prirebex.Model.ReservePro
         Quarter = 3,
         SemiAnnual = 6,
         HalfYear = 6,
-        Year = 12
+        Year = 12,
+        Half_Year = 6
     }
 
     public enum InterpolationCurveTypeEnum
@@ -26,6 +27,7 @@ namespace Prirebex.Model.ReservePro
         Exponential = 0,
         InvPower = 1,
         Linear = 2,
-        Weibull = 3
+        Weibull = 3,
+        LogLinear = 4
     }
 }

@@ -33,6 +33,19 @@ namespace Prirebex.Model.ReservePro
             column = col;
         }
 
+        public TableUpdate(RpUpdateType updateType, int row = 0) : this(updateType, row, 0)
+        {
+        }
+
+        /// <summary>
+        /// The update kinds the engine sends around a refresh of a table.
+        /// </summary>
+        public static class UpdateBinaryReason
+        {
+            public const RpUpdateType RefreshStarted = (RpUpdateType)0x3001;
+            public const RpUpdateType RefreshFinished = (RpUpdateType)0x3002;
+        }
+
         public override string ToString()
         {
             return $"TableUpdate({updateType},{row},{column})";
