@@ -69,6 +69,11 @@ namespace Prirebex.Model.Interface
     public static class DataTableHelper
     {
         /// <summary>
+        /// The row count, the length of a table read as one column.
+        /// </summary>
+        public static int GetCount(this IDataTable table) => table.GetCount(0);
+
+        /// <summary>
         /// Yields nothing for a null table or an out-of-range column, otherwise one value per row.
         /// </summary>
         public static IEnumerable<double> GetColumn(this IDataTable table, int col)

@@ -32,6 +32,11 @@ namespace Prirebex.Model.Interface
         public bool IsEmpty => !Factors.Any(z => z != null && !double.IsNaN(z.Value));
 
         /// <summary>
+        /// Copies every field, with a copy of the factor array.
+        /// </summary>
+        public HistoricalFactor Copy() => Copy((double?[])Factors?.Clone());
+
+        /// <summary>
         /// Copies every descriptive field but takes the given factor array, not a copy of it.
         /// </summary>
         public HistoricalFactor Copy(double?[] factors)

@@ -30,7 +30,7 @@ namespace Prirebex.Model.ReservePro
       return double.NaN;
     }
 
-    public static double Sum(ISeriesModel series)
+    public static double Sum(this ISeriesModel series)
     {
       return Sum(GetValues(series));
     }

@@ -68,6 +68,11 @@ namespace Prirebex.Model.ReservePro
         Remove = 0x129,
         RemoveSelectedColumn = 0x12A,
         Set = 0x12B,
-        RUT_SDF = 0x12C
+        RUT_SDF = 0x12C,
+        ReloadRequested = 0x12D,
+        InvalidateTable = 0x12E,
+        SourceIsDead = 0x12F,
+        TableDeleted = Deleted,
+        RenameTable = Rename
     }
 }

@@ -99,11 +99,12 @@ namespace Prirebex.Model.SegmentMath
     }
 
     /// <summary>
-    /// Wraps the scalar even when GetScalar returns null; GetValue at (0,0) then dereferences it.
+    /// A segment without the scalar gives no table, so the fold skips it.
     /// </summary>
     private IDataTable GetScalar(ISegmentModel segment, CatalogItemReference tableRef)
     {
-      return new ScalarTableWrapper(segment.GetScalar(tableRef.RPID));
+      var scalar = segment.GetScalar(tableRef.RPID);
+      return scalar == null ? null : new ScalarTableWrapper(scalar);
     }
 
     private class ScalarTableWrapper : IDataTable
