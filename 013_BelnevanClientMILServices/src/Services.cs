@@ -743,7 +743,7 @@ namespace Belnevan.Client.MIL.Services
                 string[] values = xdoc.Root.Elements("PlotData_CalrPer").Select(el => el).First().Value.Split(',');
                 PlotData = new BasePlotData();
                 PlotData.CalrPer = new double[values.Length];
-                for (int i = 0; i < values.Length; i++) PlotData.CalrPer[i] = CalsavexTypeConversions.N_ToDouble(values[i]);
+                for (int i = 0; i < values.Length; i++) PlotData.CalrPer[i] = NovusTypeConversions.N_ToDouble(values[i]);
                 getArrayfromXML(xdoc, "PlotData_DevlPer", ref PlotData.DevlPer);
                 getArrayfromXML(xdoc, "PlotData_ExpoPer", ref PlotData.ExpoPer);
                 getArrayfromXML(xdoc, "PlotData_MeanResidCalr", ref PlotData.MeanResidCalr);
@@ -1483,7 +1483,7 @@ namespace Belnevan.Client.MIL.Services
                     // the writer assumes equal row lengths.
                     string[] cols = rows[i].Split(',');
                     data[i] = new double[cols.Length];
-                    for (int j = 0; j < cols.Length; j++) data[i][j] = CalsavexTypeConversions.N_ToDouble(cols[j]);
+                    for (int j = 0; j < cols.Length; j++) data[i][j] = NovusTypeConversions.N_ToDouble(cols[j]);
                 }
             }
         }
@@ -1531,7 +1531,7 @@ namespace Belnevan.Client.MIL.Services
                 // reaches the number conversion unchanged.
                 string[] rows = values.First().Value.Split(',');
                 data = new double[rows.Length];
-                for (int i = 0; i < rows.Length; i++) data[i] = CalsavexTypeConversions.N_ToDouble(rows[i]);
+                for (int i = 0; i < rows.Length; i++) data[i] = NovusTypeConversions.N_ToDouble(rows[i]);
             }
         }
 
@@ -1579,7 +1579,7 @@ namespace Belnevan.Client.MIL.Services
             {
                 data = 0;
             }
-            else data = CalsavexTypeConversions.N_ToDouble(values.First().Value);
+            else data = NovusTypeConversions.N_ToDouble(values.First().Value);
         }
 
         /// <summary>

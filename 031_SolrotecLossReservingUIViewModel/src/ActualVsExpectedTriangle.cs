@@ -60,7 +60,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 			if(KVPInfo.ContainsKey(sKeyName))
             {
                 string sVal = KVPInfo[sKeyName];
-                this.DataPart = SyvaLio.NovusMatlabFormatConversions.DoubleMatrixFromString(sVal);
+                this.DataPart = SyvaLio.CalsavexMatlabFormatConversions.DoubleMatrixFromString(sVal);
                 // The heat map is rebuilt after every replacement of DataPart. Without that,
                 // colour indices would reflect the old values.
                 this.SetHeatMap();
@@ -73,7 +73,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// </summary>
 		public override bool Resize(int NumberExposures, int NumberDevelopmentPeriods, int NumberSegments, int rowOffset)
 		{
-			this.DataPart = SyvaLio.NovusReDimensioning.N_ReDim(this.DataPart, NumberExposures, NumberDevelopmentPeriods, double.NaN, rowOffset);
+			this.DataPart = SyvaLio.CalsavexReDimensioning.N_ReDim(this.DataPart, NumberExposures, NumberDevelopmentPeriods, double.NaN, rowOffset);
 			this.SetHeatMap();
 
 			return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);

@@ -345,7 +345,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             // percentiles are sent as row vectors. LoadFromProjectKVPs reads each key back in the
             // same orientation, except that it reads the Mack values as column vectors.
             string ItemOut = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "BF_aPrioriLossRatios", false, true, true));
-            string ValueOut = NovusMatlabFormatConversions.N_ToColumnVectorString<double>(_aPrioriLossRatios);
+            string ValueOut = CalsavexMatlabFormatConversions.N_ToColumnVectorString<double>(_aPrioriLossRatios);
             KVPInfo.AddOrUpdate(ItemOut, ValueOut);
             // The same a priori string is written a second time under a fixed
             // "MurphyaPrioriLossRatios" key, with only the segment prefix added. On load that key
@@ -354,31 +354,31 @@ namespace Solrotec.LossReserving.UI.ViewModel
             KVPInfo.AddOrUpdate(ItemOut, ValueOut);
 
             ItemOut = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "BF_CV", false, false, true));
-            ValueOut = NovusMatlabFormatConversions.N_ToColumnVectorString<double>(_CV);
+            ValueOut = CalsavexMatlabFormatConversions.N_ToColumnVectorString<double>(_CV);
             KVPInfo.AddOrUpdate(ItemOut, ValueOut);
 
             ItemOut = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "MackLR", true, true, true));
-            ValueOut = NovusMatlabFormatConversions.N_ToRowVectorString<double>(MackLR);
+            ValueOut = CalsavexMatlabFormatConversions.N_ToRowVectorString<double>(MackLR);
             KVPInfo.AddOrUpdate(ItemOut, ValueOut);
 
             ItemOut = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "MackCV", true, true, true));
-            ValueOut = NovusMatlabFormatConversions.N_ToRowVectorString<double>(MackCV);
+            ValueOut = CalsavexMatlabFormatConversions.N_ToRowVectorString<double>(MackCV);
             KVPInfo.AddOrUpdate(ItemOut, ValueOut);
 
             ItemOut = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "BF_EnableRatioDist_Lower", false, true, true));
-            ValueOut = NovusMatlabFormatConversions.N_ToScalarString<double>(_EnableRatioDist_Lower);
+            ValueOut = CalsavexMatlabFormatConversions.N_ToScalarString<double>(_EnableRatioDist_Lower);
             KVPInfo.AddOrUpdate(ItemOut, ValueOut);
 
             ItemOut = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "BF_EnableRatioDist_Upper", true, true, true));
-            ValueOut = NovusMatlabFormatConversions.N_ToScalarString<double>(_EnableRatioDist_Upper);
+            ValueOut = CalsavexMatlabFormatConversions.N_ToScalarString<double>(_EnableRatioDist_Upper);
             KVPInfo.AddOrUpdate(ItemOut, ValueOut);
 
             ItemOut = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "_PERCENTILE_LOWER", true, true, true));
-            ValueOut = NovusMatlabFormatConversions.N_ToRowVectorString<double>(PERCENTILE_LOWER);
+            ValueOut = CalsavexMatlabFormatConversions.N_ToRowVectorString<double>(PERCENTILE_LOWER);
             KVPInfo.AddOrUpdate(ItemOut, ValueOut);
 
             ItemOut = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "_PERCENTILE_UPPER", true, true, true));
-            ValueOut = NovusMatlabFormatConversions.N_ToRowVectorString<double>(PERCENTILE_UPPER);
+            ValueOut = CalsavexMatlabFormatConversions.N_ToRowVectorString<double>(PERCENTILE_UPPER);
             KVPInfo.AddOrUpdate(ItemOut, ValueOut);
 
             // The base class adds its own entries after this table's keys. AddOrUpdate means a
@@ -402,7 +402,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(ItemIn))
             {
                 string VectorString = KVPInfo[ItemIn];
-                MackLR = NovusMatlabFormatConversions.N_FromColVectorString<double>(VectorString);
+                MackLR = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(VectorString);
             }
 
             ItemIn = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "MackCV", true, true, true);
@@ -410,7 +410,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(ItemIn))
             {
                 string VectorString = KVPInfo[ItemIn];
-                MackCV = NovusMatlabFormatConversions.N_FromColVectorString<double>(VectorString);
+                MackCV = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(VectorString);
             }
 
             return base.LoadFromMatlabResults(KVPInfo, SegmentIndex);
@@ -553,25 +553,25 @@ namespace Solrotec.LossReserving.UI.ViewModel
             string ItemIn = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "BF_aPrioriLossRatios", false, true, true));
             // A missing key yields an empty string, which is then handed to the vector parser.
             string VectorIn = KVPInfo.ContainsKey(ItemIn) ? KVPInfo[ItemIn] : string.Empty;
-            _aPrioriLossRatios = NovusMatlabFormatConversions.N_FromColVectorString<double>(VectorIn);
+            _aPrioriLossRatios = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(VectorIn);
 
             ItemIn = (Utilities.CreateLOBPrefix(SegmentIndex) + "MurphyaPrioriLossRatios");
             VectorIn = KVPInfo.ContainsKey(ItemIn) ? KVPInfo[ItemIn] : string.Empty;
             // This replaces the vector read under the mapped a priori key just above. The value
             // stored under "MurphyaPrioriLossRatios" is the one that is kept.
-            _aPrioriLossRatios = NovusMatlabFormatConversions.N_FromColVectorString<double>(VectorIn);
+            _aPrioriLossRatios = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(VectorIn);
 
             ItemIn = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "BF_CV", false, false, true));
             VectorIn = KVPInfo.ContainsKey(ItemIn) ? KVPInfo[ItemIn] : string.Empty;
-            _CV = NovusMatlabFormatConversions.N_FromColVectorString<double>(VectorIn);
+            _CV = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(VectorIn);
 
             ItemIn = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "MackLR", true, true, true));
             VectorIn = KVPInfo.ContainsKey(ItemIn) ? KVPInfo[ItemIn] : string.Empty;
-            MackLR = NovusMatlabFormatConversions.N_FromColVectorString<double>(VectorIn);
+            MackLR = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(VectorIn);
 
             ItemIn = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "MackCV", true, true, true));
             VectorIn = KVPInfo.ContainsKey(ItemIn) ? KVPInfo[ItemIn] : string.Empty;
-            MackCV = NovusMatlabFormatConversions.N_FromColVectorString<double>(VectorIn);
+            MackCV = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(VectorIn);
 
             ItemIn = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "BF_EnableRatioDist_Lower", false, true, true));
             string DblStringIn = KVPInfo.ContainsKey(ItemIn) ? KVPInfo[ItemIn] : string.Empty;
@@ -587,11 +587,11 @@ namespace Solrotec.LossReserving.UI.ViewModel
             ItemIn = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "_PERCENTILE_LOWER", true, true, true));
             VectorIn = KVPInfo.ContainsKey(ItemIn) ? KVPInfo[ItemIn] : string.Empty;
             // The percentiles are read as row vectors, matching how AddToMatlabInput writes them.
-            PERCENTILE_LOWER = NovusMatlabFormatConversions.N_FromRowVectorString<double>(VectorIn);
+            PERCENTILE_LOWER = CalsavexMatlabFormatConversions.N_FromRowVectorString<double>(VectorIn);
 
             ItemIn = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "_PERCENTILE_UPPER", true, true, true));
             VectorIn = KVPInfo.ContainsKey(ItemIn) ? KVPInfo[ItemIn] : string.Empty;
-            PERCENTILE_UPPER = NovusMatlabFormatConversions.N_FromRowVectorString<double>(VectorIn);
+            PERCENTILE_UPPER = CalsavexMatlabFormatConversions.N_FromRowVectorString<double>(VectorIn);
 
             // The base class loads its own keys after this table's keys.
             return base.LoadFromProjectKVPs(KVPInfo, SegmentIndex);

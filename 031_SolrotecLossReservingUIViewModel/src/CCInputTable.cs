@@ -220,32 +220,32 @@ namespace Solrotec.LossReserving.UI.ViewModel
             key = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_PaidCC_PremiumIndx";
             // The one premium index column is written under both the paid and the incurred keys,
             // so both methods receive the same values.
-            value = NovusMatlabFormatConversions.N_ToColumnVectorString(CC_PremiumIndx);
+            value = CalsavexMatlabFormatConversions.N_ToColumnVectorString(CC_PremiumIndx);
             KVPInfo.AddOrUpdate(key, value);
 
             // Premium_Index
             key = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_IncdCC_PremiumIndx";
-            value = NovusMatlabFormatConversions.N_ToColumnVectorString(CC_PremiumIndx);
+            value = CalsavexMatlabFormatConversions.N_ToColumnVectorString(CC_PremiumIndx);
             KVPInfo.AddOrUpdate(key, value);
 
             // Paid_Trend
             key = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_PaidCC_Trend";
-            value = NovusMatlabFormatConversions.N_ToColumnVectorString(Paid_CC_Trend);
+            value = CalsavexMatlabFormatConversions.N_ToColumnVectorString(Paid_CC_Trend);
             KVPInfo.AddOrUpdate(key, value);
 
             // Paid_Weights
             key = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_PaidCC_Weights";
-            value = NovusMatlabFormatConversions.N_ToColumnVectorString(Paid_CC_Weights);
+            value = CalsavexMatlabFormatConversions.N_ToColumnVectorString(Paid_CC_Weights);
             KVPInfo.AddOrUpdate(key, value);
 
             // Incd_Trend
             key = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_IncdCC_Trend";
-            value = NovusMatlabFormatConversions.N_ToColumnVectorString(Incd_CC_Trend);
+            value = CalsavexMatlabFormatConversions.N_ToColumnVectorString(Incd_CC_Trend);
             KVPInfo.AddOrUpdate(key, value);
 
             // Incd_Weights
             key = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_IncdCC_Weights";
-            value = NovusMatlabFormatConversions.N_ToColumnVectorString(Incd_CC_Weights);
+            value = CalsavexMatlabFormatConversions.N_ToColumnVectorString(Incd_CC_Weights);
             KVPInfo.AddOrUpdate(key, value);
 
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -342,27 +342,27 @@ namespace Solrotec.LossReserving.UI.ViewModel
             value = KVPInfo.ContainsKey(id) ? KVPInfo[id] : string.Empty;
             // Only the paid key is read back for the premium index. The incurred key written by
             // AddToMatlabInput is not read here.
-            CC_PremiumIndx = NovusMatlabFormatConversions.N_FromColVectorString(value);
+            CC_PremiumIndx = CalsavexMatlabFormatConversions.N_FromColVectorString(value);
 
             // Paid_Trend
             id = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_PaidCC_Trend";
             value = KVPInfo.ContainsKey(id) ? KVPInfo[id] : string.Empty;
-            Paid_CC_Trend = NovusMatlabFormatConversions.N_FromColVectorString(value);
+            Paid_CC_Trend = CalsavexMatlabFormatConversions.N_FromColVectorString(value);
 
             // Paid_Weights
             id = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_PaidCC_Weights";
             value = KVPInfo.ContainsKey(id) ? KVPInfo[id] : string.Empty;
-            Paid_CC_Weights = NovusMatlabFormatConversions.N_FromColVectorString(value);
+            Paid_CC_Weights = CalsavexMatlabFormatConversions.N_FromColVectorString(value);
 
             // Incd_Trend
             id = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_IncdCC_Trend";
             value = KVPInfo.ContainsKey(id) ? KVPInfo[id] : string.Empty;
-            Incd_CC_Trend = NovusMatlabFormatConversions.N_FromColVectorString(value);
+            Incd_CC_Trend = CalsavexMatlabFormatConversions.N_FromColVectorString(value);
 
             // Incd_Weights
             id = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_IncdCC_Weights";
             value = KVPInfo.ContainsKey(id) ? KVPInfo[id] : string.Empty;
-            Incd_CC_Weights = NovusMatlabFormatConversions.N_FromColVectorString(value);
+            Incd_CC_Weights = CalsavexMatlabFormatConversions.N_FromColVectorString(value);
 
             // Trend indexes are not loaded from the KVPs. They come from GetTrendIndex during
             // recalculation.

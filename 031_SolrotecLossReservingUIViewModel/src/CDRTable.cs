@@ -169,19 +169,19 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             var strKeyValue = default(string);
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + "PERC_COL_HDR";
-            strKeyValue = NovusMatlabFormatConversions.N_ToRowVectorString(this.ColumnHeaderPart);
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.ColumnHeaderPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + "EXPDATE_TOTAL";
-            strKeyValue = NovusMatlabFormatConversions.N_ToRowVectorString(this.RowHdrPart);
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.RowHdrPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "HorizonUnpaidsStats");
-            strKeyValue = NovusMatlabFormatConversions.N_ToMatrixString(this.DataPart);
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToMatrixString(this.DataPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "HorizonUnpaidsStatsTotal");
-            strKeyValue = NovusMatlabFormatConversions.N_ToRowVectorString(this.DataPartTotal);
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.DataPartTotal);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -206,13 +206,13 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             var strKeyValue = default(string);
             if (KVPInfo.ContainsKey(strKeyName)) {
                 strKeyValue = KVPInfo[strKeyName];
-                this.DataPart = NovusMatlabFormatConversions.DoubleMatrixFromString(strKeyValue);
+                this.DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(strKeyValue);
             }
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(strMapGroup, "HorizonUnpaidsStatsTotal", runLocalResults: this.RunLocal);
             if (KVPInfo.ContainsKey(strKeyName)) {
                 strKeyValue = KVPInfo[strKeyName];
-                this.DataPartTotal = NovusMatlabFormatConversions.N_FromRowVectorString<Double>(strKeyValue);
+                this.DataPartTotal = CalsavexMatlabFormatConversions.N_FromRowVectorString<Double>(strKeyValue);
             }
 
             return base.LoadFromMatlabResults(KVPInfo, SegmentIndex);

@@ -173,7 +173,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(name))
             {
                 entry = KVPInfo[name];
-                DataPart = NovusMatlabFormatConversions.DoubleMatrixFromString(entry);
+                DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(entry);
                 //We cannot just refresh the lable since we don't know
                 //if it has changed until we see what is received from the service.
                 UpdateLabels(DataPart == null ? 0: DataPart.GetLength(0)); 

@@ -144,15 +144,15 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             var strKeyValue = default(string);
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + "EXPDATE_TOTAL";
-            strKeyValue = NovusMatlabFormatConversions.N_ToRowVectorString(this.RowHdrPart);
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.RowHdrPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "ReconExhibit");
-            strKeyValue = NovusMatlabFormatConversions.N_ToMatrixString(this.DataPart);
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToMatrixString(this.DataPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "ReconExhibitTotal");
-            strKeyValue = NovusMatlabFormatConversions.N_ToRowVectorString(this.DataPartTotal);
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.DataPartTotal);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -177,7 +177,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + "EXPDATE_TOTAL";
             if (KVPInfo.ContainsKey(strKeyName)) {
                 strKeyValue = KVPInfo[strKeyName];
-                this.RowHdrPart = NovusMatlabFormatConversions.N_FromRowVectorString<String>(strKeyValue);
+                this.RowHdrPart = CalsavexMatlabFormatConversions.N_FromRowVectorString<String>(strKeyValue);
             }
 
             // The lookup passes runLocalResults, but AddToMatlabInput builds its names without it,
@@ -185,13 +185,13 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "ReconExhibit", runLocalResults: this.RunLocal);
             if (KVPInfo.ContainsKey(strKeyName)) {
                 strKeyValue = KVPInfo[strKeyName];
-                this.DataPart = NovusMatlabFormatConversions.DoubleMatrixFromString(strKeyValue);
+                this.DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(strKeyValue);
             }
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "ReconExhibitTotal", runLocalResults: this.RunLocal);
             if (KVPInfo.ContainsKey(strKeyName)) {
                 strKeyValue = KVPInfo[strKeyName];
-                this.DataPartTotal = NovusMatlabFormatConversions.N_FromRowVectorString<Double>(strKeyValue);
+                this.DataPartTotal = CalsavexMatlabFormatConversions.N_FromRowVectorString<Double>(strKeyValue);
             }
 
             return base.LoadFromMatlabResults(KVPInfo, SegmentIndex);

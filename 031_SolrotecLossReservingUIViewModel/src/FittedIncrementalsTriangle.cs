@@ -79,7 +79,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     dataCopy[0, col] = 1.0;
             }
 
-            var Value = SyvaLio.NovusMatlabFormatConversions.NN_ToMatrixString<double>(dataCopy);
+            var Value = SyvaLio.CalsavexMatlabFormatConversions.NN_ToMatrixString<double>(dataCopy);
             KVPInfo.AddOrUpdate(Key, Value);
 
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -99,7 +99,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             // New cells are 0.0, the resize is shifted by rowOffset, and the result is masked
             // again through the setter.
-            DataPart = SyvaLio.NovusReDimensioning.N_ReDim<double>(_dataPart, NumberExposures, NumberDevelopmentPeriods, 0.0, rowOffset);
+            DataPart = SyvaLio.CalsavexReDimensioning.N_ReDim<double>(_dataPart, NumberExposures, NumberDevelopmentPeriods, 0.0, rowOffset);
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
         }
 

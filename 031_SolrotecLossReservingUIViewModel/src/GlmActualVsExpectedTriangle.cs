@@ -49,7 +49,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(DP_KeyName))
             {
                 string strDP = KVPInfo[DP_KeyName];
-                DataPart = NovusMatlabFormatConversions.DoubleMatrixFromString(strDP);
+                DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(strDP);
                 SetHeatMap();
             }
 
@@ -62,7 +62,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             // New cells are padded with NaN so they show no colour instead of being read as
             // ratios.
-            DataPart = NovusReDimensioning.N_ReDim(DataPart, NumberExposures, NumberDevelopmentPeriods, double.NaN, rowOffset);
+            DataPart = CalsavexReDimensioning.N_ReDim(DataPart, NumberExposures, NumberDevelopmentPeriods, double.NaN, rowOffset);
             SetHeatMap();
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
         }

@@ -49,7 +49,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(DP_KeyName))
             {
                 string strDP = KVPInfo[DP_KeyName];
-                DataPart = NovusMatlabFormatConversions.DoubleMatrixFromString(strDP);
+                DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(strDP);
             }
 
             return base.LoadFromMatlabResults(KVPInfo, SegmentIndex);
@@ -58,7 +58,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public override bool Resize(int NumberExposures, int NumberDevelopmentPeriods, int NumberSegments, int rowOffset)
         {
             // Padding uses NaN so added periods show as empty, not as zero.
-            DataPart = NovusReDimensioning.N_ReDim(DataPart, NumberExposures, NumberDevelopmentPeriods, double.NaN, rowOffset);
+            DataPart = CalsavexReDimensioning.N_ReDim(DataPart, NumberExposures, NumberDevelopmentPeriods, double.NaN, rowOffset);
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
         }
 

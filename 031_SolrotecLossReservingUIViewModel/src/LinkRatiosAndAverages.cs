@@ -240,7 +240,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 			if (KVPInfo.ContainsKey(szKey))
 			{
                 szValue = KVPInfo[szKey];
-                this.DataPart = SyvaLio.NovusMatlabFormatConversions.DoubleMatrixFromString(szValue);
+                this.DataPart = SyvaLio.CalsavexMatlabFormatConversions.DoubleMatrixFromString(szValue);
             }
 
 			// VOLUME WEIGHTED AVERAGE EXPORT
@@ -248,7 +248,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(szKey))
             {
                 szValue = KVPInfo[szKey];
-                this.VolWtdAverage = SyvaLio.NovusMatlabFormatConversions.DoubleMatrixFromString(szValue);
+                this.VolWtdAverage = SyvaLio.CalsavexMatlabFormatConversions.DoubleMatrixFromString(szValue);
             }
             return base.LoadFromMatlabResults(KVPInfo,SegmentIndex);
 		}
@@ -259,15 +259,15 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// </summary>
 		public override bool Resize(int NumberExposures, int NumberDevelopmentPeriods, int NumberSegments, int rowOffset)
 		{
-			this.DataPart = SyvaLio.NovusReDimensioning.N_ReDim<double>(this.DataPart, NumberExposures, NumberDevelopmentPeriods, double.NaN, rowOffset);
+			this.DataPart = SyvaLio.CalsavexReDimensioning.N_ReDim<double>(this.DataPart, NumberExposures, NumberDevelopmentPeriods, double.NaN, rowOffset);
             
             if (this.TableTypeEx == TableExtension.eMethodTableTypesEx.Mack)
             {
-                this.VolWtdAverage = SyvaLio.NovusReDimensioning.N_ReDim<double>(this.VolWtdAverage, 1, NumberDevelopmentPeriods, double.NaN, rowOffset);
+                this.VolWtdAverage = SyvaLio.CalsavexReDimensioning.N_ReDim<double>(this.VolWtdAverage, 1, NumberDevelopmentPeriods, double.NaN, rowOffset);
             }
             else
             {
-                this.VolWtdAverage = SyvaLio.NovusReDimensioning.N_ReDim<double>(this.VolWtdAverage, 6, NumberDevelopmentPeriods, double.NaN, rowOffset);
+                this.VolWtdAverage = SyvaLio.CalsavexReDimensioning.N_ReDim<double>(this.VolWtdAverage, 6, NumberDevelopmentPeriods, double.NaN, rowOffset);
             }
 			this.SetPadding(NumberDevelopmentPeriods);
 			return true;

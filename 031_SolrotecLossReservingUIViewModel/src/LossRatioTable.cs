@@ -126,22 +126,22 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             //PercentileColumnHeader
             KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "PERC_COL_HDR";
-            KVPValue = SyvaLio.NovusMatlabFormatConversions.NN_ToRowVectorString(new[] { ColumnHeaderPart });
+            KVPValue = SyvaLio.CalsavexMatlabFormatConversions.NN_ToRowVectorString(new[] { ColumnHeaderPart });
             KVPInfo.AddOrUpdate(KVPKey, KVPValue);
 
             //Labels
             KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "EXPDATE_TOTAL";
-            KVPValue = SyvaLio.NovusMatlabFormatConversions.NN_ToRowVectorString(new[] { RowHdrPart });
+            KVPValue = SyvaLio.CalsavexMatlabFormatConversions.NN_ToRowVectorString(new[] { RowHdrPart });
             KVPInfo.AddOrUpdate(KVPKey, KVPValue);
 
             // Unlike the load path, this key is always built with the "Method" prefix and the
             // run-local flag set to true, whatever the table's owner or RunLocal value.
             KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "LossRatioStats", true, true, true);
-            KVPValue = SyvaLio.NovusMatlabFormatConversions.NN_ToMatrixString(new[] { DataPart });
+            KVPValue = SyvaLio.CalsavexMatlabFormatConversions.NN_ToMatrixString(new[] { DataPart });
             KVPInfo.AddOrUpdate(KVPKey, KVPValue);
 
             KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "LossRatioStatsTotal", true, true, true);
-            KVPValue = SyvaLio.NovusMatlabFormatConversions.NN_ToRowVectorString(new[] { DataPartTotal });
+            KVPValue = SyvaLio.CalsavexMatlabFormatConversions.NN_ToRowVectorString(new[] { DataPartTotal });
             KVPInfo.AddOrUpdate(KVPKey, KVPValue);
 
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -194,14 +194,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(KVPKey))
             {
                 KVPvalue = KVPInfo[KVPKey];
-                DataPart = SyvaLio.NovusMatlabFormatConversions.DoubleMatrixFromString(KVPvalue);
+                DataPart = SyvaLio.CalsavexMatlabFormatConversions.DoubleMatrixFromString(KVPvalue);
             }
 
             KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(methodOrArray, "LossRatioStatsTotal", true, true, RunLocal);
             if (KVPInfo.ContainsKey(KVPKey))
             {
                 KVPvalue = KVPInfo[KVPKey];
-                DataPartTotal = SyvaLio.NovusMatlabFormatConversions.N_FromRowVectorString<double>(KVPvalue);
+                DataPartTotal = SyvaLio.CalsavexMatlabFormatConversions.N_FromRowVectorString<double>(KVPvalue);
             }
 
             return base.LoadFromMatlabResults(KVPInfo, SegmentIndex);
@@ -214,7 +214,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             NeedsCalculating = true;
             // The column count is kept and only the rows change; new rows start as NaN. For
             // example, 10×15 resized to 12 exposures gives 12×15. A null matrix keeps 0 columns.
-            DataPart = SyvaLio.NovusReDimensioning.N_ReDim(DataPart, NumberExposures, DataPart?.GetLength(1) ?? 0, double.NaN, rowOffset);
+            DataPart = SyvaLio.CalsavexReDimensioning.N_ReDim(DataPart, NumberExposures, DataPart?.GetLength(1) ?? 0, double.NaN, rowOffset);
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
         }
 

@@ -103,13 +103,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
             string theValue;
 
             theKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", @"CorrMat");
-            theValue = NovusMatlabFormatConversions.NN_ToMatrixString(DataPart);
+            theValue = CalsavexMatlabFormatConversions.NN_ToMatrixString(DataPart);
             // AddOrUpdate overwrites an existing key, so calling this again replaces the earlier
             // values instead of failing on a duplicate key.
             KVPInfo.AddOrUpdate(theKey, theValue);
 
             theKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", @"DoF");
-            theValue = NovusMatlabFormatConversions.N_ToScalarString(DOFreedom);
+            theValue = CalsavexMatlabFormatConversions.N_ToScalarString(DOFreedom);
             KVPInfo.AddOrUpdate(theKey, theValue);
 
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -128,7 +128,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(theKey))
             {
                 theValue = KVPInfo[theKey];
-                DataPart = NovusMatlabFormatConversions.DoubleMatrixFromString(theValue);
+                DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(theValue);
             }
 
             theKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", @"DoF");

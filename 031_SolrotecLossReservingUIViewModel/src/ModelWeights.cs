@@ -109,7 +109,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         }
                     }
                 }
-                var KVPValue = SyvaLio.NovusMatlabFormatConversions.NN_ToMatrixString(new[] { workingDataPart });
+                var KVPValue = SyvaLio.CalsavexMatlabFormatConversions.NN_ToMatrixString(new[] { workingDataPart });
                 KVPInfo.AddOrUpdate(KVPKey, KVPValue);
             }
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -150,7 +150,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 const int cColumns = 6;
                 // The width is always forced to 6 columns, even if a loaded matrix had a different
                 // width.
-                _dataPart = SyvaLio.NovusReDimensioning.N_ReDim(_dataPart, NumberExposures, cColumns, double.NaN, rowOffset);
+                _dataPart = SyvaLio.CalsavexReDimensioning.N_ReDim(_dataPart, NumberExposures, cColumns, double.NaN, rowOffset);
             }
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
         }
@@ -195,7 +195,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(KVPKey))
             {
                 KVPvalue = KVPInfo[KVPKey];
-                _dataPart = SyvaLio.NovusMatlabFormatConversions.DoubleMatrixFromString(KVPvalue);
+                _dataPart = SyvaLio.CalsavexMatlabFormatConversions.DoubleMatrixFromString(KVPvalue);
             }
 
             // The row labels are restored from the saved EXP_DATE key, which Serialize also
@@ -204,7 +204,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(KVPKey))
             {
                 KVPvalue = KVPInfo[KVPKey];
-                RowHdrPart = SyvaLio.NovusMatlabFormatConversions.N_FromRowVectorString<string>(KVPvalue);
+                RowHdrPart = SyvaLio.CalsavexMatlabFormatConversions.N_FromRowVectorString<string>(KVPvalue);
             }
 
             return base.LoadFromProjectKVPs(KVPInfo, SegmentIndex);

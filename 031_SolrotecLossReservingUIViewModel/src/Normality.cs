@@ -825,56 +825,56 @@ namespace Solrotec.LossReserving.UI.ViewModel
         Value = KVPInfo[Key];
         // Box-plot matrices are parsed with the shared conversion helper, which replaces the whole
         // matrix, so its shape follows the engine's output rather than the defaults.
-        _paid.BoxAfterOutlierList = NovusMatlabFormatConversions.DoubleMatrixFromString(Value);
+        _paid.BoxAfterOutlierList = CalsavexMatlabFormatConversions.DoubleMatrixFromString(Value);
       }
 
       Key = Utilities.CreateLOBPrefix(SegmentIndex) + "PaidBoxAfterPlotInfo";
       if (KVPInfo.ContainsKey(Key))
       {
         Value = KVPInfo[Key];
-        _paid.BoxAfterPlotInfo = NovusMatlabFormatConversions.DoubleMatrixFromString(Value);
+        _paid.BoxAfterPlotInfo = CalsavexMatlabFormatConversions.DoubleMatrixFromString(Value);
       }
 
       Key = Utilities.CreateLOBPrefix(SegmentIndex) + "PaidBoxPriorOutlierList";
       if (KVPInfo.ContainsKey(Key))
       {
         Value = KVPInfo[Key];
-        _paid.BoxPriorOutlierList = NovusMatlabFormatConversions.DoubleMatrixFromString(Value);
+        _paid.BoxPriorOutlierList = CalsavexMatlabFormatConversions.DoubleMatrixFromString(Value);
       }
 
       Key = Utilities.CreateLOBPrefix(SegmentIndex) + "PaidBoxPriorPlotInfo";
       if (KVPInfo.ContainsKey(Key))
       {
         Value = KVPInfo[Key];
-        _paid.BoxPriorPlotInfo = NovusMatlabFormatConversions.DoubleMatrixFromString(Value);
+        _paid.BoxPriorPlotInfo = CalsavexMatlabFormatConversions.DoubleMatrixFromString(Value);
       }
 
       Key = Utilities.CreateLOBPrefix(SegmentIndex) + "IncdBoxAfterOutlierList";
       if (KVPInfo.ContainsKey(Key))
       {
         Value = KVPInfo[Key];
-        _incurred.BoxAfterOutlierList = NovusMatlabFormatConversions.DoubleMatrixFromString(Value);
+        _incurred.BoxAfterOutlierList = CalsavexMatlabFormatConversions.DoubleMatrixFromString(Value);
       }
 
       Key = Utilities.CreateLOBPrefix(SegmentIndex) + "IncdBoxAfterPlotInfo";
       if (KVPInfo.ContainsKey(Key))
       {
         Value = KVPInfo[Key];
-        _incurred.BoxAfterPlotInfo = NovusMatlabFormatConversions.DoubleMatrixFromString(Value);
+        _incurred.BoxAfterPlotInfo = CalsavexMatlabFormatConversions.DoubleMatrixFromString(Value);
       }
 
       Key = Utilities.CreateLOBPrefix(SegmentIndex) + "IncdBoxPriorOutlierList";
       if (KVPInfo.ContainsKey(Key))
       {
         Value = KVPInfo[Key];
-        _incurred.BoxPriorOutlierList = NovusMatlabFormatConversions.DoubleMatrixFromString(Value);
+        _incurred.BoxPriorOutlierList = CalsavexMatlabFormatConversions.DoubleMatrixFromString(Value);
       }
 
       Key = Utilities.CreateLOBPrefix(SegmentIndex) + "IncdBoxPriorPlotInfo";
       if (KVPInfo.ContainsKey(Key))
       {
         Value = KVPInfo[Key];
-        _incurred.BoxPriorPlotInfo = NovusMatlabFormatConversions.DoubleMatrixFromString(Value);
+        _incurred.BoxPriorPlotInfo = CalsavexMatlabFormatConversions.DoubleMatrixFromString(Value);
       }
 
       Key = Utilities.CreateLOBPrefix(SegmentIndex) + "IncdAicPrior";

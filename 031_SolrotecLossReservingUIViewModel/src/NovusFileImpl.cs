@@ -600,12 +600,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             public override Boolean Serialize<T>(Expression<Func<T[]>> expr, String abbrTag = "")
             {
-                return this.SetValue(abbrTag, expr, a => NovusMatlabFormatConversions.N_ToRowVectorString<T>((dynamic)a), false);
+                return this.SetValue(abbrTag, expr, a => CalsavexMatlabFormatConversions.N_ToRowVectorString<T>((dynamic)a), false);
             }
 
             public override Boolean Serialize<T>(Expression<Func<T[,]>> expr, String abbrTag = "")
             {
-                return this.SetValue(abbrTag, expr, a => NovusMatlabFormatConversions.N_ToMatrixString<T>((dynamic)a), false);
+                return this.SetValue(abbrTag, expr, a => CalsavexMatlabFormatConversions.N_ToMatrixString<T>((dynamic)a), false);
             }
 
             private XElement GetPropertyElement(String name, Object value, Boolean asJson)

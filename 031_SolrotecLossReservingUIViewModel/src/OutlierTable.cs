@@ -86,7 +86,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     dataCopy[0, col] = 1.0;
             }
 
-            var Value = SyvaLio.NovusMatlabFormatConversions.NN_ToMatrixString<double>(dataCopy);
+            var Value = SyvaLio.CalsavexMatlabFormatConversions.NN_ToMatrixString<double>(dataCopy);
             KVPInfo.AddOrUpdate(Key, Value);
 
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -108,7 +108,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             // New cells are filled with 0.0 (not flagged), and rowOffset is passed through to
             // N_ReDim along with the new size.
-            DataPart = SyvaLio.NovusReDimensioning.N_ReDim<double>(_dataPart, NumberExposures, NumberDevelopmentPeriods, 0.0, rowOffset);
+            DataPart = SyvaLio.CalsavexReDimensioning.N_ReDim<double>(_dataPart, NumberExposures, NumberDevelopmentPeriods, 0.0, rowOffset);
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
         }
 

@@ -82,7 +82,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             string theValue;
 
             theKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", @"PValue");
-            theValue = NovusMatlabFormatConversions.NN_ToMatrixString(DataPart);
+            theValue = CalsavexMatlabFormatConversions.NN_ToMatrixString(DataPart);
             KVPInfo.AddOrUpdate(theKey, theValue);
 
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -100,7 +100,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(theKey))
             {
                 theValue = KVPInfo[theKey];
-                DataPart = NovusMatlabFormatConversions.DoubleMatrixFromString(theValue);
+                DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(theValue);
             }
 
             return base.LoadFromMatlabResults(KVPInfo, SegmentIndex);

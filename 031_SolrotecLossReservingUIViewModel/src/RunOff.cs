@@ -198,16 +198,16 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             //PercentileColumnHeader
             var KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "PERC_COL_HDR";
-            var KVPValue = SyvaLio.NovusMatlabFormatConversions.N_ToRowVectorString(ColumnHeaderPart);
+            var KVPValue = SyvaLio.CalsavexMatlabFormatConversions.N_ToRowVectorString(ColumnHeaderPart);
             KVPInfo.AddOrUpdate(KVPKey, KVPValue);
 
             //RowHeader
             KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "PAID_RO_EXTRAP_DATE";
-            KVPValue = SyvaLio.NovusMatlabFormatConversions.N_ToRowVectorString(RowHdrPart);
+            KVPValue = SyvaLio.CalsavexMatlabFormatConversions.N_ToRowVectorString(RowHdrPart);
             KVPInfo.AddOrUpdate(KVPKey, KVPValue);
 
             KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "INCD_RO_EXTRAP_DATE";
-            KVPValue = SyvaLio.NovusMatlabFormatConversions.N_ToRowVectorString(RowHdrPart);
+            KVPValue = SyvaLio.CalsavexMatlabFormatConversions.N_ToRowVectorString(RowHdrPart);
             KVPInfo.AddOrUpdate(KVPKey, KVPValue);
 
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -246,7 +246,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(KVPKey))
             {
                 var KVPvalue = KVPInfo[KVPKey];
-                DataPart = SyvaLio.NovusMatlabFormatConversions.DoubleMatrixFromString(KVPvalue);
+                DataPart = SyvaLio.CalsavexMatlabFormatConversions.DoubleMatrixFromString(KVPvalue);
                 UpdateLabels(DataPart?.GetLength(0) ?? 0);
             }
             return base.LoadFromMatlabResults(KVPInfo, SegmentIndex);

@@ -123,7 +123,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             // New cells are NaN, so added periods display as empty rather than zero. rowOffset is
             // passed on to the base resize unchanged.
-            this.DataPart = NovusReDimensioning.N_ReDim(this.DataPart, NumberExposures, NumberDevelopmentPeriods, Double.NaN, rowOffset);
+            this.DataPart = CalsavexReDimensioning.N_ReDim(this.DataPart, NumberExposures, NumberDevelopmentPeriods, Double.NaN, rowOffset);
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
         }
 

@@ -107,21 +107,21 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
         {
             String varName = Utilities.CreateLOBPrefix(SegmentIndex) + "EXPDATE_TOTAL";
-            String strToStore = NovusMatlabFormatConversions.N_ToRowVectorString(RowHdrPart);
+            String strToStore = CalsavexMatlabFormatConversions.N_ToRowVectorString(RowHdrPart);
             KVPInfo.AddOrUpdate(varName, strToStore);
 
             varName = Utilities.CreateLOBPrefix(SegmentIndex) + "ReconExhibit";
-            strToStore = NovusMatlabFormatConversions.N_ToMatrixString(DataPart);
+            strToStore = CalsavexMatlabFormatConversions.N_ToMatrixString(DataPart);
             KVPInfo.AddOrUpdate(varName, strToStore);
 
             varName = Utilities.CreateLOBPrefix(SegmentIndex) + "ReconExhibitTotal";
-            strToStore = NovusMatlabFormatConversions.N_ToRowVectorString(DataPartTotal);
+            strToStore = CalsavexMatlabFormatConversions.N_ToRowVectorString(DataPartTotal);
             KVPInfo.AddOrUpdate(varName, strToStore);
 
             varName = Utilities.CreateLOBPrefix(SegmentIndex) + "UnPaidSelEst";
             // The selected estimates are sent as a column vector and read back by
             // N_FromColVectorString, so both directions must keep that shape.
-            strToStore = NovusMatlabFormatConversions.N_ToColumnVectorString(_dataPartSelected);
+            strToStore = CalsavexMatlabFormatConversions.N_ToColumnVectorString(_dataPartSelected);
             KVPInfo.AddOrUpdate(varName, strToStore);
 
             varName = Utilities.CreateLOBPrefix(SegmentIndex) + "EnableShiftDist";
@@ -142,21 +142,21 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if(KVPInfo.ContainsKey(varName))
             {
                 theData = KVPInfo[varName];
-                RowHdrPart = NovusMatlabFormatConversions.N_FromRowVectorString<String>(theData);
+                RowHdrPart = CalsavexMatlabFormatConversions.N_FromRowVectorString<String>(theData);
             }
 
             varName = Utilities.CreateLOBPrefix(SegmentIndex) + "ReconExhibit";
             if (KVPInfo.ContainsKey(varName))
             {
                 theData = KVPInfo[varName];
-                DataPart = NovusMatlabFormatConversions.DoubleMatrixFromString(theData);
+                DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(theData);
             }
 
             varName = Utilities.CreateLOBPrefix(SegmentIndex) + "ReconExhibitTotal";
             if (KVPInfo.ContainsKey(varName))
             {
                 theData = KVPInfo[varName];
-                DataPartTotal = NovusMatlabFormatConversions.N_FromRowVectorString<double>(theData);
+                DataPartTotal = CalsavexMatlabFormatConversions.N_FromRowVectorString<double>(theData);
             }
 
 
@@ -164,7 +164,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(varName))
             {
                 theData = KVPInfo[varName];
-                _dataPartSelected = NovusMatlabFormatConversions.N_FromColVectorString<double>(theData);
+                _dataPartSelected = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(theData);
             }
 
             // EnableShiftDist is not read here. Only LoadFromProjectKVPs restores it.
@@ -209,10 +209,10 @@ namespace Solrotec.LossReserving.UI.ViewModel
             NeedsCalculating = true;
             // Only the row count changes. The existing column count is kept, or 1 when there is no
             // matrix yet. New rows are filled with NaN at rowOffset.
-            DataPart = NovusReDimensioning.N_ReDim<double>(DataPart, NumberExposures, DataPart != null ? DataPart.GetLength(1) : 1, double.NaN, rowOffset);
+            DataPart = CalsavexReDimensioning.N_ReDim<double>(DataPart, NumberExposures, DataPart != null ? DataPart.GetLength(1) : 1, double.NaN, rowOffset);
             // The selected inputs are resized with the same rows so they stay aligned with
             // DataPart.
-            _dataPartSelected = NovusReDimensioning.N_ReDim<double>(_dataPartSelected, NumberExposures, double.NaN, rowOffset);
+            _dataPartSelected = CalsavexReDimensioning.N_ReDim<double>(_dataPartSelected, NumberExposures, double.NaN, rowOffset);
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
         }
         #endregion Resizing

@@ -215,16 +215,16 @@ namespace Solrotec.LossReserving.UI.ViewModel
             string kvpValue;
 
             kvpKey = prefix + "EXPDATE_TOTALS";
-            kvpValue = NovusMatlabFormatConversions.N_ToRowVectorString(RowHdrPart);
+            kvpValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(RowHdrPart);
             KVPInfo.AddOrUpdate(kvpKey, kvpValue);
             kvpKey = prefix + "PERC_COL_HDR";
-            kvpValue = NovusMatlabFormatConversions.N_ToRowVectorString(ColumnHeaderPart);
+            kvpValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(ColumnHeaderPart);
             KVPInfo.AddOrUpdate(kvpKey, kvpValue);
 
             // Always uses the "Method" sub-model here, while loading picks "_" when there is no
             // segment owner; the two keys differ in that case.
             kvpKey = prefix + this.GetMapName("Method", "UltimateStats");
-            kvpValue = NovusMatlabFormatConversions.N_ToMatrixString(DataPart);
+            kvpValue = CalsavexMatlabFormatConversions.N_ToMatrixString(DataPart);
             KVPInfo.AddOrUpdate(kvpKey, kvpValue);
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
@@ -294,14 +294,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (KVPInfo.ContainsKey(kvpKey))
             {
                 kvpValue = KVPInfo[kvpKey];
-                this.DataPart = NovusMatlabFormatConversions.DoubleMatrixFromString(kvpValue);
+                this.DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(kvpValue);
             }
 
             kvpKey = prefix + this.GetMapName(SubModelID, "UltimateStatsTotal");
             if (KVPInfo.ContainsKey(kvpKey))
             {
                 kvpValue = KVPInfo[kvpKey];
-                this.DataPartTotal = NovusMatlabFormatConversions.N_FromRowVectorString<double>(kvpValue);
+                this.DataPartTotal = CalsavexMatlabFormatConversions.N_FromRowVectorString<double>(kvpValue);
             }
 
             return base.LoadFromMatlabResults(KVPInfo, SegmentIndex);

@@ -174,21 +174,21 @@ namespace Solrotec.LossReserving.UI.ViewModel {
 
         public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex) {
             var strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + "EXPDATE_TOTALS";
-            var strKeyValue = NovusMatlabFormatConversions.N_ToRowVectorString(this.RowHdrPart);
+            var strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.RowHdrPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             // The column headers are sent along with the data so the engine sees the same
             // percentile labels.
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + "PERC_COL_HDR";
-            strKeyValue = NovusMatlabFormatConversions.N_ToRowVectorString(this.ColumnHeaderPart);
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.ColumnHeaderPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "ReservesStats");
-            strKeyValue = NovusMatlabFormatConversions.N_ToMatrixString(this.DataPart);
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToMatrixString(this.DataPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "TVaR");
-            strKeyValue = NovusMatlabFormatConversions.N_ToMatrixString(this.DataPartTVar);
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToMatrixString(this.DataPartTVar);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -265,25 +265,25 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             var strKeyValue = string.Empty;
             if (KVPInfo.ContainsKey(strKeyName)) {
                 strKeyValue = KVPInfo[strKeyName];
-                this.DataPart = NovusMatlabFormatConversions.DoubleMatrixFromString(strKeyValue);
+                this.DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(strKeyValue);
             }
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(strMapGroup, "TVaR", runLocalResults: this.RunLocal);
             if (KVPInfo.ContainsKey(strKeyName)) {
                 strKeyValue = KVPInfo[strKeyName];
-                this.DataPartTVar = NovusMatlabFormatConversions.DoubleMatrixFromString(strKeyValue);
+                this.DataPartTVar = CalsavexMatlabFormatConversions.DoubleMatrixFromString(strKeyValue);
             }
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(strMapGroup, "ReservesStatsTotal", runLocalResults: this.RunLocal);
             if (KVPInfo.ContainsKey(strKeyName)) {
                 strKeyValue = KVPInfo[strKeyName];
-                this.DataPartTotal = NovusMatlabFormatConversions.N_FromRowVectorString<Double>(strKeyValue);
+                this.DataPartTotal = CalsavexMatlabFormatConversions.N_FromRowVectorString<Double>(strKeyValue);
             }
 
             strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(strMapGroup, "UnpaidPercentiles", runLocalResults: this.RunLocal);
             if (KVPInfo.ContainsKey(strKeyName)) {
                 strKeyValue = KVPInfo[strKeyName];
-                this.DataPartPerc = NovusMatlabFormatConversions.DoubleMatrixFromString(strKeyValue);
+                this.DataPartPerc = CalsavexMatlabFormatConversions.DoubleMatrixFromString(strKeyValue);
             }
 
             return base.LoadFromMatlabResults(KVPInfo, SegmentIndex);

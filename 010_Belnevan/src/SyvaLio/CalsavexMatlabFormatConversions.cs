@@ -23,7 +23,7 @@ namespace SyvaLio
 
 
 
-        public static string N_ToScalarString<T>(T item)
+        public static string N_ToScalarString<T>(this T item)
         {
             // IFormattable values (numbers among them) are formatted with the invariant culture,
             // so a decimal point never becomes a comma that would read as a separator.
@@ -38,7 +38,7 @@ namespace SyvaLio
         // ColVector( y long single column )
         // Matrix( x long,  y long ) with commas separating values along the same row and
         //      semicolons separating rows
-        public static string N_ToRowVectorString<T>(T[] Input)
+        public static string N_ToRowVectorString<T>(this T[] Input)
         {
             StringBuilder outStrb = new StringBuilder();
             if (Input != null)
@@ -110,7 +110,7 @@ namespace SyvaLio
         /// The same as the row form but with semicolons, so { 1, 2, 3 } gives "1;2;3". Null
         /// elements are not skipped here.
         /// </summary>
-        public static string N_ToColumnVectorString<T>(T[] Input)
+        public static string N_ToColumnVectorString<T>(this T[] Input)
         {
             StringBuilder outStrb = new StringBuilder();
             if (Input != null)
@@ -133,7 +133,7 @@ namespace SyvaLio
         /// Row-major: { {1,2}, {3,4} } gives "1,2;3,4". An array with zero rows or columns gives an
         /// empty string.
         /// </summary>
-        public static string N_ToMatrixString<T>(T[,] Input)
+        public static string N_ToMatrixString<T>(this T[,] Input)
         {
             StringBuilder outStrb = new StringBuilder();
             if (Input != null)
@@ -182,7 +182,7 @@ namespace SyvaLio
 
 
         // for T[*][] rows
-        public static string N_ToMatrixString<T>(IEnumerable<T[]> rows)
+        public static string N_ToMatrixString<T>(this IEnumerable<T[]> rows)
         {
             var sb = new StringBuilder();
             foreach (T[] row in rows)
@@ -259,7 +259,7 @@ namespace SyvaLio
         // ColVector( y long single column )
         // Matrix( x long,  y long ) with commas separating values along the same row and
         //      semicolons separating rows
-        public static T[] N_FromRowVectorString<T>(string Input)
+        public static T[] N_FromRowVectorString<T>(this string Input)
         {
             // Null or empty input gives null, not an empty array.
             if (string.IsNullOrEmpty(Input))
@@ -277,7 +277,7 @@ namespace SyvaLio
             }
             return Matrix.ExtractRow<T>(0);
         }
-        public static T[] N_FromColVectorString<T>(string Input)
+        public static T[] N_FromColVectorString<T>(this string Input)
         {
             if (string.IsNullOrEmpty(Input))
             {
@@ -295,7 +295,7 @@ namespace SyvaLio
             return Matrix.ExtractColumn<T>(0);
         }
 
-        public static T[,] N_FromMatrixString<T>(string Input)
+        public static T[,] N_FromMatrixString<T>(this string Input)
         {
             if (string.IsNullOrEmpty(Input))
             {
@@ -315,7 +315,7 @@ namespace SyvaLio
         /// <summary>
         /// Splits on ';' for rows and ',' for columns. Whitespace-only input gives null.
         /// </summary>
-        public static double[,] DoubleMatrixFromString(string Input)
+        public static double[,] DoubleMatrixFromString(this string Input)
         {
             if (string.IsNullOrWhiteSpace(Input))
             {
@@ -351,7 +351,7 @@ namespace SyvaLio
             return outVar;
         }
 
-        public static double StringToDouble(string s)
+        public static double StringToDouble(this string s)
         {
             // An empty cell, such as the middle one in "1,,3", becomes NaN and does not throw.
             if (string.IsNullOrWhiteSpace(s))

@@ -9,7 +9,7 @@ namespace SyvaLio
         /// source get the default. Source {a,b}, length 4, offset 1 gives {d,a,b,d}. A negative
         /// offset drops leading elements.
         /// </summary>
-        public static T[] N_ReDim<T>(T[] Source, int NewLength, T DefaultNewElementsTo, int rowOffset)
+        public static T[] N_ReDim<T>(this T[] Source, int NewLength, T DefaultNewElementsTo, int rowOffset)
         {
             // A zero or negative length returns Source itself unchanged, even when it is null.
             if (NewLength <= 0)
@@ -41,7 +41,7 @@ namespace SyvaLio
             return NewArray;
         }
 
-        public static T[,] N_ReDim<T>(T[,] Source, int Rows, int Cols, T DefaultNewElementsTo, int rowOffset)
+        public static T[,] N_ReDim<T>(this T[,] Source, int Rows, int Cols, T DefaultNewElementsTo, int rowOffset)
         {
             // Any non-positive dimension returns Source as is, so callers may get null back.
             if ((Rows <= 0) || (Cols <= 0))

@@ -199,7 +199,7 @@ namespace SyvaLio
         /// Each argument must be convertible to double[] and becomes one row; a row longer than
         /// length throws, a shorter one leaves zeros.
         /// </summary>
-        public static double[,] N_MultipleColToMatrixHorizontal(int length, params object[] args)
+        public static double[,] N_MultipleColToMatrixHorizontal(this int length, params object[] args)
         {
             var ret = new double[args.Length, length];
             for (var index = 0; index < args.Length; index++)
@@ -218,7 +218,7 @@ namespace SyvaLio
         /// Each argument becomes one column of a length-row matrix; longer inputs throw, shorter
         /// ones leave zeros.
         /// </summary>
-        public static double[,] N_MultipleColToMatrix(int length, params object[] args)
+        public static double[,] N_MultipleColToMatrix(this int length, params object[] args)
         {
             var ret = new double[length, args.Length];
             for (var i = 0; i < args.Length; i++)

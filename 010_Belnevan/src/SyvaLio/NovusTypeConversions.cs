@@ -15,7 +15,7 @@ namespace SyvaLio
         /// Parses Value.ToString() with the current culture; null or unparsable input yields
         /// DefaultValue.
         /// </summary>
-        public static double ToDoubleWithDefault(object Value, double DefaultValue)
+        public static double ToDoubleWithDefault(this object Value, double DefaultValue)
         {
 
 #pragma warning disable IDE0059 // Unnecessary assignment of a value
@@ -64,7 +64,7 @@ namespace SyvaLio
                 }
             }
         }
-        public static T[] VectorSetToDefaultValues<T>(T defaultValue, int length)
+        public static T[] VectorSetToDefaultValues<T>(this T defaultValue, int length)
         {
 
             var newArr = new T[length];
@@ -75,7 +75,7 @@ namespace SyvaLio
             return newArr;
 
         }
-        public static T[,] MatrixSetToDefaultValues<T>(T defaultValue, int dimOneLength, int dimTwoLength)
+        public static T[,] MatrixSetToDefaultValues<T>(this T defaultValue, int dimOneLength, int dimTwoLength)
         {
 
             var newMatrix = new T[dimOneLength, dimTwoLength];
@@ -114,7 +114,7 @@ namespace SyvaLio
         /// NaN cells become empty strings so they show as blank cells; all other values are boxed
         /// as doubles.
         /// </summary>
-        public static object[,] MatrixFromTtoObjectMatrix(double[,] origMatrix)
+        public static object[,] MatrixFromTtoObjectMatrix(this double[,] origMatrix)
         {
 
             var rows = origMatrix.GetLength(0);
@@ -143,7 +143,7 @@ namespace SyvaLio
         /// newMatrix is read with indices shifted by one, as for a 1-based spreadsheet range, into
         /// 0-based origMatrix.
         /// </summary>
-        public static double[,] UpdateDataPartMatrix(double[,] origMatrix, object[,] newMatrix)
+        public static double[,] UpdateDataPartMatrix(this double[,] origMatrix, object[,] newMatrix)
         {
             try
             {
@@ -199,7 +199,7 @@ namespace SyvaLio
         /// Unlike UpdateDataPartMatrix, newMatrix is read 0-based; a null cell throws on ToString
         /// and a non-double cell throws on the cast.
         /// </summary>
-        public static double[,] CopyDataPartMatrix(double[,] origMatrix, object[,] newMatrix)
+        public static double[,] CopyDataPartMatrix(this double[,] origMatrix, object[,] newMatrix)
         {
 
             var rows = origMatrix.GetLength(0);
@@ -228,7 +228,7 @@ namespace SyvaLio
         /// Shallow copy: reference-type elements are shared with the source. Null input returns
         /// null.
         /// </summary>
-        public static T[,] CopyMatrixAPI<T>(T[,] origMatrix)
+        public static T[,] CopyMatrixAPI<T>(this T[,] origMatrix)
         {
 
             if (origMatrix == null)
@@ -418,7 +418,7 @@ namespace SyvaLio
         /// <summary>
         /// Null input throws; text in neither list throws with the value in the message.
         /// </summary>
-        public static bool N_FromBool(string Value)
+        public static bool N_FromBool(this string Value)
         {
 
             if (MatlabTrueBoolValues.Contains(Value.ToLower()))
@@ -441,7 +441,7 @@ namespace SyvaLio
         /// Each element's ToString() is parsed with the current culture; null or unparsable
         /// elements become NaN. Null input returns null.
         /// </summary>
-        public static double[] FromObjectVector(object[] Values)
+        public static double[] FromObjectVector(this object[] Values)
         {
 
             if (Values == null)

@@ -573,7 +573,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
 
         private void LoadTermStructure(string TermStructure)
         {
-            var ts = SyvaLio.NovusMatlabFormatConversions.DoubleMatrixFromString(TermStructure);
+            var ts = SyvaLio.CalsavexMatlabFormatConversions.DoubleMatrixFromString(TermStructure);
             if (ts != null)
             {
                 int termStrLength = ts.GetLength(0);
@@ -598,7 +598,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
         /// </summary>
         private void LoadDiscFactors(string DiscFactors)
         {
-            var df = SyvaLio.NovusMatlabFormatConversions.DoubleMatrixFromString(DiscFactors);
+            var df = SyvaLio.CalsavexMatlabFormatConversions.DoubleMatrixFromString(DiscFactors);
             if (df != null)
             {
                 int discFactorsLength = df.GetLength(0);

@@ -5,14 +5,14 @@ namespace Belnevan.Client.Common
 	/// <summary>
 	///  Conversion of two-dimensional value arrays to arrays of doubles
 	/// </summary>
-	public class ConvertSpecial
+	public static class ConvertSpecial
 	{
 		/// <summary>
 		/// Convert an array to one specifically used for residual plotting
 		/// </summary>
 		/// <param name="MyValue">The array to convert</param>
 		/// <returns>The coverted array, or null on error</returns>
-		public static double[,] SpecialResidualPlotsConvert<T>(T[,] MyValue)
+		public static double[,] SpecialResidualPlotsConvert<T>(this T[,] MyValue)
 		{
 			// A null array returns null without reporting an error.
 			if (MyValue == null)
@@ -45,7 +45,7 @@ namespace Belnevan.Client.Common
 		/// </summary>
 		/// <param name="MyValue">The array to convert</param>
 		/// <returns>The coverted array, or null on error</returns>
-		public static double[,] SpecialConvert<T>(T[,] MyValue)
+		public static double[,] SpecialConvert<T>(this T[,] MyValue)
 		{
 			if (MyValue == null)
 			{ return null; }

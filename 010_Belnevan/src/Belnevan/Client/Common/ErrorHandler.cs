@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Belnevan.Client.Common.Interaction;
 using System;
 using System.IO;
@@ -15,7 +15,13 @@ namespace Belnevan.Client.Common
 		public static bool IsAutomated => AutomationMode == ErrorAutomationMode.Legacy;
 		public static string LastErrorMessage = string.Empty;
 		public static bool RunQuit = false;
-		public enum ReportType { ERROR, WARNING, INFORMATIONAL, TOAST };
+		public enum ReportType
+		{
+			ERROR, WARNING, INFORMATIONAL, TOAST,
+			// The names the other parts report with; Error and Warning are the same kinds as ERROR and WARNING.
+			Error = ERROR, Warning = WARNING,
+			Log = TOAST + 1, CONSOLE, ConsoleALL, Critical, Output, NonCritical, REPORT, Silent, All, MessageBox
+		};
 		private static string BelnevanLogFile = Utilities.ApplicationName + ".Log";
 		/// <summary>
 		/// In Throw mode nothing is logged or shown: the exception goes to standard error and the
