@@ -392,6 +392,7 @@ namespace Belnevan.Client.Common
                 if (_forceReadonly)
                 {
                     TryOpenReadOnly();
+                    return false;
                 }
                 else
                 {
