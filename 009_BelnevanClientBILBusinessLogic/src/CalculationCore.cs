@@ -83,7 +83,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
             private set { _ActiveDS = value; }
         }
 
-        public enum PercentilType { UPPER = 0, LOWER = 1 }; 
+        public enum PercentilType { UPPER = 0, LOWER = 1, Left = LOWER, Right = UPPER }; 
 
 
 

@@ -707,13 +707,13 @@ namespace Belnevan.Client.BIL.BusinessLogic
             // calculate all dependancies recursively
             bool success = true;
             DataMap datamap = DataMap.Instance;
-            ValueInfoEnvelope teammate = VIE.Clone();
+            BusinessLogic.ValueInfoEnvelope teammate = VIE.Clone();
 
-            for (int ctr = 0; ctr < teammate.RequestItem.AdditionalParms.DependentTags.Length; ctr++)
+            for (int ctr = 0; ctr < VIE.RequestItem.AdditionalParms.DependentTags.Count; ctr++)
             {
                 // Each top-level tag is looked up in the DataMap singleton. An unknown tag name
                 // throws here, outside the try in ProcessDependancies.
-                if (!ProcessDependancies(datamap[teammate.RequestItem.AdditionalParms.DependentTags[ctr]],
+                if (!ProcessDependancies(datamap[VIE.RequestItem.AdditionalParms.DependentTags[ctr]],
                                                teammate))
                     success = false;
             }

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belnevan.Client.BIL.BusinessLogic;
-using MT = Prirebex.Model.Interface;
-using CONSTANTS = CommonNet.CONSTANTS;
-using Polenter.SharpSerializer;
+using MT = Belnevan.Client.BIL.BusinessLogic;
 using System.Windows;
 
 namespace Belnevan.Client.BIL.BusinessLogic

@@ -66,7 +66,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
             _MatlabFormattedValue = theMatlabValue;
             // The constructor always parses as MULTIDIMENSIONAL, whatever the tag's default shape,
             // and leaves the entry clean.
-            _GUIFormattedValue = Belnevan.Client.BIL.BusinessLogic.ShapeConverter.MatlabStringToShape(_MatlabFormattedValue, Prirebex.Model.Interface.ValueShape.MULTIDIMENSIONAL, theTagID);
+            _GUIFormattedValue = Belnevan.Client.BIL.BusinessLogic.ShapeConverter.MatlabStringToShape(_MatlabFormattedValue, ValueShape.MULTIDIMENSIONAL, theTagID);
             isDirty = false;
         }
 
@@ -166,9 +166,9 @@ namespace Belnevan.Client.BIL.BusinessLogic
         /// <summary>
         /// Utility method to pull the data shape from the datamap and return the default.
         /// </summary>
-        private Prirebex.Model.Interface.ValueShape GetDefaultShape(string Tag)
+        private ValueShape GetDefaultShape(string Tag)
         {
-            Prirebex.Model.Interface.ValueShape theShape = Prirebex.Model.Interface.ValueShape.MULTIDIMENSIONAL;
+            ValueShape theShape = ValueShape.MULTIDIMENSIONAL;
             
             try
             {

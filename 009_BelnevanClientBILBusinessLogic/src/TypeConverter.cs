@@ -78,7 +78,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
         /// Converts a scalar, a one-dimensional row or a 2D matrix element by element; null input
         /// returns null.
         /// </summary>
-        public static object ConvertTypes(dynamic Value, Type NewType)
+        public static dynamic ConvertTypes(dynamic Value, Type NewType)
         {
             // If arrays are nothing return nothing
 

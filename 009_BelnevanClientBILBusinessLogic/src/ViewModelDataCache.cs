@@ -1,6 +1,3 @@
-using Belnevan.Client.BIL.BusinessLogic.Reinsurance;
-using Belnevan.Client.BIL.BusinessLogic.Repositories;
-
 namespace Belnevan.Client.BIL.BusinessLogic
 {
     /// <summary>

@@ -6,7 +6,6 @@ using System.Linq;
 using Microsoft.Office.Interop.Word;
 using Belnevan.Client.BIL.BusinessLogic;
 using Belnevan.Client.BIL.BusinessLogic.DataObjects;
-using Belnevan.Client.BIL.BusinessLogic.Objects;
 using Belnevan.Client.Common;
 
 namespace Belnevan.Client.BIL.ReportProcessor
@@ -237,6 +236,15 @@ namespace Belnevan.Client.BIL.ReportProcessor
 		{
 			get { return _qualifiedSnapshotFilename; }
 			set { _qualifiedSnapshotFilename = value; }
+		}
+
+		/// <summary>
+		/// The picture that stands for the snapshot while placeholders are matched. No smaller copy
+		/// is made of a snapshot, so it is the snapshot file itself.
+		/// </summary>
+		public String QualifiedThumbnailFilename
+		{
+			get { return _qualifiedSnapshotFilename; }
 		}
 
 		public String NovusObjectID

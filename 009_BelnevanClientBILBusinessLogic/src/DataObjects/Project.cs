@@ -95,7 +95,7 @@ namespace Belnevan.Client.BIL.BusinessLogic.DataObjects
                 {
                     // The calculator always reads ProjectGlobals data, even when Location asks for
                     // PERSISTED_STATE.
-                    ValueInfoEnvelope envelope = new ValueInfoEnvelope(this.UID, "", TagInfo, MyValueInfo, this.ProjectGlobals.SymbolData, this.ProjectGlobals.SymbolData, ValueInfoEnvelope.RequestType.GET_DATA_GUI_FORMAT, false, null);
+                    BusinessLogic.ValueInfoEnvelope envelope = new BusinessLogic.ValueInfoEnvelope(this.UID, "", TagInfo, MyValueInfo, this.ProjectGlobals.SymbolData, this.ProjectGlobals.SymbolData, BusinessLogic.ValueInfoEnvelope.RequestType.GET_DATA_GUI_FORMAT, false, null);
                     Value = envelope.RequestItem.Calculator(envelope);
                 }
                 // The dynamic binding means a stored value lacking MatlabFormattedValue fails at

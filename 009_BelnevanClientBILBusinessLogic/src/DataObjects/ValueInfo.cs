@@ -1,6 +1,5 @@
 namespace Belnevan.Client.BIL.BusinessLogic.DataObjects
 {
-    using Prirebex.Model.Interface;
     using System;
 
     /// <summary>

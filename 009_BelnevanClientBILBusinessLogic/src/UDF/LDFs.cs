@@ -55,7 +55,7 @@ namespace Belnevan.Client.BIL.BusinessLogic.UDF
             while (mutator3 < maxAge)
             {
                 IncrSelLdfsTest[mutator4] = series[mutator3] / fctr1;
-                fctr1 = IncrSelLdfsTest[mutator4];
+                fctr1 = series[mutator3];
                 mutator3++;
                 mutator4--;
             }
