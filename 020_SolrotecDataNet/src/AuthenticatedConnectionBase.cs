@@ -73,7 +73,7 @@ namespace Solrotec.Data.Net
 			_accessToken = useExternalToken ? Task.FromResult(_externalToken) : GetAccessToken();
 
 			var client = HttpClientFactory.Create(
-				new ClientCompressionHandler(
+				(HttpMessageHandler)new ClientCompressionHandler(
 					new AuthenticatedHttpClientHandler(useExternalToken ? new Func<Task<string>>(() => _accessToken) : GetRefreshedToken),
 					new ICompressor[]
 					{
@@ -90,7 +90,7 @@ namespace Solrotec.Data.Net
 				client.DefaultRequestHeaders.Add("X-AE-USERKEY", _userKey);
 
 			if (!string.IsNullOrWhiteSpace(_userAgent))
-				client.DefaultRequestHeaders.Add("User-Agent", _userAgent);
+				client.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", _userAgent);
 
 			client.BaseAddress = _serverUri;
 			// Thirty minutes allows long server calls; the per-call overload in

@@ -1,4 +1,3 @@
-using Solrotec.Data.DataClasses;
 using Solrotec.Data.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using System.Net.Http.Formatting;
 using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json.Linq;
-using Solrotec.Data.DataClasses.DTO;
 using System.Text.RegularExpressions;
 
 namespace Solrotec.Data.Net {
@@ -336,6 +334,24 @@ namespace Solrotec.Data.Net {
 
     public Task<FilteredClasses> FetchClasses(string id, FieldCondition[] filter, string[] splitFields) {
       return Task.FromResult(new FilteredClasses());
+    }
+
+    // Forgets the data sources listed by FetchDataSourcesAsync; the next listing fetches them again.
+    public void Reset() {
+      dataSources.Clear();
+    }
+
+    // Runs ImportAsync off the caller's thread, so a UI thread waiting here does not block the awaits.
+    public bool Import(string csvFile, string datasetName, RecordDefinition recordDefinition, DateTime evalDate) {
+      return Task.Run(() => ImportAsync(csvFile, datasetName, recordDefinition, evalDate, null)).GetAwaiter().GetResult();
+    }
+
+    public Task<IList<string[]>> FetchSplits(string dataSourceId, FieldCondition[] filterConfig, string[] splitFields) {
+      throw new NotSupportedException("The remote data source serves no split lists; use FetchSegmentsAsync.");
+    }
+
+    public Task<IList<SegmentListDataObject>> FetchDataAsync(DateTime? asOf, ProjectConfig projectStructure, object query, StringRecordSet splits, IEnumerable<string> measures, string limit) {
+      throw new NotSupportedException("The remote data source fetches data by DataRequest; use FetchDataAsync(DataRequest, CancellationToken).");
     }
 
     #region FetchLimits

@@ -16,7 +16,7 @@ namespace Solrotec.Data.Net
 
 		public Uri Portal { get; }
 
-		public SamlAuthenticatedConnection(Uri samlIdP, Uri url) : base(url)
+		public SamlAuthenticatedConnection(Uri samlIdP, Uri url, string userKey = null) : base(url, null, userKey)
 		{
 			Portal = samlIdP;
 		}

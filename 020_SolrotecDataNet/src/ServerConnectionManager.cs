@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using CommonNet;
 
 namespace Solrotec.Data.Net
 {
@@ -28,7 +27,7 @@ namespace Solrotec.Data.Net
 				if (parts.Length == 1)
 					conn = new AuthenticatedConnection(ClientId, uri, token, userKey);
 				else
-					conn = new SamlAuthenticatedConnection(new Uri(parts[1]), uri);
+					conn = new SamlAuthenticatedConnection(new Uri(parts[1]), uri, userKey);
 
 				// The dictionary has no locking, so concurrent first calls can race.
 				_connectionCache[uri] = conn;
