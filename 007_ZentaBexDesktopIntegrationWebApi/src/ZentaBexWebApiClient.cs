@@ -26,6 +26,7 @@ namespace ZentaBex.DesktopIntegration.WebApi
     {
         private readonly ILogger _logger;
         private string _externalToken;
+        private string _givenUserKey;
         private DateTime? _tokenExpiration;
         /// <summary>
         /// Shared message for the UnauthorizedAccessException that most methods throw when the
@@ -49,6 +50,7 @@ namespace ZentaBex.DesktopIntegration.WebApi
             _apiClient = new Lazy<Task<Tuple<IZentaBexWebApi, IAuthenticatedConnection>>>(
                 () => GetZentaBexWebApi(siteUrl));
             _externalToken = token;
+            _givenUserKey = userKey;
             // The user key is resolved once and then cached. A Lazy keeps the first task it
             // produced, so all later calls see that task's outcome, including a faulted one.
             _userKey = new Lazy<Task<string>>(() =>
@@ -1212,22 +1214,21 @@ namespace ZentaBex.DesktopIntegration.WebApi
 
         #region WebApi Client
         /// <summary>
-        /// This awaits the user key before asking for a connection. The connection manager receives
-        /// the external token and the key together.
+        /// The connection manager receives the external token and the key given to the constructor.
+        /// A key still to be read from GET /currentuser is not awaited here: that read needs this
+        /// proxy, so the key goes on each request instead.
         /// </summary>
         protected async Task<Tuple<IZentaBexWebApi, IAuthenticatedConnection>> GetZentaBexWebApi(string serverUri)
         {
-            IAuthenticatedConnection conn = ConnectionManager.GetConnection(serverUri, _externalToken, await _userKey.Value);
+            IAuthenticatedConnection conn = ConnectionManager.GetConnection(serverUri, _externalToken, _givenUserKey);
 
             // Refit serialises DTOs with camel-case property names. Request bodies built by
             // PrepareProject bypass these settings.
-            var api = RestService.For<IZentaBexWebApi>(conn.Client, new RefitSettings
-            {
-                JsonSerializerSettings = new JsonSerializerSettings
+            var api = RestService.For<IZentaBexWebApi>(conn.Client, new RefitSettings(new NewtonsoftJsonContentSerializer(
+                new JsonSerializerSettings
                 {
                     ContractResolver = new CamelCasePropertyNamesContractResolver()
-                }
-            });
+                })));
             return Tuple.Create(api, conn);
         }
         #endregion WebApi Client

@@ -19,6 +19,8 @@ using Serilog;
 using Serilog.Events;
 using Serilog.Sinks.RollingFile.Extension;
 using LicenseManager;
+using Newtonsoft.Json.Linq;
+using ILogger = Serilog.ILogger;
 
 namespace ZentaBex.DesktopIntegration.WebApi.Sdk
 {
@@ -125,13 +127,11 @@ namespace ZentaBex.DesktopIntegration.WebApi.Sdk
         /// </summary>
         private IZentaBexWebApi GetZentaBexWebApi(string serverUri)
         {
-            var refitSettings = new RefitSettings
-            {
-                JsonSerializerSettings = new Newtonsoft.Json.JsonSerializerSettings
+            var refitSettings = new RefitSettings(new NewtonsoftJsonContentSerializer(
+                new Newtonsoft.Json.JsonSerializerSettings
                 {
                     ContractResolver = new CamelCasePropertyNamesContractResolver()
-                }
-            };
+                }));
 
             return RestService.For<IZentaBexWebApi>(ConnectionManager.GetConnection(serverUri, _token, _userKey).Client, refitSettings);
         }
@@ -352,6 +352,53 @@ namespace ZentaBex.DesktopIntegration.WebApi.Sdk
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Creation is asynchronous on the server, like an update: the command returns a task id,
+        /// and the "create" task's outcome carries the new project id and segment ids. Any failure
+        /// is logged and gives null.
+        /// </summary>
+        public async Task<CreatedProjectDto> CreateProject(ProjectDto project, CancellationToken cts = new CancellationToken())
+        {
+            var correlationId = Guid.NewGuid();
+            _logger.Information("[CorrelationId = {CorrelationId}] CreateProject with WorkspaceId {WorkspaceId}", correlationId, project.WorkspaceId);
+
+            var createCommandArgs = new CreateProjectCommandArgs
+            {
+                CorrelationId = correlationId,
+                ProjectDto = project
+            };
+
+            var createCommand = ZentaBexWebApiCommandFactory
+                .GetCreateProjectCommand(createCommandArgs, _logger, _zentaBexWebApiClient.Value);
+
+            try
+            {
+                var taskId = await createCommand.ExecuteWithPolicy(_connectionPolicy, cts);
+                object result;
+                do
+                {
+                    await Task.Delay(5000); // as in UpdateProject
+
+                    result = await _connectionPolicy.Policy.ExecuteAsync(async () =>
+                    {
+                        return await _apiClient.GetAsyncProject(_userKey, project.WorkspaceId, "create", taskId, cts);
+                    });
+                }
+                while (result == null);
+
+                // A failed task answers false, which gives null.
+                var ret = (result as JObject)?.ToObject<CreatedProjectDto>();
+                _logger.Information("[CorrelationId = {CorrelationId}] CreateProject returned ProjectId {ProjectId}", correlationId, ret?.ProjectId);
+
+                return ret;
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, $"[CorrelationId = {correlationId}] CreateProject failed.");
+                return null;
+            }
         }
 
         public async Task<ProjectDto> GetProject(int workspaceId, int projectId, CancellationToken cts = new CancellationToken())
