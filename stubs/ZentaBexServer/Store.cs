@@ -1,9 +1,11 @@
 // Stand-in for the ZentaBex ("Enterprise") web API: the server's state, held in memory. The seed
 // file gives what the API itself cannot create (users and their tokens, keys and workspaces,
-// workspaces, fact databases, settings, batch scripts and batch jobs); the rest starts empty.
+// workspaces, fact databases, settings, batch scripts and batch jobs) and some projects; the
+// rest starts empty.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
 using ZentaBex.DesktopIntegration.Dtos;
 
@@ -74,6 +76,20 @@ namespace ZentaBexServer
 
         public int NextId() => ++_lastId;
 
-        public static Store Load(string seedPath) => JsonConvert.DeserializeObject<Store>(File.ReadAllText(seedPath));
+        /// <summary>Seeded projects, none checked out.</summary>
+        [JsonProperty("projects")]
+        public List<ProjectDto> SeedProjects { get; set; } = new List<ProjectDto>();
+
+        public static Store Load(string seedPath)
+        {
+            var store = JsonConvert.DeserializeObject<Store>(File.ReadAllText(seedPath));
+            foreach (var project in store.SeedProjects)
+            {
+                store.Projects[project.ProjectId] = new ProjectRecord { Project = project };
+                store._lastId = Math.Max(store._lastId, project.Segments.Select(s => s.SegmentId).DefaultIfEmpty().Max());
+                store._lastId = Math.Max(store._lastId, project.ProjectId);
+            }
+            return store;
+        }
     }
 }
