@@ -100,6 +100,13 @@ namespace ZentaBex.DesktopIntegration.WebApi.Sdk.Tests
             var saved = await Sdk.GetProject(1, created.ProjectId);
             Assert.Equal(("Marine 2024", 2), (saved.ProjectName, saved.ProjectVersion));
 
+            // A table library changed against a version the workspace no longer has is refused.
+            saved.TableLibraryChanged = true;
+            saved.TableLibraryVersion = 3;
+            saved.TableLibrary = new JObject();
+            await Assert.ThrowsAsync<VersionConflictException>(() => Sdk.UpdateAndCheckInProject(saved));
+
+            saved.TableLibraryChanged = false;
             Assert.True(await Sdk.UpdateAndCheckInProject(saved));
             Assert.False((await Sdk.GetProjectInfo(1, created.ProjectId)).CheckoutFlag);
             // No longer checked out: the server refuses the save at once.
