@@ -87,7 +87,7 @@ namespace Prirebex.ViewModel
             if (row == 0)
             {
                 cell.SetValue(_target.Factors.GetValue(column), _target.NumberFormat);
-                cell.IsReadOnly = _target.Factors.GetCellState(column) != CellEditState.Editable;
+                cell.IsReadOnly = _target.Factors.GetCellState(column) != CellState.Editable;
                 cell.Comment = _target.GetCellNote(row, column);
             }
             else

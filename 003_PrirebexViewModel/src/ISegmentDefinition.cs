@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
-using Prirebex.Model.Interface.UI;
 
 namespace Prirebex.ViewModel
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using Prirebex.Model.FormelParser;
 using Solrotec.LossReserving.UI.Infrastructure;
 
 namespace Prirebex.ViewModel

@@ -2,7 +2,6 @@ using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
 using Prirebex.ViewModel.Interactions;
-using Solrotec.LossReserving.UI.Common.Wrappers;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
 using System;
@@ -90,13 +89,13 @@ namespace Prirebex.ViewModel
 
 		protected override void Dispose(bool disposing)
 		{
-			if (!disposed)
+			if (!IsDisposed)
 			{
 				if (disposing)
 				{
 					base.Dispose(disposing);
 				}
-				disposed = true;
+				IsDisposed = true;
 			}
 		}
 

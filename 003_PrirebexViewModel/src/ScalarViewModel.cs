@@ -39,15 +39,15 @@ namespace Prirebex.ViewModel
 				{
 					// An invalidated table only flags itself deleted and returns without raising
 					// DataChanged.
-					if (tu.UpdateType == UpdateType.InvalidateTable)
+					if (tu.UpdateType == RpUpdateType.InvalidateTable)
 					{
 						this.IsDeleted = true;
 						return;
 					}
-					else if (tu.UpdateType == UpdateType.RenameTable)
+					else if (tu.UpdateType == RpUpdateType.RenameTable)
 					{
 						this.OnPropertyChanged(nameof(Title));
-						OnPropertyChanged(nameof(Name));
+						OnPropertyChanged("Name");
 					}
 					
 					// An empty region is raised as the change notice; listeners get no narrower

@@ -11,5 +11,8 @@ namespace Prirebex.ViewModel
 
         public string Title { get { return table.Title; } }
         public string TitleWithId { get { return table.TitleWithId; } }
+        public string Description { get { return table.Header.Description; } }
+        public string CompanyName { get { return table.Header.CompanyName; } }
+        public string Evaluation { get { return table.Header.Evaluation; } }
     }
 }

@@ -15,6 +15,7 @@ using System.Windows.Input;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.ViewModel.Interactions;
+using Notification = Prism.Interactivity.InteractionRequest.Notification;
 
 namespace Prirebex.ViewModel
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 using System.Windows.Input;
-using Solrotec.LossReserving.UI.Common.TaskManager;
 
 namespace Solrotec.LossReserving.UI.Common
 {

@@ -1,5 +1,4 @@
 using System.Windows;
-using Solrotec.LossReserving.UI.Common.Syncfusion.Navigation;
 
 namespace Solrotec.LossReserving.UI.Common
 {

@@ -1,6 +1,6 @@
 namespace Solrotec.LossReserving.UI.Common
 {
-    using Prism.Regions;
+    using global::Prism.Regions;
 
     public interface IRegionManagerAware
     {

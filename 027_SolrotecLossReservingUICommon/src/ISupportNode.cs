@@ -1,4 +1,3 @@
-using Solrotec.LossReserving.UI.Common.Syncfusion.Navigation;
 using System.ComponentModel;
 
 namespace Solrotec.LossReserving.UI.Common

@@ -1,6 +1,5 @@
 namespace Solrotec.LossReserving.UI.Common
 {
-    using Prirebex.Model.Analysis;
     using System.ComponentModel;
 
     /// <summary>

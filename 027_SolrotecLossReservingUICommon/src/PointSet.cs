@@ -99,7 +99,7 @@ namespace Solrotec.LossReserving.UI.Common
     /// Wraps one row and exposes the cells at XCol and YCol as X and Y, raising change
     /// notifications when the row changes.
     /// </summary>
-    public class RowPoint : Prism.Mvvm.BindableBase
+    public class RowPoint : global::Prism.Mvvm.BindableBase
     {
         private RowAdapter Row { get; set; }
         private int XCol { get; set; }

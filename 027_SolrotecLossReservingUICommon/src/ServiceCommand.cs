@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Solrotec.LossReserving.UI.Common
 {

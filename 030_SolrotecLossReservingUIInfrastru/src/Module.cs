@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using Prirebex.Model;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common;
 using Prism.Commands;
 using Prism.Mef.Modularity;

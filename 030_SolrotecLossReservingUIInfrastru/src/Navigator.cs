@@ -1,5 +1,5 @@
 using Prirebex.Model;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;

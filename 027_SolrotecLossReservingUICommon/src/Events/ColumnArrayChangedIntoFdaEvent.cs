@@ -1,6 +1,6 @@
 namespace Solrotec.LossReserving.UI.Common.Events
 {
-    using Prism.Events;
+    using global::Prism.Events;
 
     /// <summary>
     /// Payload carrying only an identifier for the affected item.

@@ -1,7 +1,6 @@
 namespace Solrotec.LossReserving.UI.Common.Events
 {
-    using Prism.Events;
-    using Solrotec.LossReserving.UI.Common.Syncfusion.Navigation;
+    using global::Prism.Events;
     using Solrotec.LossReserving.UI.Common;
 
     /// <summary>

@@ -1,6 +1,6 @@
 namespace Solrotec.LossReserving.UI.Common.Events
 {
-    using Prism.Events;
+    using global::Prism.Events;
 
     /// <summary>
     /// Prism event with an untyped payload announcing a segment change.

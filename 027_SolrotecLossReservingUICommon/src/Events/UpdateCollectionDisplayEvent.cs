@@ -1,7 +1,6 @@
 namespace Solrotec.LossReserving.UI.Common.Events
 {
-    using Prirebex.Model.Scenarios;
-    using Prism.Events;
+    using global::Prism.Events;
 
     /// <summary>
     /// Published with an untyped payload; subscribers must cast it themselves.

@@ -1,4 +1,3 @@
-using Solrotec.LossReserving.UI.Common.Syncfusion.Navigation;
 using Prism.Events;
 
 namespace Solrotec.LossReserving.UI.Common.Events
