@@ -60,25 +60,60 @@ namespace Solrotec.LossReserving.UI.Common
                 subscriptions.Remove(null);
         }
 
+        /// <summary>
+        /// Keeps each weakly attached action alive exactly as long as its listener, so an action
+        /// that captures the listener does not keep it alive from the source.
+        /// </summary>
+        private static readonly ConditionalWeakTable<object, List<Action<object>>> _weakActions =
+            new ConditionalWeakTable<object, List<Action<object>>>();
+
         private class Subscription
         {
             private readonly WeakReference _weakListener;
+            private readonly WeakReference _weakAction;
             private readonly object _strongListener;
+            private readonly Action<object> _strongAction;
 
             public Subscription(object listener, Action<object> action, bool weak)
             {
                 if (weak)
+                {
                     _weakListener = new WeakReference(listener);
+                    _weakAction = new WeakReference(action);
+                    var actions = _weakActions.GetOrCreateValue(listener);
+                    lock (actions)
+                        actions.Add(action);
+                }
                 else
+                {
                     _strongListener = listener;
-                Action = action;
+                    _strongAction = action;
+                }
             }
 
-            public Action<object> Action { get; private set; }
+            public Action<object> Action
+            {
+                get { return _weakAction != null ? (Action<object>)_weakAction.Target : _strongAction; }
+            }
 
             public object Listener
             {
                 get { return _weakListener != null ? _weakListener.Target : _strongListener; }
+            }
+
+            /// <summary>
+            /// Lets a weakly attached action go once it is detached.
+            /// </summary>
+            public void Release()
+            {
+                List<Action<object>> actions;
+                object listener = Listener;
+                var action = Action;
+                if (_weakListener != null && listener != null && _weakActions.TryGetValue(listener, out actions))
+                {
+                    lock (actions)
+                        actions.Remove(action);
+                }
             }
         }
 
@@ -99,7 +134,11 @@ namespace Solrotec.LossReserving.UI.Common
             public void Remove(object listener)
             {
                 lock (_items)
+                {
+                    foreach (var removed in _items.Where(s => listener == null || ReferenceEquals(s.Listener, listener)))
+                        removed.Release();
                     _items.RemoveAll(s => listener == null || s.Listener == null || ReferenceEquals(s.Listener, listener));
+                }
             }
 
             public void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -112,7 +151,7 @@ namespace Solrotec.LossReserving.UI.Common
                 }
                 foreach (var call in calls)
                 {
-                    if (call.Key != null)
+                    if (call.Key != null && call.Value != null)
                         call.Value(call.Key);
                 }
             }
