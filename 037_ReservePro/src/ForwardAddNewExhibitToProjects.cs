@@ -5,6 +5,18 @@ using Belnevan.Client.Common;
 
 internal class ForwardAddNewExhibitToProjects : ForwardAddTable
 {
+	public ForwardAddNewExhibitToProjects(int id, string name, string shortName, DisplayType dispType, short decimals, bool hasSdf, IList<FormulaToken> formula, ExhibitType exhibitType)
+	{
+		this.m_id = id;
+		this.m_name = name;
+		this.m_shortName = shortName;
+		this.m_dispType = dispType;
+		this.m_decimals = decimals;
+		this.m_hasSdf = hasSdf;
+		this.m_formula = formula;
+		this.m_exhibitType = exhibitType;
+	}
+
 	public override CatalogItem Execute(Project project)
 	{
 		// Each project gets the same id, names, display settings and formula, so the new exhibit

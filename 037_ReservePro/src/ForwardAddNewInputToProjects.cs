@@ -6,6 +6,18 @@ using System.Collections.Generic;
 
 class ForwardAddNewInputToProjects : ForwardAddTable
 {
+    public ForwardAddNewInputToProjects(Int32 id, String name, String shortName, ValueShape shape, DisplayType dispType, Int16 decimals, IList<FormulaToken> formula, Boolean isResizable)
+    {
+        this.m_id = id;
+        this.m_name = name;
+        this.m_shortName = shortName;
+        this.m_shape = shape;
+        this.m_dispType = dispType;
+        this.m_decimals = decimals;
+        this.m_formula = formula;
+        this.m_isResizable = isResizable;
+    }
+
     private Int32 m_id;
     private String m_name;
     private String m_shortName;

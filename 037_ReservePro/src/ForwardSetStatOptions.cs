@@ -3,6 +3,11 @@ using Solrotec.ReservePro.ObjectModel;
 
 internal class ForwardSetStatOptions : ProjectForwardBase
 {
+	public ForwardSetStatOptions(StatOptions options)
+	{
+		this.m_options = options;
+	}
+
 	public override int Execute(Project project)
 	{
 		// The same StatOptions instance is handed to every project.

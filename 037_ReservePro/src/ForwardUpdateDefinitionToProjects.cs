@@ -4,6 +4,16 @@ using Solrotec.ReservePro.ObjectModel;
 
 internal class ForwardUpdateDefinitionToProjects : ProjectForwardBase
 {
+	public ForwardUpdateDefinitionToProjects(int id, string name, string shortName, DisplayType displayType, bool displayDecimals, IList<FormulaToken> formula)
+	{
+		this.m_id = id;
+		this.m_name = name;
+		this.m_shortName = shortName;
+		this.m_displayType = displayType;
+		this.m_displayDecimals = displayDecimals;
+		this.m_formula = formula;
+	}
+
 	public override int Execute(Project project)
 	{
 		// The id selects the definition; decimals are a flag here rather than a count as they are

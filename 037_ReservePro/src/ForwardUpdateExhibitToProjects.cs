@@ -4,6 +4,18 @@ using Solrotec.ReservePro.ObjectModel;
 
 internal class ForwardUpdateExhibitToProjects : ProjectForwardBase
 {
+	public ForwardUpdateExhibitToProjects(int id, string name, string shortName, DisplayType dispType, short decimals, bool hasSdf, IList<FormulaToken> formula, ExhibitType exhibitType)
+	{
+		this.m_id = id;
+		this.m_name = name;
+		this.m_shortName = shortName;
+		this.m_dispType = dispType;
+		this.m_decimals = decimals;
+		this.m_hasSdf = hasSdf;
+		this.m_formula = formula;
+		this.m_exhibitType = exhibitType;
+	}
+
 	public override int Execute(Project project)
 	{
 		// Same arguments as adding an exhibit, but this returns 0 in place of an item.

@@ -3,6 +3,11 @@ using Belnevan.Client.Common;
 
 internal class ForwardUpdateMethodToProjects : ProjectForwardBase
 {
+	public ForwardUpdateMethodToProjects(MethodDefinition md)
+	{
+		this.m_md = md;
+	}
+
 	public override int Execute(Project project)
 	{
 		// The same MethodDefinition instance reaches every project.

@@ -52,6 +52,10 @@ namespace Solrotec.ReservePro.ObjectModel
             {
                 return m_owner.GetObjectFootnoteString(GetId());
             }
+            set
+            {
+                m_owner.SetObjectFootnoteString(GetId(), value);
+            }
         }
 
         public void BeginUpdate()

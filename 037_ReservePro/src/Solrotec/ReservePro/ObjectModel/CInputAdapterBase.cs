@@ -12,7 +12,7 @@ using Prirebex.Model.Interface;
 
 namespace Solrotec.ReservePro.ObjectModel
 {
-    internal abstract class CInputAdapterBase : CAdapterBase, IInputAdapter
+    internal abstract partial class CInputAdapterBase : CAdapterBase, IInputAdapter
     {
         public abstract double GetValue(int expoIndex, int devIndex);
 

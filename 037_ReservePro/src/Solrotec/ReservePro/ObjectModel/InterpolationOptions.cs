@@ -6,7 +6,7 @@ using Prirebex.Model;
 
 namespace Solrotec.ReservePro.ObjectModel
 {
-    public class InterpolationOptions
+    public partial class InterpolationOptions
     {
         #region Properties
 
