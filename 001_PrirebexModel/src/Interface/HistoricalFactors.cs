@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq; 
-using Arius.Core;
 using Prirebex.Model.ReservePro;
 using Newtonsoft.Json;
 
@@ -31,6 +30,11 @@ namespace Prirebex.Model.Interface
         /// Throws when Factors is null; a set with only null or NaN entries counts as empty.
         /// </summary>
         public bool IsEmpty => !Factors.Any(z => z != null && !double.IsNaN(z.Value));
+
+        /// <summary>
+        /// Copies every field, with a copy of the factor array.
+        /// </summary>
+        public HistoricalFactor Copy() => Copy((double?[])Factors?.Clone());
 
         /// <summary>
         /// Copies every descriptive field but takes the given factor array, not a copy of it.
