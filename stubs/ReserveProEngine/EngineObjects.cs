@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Belnevan.Client.Common;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
@@ -610,5 +611,16 @@ namespace ReserveProEngine
         public static readonly int SelectedFactor = (int)RpUpdateType.RpSelectedFactorChanged;
         /// <summary>Status change: the glue tells the project, not the table's subscribers.</summary>
         public const int Status = 0x7F01;
+    }
+
+    /// <summary>
+    /// Change notifier of one adapter: the engine calls the adapter's delegate.
+    /// </summary>
+    internal sealed class EngineNotify
+    {
+        public Action<int, int> Callback;
+        public EngineObject Target;
+
+        public void Send(int wParam, int lParam) => Callback?.Invoke(wParam, lParam);
     }
 }

@@ -6,6 +6,7 @@ using Belnevan.Client.Common;
 
 using Prirebex.Model;
 using Prirebex.Model.ReservePro;
+using Prirebex.Model.Interface;
 using static Prirebex.Model.ReservePro.IFactorSeriesAdapter;
 
 

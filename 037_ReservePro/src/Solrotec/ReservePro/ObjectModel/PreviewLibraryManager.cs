@@ -157,7 +157,7 @@ namespace Solrotec.ReservePro.ObjectModel
             // The definition is read before the delete because it cannot be looked up afterwards;
             // it is not null-checked, so an unknown id throws here.
             TableDefinition tableDef = this.GetTableDefinition(id);
-            byte fSucceeded = this.previewProject.DeleteObject(id);
+            byte fSucceeded = (byte)(this.previewProject.DeleteObject(id) == 0 ? 1 : 0);
             if (fSucceeded != 0 && tableDef.TableType == DataObjectType.UserDefinedObject)
             {
                 this.extendedShapes.Remove(id % OBJECT_NUMBER_SCALE);

@@ -296,7 +296,7 @@ namespace Solrotec.ReservePro.ObjectModel
             string name;
             string shortName;
             int section;
-            var found = Module1.RPFindCatalogEntry(m_hProject, Module1.DelGraphIDOf(id), Module1.SectionOf(type), out name, out shortName, out section);
+            var found = Module1.RPFindCatalogEntry(m_hProject, Module1.DelGraphIDOf(id), XEngine.SectionOf(type), out name, out shortName, out section);
             GC.KeepAlive(this);
             if (found == 0)
             {
@@ -312,7 +312,7 @@ namespace Solrotec.ReservePro.ObjectModel
 
         private CatalogItem MakeCatalogItem(int id, string name, string shortName, int section)
         {
-            var item = new CatalogItem(id, name, Module1.TypeOfSection(section, id), null);
+            var item = new CatalogItem(id, name, XEngine.TypeOfSection(section, id), null);
             item.IsRoot = false;
             item.DataStatus = section == 0 ? DataObjectStatus.NoData : this.GetDataObjectStatus(id);
             return item;
@@ -397,7 +397,7 @@ namespace Solrotec.ReservePro.ObjectModel
 
         public int GetNextIndex(DataObjectType objType, int start)
         {
-            return Module1.RPNextIndex(m_hProject, Module1.SectionOf(objType), start);
+            return Module1.RPNextIndex(m_hProject, XEngine.SectionOf(objType), start);
         }
 
         public ObjectDescription FindExisting(string name, DataObjectType objType)
@@ -417,7 +417,7 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             string longName;
             string shortName;
-            var id = Module1.RPFindByName(m_hProject, name, Module1.SectionOf(objType), systemOnly, out longName, out shortName);
+            var id = Module1.RPFindByName(m_hProject, name, XEngine.SectionOf(objType), systemOnly, out longName, out shortName);
             GC.KeepAlive(this);
             return id == 0 ? null : new ObjectDescription(id, longName, shortName);
         }

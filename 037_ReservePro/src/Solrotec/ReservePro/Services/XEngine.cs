@@ -4,6 +4,7 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using Belnevan.Client.Common;
+using Belnevan.Client.Common.Interfaces;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
@@ -17,7 +18,7 @@ namespace Solrotec.ReservePro.Services
     /// open project (the Forward* operations); queries read the first open project, or the
     /// engine's own library project while none is open.
     /// </summary>
-    public static class XEngine
+    public static unsafe class XEngine
     {
         /// <summary>
         /// The catalogue type of summary (comparison of ultimates) reports.
@@ -281,19 +282,19 @@ namespace Solrotec.ReservePro.Services
             {
                 return value;
             }
-            if (type == DataObjectType.DO_CINPUT || type == DataObjectType.Input)
+            if (type == DataObjectType.DO_CINPUT || type == DataObjectType.Input || type == DataObjectType.ReservePro_InputVM)
             {
                 return 1000;
             }
-            if (type == DataObjectType.DO_CSCALAR || type == DataObjectType.Scalar)
+            if (type == DataObjectType.DO_CSCALAR || type == DataObjectType.Scalar || type == DataObjectType.ReservePro_Scale)
             {
                 return 4000;
             }
-            if (type == DataObjectType.DO_EXHIBIT || type == DataObjectType.Exhibit)
+            if (type == DataObjectType.DO_EXHIBIT || type == DataObjectType.Exhibit || type == DataObjectType.ReservePro_Exhibit)
             {
                 return 5000;
             }
-            if (type == DataObjectType.DO_METHOD || type == DataObjectType.Method)
+            if (type == DataObjectType.DO_METHOD || type == DataObjectType.Method || type == DataObjectType.ReservePro_Method)
             {
                 return 6000;
             }
@@ -436,26 +437,29 @@ namespace Solrotec.ReservePro.Services
                     tags.Add(project.Tag);
                 }
             }
-            var result = new DependencyCollection();
+            IDictionary<int, IList<string>> dependencies = new Dictionary<int, IList<string>>();
             foreach (var kvp in found)
             {
-                result.Dependencies[kvp.Key] = kvp.Value.Count == projects.Count ? new List<string>() : kvp.Value;
+                dependencies[kvp.Key] = kvp.Value.Count == projects.Count ? new List<string>() : kvp.Value;
             }
+            var uniform = found.Values.All(tags => tags.Count == projects.Count);
             if (formulaDrivenDependencies != null)
             {
                 foreach (var kvp in formulaDrivenDependencies)
                 {
                     IList<string> existing;
-                    if (result.Dependencies.TryGetValue(kvp.Key, out existing) && existing.Count > 0)
+                    if (dependencies.TryGetValue(kvp.Key, out existing) && existing.Count > 0)
                     {
-                        result.Dependencies[kvp.Key] = existing.Union(kvp.Value ?? new List<string>()).ToList();
+                        dependencies[kvp.Key] = existing.Union(kvp.Value ?? new List<string>()).ToList();
                     }
-                    else if (!result.Dependencies.ContainsKey(kvp.Key))
+                    else if (!dependencies.ContainsKey(kvp.Key))
                     {
-                        result.Dependencies[kvp.Key] = kvp.Value ?? new List<string>();
+                        dependencies[kvp.Key] = kvp.Value ?? new List<string>();
                     }
+                    uniform &= kvp.Value == null || kvp.Value.Count == 0;
                 }
             }
+            var result = new DependencyCollection(dependencies, uniform);
             return result;
         }
 
