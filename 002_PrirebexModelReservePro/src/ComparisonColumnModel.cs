@@ -118,7 +118,7 @@ namespace Prirebex.Model.ReservePro
 	}
 	#endregion
 
-	internal class ComparisonColumnModel : IMethodModel, IComparisonModel, IProjectShapeObserver, ISupportLiveWeights
+	internal class ComparisonColumnModel : IMethodModel, IInputModel, IComparisonModel, IProjectShapeObserver, ISupportLiveWeights
 	{
 		#region SourceListWrapper
 		/// <summary>
@@ -719,9 +719,13 @@ namespace Prirebex.Model.ReservePro
 			return 0;
 		}
 
+		/// <summary>
+		/// Visited as the method it presents (the comparison columns), as before it was also an
+		/// input.
+		/// </summary>
 		public T Visit<T>(ITableModelVisitor<T> visitor)
 		{
-			return visitor.Visit(this);
+			return visitor.Visit((IMethodModel)this);
 		}
 
 		#endregion

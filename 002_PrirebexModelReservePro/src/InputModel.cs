@@ -5,7 +5,6 @@ using System.Linq;
 using Prirebex.Model.Interface;
 using System.Reactive.Subjects;
 using System.Reactive.Linq;
-using CommonNet;
 
 namespace Prirebex.Model.ReservePro
 {

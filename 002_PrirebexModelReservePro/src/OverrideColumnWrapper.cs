@@ -42,6 +42,15 @@ namespace Prirebex.Model.ReservePro
         }
 
         /// <summary>
+        /// The number of values the column holds, which can differ from the exposure count until
+        /// the column is reseeded.
+        /// </summary>
+        public int GetCurrentCount()
+        {
+            return Data.Count;
+        }
+
+        /// <summary>
         /// A locked segment wins over everything else, so a negative index in a locked segment
         /// reports ReadOnly rather than Undefined.
         /// </summary>

@@ -79,7 +79,7 @@ namespace Prirebex.Model.ReservePro
 
             _propertyChanged = new Subject<string>();
 
-            var subs = projectModel.PropertyChanged.Subscribe(OnProjectPropertyChanged);
+            var subs = projectModel.PropertyObservable.Subscribe(OnProjectPropertyChanged);
             subscriptions = subs;
 
             ResetAllAxes();
@@ -99,6 +99,15 @@ namespace Prirebex.Model.ReservePro
                 if (var.Value.TryGetTarget(out model2))
                     model2.ReapplyNotes(GetNotesContainer(var.Key));
             }
+        }
+
+        /// <summary>
+        /// A segment whose exhibits also offer the external factors of the library.
+        /// </summary>
+        public SegmentModel(Project project, IProjectModel model, ISeriesLibrary externalFactors)
+            : this(project, model)
+        {
+            _externalFactors = externalFactors;
         }
         #endregion
 

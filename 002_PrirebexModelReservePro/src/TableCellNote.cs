@@ -156,6 +156,15 @@ namespace Prirebex.Model.ReservePro
 		}
 
 		/// <summary>
+		/// The note repository of a segment, one container per table; ids of one table in the
+		/// various layers share their container.
+		/// </summary>
+		public static IDictionary<int, BlockCellNoteContainer> FromSegment(SegmentModel segment)
+		{
+			return new Dictionary<int, BlockCellNoteContainer>(new Solrotec.ReservePro.Services.ReserverProIdComparer());
+		}
+
+		/// <summary>
 		/// The expected shape is [{tableKey: [{blockName: [{cellIndexesJson: note}]}]}]. Notes are
 		/// merged into existing, and a repeated cell overwrites the earlier note. Malformed JSON or
 		/// a non-integer key throws.
