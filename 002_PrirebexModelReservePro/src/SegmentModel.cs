@@ -80,7 +80,8 @@ namespace Prirebex.Model.ReservePro
             _propertyChanged = new Subject<string>();
 
             var subs = projectModel.PropertyObservable.Subscribe(OnProjectPropertyChanged);
-            subscriptions = subs;
+            // The axes follow the project's shape changes.
+            subscriptions = new System.Reactive.Disposables.CompositeDisposable(subs, project.ShapeChanged.Subscribe(OnShapeChanged));
 
             ResetAllAxes();
 

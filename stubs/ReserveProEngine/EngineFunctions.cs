@@ -203,9 +203,17 @@ internal unsafe partial class Module1
 
     #region Shape changes
 
-    private static bool ByExposure(EngineProject project, EngineNode node) => node.Section != Sections.Scalars && project.Rows(node) == project.State.NumExp && node.Shape != ValueShape.ROW_VECTOR_VALUE && node.Shape != ValueShape.SCALAR_VALUE;
+    private static bool ByExposure(EngineProject project, EngineNode node)
+    {
+        var extent = EngineProject.ExtentOf(node);
+        return extent == EngineProject.Extent.Column || extent == EngineProject.Extent.Grid;
+    }
 
-    private static bool ByDevelopment(EngineProject project, EngineNode node) => node.Section != Sections.Scalars && !node.IsResizable && node.Shape != ValueShape.COL_VECTOR_VALUE && node.Shape != ValueShape.SCALAR_VALUE;
+    private static bool ByDevelopment(EngineProject project, EngineNode node)
+    {
+        var extent = EngineProject.ExtentOf(node);
+        return !node.IsResizable && (extent == EngineProject.Extent.Row || extent == EngineProject.Extent.Grid);
+    }
 
     private static IEnumerable<Tuple<EngineData, EngineNode>> Grids(EngineProject project)
     {
@@ -285,7 +293,9 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// A blank exposure period before the first one; with allPrior it is the all-prior row.
+    /// A blank exposure period before the first one; with allPrior it is the all-prior row. The
+    /// first exposure period then ends one period earlier, and the triangles gain the development
+    /// age that period has reached.
     /// </summary>
     internal static int RPInsertExposure(CProject* p, int at, bool allPrior)
     {
@@ -297,12 +307,14 @@ internal unsafe partial class Module1
         {
             if (ByExposure(project, g.Item2))
                 g.Item1.InsertRow(at);
+            if (ByDevelopment(project, g.Item2))
+                g.Item1.Resize(g.Item1.Rows, g.Item1.Cols + 1);
         }
         s.NumExp++;
+        s.NumDev++;
         if (allPrior)
             s.HasAllPrior = true;
-        else
-            ShiftFirstExposure(p, -1);
+        ShiftFirstExposure(p, -1);
         project.NotifyAll(EngineCodes.Resize);
         return 0;
     }
@@ -316,15 +328,16 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// Removes the oldest exposure period. Next to an all-prior row, the row joins it: with the
-    /// Total algorithm its values are added to the all-prior row's.
+    /// Removes the oldest exposure period and the development age only it had reached. Next to an
+    /// all-prior row, the row joins it: with the Total algorithm its values are added to the
+    /// all-prior row's.
     /// </summary>
     internal static int RPRemoveOldestExposure(CProject* p, int priorRowAlgorithm)
     {
         var project = P(p);
         var s = project.State;
         var row = s.HasAllPrior ? 1 : 0;
-        if (s.NumExp <= row + 1)
+        if (s.NumExp <= row + 1 || s.NumDev < 2)
             return 1;
         if (s.HasAllPrior && priorRowAlgorithm != (int)PriorRowAlgorithm.Total)
             throw new EngineUnavailableException("merging the oldest row into the all-prior row along its diagonals");
@@ -343,10 +356,12 @@ internal unsafe partial class Module1
                 }
             }
             data.RemoveRow(row);
+            if (ByDevelopment(project, g.Item2))
+                data.Resize(data.Rows, data.Cols - 1);
         }
         s.NumExp--;
-        if (!s.HasAllPrior)
-            ShiftFirstExposure(p, 1);
+        s.NumDev--;
+        ShiftFirstExposure(p, 1);
         project.NotifyAll(EngineCodes.Resize);
         return 0;
     }
@@ -355,15 +370,19 @@ internal unsafe partial class Module1
     {
         var project = P(p);
         var s = project.State;
-        if (!s.HasAllPrior || s.NumExp < 2)
+        if (!s.HasAllPrior || s.NumExp < 2 || s.NumDev < 2)
             return 1;
         foreach (var g in Grids(project).ToList())
         {
             if (ByExposure(project, g.Item2))
                 g.Item1.RemoveRow(0);
+            if (ByDevelopment(project, g.Item2))
+                g.Item1.Resize(g.Item1.Rows, g.Item1.Cols - 1);
         }
         s.NumExp--;
+        s.NumDev--;
         s.HasAllPrior = false;
+        ShiftFirstExposure(p, 1);
         project.NotifyAll(EngineCodes.Resize);
         return 0;
     }
@@ -402,7 +421,7 @@ internal unsafe partial class Module1
     {
         var project = P(p);
         var node = project.FindObject(id);
-        return node == null ? DataObjectStatus.NoData : NewObject(project, node, layer).Status;
+        return node == null ? DataObjectStatus.Absent : NewObject(project, node, layer).Status;
     }
 
     internal static TableDefinition RPGetDefinition(CProject* p, int id)
@@ -984,7 +1003,7 @@ internal unsafe partial class Module1
         if (obj.BatchDepth > 0 && --obj.BatchDepth == 0 && obj.BatchChanged)
         {
             obj.BatchChanged = false;
-            obj.Changed(EngineCodes.Table, 0);
+            obj.Changed(obj.BatchCode, 0);
         }
     }
 

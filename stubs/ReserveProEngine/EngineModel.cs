@@ -454,32 +454,66 @@ namespace ReserveProEngine
 
         #region Data
 
-        public int Rows(EngineNode node)
+        internal enum Extent { Single, Row, Column, Grid }
+
+        /// <summary>
+        /// How a shape spans the project: one value, one row of development ages, one column of
+        /// exposure periods, or the whole grid.
+        /// </summary>
+        internal static Extent ExtentOf(EngineNode node)
         {
             if (node.Section == Sections.Scalars)
-                return 1;
+                return Extent.Single;
             switch (node.Shape)
             {
                 case ValueShape.SCALAR_VALUE:
+                case ValueShape.Scalar:
+                case ValueShape.ScalarObject:
+                    return Extent.Single;
                 case ValueShape.ROW_VECTOR_VALUE:
-                    return 1;
+                case ValueShape.Row:
+                case ValueShape.RowRange:
+                case ValueShape.UltimateRow:
+                case ValueShape.ROW_ARRAY:
+                    return Extent.Row;
+                case ValueShape.COL_VECTOR_VALUE:
+                case ValueShape.Column:
+                case ValueShape.Ultimate:
+                case ValueShape.Comparison:
+                case ValueShape.TrendIndex:
+                case ValueShape.COL_ARRAY:
+                case ValueShape.Rectangular_1_Column:
+                case ValueShape.Vector:
+                    return Extent.Column;
                 default:
-                    return State.NumExp;
+                    return Extent.Grid;
             }
+        }
+
+        public int Rows(EngineNode node)
+        {
+            var extent = ExtentOf(node);
+            return extent == Extent.Single || extent == Extent.Row ? 1 : State.NumExp;
         }
 
         public int Cols(EngineNode node)
         {
-            if (node.Section == Sections.Scalars)
-                return 1;
-            switch (node.Shape)
-            {
-                case ValueShape.SCALAR_VALUE:
-                case ValueShape.COL_VECTOR_VALUE:
-                    return 1;
-                default:
-                    return State.NumDev;
-            }
+            var extent = ExtentOf(node);
+            return extent == Extent.Single || extent == Extent.Column ? 1 : State.NumDev;
+        }
+
+        /// <summary>
+        /// The development ages row r of a triangle has reached at the valuation: the latest
+        /// exposure period has the first, each earlier one as many more as an exposure period
+        /// spans; an all-prior first row has all of them.
+        /// </summary>
+        public int AgesReached(int r)
+        {
+            var s = State;
+            if (s.HasAllPrior && r == 0)
+                return s.NumDev;
+            var perExposure = Math.Max(1, s.ExpLen / Math.Max(1, s.DevLen));
+            return Math.Max(0, Math.Min(s.NumDev, s.NumDev - (s.NumExp - 1 - r) * perExposure));
         }
 
         public EngineData GetData(int layer, EngineNode node)

@@ -26,6 +26,8 @@ namespace ReserveProEngine
         public int Layer;
         public int BatchDepth;
         public bool BatchChanged;
+        /// <summary>The update a closing batch sends: the kind of all its changes, or a whole-table update.</summary>
+        public int BatchCode;
         /// <summary>Sub-objects (columns, factor series) handed out, freed with this object.</summary>
         public readonly Dictionary<int, IntPtr> Children = new Dictionary<int, IntPtr>();
 
@@ -86,11 +88,15 @@ namespace ReserveProEngine
             Changed(EngineCodes.Cell, r * 10000 + c);
         }
 
+        /// <summary>
+        /// Undefined outside the table, ReadOnly where the engine computes the value, else
+        /// Editable.
+        /// </summary>
         public virtual CellState GetCellState(int r, int c)
         {
             if (r < 0 || c < 0 || r >= Rows || c >= Cols)
-                return CellState.Missing;
-            return IsReadOnly ? CellState.ReadOnly : CellState.Normal;
+                return CellState.Undefined;
+            return IsReadOnly ? CellState.ReadOnly : CellState.Editable;
         }
 
         public virtual DataObjectStatus Status
@@ -98,8 +104,8 @@ namespace ReserveProEngine
             get
             {
                 if (HasFormula)
-                    return DataObjectStatus.IsCalculated;
-                return Data.HasValues ? DataObjectStatus.HasData : DataObjectStatus.NoData;
+                    return DataObjectStatus.Current;
+                return Data.HasValues ? DataObjectStatus.Input_Manual : DataObjectStatus.Absent;
             }
         }
 
@@ -145,6 +151,8 @@ namespace ReserveProEngine
         {
             if (BatchDepth > 0)
             {
+                var kind = code == EngineCodes.Cell ? EngineCodes.Table : code;
+                BatchCode = BatchChanged && BatchCode != kind ? EngineCodes.Table : kind;
                 BatchChanged = true;
                 return;
             }
@@ -181,7 +189,7 @@ namespace ReserveProEngine
         public override double Cumulative(int r, int c) => GetValue(r, c);
         public override void SetValue(int r, int c, double v) { CheckCell(r, c); Values[r] = v; }
         public override void SetCumulative(int r, int c, double v) => SetValue(r, c, v);
-        public override DataObjectStatus Status => Values.Any(v => !double.IsNaN(v)) ? DataObjectStatus.HasData : DataObjectStatus.NoData;
+        public override DataObjectStatus Status => Values.Any(v => !double.IsNaN(v)) ? DataObjectStatus.Input_Manual : DataObjectStatus.Absent;
     }
 
     /// <summary>
@@ -211,7 +219,7 @@ namespace ReserveProEngine
         public override double Cumulative(int r, int c) => GetValue(r, c);
         public override void SetValue(int r, int c, double v) { CheckCell(r, c); Values[r] = v; }
         public override void SetCumulative(int r, int c, double v) => SetValue(r, c, v);
-        public override DataObjectStatus Status => Values.Any(v => !double.IsNaN(v)) ? DataObjectStatus.HasData : DataObjectStatus.NoData;
+        public override DataObjectStatus Status => Values.Any(v => !double.IsNaN(v)) ? DataObjectStatus.Input_Manual : DataObjectStatus.Absent;
     }
 
     /// <summary>
@@ -242,7 +250,19 @@ namespace ReserveProEngine
             return double.IsNaN(from) || double.IsNaN(to) || from == 0 ? double.NaN : to / from;
         }
 
-        public override DataObjectStatus Status => HasFormula ? DataObjectStatus.IsCalculated : DataObjectStatus.NoData;
+        public override DataObjectStatus Status => HasFormula ? DataObjectStatus.Current : DataObjectStatus.Absent;
+
+        /// <summary>
+        /// A factor of a development exhibit needs both of its ages reached by the row's exposure
+        /// period; the cells beyond are Unavailable.
+        /// </summary>
+        public override CellState GetCellState(int r, int c)
+        {
+            var state = base.GetCellState(r, c);
+            if (state != CellState.Undefined && Development && c + 1 >= Project.AgesReached(r))
+                return CellState.Unavailable;
+            return state;
+        }
 
         public double[] Factors(int series)
         {
@@ -389,7 +409,7 @@ namespace ReserveProEngine
 
         public override void SetCumulative(int r, int c, double v) => SetValue(r, c, v);
 
-        public override DataObjectStatus Status => Exhibit.Factors(Series).Any(v => !double.IsNaN(v)) ? DataObjectStatus.HasData : DataObjectStatus.NoData;
+        public override DataObjectStatus Status => Exhibit.Factors(Series).Any(v => !double.IsNaN(v)) ? DataObjectStatus.Input_Manual : DataObjectStatus.Absent;
     }
 
     /// <summary>
@@ -419,7 +439,8 @@ namespace ReserveProEngine
         public override bool IsReadOnly => true;
         public override IList<FormulaToken> Formula => null;
 
-        public override DataObjectStatus Status => ColumnCount > 0 ? DataObjectStatus.IsCalculated : DataObjectStatus.NoData;
+        /// <summary>Computed columns wait for the native engine's calculation.</summary>
+        public override DataObjectStatus Status => ColumnCount > 0 ? DataObjectStatus.Stale : DataObjectStatus.Absent;
 
         public ColumnDefinition Definition(int index) => Node.IsSummaryReport ? null : Node.Method?.Columns?[index];
 
@@ -493,7 +514,7 @@ namespace ReserveProEngine
 
         public override void SetCumulative(int r, int c, double v) => SetValue(r, c, v);
 
-        public override DataObjectStatus Status => Stored ? (Values.Any(x => !double.IsNaN(x)) ? DataObjectStatus.HasData : DataObjectStatus.NoData) : DataObjectStatus.IsCalculated;
+        public override DataObjectStatus Status => Stored ? (Values.Any(x => !double.IsNaN(x)) ? DataObjectStatus.Input_Manual : DataObjectStatus.Absent) : DataObjectStatus.Stale;
     }
 
     /// <summary>

@@ -44,7 +44,7 @@ namespace Solrotec.ReservePro.ObjectModel
 
         public static Project LoadFileFromBinary(string uid, byte[] data)
         {
-            var project = new Project(Module1.RPLoadBinary(data), (int)Layer.Gross);
+            var project = new Project(Module1.RPLoadBinary(data), (int)Layer.Net);
             project.Tag = uid;
             return project;
         }
@@ -169,13 +169,13 @@ namespace Solrotec.ReservePro.ObjectModel
         public void AppendPriorExp()
         {
             Module1.ThrowOnError(Module1.RPInsertExposure(m_hProject, 0, false), "Cannot add a prior exposure period");
-            this.AfterShapeChange(true, true, false);
+            this.AfterShapeChange(true, true, true);
         }
 
         public void RemoveOldestExp(PriorRowAlgorithm priorOption)
         {
             Module1.ThrowOnError(Module1.RPRemoveOldestExposure(m_hProject, (int)priorOption), "Cannot remove the oldest exposure period");
-            this.AfterShapeChange(true, true, false);
+            this.AfterShapeChange(true, true, true);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -189,7 +189,7 @@ namespace Solrotec.ReservePro.ObjectModel
             {
                 return false;
             }
-            this.AfterShapeChange(true, true, false);
+            this.AfterShapeChange(true, true, true);
             return true;
         }
 
@@ -204,7 +204,7 @@ namespace Solrotec.ReservePro.ObjectModel
             {
                 return false;
             }
-            this.AfterShapeChange(true, true, false);
+            this.AfterShapeChange(true, true, true);
             return true;
         }
 

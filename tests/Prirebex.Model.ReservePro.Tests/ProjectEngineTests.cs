@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using Belnevan.Client.Common;
+using Moq;
+using Prirebex.Model.Interface;
+using ReserveProEngine;
+using Solrotec.ReservePro.ObjectModel;
+using Solrotec.ReservePro.Services;
+using Xunit;
+
+// XEngine keeps the open projects in one static list.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Prirebex.Model.ReservePro.Tests
+{
+    /// <summary>
+    /// Segments over engine projects (037's Project and XEngine, with the engine stand-in under
+    /// them), as the desktop program opens them.
+    /// </summary>
+    public class ProjectEngineTests
+    {
+        private const int Triangle = 101000016;
+
+        internal static IProjectModel ProjectModel()
+        {
+            var model = new Mock<IProjectModel>();
+            model.Setup(m => m.PropertyObservable).Returns(Observable.Never<string>());
+            model.Setup(m => m.ExposureType).Returns(ExposurePeriodType.All.First());
+            return model.Object;
+        }
+
+        /// <summary>Five annual exposure periods ending 2015 to 2019, five annual ages.</summary>
+        internal static SegmentModel NewSegment(string tag)
+        {
+            var project = XEngine.Create(5, 12, 2015, 12, 5, 12, 12, 12, false);
+            project.Tag = tag;
+            return new SegmentModel(project, ProjectModel());
+        }
+
+        [Fact]
+        public void Segment_keeps_its_inputs_in_the_project_binary_and_stops_at_method_results()
+        {
+            using (var segment = NewSegment("a"))
+            {
+                var triangle = segment.GetInput(16);
+                triangle.Cumulative.SetValue(0, 0, 100);
+                triangle.Cumulative.SetValue(0, 1, 150);
+                Assert.Equal(50, triangle.Incremental.GetValue(0, 1));
+
+                var project = XEngine.SelectProject("a", "Net");
+                using (var copy = XEngine.LoadProjectFromBinary("b", project.GetBinary()))
+                {
+                    Assert.Same(copy, XEngine.SelectProject("b", "Net"));
+                    Assert.Equal(150, copy.GetCumulativeData(Triangle)[0, 1]);
+                }
+
+                var method = XEngine.AddNewMethod(new MethodDefinition
+                {
+                    Id = 501, Name = "Chain ladder", ShortName = "CL", MethodType = 1, UltimateIndex = 0,
+                    Columns = new List<ColumnDefinition> { new ColumnDefinition { Id = 1, Name = "Ultimate", Formula = new[] { new FormulaToken("Paid", Triangle, DataObjectCategory.Inputs) } } },
+                });
+                var columns = segment.GetMethod(method.Id).Columns;
+                Assert.Equal("Ultimate", columns[0].Title);
+                Assert.Throws<EngineUnavailableException>(() => columns[0].GetValue(0));
+            }
+            Assert.Null(XEngine.SelectProject("a", "Net"));
+        }
+
+        [Fact]
+        public void Library_changes_reach_every_open_project_and_a_used_table_is_not_deleted()
+        {
+            using (var a = NewSegment("a"))
+            using (var b = NewSegment("b"))
+            {
+                var claims = XEngine.AddNewInput(501, "Claims", "CLM", ValueShape.Triangle, DisplayType.Fixed, 0, null, false);
+                var exhibit = XEngine.AddNewExhibit(501, "Claims development", "CLD", DisplayType.Fixed, 3, true,
+                    new[] { new FormulaToken("Claims", claims.Id, DataObjectCategory.Inputs) }, ExhibitType.Development);
+                foreach (var tag in new[] { "a", "b" })
+                {
+                    Assert.NotNull(XEngine.SelectProject(tag, "Net").GetCatalogEntry(501, DataObjectType.Input));
+                }
+
+                var input = b.GetInput(claims.Id);
+                input.Cumulative.SetValue(0, 0, 100);
+                input.Cumulative.SetValue(0, 1, 125);
+                Assert.Equal(1.25, b.GetExhibit(exhibit.Id).GetValue(0, 0), 10);
+
+                var error = Assert.Throws<DependencyException>(() => XEngine.DeleteObject(claims.Id, null));
+                Assert.Equal(2, error.Details[exhibit.Id].Count);
+                Assert.True(error.UniformSegments);
+
+                Assert.Equal(0, XEngine.DeleteObject(exhibit.Id, null));
+                Assert.Equal(0, XEngine.DeleteObject(claims.Id, null));
+                Assert.Null(a.GetInput(claims.Id));
+            }
+        }
+
+        [Fact]
+        public void An_all_prior_row_moves_the_values_and_the_cell_notes_down()
+        {
+            using (var segment = NewSegment("a"))
+            {
+                var triangle = segment.GetInput(16);
+                triangle.Cumulative.SetValue(4, 0, 70);
+                triangle.InsertOrUpdateCellNote(4, 0, "latest");
+
+                Assert.True(segment.AppendAllPriorRow(false));
+
+                Assert.Equal(6, segment.ExposureAxis.Count);
+                Assert.True(segment.ExposureAxis.HasAllPrior);
+                Assert.Equal(70, triangle.Cumulative.GetValue(5, 0));
+                Assert.Equal("latest", triangle.GetCellNote(5, 0));
+                Assert.False(segment.AppendAllPriorRow(false));
+            }
+        }
+
+        [Fact]
+        public void Cell_notes_saved_by_one_segment_load_into_another_through_the_filter()
+        {
+            string json;
+            using (var source = NewSegment("a"))
+            {
+                source.GetInput(16).InsertOrUpdateCellNote(1, 2, "checked");
+                source.GetInput(23).InsertOrUpdateCellNote(3, 0, "override");
+                json = source.SaveDeterministicCellNotes();
+            }
+            using (var target = NewSegment("b"))
+            {
+                target.LoadDeterministicCellNotes(json, id => id == Triangle);
+                Assert.Equal("checked", target.GetInput(16).GetCellNote(1, 2));
+                Assert.False(target.GetInput(23).HasCellNote(3, 0));
+
+                target.LoadDeterministicCellNotes(json, null);
+                Assert.Equal("override", target.GetInput(23).GetCellNote(3, 0));
+            }
+        }
+    }
+}
