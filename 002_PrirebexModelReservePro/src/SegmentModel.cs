@@ -79,8 +79,9 @@ namespace Prirebex.Model.ReservePro
 
             _propertyChanged = new Subject<string>();
 
-            var subs = projectModel.PropertyChanged.Subscribe(OnProjectPropertyChanged);
-            subscriptions = subs;
+            var subs = projectModel.PropertyObservable.Subscribe(OnProjectPropertyChanged);
+            // The axes follow the project's shape changes.
+            subscriptions = new System.Reactive.Disposables.CompositeDisposable(subs, project.ShapeChanged.Subscribe(OnShapeChanged));
 
             ResetAllAxes();
 
@@ -99,6 +100,15 @@ namespace Prirebex.Model.ReservePro
                 if (var.Value.TryGetTarget(out model2))
                     model2.ReapplyNotes(GetNotesContainer(var.Key));
             }
+        }
+
+        /// <summary>
+        /// A segment whose exhibits also offer the external factors of the library.
+        /// </summary>
+        public SegmentModel(Project project, IProjectModel model, ISeriesLibrary externalFactors)
+            : this(project, model)
+        {
+            _externalFactors = externalFactors;
         }
         #endregion
 
