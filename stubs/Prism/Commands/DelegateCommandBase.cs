@@ -16,16 +16,33 @@ namespace Prism.Commands
 
         bool ICommand.CanExecute(object parameter)
         {
-            return CanExecuteCore(parameter);
+            return CanExecute(parameter);
         }
 
         void ICommand.Execute(object parameter)
         {
+            Execute(parameter);
+        }
+
+        // A subclass overrides either CanExecute/Execute(object) (as the project's own commands
+        // do) or the Core pair that these hand on to.
+        protected virtual bool CanExecute(object parameter)
+        {
+            return CanExecuteCore(parameter);
+        }
+
+        protected virtual void Execute(object parameter)
+        {
             ExecuteCore(parameter);
         }
 
-        protected abstract bool CanExecuteCore(object parameter);
+        protected virtual bool CanExecuteCore(object parameter)
+        {
+            return true;
+        }
 
-        protected abstract void ExecuteCore(object parameter);
+        protected virtual void ExecuteCore(object parameter)
+        {
+        }
     }
 }
