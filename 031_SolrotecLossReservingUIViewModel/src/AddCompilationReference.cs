@@ -1,11 +1,10 @@
 using System.Windows;
 using System.Windows.Input;
 using Prirebex.Model;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Infrastructure;
 using Prism.Commands;
-using Solrotec.LossReserving.UI.Infrastructure.Events;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 
 namespace Solrotec.LossReserving.UI.ViewModel

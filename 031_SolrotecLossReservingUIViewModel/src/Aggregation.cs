@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using Prirebex.Model.Interface;
 using Belnevan.Client.Common;
-using ReserveproNet;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

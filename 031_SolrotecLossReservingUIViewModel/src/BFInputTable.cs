@@ -1,9 +1,7 @@
 namespace Solrotec.LossReserving.UI.ViewModel
 {
     using SyvaLio;
-    using Belnevan.Client.BIL.BusinessLogic.CalculationCore;
     using Belnevan.Client.Common;
-    using Belnevan.Client.DataStorage.QueryProcessing;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel.DataAnnotations;

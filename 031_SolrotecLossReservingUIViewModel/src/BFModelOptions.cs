@@ -1,4 +1,3 @@
-using Solrotec.LossReserving.MathHelper.Attributes;
 using SyvaLio;
 using Belnevan.Client.Common;
 using System;

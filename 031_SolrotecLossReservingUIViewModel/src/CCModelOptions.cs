@@ -1,4 +1,3 @@
-using Solrotec.LossReserving.UI.Controls;
 using SyvaLio;
 using Belnevan.Client.Common;
 using System;

@@ -3,17 +3,8 @@ namespace Solrotec.LossReserving.UI.ViewModel {
     using System.Collections.Generic;
     using System.Linq.Expressions;
 
-    using Prirebex.ViewModel.Application;
-    using Prirebex.ViewModel.Common;
 
-    using Solrotec.Client.Common.Extensions;
-    using Solrotec.Core.Common.Mapper;
-    using Solrotec.Data.Core.ViewModel;
     using Solrotec.LossReserving.Services;
-    using Solrotec.LossReserving.Services.Enumerations;
-    using Solrotec.LossReserving.UI.Resources;
-    using Solrotec.LossReserving.ViewModel.Inputs.Project;
-    using Solrotec.LossReserving.ViewModel.Inputs.Project.Runtime;
 
     using SyvaLio;
 

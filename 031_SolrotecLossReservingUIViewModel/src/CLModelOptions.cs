@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Infrastructure;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using SyvaLio;
-using NovusMathematicsNet;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using Prirebex.ViewModel;
-using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Belnevan.Client.Common;
 

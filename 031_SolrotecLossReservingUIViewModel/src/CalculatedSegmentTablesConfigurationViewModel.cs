@@ -1,10 +1,7 @@
 using Solrotec.LossReserving.UI.Infrastructure;
-using Solrotec.Model;
 using Solrotec.ReservePro.Services;
 using SyvaLio;
 using Belnevan.Client.Common;
-using Belnevan.IR.Events;
-using Belnevan.UI.Controller;
 using Prism.Commands;
 using System;
 using System.Collections.Generic;
@@ -17,7 +14,6 @@ using System.Windows.Input;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.ViewModel;
-using Belnevan.UI.Services;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

@@ -1,4 +1,3 @@
-using Solrotec.Standard;
 
 using System;
 using System.Collections.Generic;
@@ -6,7 +5,6 @@ using System.Linq.Expressions;
 
 //all methods tables and dev adj tables derive from Table
 using SyvaLio;
-using Solrotec.Model;
 using Solrotec.ReservePro.Services;
 using Belnevan.Client.Common;
 

@@ -9,7 +9,7 @@ using Solrotec.ReservePro.Services;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Common.Events;
 using Prism.Events;
-using Microsoft.Practices.ServiceLocation;    
+using CommonServiceLocator;    
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

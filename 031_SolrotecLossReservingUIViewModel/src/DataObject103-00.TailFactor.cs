@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Belnevan.Client.Common;
 using SyvaLio;
-using NovusEnums;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {
-   public class TailFactor : ViewModel.Table
+   public class TailFactor : Table
     {
         private bool _EnableTFDist;
         private string _TFDist;
@@ -19,7 +18,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
         }
 
-        public TailFactor(ViewModel.Segment SOwner, Action<ViewModel.Table> action) : base(SOwner, action)
+        public TailFactor(Segment SOwner, Action<Table> action) : base(SOwner, action)
         {
             // The list is only filled by this constructor; the parameterless constructor leaves it
             // null.

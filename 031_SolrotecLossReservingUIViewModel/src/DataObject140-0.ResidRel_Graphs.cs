@@ -2,14 +2,13 @@ using System;
 using System.ComponentModel;
 using Belnevan.Client.Common;
 using SyvaLio;
-using NovusEnums;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {
    /// <summary>
    /// Holds the Residual Relativity data.
    /// </summary>
-   public class ResidualRelativities : ViewModel.Table, IResidualGraph
+   public class ResidualRelativities : Table, IResidualGraph
    {
       /// <summary>
       /// Contains the base data structure for the owning ResidualRelativities class. 
@@ -88,7 +87,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
       /// </summary>
       /// <param name="theMyLOB">Parent Object</param>
       /// <param name="initAction">Initialization Method</param>
-      public ResidualRelativities(ViewModel.Segment theMyLOB, Action<ViewModel.Table> initAction) : base(theMyLOB, initAction)
+      public ResidualRelativities(Segment theMyLOB, Action<Table> initAction) : base(theMyLOB, initAction)
       {
          // Both constructors build the paid and incurred data sets, so Paid and Incd always have a
          // value, while their matrices start as null.

@@ -3,12 +3,8 @@ namespace Solrotec.LossReserving.UI.ViewModel {
     using System.Collections.Generic;
     using System.Linq.Expressions;
 
-    using Prirebex.ViewModel.Common;
 
-    using Solrotec.Client.Common.Extensions;
-    using Solrotec.Data.Core.ViewModel;
     using Solrotec.LossReserving.Services;
-    using Solrotec.LossReserving.ViewModel.Inputs.Project;
 
     using SyvaLio;
 

@@ -1,5 +1,3 @@
-using Arius.Desktop.Extensions;
-using NovusTableProcessor.Extensions;
 using Belnevan.Client.Common;
 
 namespace Solrotec.LossReserving.UI.ViewModel

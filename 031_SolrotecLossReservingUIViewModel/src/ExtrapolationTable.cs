@@ -1,12 +1,8 @@
-using Arius.Desktop.Extensions;
-using NovusTableProcessor.Extensions;
 using Belnevan.Client.Common;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Arius.Desktop;
 using SyvaLio;
-using NovusTableProcessor.Common;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using Solrotec.Normality;
 using SyvaLio;
 
 namespace Solrotec.LossReserving.UI.ViewModel

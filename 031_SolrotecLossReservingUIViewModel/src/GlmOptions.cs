@@ -1,7 +1,6 @@
 using System;
 using Solrotec.LossReserving.UI.ViewModel.Validation;
 using System.Linq;
-using VMBase;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
-using Solrotec.LossReserving.UI.Controls.ExtensionMethods;
-using Prirebex.Model.ProductCatalog;
 using Prirebex.ViewModel;
 using Solrotec.LossReserving.UI.Common;
-using Solrotec.LossReserving.UI.ViewModel.Interface;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

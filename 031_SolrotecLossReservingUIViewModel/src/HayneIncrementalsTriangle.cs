@@ -1,14 +1,8 @@
 #region using
 
 using System;
-using Arius.Common;
-using Prirebex.Model.Runtime;
 using Prirebex.ViewModel;
-using Excel;
-using Solrotec.LossReserving.Infrastructure;
-using Solrotec.LossReserving.UI.Controls.Grid;
 using Solrotec.LossReserving.UI.ViewModel;
-using Solrotec.LossReserving.UI.ViewModel.Common;
 using Solrotec.LossReserving.UI.ViewModel.Enums;
 using TableExtension = Solrotec.LossReserving.UI.ViewModel.TableExtension;
 

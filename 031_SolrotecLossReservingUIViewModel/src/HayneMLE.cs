@@ -1,12 +1,11 @@
 using System.ComponentModel.DataAnnotations;
 using System.Windows;
 using Solrotec.LossReserving.UI.ViewModel.DataProcessing;
-using Prirebex.Model.Methods;
 using RVMService;
 using Prism.Mvvm;
 
 using Solrotec.LossReserving.UI.Common;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.ExcelBuilder;
 

@@ -6,7 +6,6 @@ using System.Reactive.Linq;
 using Prism.Mvvm;
 using System.Runtime.Serialization;
 
-using Prirebex.Model.Methods;
 using RVMService;
 
 using Solrotec.LossReserving.UI.Common;

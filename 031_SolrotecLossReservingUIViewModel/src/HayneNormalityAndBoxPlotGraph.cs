@@ -2,9 +2,6 @@
 
 using System;
 using System.Linq.Expressions;
-using Normality;
-using GraphMetaData;
-using Solrotec.LossReserving.Services.AriusServices;
 using Newtonsoft.Json;
 using static GraphMetaData.TableExtension;
 
@@ -16,7 +13,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 	/// Chart table holding normality plot lines, box-plot data, outliers and fit statistics,
 	/// exposed to the chart through IClassificationDataSet.
 	/// </summary>
-	public class HayneNormalityAndBoxPlotGraph : Table , IClassificationDataSet
+	public class HayneNormalityAndBoxPlotGraph : Table , Normality.IClassificationDataSet
 	{
 		protected override string InternalTitle
 		{
@@ -170,133 +167,133 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// The interface asks for separate prior and after views, but this table holds one result
 		/// set, so each prior/after pair returns the same property.
 		/// </summary>
-		double[] IClassificationDataSet.NormDataAfterLineEnd1
+		double[] Normality.IClassificationDataSet.NormDataAfterLineEnd1
 		{
 			get { return Line1; }
 		}
 
-		double[] IClassificationDataSet.NormDataAfterLineEnd2
+		double[] Normality.IClassificationDataSet.NormDataAfterLineEnd2
 		{
 			get { return Line2; }
 		}
 
-		double[] IClassificationDataSet.NormDataAfterLineX
+		double[] Normality.IClassificationDataSet.NormDataAfterLineX
 		{
 			get { return LineX; }
 		}
 
-		double[] IClassificationDataSet.NormDataAfterLineY
+		double[] Normality.IClassificationDataSet.NormDataAfterLineY
 		{
 			get { return LineY; }
 		}
 
-		int IClassificationDataSet.NormDataAfterN
+		int Normality.IClassificationDataSet.NormDataAfterN
 		{
 			// The cast truncates toward zero, so a fractional N such as 12.9 reports 12.
 			get { return (int) N; }
 		}
 
-		double IClassificationDataSet.NormDataAfterPValue
+		double Normality.IClassificationDataSet.NormDataAfterPValue
 		{
 			get { return PValue; }
 		}
 
-		double IClassificationDataSet.NormDataAfterRSqr
+		double Normality.IClassificationDataSet.NormDataAfterRSqr
 		{
 			get { return RSqr; }
 		}
 
-		double[] IClassificationDataSet.NormDataPriorLineEnd1
+		double[] Normality.IClassificationDataSet.NormDataPriorLineEnd1
 		{
 			get { return Line1; }
 		}
 
-		double[] IClassificationDataSet.NormDataPriorLineEnd2
+		double[] Normality.IClassificationDataSet.NormDataPriorLineEnd2
 		{
 			get { return Line2; }
 		}
 
-		double[] IClassificationDataSet.NormDataPriorLineX
+		double[] Normality.IClassificationDataSet.NormDataPriorLineX
 		{
 			get { return LineX; }
 		}
 
-		double[] IClassificationDataSet.NormDataPriorLineY
+		double[] Normality.IClassificationDataSet.NormDataPriorLineY
 		{
 			get { return LineY; }
 		}
 
-		int IClassificationDataSet.NormDataPriorN
+		int Normality.IClassificationDataSet.NormDataPriorN
 		{
 			get { return (int) N; }
 		}
 
-		double IClassificationDataSet.NormDataPriorPValue
+		double Normality.IClassificationDataSet.NormDataPriorPValue
 		{
 			get { return PValue; }
 		}
 
-		double IClassificationDataSet.NormDataPriorRSqr
+		double Normality.IClassificationDataSet.NormDataPriorRSqr
 		{
 			get { return RSqr; }
 		}
 
-		double[,] IClassificationDataSet.BoxAfterOutlierList
+		double[,] Normality.IClassificationDataSet.BoxAfterOutlierList
 		{
 			get { return OutlierList; }
 		}
 
-		double[,] IClassificationDataSet.BoxAfterPlotInfo
+		double[,] Normality.IClassificationDataSet.BoxAfterPlotInfo
 		{
 			get { return PlotInfo; }
 		}
 
-		double[,] IClassificationDataSet.BoxPriorOutlierList
+		double[,] Normality.IClassificationDataSet.BoxPriorOutlierList
 		{
 			get { return OutlierList; }
 		}
 
-		double[,] IClassificationDataSet.BoxPriorPlotInfo
+		double[,] Normality.IClassificationDataSet.BoxPriorPlotInfo
 		{
 			get { return PlotInfo; }
 		}
 
-		double IClassificationDataSet.AicPrior
+		double Normality.IClassificationDataSet.AicPrior
 		{
 			get { return Aic; }
 		}
 
-		double IClassificationDataSet.BicPrior
+		double Normality.IClassificationDataSet.BicPrior
 		{
 			get { return Bic; }
 		}
 
-		double IClassificationDataSet.AicAfter
+		double Normality.IClassificationDataSet.AicAfter
 		{
 			get { return Aic; }
 		}
 
-		double IClassificationDataSet.BicAfter
+		double Normality.IClassificationDataSet.BicAfter
 		{
 			get { return Bic; }
 		}
 
-		double IClassificationDataSet.PriorMu
+		double Normality.IClassificationDataSet.PriorMu
 		{
 			get { return Mu; }
 		}
 
-		double IClassificationDataSet.PriorSigma
+		double Normality.IClassificationDataSet.PriorSigma
 		{
 			get { return Sigma; }
 		}
 
-		double IClassificationDataSet.AfterMu
+		double Normality.IClassificationDataSet.AfterMu
 		{
 			get { return Mu; }
 		}
 
-		double IClassificationDataSet.AfterSigma
+		double Normality.IClassificationDataSet.AfterSigma
 		{
 			get { return Sigma; }
 		}
@@ -305,12 +302,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// No residual sum of squares is produced for this model, so NaN is returned; consumers
 		/// must tolerate a non-finite value.
 		/// </summary>
-		double IClassificationDataSet.PriorRSS
+		double Normality.IClassificationDataSet.PriorRSS
 		{
 			get { return double.NaN; }
 		}
 
-		double IClassificationDataSet.AfterRSS
+		double Normality.IClassificationDataSet.AfterRSS
 		{
 			get { return double.NaN; }
 		}
@@ -318,7 +315,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// <summary>
 		/// No scale parameter is produced for this model, so NaN stands in for it.
 		/// </summary>
-		double IClassificationDataSet.ScaleParameter
+		double Normality.IClassificationDataSet.ScaleParameter
 		{
 			get { return double.NaN;}
 		}

@@ -1,15 +1,10 @@
 using Prirebex.Model.ReservePro;
-using Prirebex.Model.ReservePro.Wrapper;
-using ZentaBex.DesktopIntegration.Dtos.Interface;
 using Solrotec.Data.Net;
 using Solrotec.LossReserving.UI.Common;
-using Solrotec.LossReserving.UI.ViewModel.Interface;
 using Solrotec.LossReserving.UI.ViewModel.Model;
-using SolrotecCommon;
 using Newtonsoft.Json;
 using SyvaLio;
 using Belnevan.Client.Common;
-using ServiceRequestLayerNet.ServiceRequestContracts;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.Infrastructure;
 using SyvaLio;
 using Belnevan.Client.Common;

@@ -1,10 +1,6 @@
-using Arius.AriusResources;
 using Solrotec.LossReserving.UI.Common;
-using Solrotec.Utilities;
 using System;
 using System.Collections.Generic;
-using FenleviaCommon.Extensions.NovusExtensionCSharp;
-using FenleviaCommon.Extensions.MatlabExtensions;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

@@ -1,5 +1,4 @@
 using SyvaLio;
-using ReserveproNet;
 using System;
 using System.Collections.Generic;
 

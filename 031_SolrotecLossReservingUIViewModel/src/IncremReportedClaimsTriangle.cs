@@ -1,5 +1,4 @@
 using System;
-using Solrotec.LossReserving.UI.ViewModel.EProject;
 using SyvaLio;
 
 namespace Solrotec.LossReserving.UI.ViewModel

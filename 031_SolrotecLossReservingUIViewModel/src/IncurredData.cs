@@ -1,6 +1,5 @@
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.ReservePro;
-using ReserveproNet;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {   

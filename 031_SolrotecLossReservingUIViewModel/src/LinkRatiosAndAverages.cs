@@ -6,13 +6,9 @@ using System.Windows;
 using Belnevan.Client.Common;
 using SyvaLio;
 
-using Solrotec.LossReserving.Common;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Common.GridViewSource;
 
-using Solrotec.Modeless.Excel.Bridge.Support;
-using Solrotec.LossReserving.RequestLayer.Interface;
-using Solrotec.LossReserving.UI.ViewModel.Services;
 
 
 
@@ -51,7 +47,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		private CLModelOptions optionsTable;
 		private bool _isPaid;
 
-		public LinkRatiosAndAverages(Segment theMyLOB, System.Action<Model.Table> action)
+		public LinkRatiosAndAverages(Segment theMyLOB, System.Action<Table> action)
 			: base(theMyLOB, action) 
 		{
 			SetToDefaultValues();

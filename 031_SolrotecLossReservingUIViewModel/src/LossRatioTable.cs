@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using Belnevan.Client.Common;
-using Belnevan.Client.Common.ModelObjects;
 using SyvaLio;
 
 

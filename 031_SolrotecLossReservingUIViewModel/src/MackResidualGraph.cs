@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Solrotec.LossReserving.UI.Common;
-using Solrotec.LossReserving.UI.Graphing;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.Utility;
 

@@ -1,7 +1,6 @@
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.ReservePro;
-using ReserveproNet;
 using System;
 using System.Windows;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Solrotec.LossReserving.UI.Controls.Infrastructure;
-using Belnevan.AriusDesktop;
 using Belnevan.Client.Common;
 using ZentaBex.DesktopIntegration.Dtos;
 using SyvaLio;

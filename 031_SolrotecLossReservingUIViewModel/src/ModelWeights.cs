@@ -4,9 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Media.TextFormatting;
 using Belnevan.Client.Common;
-using Belnevan.Client.Common.ModelObjects;
 using SyvaLio;
-using Solrotec.LossReserving.UI.Common.Entities;
 
 
 

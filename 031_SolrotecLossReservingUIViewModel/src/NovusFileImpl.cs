@@ -1,4 +1,3 @@
-using Solrotec.LossReserving.Infrastructure.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.IO;

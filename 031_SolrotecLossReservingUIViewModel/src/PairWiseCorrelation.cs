@@ -1,13 +1,9 @@
-using Arius.Service.Interface.ObjectModel;
 
-using Solrotec.LossReserving.Service.ObjectModel;
 
-using Novus.FileTypeManager;
 
 using SyvaLio;
 
 using Belnevan.Client.Common;
-using Belnevan.Framework.Communication.ObjectModel;
 
 using System;
 using System.Collections.Generic;

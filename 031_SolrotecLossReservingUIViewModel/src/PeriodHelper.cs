@@ -1,5 +1,4 @@
 using System;
-using Solrotec.LossReserving.Base;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 
 namespace Solrotec.LossReserving.UI.ViewModel

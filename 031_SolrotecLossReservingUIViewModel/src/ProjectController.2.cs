@@ -1,12 +1,8 @@
 using Prirebex.Model;
 using Prirebex.Model.Interface;
-using Prirebex.Model.Serialization;
-using Prirebex.Model.Structures;
-using Prirebex.ViewModel.UserControls.DevelopmentFactors;
 using Solrotec.LossReserving.Services;
 using Solrotec.LossReserving.Services.Structure;
 using Solrotec.LossReserving.UI.Common;
-using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels;
 using Solrotec.LossReserving.UI.ViewModel.BatchProcessorParameters;
@@ -15,7 +11,6 @@ using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.Navigation;
 using Solrotec.LossReserving.UI.ViewModel.Serialization;
 using Solrotec.LossReserving.UI.ViewModel.VM;
-using Belnevan.Analytics.Database.Models;
 using Belnevan.Client.Common;
 using Prism.Interactivity.InteractionRequest;
 using System;
@@ -25,8 +20,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using ZentaBex.DesktopIntegration.Dtos;
-using ZentaBex.DesktopIntegration.Sdk.ApiClients;
-using Belnevan.Client.Common.Models;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

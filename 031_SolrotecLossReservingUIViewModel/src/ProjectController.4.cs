@@ -1,24 +1,9 @@
 using Prirebex.Model;
-using Prirebex.Model.DrillDown;
 using Prirebex.Model.Interface;
-using Prirebex.Model.Managers;
 using Prirebex.Model.ReservePro;
 using ZentaBex.DesktopIntegration.Dtos;
-using CommonNet;
-using CommonNet.Logging;
 using Solrotec.Data.Interfaces;
-using Solrotec.Data.Net.FileSystem;
-using Solrotec.LossReserving.Dtos;
-using Solrotec.LossReserving.Model;
 using Solrotec.LossReserving.UI.Common;
-using Solrotec.LossReserving.UI.Controls;
-using Solrotec.LossReserving.UI.EventArgs;
-using Solrotec.LossReserving.UI.ViewModel.Common;
-using Solrotec.LossReserving.UI.ViewModel.Common.Settings;
-using Solrotec.LossReserving.UI.ViewModel.Components.Defaults;
-using Solrotec.LossReserving.UI.ViewModel.Components.UdoManager;
-using Solrotec.LossReserving.UI.ViewModel.DrillDown;
-using Solrotec.LossReserving.UI.ViewModel.Reserving.Rollover;
 using Solrotec.LossReserving.UI.ViewModel.Templates;
 using Solrotec.LossReserving.UI.ViewModel.VM;
 using Microsoft.Win32;
@@ -26,14 +11,6 @@ using Newtonsoft.Json;
 using Belnevan.Client.Common;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
-using ReserveproNet;
-using ReserveproNet.Business.Backup;
-using ServiceExecutionLayerNet.Response;
-using ServiceRequestLayer.Request.Projects;
-using ServiceRequestLayerNet;
-using ServiceRequestLayerNet.Request;
-using ServiceRequestLayerNet.Request.Projects;
-using ServiceRequestLayerNet.Request.Workspaces;
 using Syncfusion.PivotAnalysis.Base;
 using System;
 using System.Collections.Generic;
@@ -42,8 +19,6 @@ using System.ComponentModel.Composition;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using CatalogUpdate = ServiceRequestLayer.Request.Projects.CatalogUpdate;
-using CatalogUpdateType = ServiceRequestLayer.Request.Projects.CatalogUpdateType;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

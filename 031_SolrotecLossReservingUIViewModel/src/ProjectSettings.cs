@@ -11,7 +11,7 @@ using System.Reactive.Subjects;
 using System.Reflection;
 using System.Windows.Input;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Newtonsoft.Json.Linq;
 using SyvaLio;
 using Belnevan.Client.Common;
@@ -22,12 +22,9 @@ using Prism.Events;
 using Prirebex.Model;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Common.Events;
-using Belnevan.Client.PresentationController;
-using Solrotec.LossReserving.UI.ViewModel.CommandHandlers;
 using Solrotec.LossReserving.UI.ViewModel.DataProcessing;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.ReservePro;
-using Solrotec.LossReserving.UI.ViewModel.ViewControllers;
 using Solrotec.LossReserving.UI.ViewModel.VM;
 
 namespace Solrotec.LossReserving.UI.ViewModel
@@ -935,7 +932,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
     /// </summary>
     private void RunWithSegmentDispatcher(System.Action action)
     {
-      var controller = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ProjectController>();
+      var controller = CommonServiceLocator.ServiceLocator.Current.GetInstance<ProjectController>();
       var delayedDisposables = new List<IDisposable>();
       if (controller.ProjectVM != null)
         foreach (var s in controller.ProjectVM.Segments)

@@ -1,12 +1,7 @@
 using Prirebex.Model;
-using Prirebex.Model.FromReservePro;
 using Prirebex.Model.Interface;
-using Arius.UI.Plugins;
 using Prirebex.ViewModel;
-using Prirebex.ViewModel.Interface;
 using Solrotec.LossReserving.Services;
-using Solrotec.LossReserving.Services.FromReservePro;
-using Solrotec.LossReserving.Services.ReservePro;
 using Solrotec.LossReserving.Services.Structure;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;

@@ -1,34 +1,21 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Xml.Serialization;
-using Solrotec.LossReserving.UI.Common.Enums;
 using Solrotec.LossReserving.UI.Common.Events;
-using Solrotec.LossReserving.UI.Common.Global;
-using Solrotec.LossReserving.UI.Controls.TernaryPlot;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
-using Solrotec.LossReserving.UI.ViewModel.Model.CommandModels.MathModel;
-using Solrotec.LossReserving.UI.ViewModel.Model.CommandModels.RuleLimitModel;
-using Solrotec.LossReserving.UI.ViewModel.Model.Import;
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
-using Solrotec.LossReserving.UI.ViewModel.ViewModels.Adjustments;
-using Solrotec.LossReserving.UI.ViewModel.ViewModels.OverviewVM;
 using Belnevan.Client.Common.Interfaces;
-using Solrotec.RserveProNet.Interface;
 using ZentaBex.DesktopIntegration.Dtos;
-using Options = Solrotec.LossReserving.UI.Common.Global.Options;
 using ObjectManager = Solrotec.LossReserving.UI.ViewModel.ObjectManager;
-using Solrotec.LossReserving.UI.ViewModel.Helpers;
 using Solrotec.ReservePro.ObjectModel;
 using Newtonsoft.Json.Linq;
-using Belnevan.Client.Common.Models;
 using System.Linq;
 using System.Xaml;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Reactive.Subjects;
 using Prirebex.Model.Interface;
-using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.StochasticData;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

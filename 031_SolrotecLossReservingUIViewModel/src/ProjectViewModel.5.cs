@@ -1,50 +1,18 @@
 namespace Solrotec.LossReserving.UI.ViewModel
 {
 	#region "Using Clauses"
-	using Prirebex.Model.Interface.MetaData;
 	using Prirebex.Model.Interface;
-	using Arius.SpreadsheetEx;
-	using Arius.SpreadsheetEx.MLevel;
-	using BusinessLogicNetModern;
-	using BusinessLogicNetModern.DataType;
-	using Common.Common.Const;
-	using Common.Common.Event;
-	using Common.Interface.ExceptionHandling;
-	using Logging.Extensions;
-	using Logging.Models;
-	using MahApps.Metro.IconPacks;
-	using Microsoft.Practices.ServiceLocation;
-	using Solrotec.Acas.Serilog.Reporting.Common;
-	using Solrotec.Acas.Serilog.Reporting.Common.Interfaces;
-	using Solrotec.LossReserving.GranularityAPI;
-	using Solrotec.LossReserving.GranularityAPI.Wrappers;
+	using CommonServiceLocator;
 	using Solrotec.LossReserving.UI.Common;
-	using Solrotec.LossReserving.UI.Common.Logging;
-	using Solrotec.LossReserving.UI.Common.Logging.Arius.Messages;
-	using Solrotec.LossReserving.UI.Common.Logging.Operation;
-	using Solrotec.LossReserving.UI.Common.Matrix;
-	using Solrotec.LossReserving.UI.Controls.Dialogs;
-	using Solrotec.LossReserving.UI.Infrastructure.Services;
-	using Solrotec.LossReserving.UI.ViewModel.Exceptions;
 	using Solrotec.LossReserving.UI.ViewModel.Export;
-	using Solrotec.LossReserving.UI.ViewModel.Helpers;
 	using Microsoft.Win32;
-	using Novus;
-	using Novus.DateTimeExtension;
-	using Novus.Win32;
 	using Belnevan.Client.Common.Interfaces;
-	using Belnevan.Client.Common.ViewModel;
-	using Belnevan.Client.Common.ViewModel.Messenger;
 	using Prism.Events;
 	using Prism.Interactivity.InteractionRequest;
 	using Serilog;
 	using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 
-	using BusinessLogicNet;
-	using Solrotec.LossReserving.UI.ViewModel.ODPBootstrap;
-	using Solrotec.LossReserving.UI.ViewModel.Interfaces.ODPBootstrap;
 	using System.Windows;
-	using Prirebex.Model.Common.Autodynex.Utility;
 	#endregion
 
 	public partial class ProjectViewModel : VMBase, INavigationSource, ISegmentManager, IProjectViewModel, IProjectModel

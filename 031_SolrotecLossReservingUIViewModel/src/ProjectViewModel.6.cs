@@ -13,7 +13,6 @@ using Solrotec.Data.Interfaces;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.ReservePro;
-using Solrotec.LossReserving.UI.ViewModel.Services;
 using Solrotec.ReservePro.ObjectModel;
 
 using Newtonsoft.Json;
@@ -274,13 +273,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             // Results are recalculated before writing so the file holds up-to-date outputs; the
             // method returns true on every path that does not throw.
-            RecalculateAllSegments();
+            RecalculateAllForOutput();
             ObjectManager.SaveProjectFile(project);
             return true;
         }
 
 
-        private void RecalculateAllSegments()
+        private void RecalculateAllForOutput()
         {
             StatusBarHandler.ResetStatus();
             // The historical factors cache is cleared before recalculation so it is rebuilt from
@@ -299,7 +298,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public bool ExportProject(IAriusProject project)
         {
 
-            RecalculateAllSegments();
+            RecalculateAllForOutput();
 
             ObjectManager.SaveProjectFile(project);
             return true;
@@ -307,7 +306,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public void GetApjStream(MemoryStream apjStream)
         {
-            RecalculateAllSegments();
+            RecalculateAllForOutput();
             ObjectManager.GetApjStream(apjStream);
         }
 

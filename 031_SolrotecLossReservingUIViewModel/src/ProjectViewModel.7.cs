@@ -5,42 +5,23 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Xml.Linq;
 
-using Microsoft.Practices.ServiceLocation;
-using Solrotec.ApplicationModeling;
-using Solrotec.ApplicationModeling.Events;
-using Solrotec.ApplicationModeling.Events.Models;
-using Solrotec.ApplicationModeling.Services;
-using Solrotec.ApplicationModeling.Services.Controller;
-using Solrotec.Controls.Common;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.Model;
-using Solrotec.LossReserving.UI.ViewModel.Model.HistoricalFactorsLibrary;
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 
 using Belnevan.Client.Common;
-using Belnevan.Client.Common.Attributes;
-using Belnevan.Client.Common.Commanding;
 using Belnevan.Client.Common.Interfaces;
-using Belnevan.Client.Common.Utilities;
-using PDFExportInterop;
-using PrintControlNet.Properties;
 
 using Prirebex.Model.Interface;
-using Solrotec.LossReserving.UI.ViewModel.Services;
 using Solrotec.LossReserving.UI.ViewModel.Utility;
-using LossReserveClientUI;
 using System.Xml.Serialization;
-using Solrotec.LossReserving.UI.Common.Services;
-using Solrotec.Data.DataAccess;
 using Solrotec.Data;
-using Arius.DataAccess;
 using Solrotec.ReservePro.Services;
 using Solrotec.LossReserving.UI.ViewModel.Options;
 using Solrotec.LossReserving.UI.ViewModel.Serialization;
 using Newtonsoft.Json;
-using Solrotec.LossReserving.UI.ViewModel.Messages;
 using Prirebex.Model.ReservePro;
-using Solrotec.LossReserving.UI.Controls.Common;
 using Newtonsoft.Json.Linq;
 
 namespace Solrotec.LossReserving.UI.ViewModel

@@ -5,8 +5,6 @@ using System.Xml.Linq;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
-using Solrotec.LossReserving.UI.Common.Applications;
-using Solrotec.LossReserving.UI.ViewModel.Factories;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.Options;

@@ -6,9 +6,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
     using System.IO;
     using Prirebex.Model;
     using Prirebex.Model.Interface;
-    using Prirebex.Model.DevelopmentFactors;
     using Belnevan.Client.Common;
-    using Belnevan.Client.Common.Catalog;
     using VM;
     using Interfaces;
     using Templates;
@@ -16,7 +14,6 @@ namespace Solrotec.LossReserving.UI.ViewModel
     using Belnevan.Client.Common.Interfaces;
     using Solrotec.Data.Interfaces;
     using Model;
-    using Solrotec.LossReserving.UI.ViewModel.CommandsBase;
     using Common;
 
     public partial class ProjectViewModel : VMBase, INavigationSource, ISegmentManager, IProjectViewModel, IProjectModel

@@ -4,26 +4,16 @@ using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
 using Prirebex.ViewModel;
-using ExcelSerializer;
-using Solrotec.Data.Common;
-using Solrotec.Data.InMemory.Interface;
 using Solrotec.LossReserving;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Common.Events;
-using Solrotec.LossReserving.UI.Common.Interfaces;
-using Solrotec.LossReserving.UI.Controls;
-using Solrotec.LossReserving.UI.Infrastructure.Events;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.Models;
-using Solrotec.LossReserving.UI.ViewModel.Dimensions;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 using Solrotec.LossReserving.UI.ViewModel.ReservePro;
 using Solrotec.LossReserving.UI.ViewModel.Serialization;
-using Solrotec.LossReserving.UI.ViewModel.Stochastic.Input;
-using Solrotec.Reservepro.BusinessLogic;
-using Solrotec.ReservePro.ExternalFactors;
 using Solrotec.ReservePro.ObjectModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -44,6 +34,8 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Newtonsoft.Json.Serialization;
+using HistoricalFactorsLibrary = Solrotec.LossReserving.UI.ViewModel.Model.HistoricalFactorsLibrary;
+using ExternalFactorsLibrary = Solrotec.LossReserving.UI.ViewModel.Model.ExternalFactorsLibrary;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {
@@ -81,13 +73,11 @@ namespace Solrotec.LossReserving.UI.ViewModel
         private ProjectSettings _settings;
         private ObservableCollection<Segment> _orderedSegments;
         private readonly ICollectionView _segmentsCollView;
-        public IAriusProject _currentProject;
         private Segment _selectedSegment;
         private InterpolationSelection _interpolationSelectionForHistoricals;
         private string _completeProjectFileName;
         private string _folderPath;
         private string _folderName;
-        private List<ExternalFactorsLibrary> _externalFactorsLibraries;
         private string _lastExportToPdfFolder;
         private string _lastExportToPdfFileName;
 

@@ -3,7 +3,6 @@ using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
 using JetBrains.Annotations;
-using Solrotec.LossReserving.Services.ReservePro.Dto;
 using Solrotec.LossReserving.UI.ViewModel.ReservePro;
 
 namespace Solrotec.LossReserving.UI.ViewModel

@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using ArchiveByteArray;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.ViewModel;

@@ -1,4 +1,3 @@
-using AriusLiability.NovusParts.Shapes;
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;

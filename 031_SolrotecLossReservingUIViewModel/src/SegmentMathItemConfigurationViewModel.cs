@@ -1,5 +1,4 @@
 using Prirebex.Model.Interface;
-using CSharpLicensing;
 using Prism.Mvvm;
 
 namespace Solrotec.LossReserving.UI.ViewModel

@@ -1,5 +1,4 @@
 using Prirebex.Model.Interface;
-using CSharpLicensing;
 using Prism.Mvvm;
 using System.Collections.Generic;
 using System.Linq.Expressions;

@@ -1,11 +1,7 @@
-using Arius.Desktop.Extensions;
-using NovusTableProcessor.Extensions;
 using Belnevan.Client.Common;
 using System;
 using System.Collections.Generic;
-using Arius.Desktop;
 using SyvaLio;
-using NovusTableProcessor.Common;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

@@ -6,8 +6,6 @@ using SyvaLio;
 using Belnevan.Client.BIL.BusinessLogic;
 using Belnevan.Client.Common;
 using Prirebex.ViewModel;
-using Belnevan.Client.Services;
-using Belnevan.Client.BIL.Calculations;
 
 
 

@@ -4,10 +4,6 @@ namespace Solrotec.LossReserving.UI.ViewModel
 	using System.Collections.Generic;
 
 	using Solrotec.LossReserving;
-	using Solrotec.LossReserving.DataConversion;
-	using Solrotec.LossReserving.Dto;
-	using Solrotec.LossReserving.Enumerations;
-	using Solrotec.LossReserving.IO;
 	using Solrotec.LossReserving.UI.Common;
 	using SyvaLio;
 	using Belnevan.Client.Common;

@@ -1,6 +1,5 @@
 using Solrotec.LossReserving.UI.Common;
 using SyvaLio;
-using ReserveproNet;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -9,7 +8,6 @@ using System.Linq;
 using System.Text;
 using Solrotec.LossReserving.UI.ViewModel.DataProcessing;
 using Solrotec.LossReserving.UI.ViewModel;
-using Solrotec.LossReserving.UI.ViewModel.Utilities;
 using System.Collections.Concurrent;
 using Solrotec.LossReserving.UI.ViewModel.ReservePro;
 using Solrotec.Data.Net;

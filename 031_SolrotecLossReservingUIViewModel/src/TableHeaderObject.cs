@@ -6,7 +6,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
     using Prism.Mvvm;
     using Prism.Commands;
     using Prism.Events;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using UI.Common;
     using System.Dynamic;
     using System.Windows;

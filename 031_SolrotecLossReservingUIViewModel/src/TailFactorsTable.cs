@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Solrotec.LossReserving.UI.ViewModel;
-using Belnevan.MatlabNetLink;
 using SyvaLio;
 using Solrotec.LossReserving.UI.Common;
 using Belnevan.Client.Common;

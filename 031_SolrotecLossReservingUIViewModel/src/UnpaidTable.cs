@@ -3,12 +3,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
     using System.Collections.Generic;
     using System.Linq.Expressions;
 
-    using Solrotec.Client.Common.Extensions;
-    using Solrotec.Core.Common.Reflection;
-    using Solrotec.Data.Core.ViewModel;
     using Solrotec.LossReserving.Services;
-    using Solrotec.LossReserving.ViewModel.Inputs.Project;
-    using Solrotec.LossReserving.ViewModel.Inputs.Project.Runtime;
 
     using SyvaLio;
 

@@ -6,7 +6,7 @@ using System;
 using System.Linq.Expressions;
 using System.Threading;
 using System.Windows.Threading;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common;
 
 
@@ -396,9 +396,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         #region - Public Properties -----------------------------------
 
-        public Prirebex.Model.Methods.TableExtension.eMethodTableTypes TableType { get; set; }
+        public TableExtension.eMethodTableTypes TableType { get; set; }
 
-        public Prirebex.Model.Methods.TableExtension.eMethodTableTypesEx TableTypeEx { get; set; }
+        public TableExtension.eMethodTableTypesEx TableTypeEx { get; set; }
         #endregion
 
 

@@ -1,5 +1,4 @@
 using Solrotec.LossReserving.UI.ViewModel.DataProcessing;
-using SyvaLio.PropertyChangedExtension;
 using SyvaLio;
 
 namespace Solrotec.LossReserving.UI.ViewModel

@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Threading;
-using Solrotec.Core.WPF;
-using RVMService = Solrotec.LossReserving.RVMService.UI;
 
 namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
 {

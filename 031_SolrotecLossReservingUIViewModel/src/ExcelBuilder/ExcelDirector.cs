@@ -11,7 +11,6 @@ using Prirebex.Model.Interface;
 
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 
-using Solrotec.LossReserving.UI.ViewModel.Common;
 
 using Util = Belnevan.Client.Common.Utilities;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder
 {

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.ViewModel.ExcelBuilder;
 using Prirebex.Model;
 using Prirebex.Model.Interface;

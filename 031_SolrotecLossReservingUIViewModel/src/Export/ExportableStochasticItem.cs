@@ -1,5 +1,5 @@
 using System.Reactive.Disposables;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.Services;
 using Prirebex.ViewModel;
 

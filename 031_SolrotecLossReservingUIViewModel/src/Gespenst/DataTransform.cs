@@ -3,14 +3,12 @@ using RVMService;
 
 namespace Solrotec.LossReserving.UI.ViewModel.Gespenst
 {
-    using ViewModel.Model;
+    using Solrotec.LossReserving.UI.ViewModel.Model;
     using Utility;
     using System.Windows;
-    using ViewModel.ViewFiles;
-    using Zeta;
 
     using SyvaLio;
-    using static Utility.TableExtension;
+    using static Solrotec.LossReserving.UI.ViewModel.TableExtension;
 
     /// <summary>
     /// Maps a Hayne MLE analysis into fit inputs and copies fit results, plots, exhibits and date

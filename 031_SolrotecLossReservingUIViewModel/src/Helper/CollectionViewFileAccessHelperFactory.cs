@@ -1,5 +1,4 @@
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
-using Solrotec.LossReserving.UI.ViewModel.Stochastic;
 
 
 namespace Solrotec.LossReserving.UI.ViewModel.Helper

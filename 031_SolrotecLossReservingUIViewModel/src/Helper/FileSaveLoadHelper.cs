@@ -1,5 +1,4 @@
 using Solrotec.LossReserving.UI.Common;
-using Solrotec.LossReserving.UI.ViewModel.Views;
 using Microsoft.Win32;
 using System.IO;
 using System.Threading.Tasks;

@@ -1,5 +1,5 @@
 using Solrotec.LossReserving.Services;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Belnevan.Client.Common;
 
 namespace Solrotec.LossReserving.UI.ViewModel.Helper

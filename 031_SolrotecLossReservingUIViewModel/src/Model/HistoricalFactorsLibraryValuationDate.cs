@@ -1,7 +1,6 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
-using Belnevan.Client.Common.XAML;
 using Prism.Commands;
 using Prism.Mvvm;
 using System;

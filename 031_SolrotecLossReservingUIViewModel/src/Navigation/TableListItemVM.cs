@@ -5,7 +5,7 @@ using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Common.Events;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.ReservePro.Services;
 using Belnevan.Client.Common;

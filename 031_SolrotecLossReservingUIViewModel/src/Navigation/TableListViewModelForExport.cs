@@ -14,7 +14,7 @@ using System.Collections.Specialized;
 using Solrotec.LossReserving;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.ViewModel.VM;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using Solrotec.LossReserving.Services;
 using Newtonsoft.Json;

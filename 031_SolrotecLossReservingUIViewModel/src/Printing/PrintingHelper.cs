@@ -4,7 +4,6 @@ using System.Xml;
 using System.Xml.Linq;
 
 using Prirebex.Model;
-using Prirebex.Model.Types;
 
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 using Solrotec.ReservePro.ObjectModel;

@@ -1,9 +1,7 @@
 using System.Linq;
 
 using Prirebex.Model;
-using Prirebex.Model.CommonConstants;
 using Prirebex.Model.ReservePro;
-using Prirebex.Model.Types;
 
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 

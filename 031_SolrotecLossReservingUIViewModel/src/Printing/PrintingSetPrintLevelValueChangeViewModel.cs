@@ -1,4 +1,3 @@
-using Solrotec.LossReserving.UI.ViewModel.Infrastructure.Exceptions;
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 using Prism.Commands;
 using Prism.Mvvm;

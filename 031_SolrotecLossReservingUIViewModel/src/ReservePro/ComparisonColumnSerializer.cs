@@ -46,7 +46,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
       return SegmentOwner.GetInputModel(_id) as IMethodModel;
     }
 
-    public override void Serialize(Belnevan.Client.Common.Serializer s, bool isLoading)
+    public override void Serialize(Serializer s, bool isLoading)
     {
       // On save, nothing is written unless a method is attached; on load, every field is read.
       if (!isLoading && !HasMethod()) return;

@@ -16,7 +16,7 @@ using Solrotec.LossReserving.UI.ViewModel.Helper;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.ReservePro.ObjectModel;
 using Solrotec.ReservePro.Services;
 using Newtonsoft.Json;
@@ -25,6 +25,7 @@ using Belnevan.Client.Common;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
 using Prism.Mvvm;
+using ExportListType = Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels.ExportListType;
 
 namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
 {

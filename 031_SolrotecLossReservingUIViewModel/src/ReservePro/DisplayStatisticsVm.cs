@@ -1,4 +1,3 @@
-using Solrotec.LossReserving.Types;
 using Solrotec.LossReserving.UI.Infrastructure;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using Prism.Commands;

@@ -6,8 +6,6 @@ using System.Xml.Linq;
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.ViewModel.Export;
 using Solrotec.LossReserving.UI.ViewModel.Model;
-using Solrotec.LossReserving.UI.ViewModel.Tools;
-using Solrotec.LossReserving.UI.ViewModel.ViewModel;
 using Belnevan.Client.Common.Interfaces;
 
 namespace Solrotec.LossReserving.UI.ViewModel.ReservePro

@@ -9,7 +9,7 @@ using Solrotec.LossReserving.Services;
 using Solrotec.LossReserving.UI.ViewModel.Helper;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.Model;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common;
 using Belnevan.Client.Common;
 using Prism.Interactivity.InteractionRequest;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Arius.DataAccessInterface;
 using Prirebex.Model;
 using Prirebex.ViewModel;
 using ZentaBex.DesktopIntegration.Dtos;

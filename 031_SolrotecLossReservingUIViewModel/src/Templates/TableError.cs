@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
-using Prirebex.Model.Misc;
 using Newtonsoft.Json;
 using Belnevan.Client.Common;
 

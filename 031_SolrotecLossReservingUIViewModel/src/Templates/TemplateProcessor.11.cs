@@ -1,13 +1,4 @@
-using Prirebex.ViewModel.Interface;
-using Solrotec.LossReserving.Common;
-using Solrotec.LossReserving.Common.Services;
-using Solrotec.LossReserving.Domain.Framework;
-using Solrotec.LossReserving.Domain.Parameters;
-using Solrotec.LossReserving.Domain.ValueObjects;
 
-using MethodParameters = Solrotec.LossReserving.Domain.Parameters.Method;
-using ReportParameters = Solrotec.LossReserving.Domain.Parameters.Report;
-using TriangleParameters = Solrotec.LossReserving.Domain.Parameters.Triangle;
 using ReportBasis = Belnevan.Client.Common.ReportBasis;
 using MethodType = Belnevan.Client.Common.MethodType;
 using StatisticsType = Belnevan.Client.Common.StatisticsType;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Security;
-using Solrotec.LossReserving.UI.Common.Dtos;
 
 namespace Solrotec.LossReserving.UI.ViewModel.Templates
 {

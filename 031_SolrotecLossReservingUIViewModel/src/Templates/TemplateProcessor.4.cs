@@ -3,16 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Solrotec.LossReserving.UI.ViewModel.Observable;
 using Belnevan.Client.Common;
-using Belnevan.Service.Business.Reserving;
-using Belnevan.AccessControl;
-using Belnevan.AccessControl.Resources.Reserving;
 using Prirebex.ViewModel;
 using System.Windows;
 using Prirebex.Model;
-using Solrotec.LossReserving.Report;
-using RoClaim = Belnevan.AccessControl.Resources.Reserving.Claim;
 
 
 namespace Solrotec.LossReserving.UI.ViewModel.Templates

@@ -5,8 +5,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
 {
     public partial class TemplateProcessor : ITemplateProcessor
     {
-        public List<ExhibitTemplate> ExhibitTemplates { get; set; }
-
         /// <summary>
         /// Builds an exhibit template from one JSON definition and also appends it to
         /// ExhibitTemplates, so that list must be set before this is called.

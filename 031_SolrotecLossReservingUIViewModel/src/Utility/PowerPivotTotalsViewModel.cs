@@ -6,9 +6,8 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Solrotec.Data.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.Model;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common.Model;
-using Solrotec.LossReserving.UI.ViewModel.ViewFiles;
 using Prism.Mvvm;
 using Syncfusion.PivotAnalysis.Base;
 

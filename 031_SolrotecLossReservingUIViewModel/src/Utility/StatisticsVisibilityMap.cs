@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Solrotec.LossReserving.UI.ViewModel.Model;
-using Solrotec.LossReserving.UI.ViewModel.ViewFiles;
-using static Solrotec.LossReserving.UI.ViewModel.Utility.TableExtension;
+using static Solrotec.LossReserving.UI.ViewModel.TableExtension;
 
 namespace Solrotec.LossReserving.UI.ViewModel.Utility
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SyvaLio;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Belnevan.Client.Common;
-using Belnevan.Client.Common.Serialization;
 
 namespace Solrotec.LossReserving.UI.ViewModel.Utility
 {

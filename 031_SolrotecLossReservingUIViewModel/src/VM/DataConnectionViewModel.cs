@@ -1,13 +1,9 @@
 using Prirebex.ViewModel;
 using Solrotec.Data.Interfaces;
-using Solrotec.LossReserving.DataContracts.Dtos;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Infrastructure;
 using Belnevan.Client.Common.Interfaces;
 using Prism.Interactivity.InteractionRequest;
-using ServiceExecutionLayer;
-using ServiceExecutionLayer.Common.Interfaces;
-using ServiceRequestLayer;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

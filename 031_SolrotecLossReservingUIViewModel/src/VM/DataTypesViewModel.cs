@@ -1,6 +1,5 @@
 using Prirebex.ViewModel;
 using Solrotec.Data.Interfaces;
-using Solrotec.Data.Net.DataSource.ADO.Handlers;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Infrastructure;
 using System.Collections.ObjectModel;

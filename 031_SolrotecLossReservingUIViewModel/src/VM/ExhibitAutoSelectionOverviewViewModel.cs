@@ -1,6 +1,5 @@
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.ViewModel.Helper;
-using Solrotec.LossReserving.UI.ViewModel.Dialogs;
 using Solrotec.LossReserving.UI.ViewModel.Serialization;
 using System;
 using System.Collections.Generic;
@@ -17,12 +16,9 @@ using ZentaBex.DesktopIntegration.WebApi.Sdk;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Infrastructure;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels;
-using Solrotec.LossReserving.UI.ViewModel.ProjectPlanInfo;
 using Belnevan.Client.Common;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
-using Solrotec.LossReserving.UI.Controls.Dialogs;
-using Solrotec.Data.Net.AriusWrapper;
 
 namespace Solrotec.LossReserving.UI.ViewModel.VM {
     public partial class ExhibitAutoSelectionOverviewViewModel : SetDefaultsOverviewViewModel<ExhibitAutoSelectionListItemViewModel>, INotifyPropertyChanged {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Windows;
 using Solrotec.LossReserving.UI.Infrastructure;
-using Solrotec.LossReserving.UI.Infrastructure.Tasking;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration;
 
 namespace Solrotec.LossReserving.UI.ViewModel.VM

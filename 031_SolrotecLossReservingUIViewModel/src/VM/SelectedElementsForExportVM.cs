@@ -1,14 +1,8 @@
 using Microsoft.Win32;
-using Microsoft.Practices.ServiceLocation;
-using Belnevan.Controls;
+using CommonServiceLocator;
 using Belnevan.Client.Common;
-using Belnevan.Client.Common.Authentication;
-using Belnevan.Client.Common.App.Events;
-using Belnevan.Client.Common.App.Models;
-using Belnevan.Client.Common.App.ViewModels;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Logging;
 using Prism.Mvvm;
 using Prism.Regions;
 using System;
@@ -22,7 +16,6 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
-using Res = Solrotec.LossReserving.UI.Controls.Resources;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 

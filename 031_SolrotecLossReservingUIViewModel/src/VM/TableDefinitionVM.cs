@@ -8,7 +8,6 @@ using Prism.Commands;
 using Prirebex.Model;
 using Solrotec.ReservePro.ObjectModel;
 using Belnevan;
-using Solrotec.ReservePro.Engine.Columns;
 using Solrotec.LossReserving.UI.Common;
 using Prirebex.Model.Interface;
 using Belnevan.Client.Common.Formula;

@@ -1,6 +1,6 @@
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Infrastructure;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using System;
 using System.Collections.Generic;

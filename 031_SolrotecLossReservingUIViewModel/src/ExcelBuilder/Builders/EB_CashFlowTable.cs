@@ -1,8 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using Solrotec.LossReserving.UI.Common.ExcelBuilder;
-using Solrotec.LossReserving.UI.Common.NovusObject;
-using ServiceRequestLayer;
 
 namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder.Builders
 {

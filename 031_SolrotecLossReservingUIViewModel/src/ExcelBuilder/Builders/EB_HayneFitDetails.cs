@@ -1,8 +1,5 @@
 using System.ComponentModel.Composition;
-using Solrotec.LossReserving.UI.Common.ExcelBuilder;
-using Solrotec.LossReserving.UI.Common.NovusObject;
 using Solrotec.LossReserving.UI.ViewModel.ExcelBuilder.CommonBuilders;
-using ServiceRequestLayer;
 
 namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder.Builders
 {

@@ -1,5 +1,4 @@
 using Prirebex.Model;
-using ReserveBuddyNet.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.ExcelBuilder.CommonBuilders;
 using System.ComponentModel.Composition;
 

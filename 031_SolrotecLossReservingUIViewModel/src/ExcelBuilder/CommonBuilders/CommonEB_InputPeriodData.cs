@@ -1,6 +1,5 @@
 using System;
 using Prirebex.Model;
-using ReserveBuddyNet.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.ExcelBuilder;
 using System.Windows;

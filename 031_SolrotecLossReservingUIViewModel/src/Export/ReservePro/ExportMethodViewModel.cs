@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using Prirebex.Model.Interface;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.ViewModel.Export;
 using Solrotec.LossReserving.UI.ViewModel.ExcelBuilder;
 using Prirebex.Model;

@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.ViewModel.ExcelBuilder;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prirebex.Model;
 using Prirebex.ViewModel;
 

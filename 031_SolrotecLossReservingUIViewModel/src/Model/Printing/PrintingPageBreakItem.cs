@@ -1,6 +1,5 @@
 namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
 {
-    using ServiceExecutionLayerNet.BatchesApi;
     using System.Xml.Linq;
     using Belnevan.Client.Common;
 

@@ -5,7 +5,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
     using System.Linq;
 
     using Solrotec.LossReserving.UI.ViewModel.Printing;
-    using Solrotec.LossReserving.UI.ViewModel.Report.Printing;
 
     using System.Xml.Linq;
 

@@ -4,7 +4,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
     using System.Xml.Linq;
     using Solrotec.LossReserving.UI.ViewModel.Printing;
     using Belnevan.Client.Common;
-    using ServiceExecutionLayerNet.BatchesApi;
 
     /// <summary>
     /// Directive holding the single centred table-footnote label, with its font and colour.

@@ -4,7 +4,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
     using System.Xml.Linq;
     using Solrotec.LossReserving.UI.ViewModel.Printing;
     using Belnevan.Client.Common;
-    using ServiceExecutionLayerNet.BatchesApi;
 
     /// <summary>
     /// Directive for left, centre and right table titles. It also carries its own centred

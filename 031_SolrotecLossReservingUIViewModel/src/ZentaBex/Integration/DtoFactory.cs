@@ -11,10 +11,9 @@ using Newtonsoft.Json.Linq;
 using ExhibitType = Prirebex.Model.Interface.ExhibitType;
 using InterpolationOptions = Solrotec.ReservePro.ObjectModel.InterpolationOptions;
 using Solrotec.LossReserving.UI.ViewModel.Serialization;
-using Prirebex.Model.ReservePro.Input;
-using Prirebex.Model.ReservePro.DataObjects;
 using Solrotec.LossReserving.UI.ViewModel.Utility;
 using Prirebex.Model.ReservePro;
+using DefaultModelSelections = Solrotec.LossReserving.UI.ViewModel.Model.DefaultModelSelections;
 
 namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
 {

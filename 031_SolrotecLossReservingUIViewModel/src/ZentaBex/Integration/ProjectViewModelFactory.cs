@@ -6,7 +6,6 @@ using ZentaBex.DesktopIntegration.Dtos;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.Models;
-using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.Template;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.Options;
@@ -17,6 +16,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
+using DefaultModelSelections = Solrotec.LossReserving.UI.ViewModel.Model.DefaultModelSelections;
 
 namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration {
     public static class ProjectViewModelFactory {

@@ -1,6 +1,5 @@
 using ZentaBex.DesktopIntegration.Dtos;
 using Solrotec.LossReserving.UI.Infrastructure;
-using Solrotec.LossReserving.UI.Infrastructure.Tasking;
 using Prism.Interactivity.InteractionRequest;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
