@@ -3,7 +3,6 @@
 using System;
 using System.Linq.Expressions;
 using Newtonsoft.Json;
-using static GraphMetaData.TableExtension;
 
 #endregion
 

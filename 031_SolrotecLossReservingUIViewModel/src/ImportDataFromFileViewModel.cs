@@ -13,6 +13,7 @@ using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
 using Prism.Mvvm;
 using Solrotec.LossReserving.Services;
+using Solrotec.LossReserving.UI.ViewModel.Utility;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

@@ -37,6 +37,7 @@ using ISegment = Belnevan.Client.Common.Interfaces.ISegment;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.Templates;
 using ZentaBex.DesktopIntegration.WebApi.Sdk;
+using static Solrotec.LossReserving.UI.ViewModel.DataValidation;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

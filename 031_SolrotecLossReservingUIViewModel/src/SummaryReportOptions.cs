@@ -21,7 +21,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 	/// selected lists, picks a floor table and the average flags, and builds new options from them
 	/// on commit.
 	/// </summary>
-	public class SummaryReportOptions : BindableBase
+	public class SummaryReportOptionsViewModel : BindableBase
 	{
 		//===========================================================================================
 		//
@@ -124,7 +124,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		//
 		// Class constructor
 
-		public SummaryReportOptions(
+		public SummaryReportOptionsViewModel(
 			object data,
 			int reportId,
 			IEnumerable<CatalogItem> floorTables,

@@ -2,7 +2,7 @@
 // the host hands out; views are added to a named region.
 namespace Prism.Regions
 {
-    public interface IRegionManager
+    public partial interface IRegionManager
     {
         IRegionManager AddToRegion(string regionName, object view);
     }

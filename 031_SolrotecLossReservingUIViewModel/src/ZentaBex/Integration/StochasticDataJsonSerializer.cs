@@ -169,6 +169,20 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
                 return false;
             }
 
+            /// <summary>
+            /// Stores the value as JSON under its name, like a plain property.
+            /// </summary>
+            public override bool SerializeJson<T>(Expression<Func<T>> expr, string abbrTag = "")
+            {
+                if (ExpressionHelper.GetInstance(expr) == null) return true;
+
+                T toSerialize = ExpressionHelper.GetValue(expr);
+                if (toSerialize == null) return true;
+
+                SaveProperty(expr, abbrTag, toSerialize);
+                return true;
+            }
+
             private void SaveProperty<T>(Expression<Func<T>> expr, string abbrTag, T value)
             {
                 string name = string.IsNullOrEmpty(abbrTag) ? ExpressionHelper.GetMember(expr).Name : abbrTag;
@@ -292,6 +306,22 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
             public override bool AttrExists<T>(Expression<Func<T>> expr, string abbrTag = "")
             {
                 return false;
+            }
+
+            /// <summary>
+            /// Reads the value back from the JSON stored under its name; an absent key leaves the
+            /// current value in place.
+            /// </summary>
+            public override bool SerializeJson<T>(Expression<Func<T>> expr, string abbrTag = "")
+            {
+                if (ExpressionHelper.GetInstance(expr) == null) return true;
+
+                string name = string.IsNullOrEmpty(abbrTag) ? ExpressionHelper.GetMember(expr).Name : abbrTag;
+                var token = _bag[name];
+                if (token == null) return true;
+
+                ExpressionHelper.SetValue(expr, token.ToObject<T>());
+                return true;
             }
 
             private static object ConvertStringVector<T>(string[] values)
