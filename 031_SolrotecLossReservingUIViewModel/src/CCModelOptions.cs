@@ -247,25 +247,25 @@ namespace Solrotec.LossReserving.UI.ViewModel
             Boolean bIsValid = true;
             
             //  Paid Decay Rate
-            if (ForServiceType.Contains(LossReserving.DataValidation.ModelExecutionTypes.Paid_ODP_CAPE_COD))
+            if (ForServiceType.Contains(DataValidation.ModelExecutionTypes.Paid_ODP_CAPE_COD))
             {
                 // 0 and 1 themselves are accepted. Each failure adds a validation item for this
                 // segment, and both checks still run so both errors can be reported.
                 if (_PaidCC_DecayRate < 0 || _PaidCC_DecayRate > 1)
                 {
                     string headerName = "ODP Model Options - Cape Cod Model Options - Paid";
-                    Validation.AddItem(Validation.FullNameMap[LossReserving.DataValidation.ModelExecutionTypes.Paid_ODP_CAPE_COD], SegmentOwner.Name, headerName, "Value for 'Decay Rate' must be between 0 and 1", this);
+                    Validation.AddItem(Validation.FullNameMap[DataValidation.ModelExecutionTypes.Paid_ODP_CAPE_COD], SegmentOwner.Name, headerName, "Value for 'Decay Rate' must be between 0 and 1", this);
                     bIsValid = false;
                 }
             }
 
             //  Incurred Decay Rate
-            if (ForServiceType.Contains(LossReserving.DataValidation.ModelExecutionTypes.Incurred_ODP_Cape_Cod))
+            if (ForServiceType.Contains(DataValidation.ModelExecutionTypes.Incurred_ODP_Cape_Cod))
             {
                 if (_IncdCC_DecayRate < 0 || _IncdCC_DecayRate > 1)
                 {
                     string headerName = "ODP Model Options - Cape Cod Model Options - Incurred";
-                    Validation.AddItem(Validation.FullNameMap[LossReserving.DataValidation.ModelExecutionTypes.Incurred_ODP_Cape_Cod], SegmentOwner.Name, headerName, "Value for 'Decay Rate' must be between 0 and 1", this);
+                    Validation.AddItem(Validation.FullNameMap[DataValidation.ModelExecutionTypes.Incurred_ODP_Cape_Cod], SegmentOwner.Name, headerName, "Value for 'Decay Rate' must be between 0 and 1", this);
                     bIsValid = false;
                 }
             }

@@ -142,12 +142,12 @@ namespace Solrotec.LossReserving.UI.ViewModel {
                 this.RowHdrPart[0] = "Prior";
             }
 
-            this.Resync(() => this.RowHdrPart);
+            Resync(() => this.RowHdrPart);
 
             var data = this.ProjectSettings;
             if (data != null) {
                 this.ColumnHeaderPart = this.ObjectManager.ProjectStructure.LiveCalculations.PercColHeaderProcessor(data.Percentiles);
-                this.Resync(() => this.ColumnHeaderPart);
+                Resync(() => this.ColumnHeaderPart);
             }
 
             // The row count is NumExpPeriods, not the label count, so the two can differ if the

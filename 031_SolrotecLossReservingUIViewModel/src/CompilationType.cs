@@ -1,11 +1,11 @@
 namespace Solrotec.LossReserving.UI.ViewModel
 {
 	/// <summary>
-	/// Chooses between compiling by sample and compiling by sum.
+	/// Chooses between compiling by a weighted average of the inputs and compiling by their sum.
 	/// </summary>
 	public enum CompilationType
 	{
-		Sample,
+		WeightedAverage,
 		Sum
 	}
 }

@@ -59,7 +59,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
             Diagnostics,
             Simulation,
             Hetero,
-            All
+            All,
+            None
         }
 
         public enum ModelExecutionTypes
@@ -89,7 +90,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
             HayneMLE_IncFrequencyCL,
             HayneMLE_IncFrequencyHC,
 
-            GLM_Model_Assumptions
+            GLM_Model_Assumptions,
+
+            None
         }
 
         public DataValidation()

@@ -127,7 +127,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
         public override void RefreshLabels() {
             if (this.ObjectManager.ProjectStructure == null) { return; }
             this.RowHdrPart = this.ObjectManager.ProjectStructure.LiveCalculations.ExpDateTotProcessor(this.GetDataFormat());
-            this.Resync(() => this.RowHdrPart);
+            Resync(() => this.RowHdrPart);
         }
 
         /// <summary>

@@ -20,10 +20,11 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             _segment = segment;
 
+            // Tagged like the GLM weights (GlmDiagnostics): paid GL tables.
             void InitGlm(Table table)
             {
-                table.TableTypeEx = TableExtension.eMethodTableTypesEx.GLM;
-                table.TableType = TableExtension.eMethodTableTypes.GLM_Paid;
+                table.TableTypeEx = TableExtension.eMethodTableTypesEx.Paid;
+                table.TableType = TableExtension.eMethodTableTypes.PaidGL;
             }
 
             ModelOptions = new GLMOptions(segment, InitGlm);

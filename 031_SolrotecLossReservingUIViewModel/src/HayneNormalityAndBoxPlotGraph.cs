@@ -3,6 +3,7 @@
 using System;
 using System.Linq.Expressions;
 using Newtonsoft.Json;
+using static Solrotec.LossReserving.UI.ViewModel.TableExtension;
 
 #endregion
 

@@ -1,6 +1,7 @@
 using Solrotec.LossReserving.UI.Common;
 using System;
 using System.Collections.Generic;
+using SyvaLio;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

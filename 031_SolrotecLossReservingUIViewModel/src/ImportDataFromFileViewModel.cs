@@ -14,6 +14,7 @@ using Prism.Interactivity.InteractionRequest;
 using Prism.Mvvm;
 using Solrotec.LossReserving.Services;
 using Solrotec.LossReserving.UI.ViewModel.Utility;
+using MessageBox = Belnevan.Client.Common.MessageBox;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

@@ -61,7 +61,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             string myKey = null;
             string myValue = null;
             myKey = Utilities.CreateLOBPrefix(SegmentIndex) + "INCD_INCREM_TRI";
-            myValue = CalsavexMatlabFormatConversions.NN_ToMatrixString<double>(mymatricies: new double[][,] { DataPart });
+            myValue = CalsavexMatlabFormatConversions.NN_ToMatrixString<double>(new double[][,] { DataPart });
             KVPInfo.AddOrUpdate(myKey, myValue);
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
         }

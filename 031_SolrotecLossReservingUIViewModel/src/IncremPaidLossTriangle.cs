@@ -61,7 +61,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             myKey = Utilities.CreateLOBPrefix(SegmentIndex) + "PAID_INCREM_TRI";
             // This triangle is written through the NN conversion wrapped in a one-element array,
             // unlike the cumulative table's N_ToMatrixString.
-            myValue = CalsavexMatlabFormatConversions.NN_ToMatrixString<double>(mymatricies: new double[][,] { DataPart });
+            myValue = CalsavexMatlabFormatConversions.NN_ToMatrixString<double>(new double[][,] { DataPart });
             KVPInfo.AddOrUpdate(myKey, myValue);
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
         }

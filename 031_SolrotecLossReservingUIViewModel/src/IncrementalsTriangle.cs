@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SyvaLio;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {
@@ -102,7 +103,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
 		public override bool RenderToExcel()
 		{
-			var modelType = GetTableType();
+			var modelType = this.GetTableType();
 			// Each table type exports two sheets, the mean first and then the standard deviation,
 			// in that order.
 			if (SegmentOwner == null) {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.ViewModel.Utility;
+using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 
 // ReSharper disable once CheckNamespace
 namespace Solrotec.LossReserving.UI.ViewModel

@@ -20,6 +20,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using ZentaBex.DesktopIntegration.Dtos;
+using ExportListType = Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels.ExportListType;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

@@ -25,6 +25,7 @@ using Prism.Interactivity.InteractionRequest;
 using Belnevan.Client.Common;
 using Solrotec.LossReserving.UI.Common.Helpers;
 using Solrotec.Data;
+using MessageBox = System.Windows.MessageBox;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

@@ -10,6 +10,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		ReadOnly,
 		CheckedOut,
 		Cached,
-		New
+		New,
+		Unknown
 	}
 }

@@ -169,7 +169,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         private void OnCatalogUpdated(CatalogUpdate e)
         {
             //Need to apply footnotes to all tables. Otherwise new tables will not show the task-bar.
-            if (e.UpdateType == CatalogUpdateType.Created)
+            if (e.UpdateType == CatalogUpdateType.Added)
             {
                 InitializeFootnotes(e.Reference);
             }

@@ -19,6 +19,7 @@ using Newtonsoft.Json;
 
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
+using Project = Solrotec.ReservePro.ObjectModel.Project;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

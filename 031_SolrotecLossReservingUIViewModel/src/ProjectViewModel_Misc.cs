@@ -190,9 +190,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public CompositeVMData Composites { get; set; }
 
-        public Navigation ProjectNavNodes { get; set; }
+        public VM.Navigation ProjectNavNodes { get; set; }
 
-        public Navigation SystemNavNodes { get; set; }
+        public VM.Navigation SystemNavNodes { get; set; }
 
         public ExportTable ExportTable { get; set; }
 
@@ -262,8 +262,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
             Aggregation = new Aggregation(names);
 
             Composites = new CompositeVMData();
-            ProjectNavNodes = new Navigation();
-            SystemNavNodes = new Navigation(true);
+            ProjectNavNodes = new VM.Navigation();
+            SystemNavNodes = new VM.Navigation(true);
 
             //this is for first load
             var systemCompositesLoader = new CompositeVMData(true);

@@ -39,6 +39,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             Mack_Paid_Time_Horizon,
             Compilation,
             PaidGL,
+            GLM_Paid,
         }
 
         /// <summary>
@@ -92,6 +93,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             Severity,
             Frequency,
             Mack,
+            GLM,
         }
         #endregion
 

@@ -7,6 +7,7 @@ using SyvaLio;
 using Solrotec.LossReserving.UI.Common;
 using Belnevan.Client.Common;
 using Belnevan.Client.BIL.BusinessLogic;
+using MessageBox = System.Windows.MessageBox;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using Prirebex.ViewModel;
+using SyvaLio;
 
 namespace Solrotec.LossReserving.UI.ViewModel
 {

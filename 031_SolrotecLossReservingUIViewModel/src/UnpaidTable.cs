@@ -199,7 +199,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             }
             if (this.ActiveProjectSettings != null) {
                 this.ColumnHeaderPart = this.ObjectManager.ProjectStructure.LiveCalculations.PercColHeaderProcessor(this.ActiveProjectSettings.Percentiles);
-                this.Resync(() => this.ColumnHeaderPart);
+                Resync(() => this.ColumnHeaderPart);
             }
         }
 
@@ -228,7 +228,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
                 this.RowHdrPart[0] = "Prior";
             }
 
-            this.Resync(() => this.RowHdrPart);
+            Resync(() => this.RowHdrPart);
 
             // The return value is the date-label count minus one, and 0 with no project. For
             // example, 11 date labels size DataPart with 10 rows.

@@ -430,6 +430,26 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		Glm_Deviance_Residuals,
 		Glm_Residual_Graphs,
 		Glm_Normality_Graph,
-		Glm_Unpaid_Graph
+		Glm_Unpaid_Graph,
+
+		// Used by the export, validation and object-manager code; appended so earlier values keep their numbers.
+		Income_ProjectLevelLabels,
+		ODP_Bootstrap_Model_Options_Hoerl_Curve,
+		ReservePro_CapitalAtRiskAllRetentions,
+		ReservePro_CapitalAtRiskCompareRetentions,
+		ReservePro_CapitalAtRiskGlobalSetup,
+		ReservePro_CapitalAtRiskIndividualRetention,
+		ReservePro_CapitalAtRiskLastDGlobalSetup,
+		ReservePro_DFATerms,
+		ReservePro_DevelopmentFactorAssumption,
+		ReservePro_Diagnostics,
+		ReservePro_GlobalVariables,
+		ReservePro_LocalVariables,
+		ReservePro_ParameterRiskGlobalSetup,
+		ReservePro_RatioToUltimateAssumption,
+		ReservePro_Retentions,
+		ReservePro_StochasticResults,
+		ReservePro_TailTerms,
+		ReservePro_WorkState
 	}
 }

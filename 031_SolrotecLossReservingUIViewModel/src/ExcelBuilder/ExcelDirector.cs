@@ -49,7 +49,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder
         /// </summary>
         public void ExportToExcel(ExcelPartsBuilder ep)
         {
-            if (ep._objectType == Common.eDataObjectType.NotApplicable)
+            if (ep._objectType == eDataObjectType.NotApplicable)
                 return;
 
             if (!ep.Render)
@@ -270,7 +270,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder
             string tableType = string.Empty;
             if (this.IsDeterministic())
             {
-                Export.ReservePro.ExportViewModel expVm = this._excelParts._novusObject as Export.ReservePro.ExportViewModel;
+                Export.ExportViewModel expVm = this._excelParts._novusObject as Export.ExportViewModel;
                 if (expVm != null)
                     title = expVm.GetRangeExportTitle();
                 else

@@ -19,10 +19,10 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export
     {
         private readonly SelectableItemsCollection<Segment> _segments;
         private ExportToExcelFormattingOption _formattingOption;
-        private List<TableListViewModel.ListItemVM> _allItems;
+        private List<ListItemVM> _allItems;
 
         [ImportingConstructor]
-        public ExportToExcelOptionsViewModel(ProjectController controller, List<TableListViewModel.ListItemVM> allItems)
+        public ExportToExcelOptionsViewModel(ProjectController controller, List<ListItemVM> allItems)
         {
             ProjectController = controller;
 
@@ -84,7 +84,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export
             }
         }
 
-        public List<TableListViewModel.ListItemVM> AllItems
+        public List<ListItemVM> AllItems
         {
             get { return _allItems; }
             set { _allItems = value; }

@@ -35,7 +35,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.MagicCurtain
         public void Save(ICredentialCache cache)
         {
             // Credentials are written only for automated runs. Otherwise Save does nothing.
-            if (Model.ObjectManager.isFromAutomation)
+            if (ObjectManager.isFromAutomation)
             {
                 CredentialCache c = new CredentialCache();
                 c.Account = cache.Account;
@@ -62,7 +62,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.MagicCurtain
         {
             string path = Path.Combine(IsolatedStorageSettingsFolder, StorageFile);
 
-            if (Model.ObjectManager.isFromAutomation)
+            if (ObjectManager.isFromAutomation)
             {
                 if (File.Exists(path))
                 {

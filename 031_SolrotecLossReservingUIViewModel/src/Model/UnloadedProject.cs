@@ -91,7 +91,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model
 			string strLenExp = value;
 			// Exposure length is stored as an enum name (matched ignoring case), while development
 			// length is stored as a plain number.
-			int iLenExp = (int)Enum.Parse(typeof(Solrotec.LossReserving.UI.Common.DevelopmentPeriodHelper.DevelopmentPeriodLengthValues), strLenExp, true);
+			int iLenExp = (int)Enum.Parse(typeof(DevelopmentPeriodHelper.DevelopmentPeriodLengthValues), strLenExp, true);
 
 			if (!spProps.TryGetValue("LenDevlPeriods", out value))
 				return null;

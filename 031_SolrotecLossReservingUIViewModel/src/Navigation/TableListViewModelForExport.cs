@@ -29,6 +29,8 @@ using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration;
 using ZentaBex.DesktopIntegration.Dtos;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels;
 using Solrotec.ReservePro.ObjectModel;
+using MessageBox = System.Windows.MessageBox;
+using ExportListType = Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels.ExportListType;
 
 namespace Solrotec.LossReserving.UI.ViewModel.Navigation
 {
@@ -398,7 +400,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Navigation
                 string json = SerializeAllTokensToJson();
                 // Only AddNew and Overwrite write anything. Any other action closes the dialog
                 // without saving.
-                if (vm.ExportListAction == ExportListAction.AddNew)
+                if (vm.ExportListAction == ExportListAction.CreateNew)
                 {
                     var ld = new NewExportListDTO()
                     {

@@ -647,7 +647,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
             #region Save List to DB
 
             // Only SaveAsNew and Overwrite write anything; any other action does nothing.
-            if (vm.ExportListAction == ExportListAction.SaveAsNew)
+            if (vm.ExportListAction == ExportListAction.CreateNew)
             {
                 var newExportList = new NewExportListDTO
                 {

@@ -62,9 +62,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
                 if (value is ProfileSet profileSet)
                 {
                     DataTable dataTable = new DataTable();
-                    foreach (var field in profileSet.Fields)
+                    foreach (var @field in profileSet.Fields)
                     {
-                        dataTable.Columns.Add(new DataColumn(field, typeof(string)));
+                        dataTable.Columns.Add(new DataColumn(@field, typeof(string)));
                     }
 
                     foreach (var record in profileSet.Records)

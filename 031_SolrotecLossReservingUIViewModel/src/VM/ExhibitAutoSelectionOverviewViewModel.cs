@@ -19,6 +19,7 @@ using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels;
 using Belnevan.Client.Common;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
+using ExportListType = Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels.ExportListType;
 
 namespace Solrotec.LossReserving.UI.ViewModel.VM {
     public partial class ExhibitAutoSelectionOverviewViewModel : SetDefaultsOverviewViewModel<ExhibitAutoSelectionListItemViewModel>, INotifyPropertyChanged {

@@ -19,6 +19,7 @@ using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Belnevan.Client.Common.Interfaces;
 using Prism.Commands;
+using MessageBox = Belnevan.Client.Common.MessageBox;
 
 namespace Solrotec.LossReserving.UI.ViewModel.VM
 {

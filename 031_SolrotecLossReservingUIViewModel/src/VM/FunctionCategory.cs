@@ -5,6 +5,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
     [Flags]
     public enum FunctionCategory
     {
+        None = 0,
         /// <summary>
         /// Each member is one bit, and All combines them all, so a new category must also be added
         /// to All.

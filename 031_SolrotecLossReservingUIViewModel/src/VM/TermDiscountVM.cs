@@ -11,6 +11,7 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prirebex.Model;
 using System.Collections.ObjectModel;
+using SyvaLio;
 
 namespace Solrotec.LossReserving.UI.ViewModel.VM
 {

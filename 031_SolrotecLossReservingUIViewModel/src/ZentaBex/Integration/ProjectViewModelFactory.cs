@@ -17,6 +17,7 @@ using Newtonsoft.Json.Linq;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
 using DefaultModelSelections = Solrotec.LossReserving.UI.ViewModel.Model.DefaultModelSelections;
+using TermDiscount = Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.Models.TermDiscount;
 
 namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration {
     public static class ProjectViewModelFactory {

@@ -64,14 +64,14 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
             // Enum.Parse throws if the stored name is null or no longer matches a member of the
             // enum, and the settings assigned before this line stay applied.
             projectViewModel.Settings.TermDiscountVM.TermDiscountRatesState =
-                (ViewModel.VM.TermDiscountRatesState)System.Enum.Parse(typeof(ViewModel.VM.TermDiscountRatesState), termDiscount.TermDiscountRatesState);
+                (VM.TermDiscountRatesState)System.Enum.Parse(typeof(VM.TermDiscountRatesState), termDiscount.TermDiscountRatesState);
             projectViewModel.Settings.TermDiscountVM.Currency = termDiscount.Currency;
             projectViewModel.Settings.TermDiscountVM.HasTermDiscountListChanged = termDiscount.HasTermDiscountListChanged;
             projectViewModel.Settings.TermDiscountVM.Year = termDiscount.Year;
             projectViewModel.Settings.TermDiscountVM.AnnualRate = termDiscount.AnnualRate;
             // The same rule applies here: the mode must be stored as a member name produced by
             // GetTermDiscount, or this line throws and the remaining settings are not copied.
-            projectViewModel.Settings.TermDiscountVM.TermDiscountMode = (ViewModel.VM.TermDiscountMode)System.Enum.Parse(typeof(ViewModel.VM.TermDiscountMode), termDiscount.TermDiscountMode);
+            projectViewModel.Settings.TermDiscountVM.TermDiscountMode = (VM.TermDiscountMode)System.Enum.Parse(typeof(VM.TermDiscountMode), termDiscount.TermDiscountMode);
             projectViewModel.Settings.TermDiscountVM.DefaultPeriodListSelectedIndex = termDiscount.DefaultPeriodListSelectedIndex;
             projectViewModel.Settings.TermDiscountVM.CurrencyOptionListSelectedIndex = termDiscount.CurrencyOptionListSelectedIndex;
             projectViewModel.Settings.TermDiscountVM.LiquidityPremiumOptionListSelectedIndex = termDiscount.LiquidityPremiumOptionListSelectedIndex;

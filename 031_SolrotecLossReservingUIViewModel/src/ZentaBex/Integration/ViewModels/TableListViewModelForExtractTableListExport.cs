@@ -351,7 +351,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels
 
 
                 string list = SerializeAllTokensToJson();
-                if (saveExportListToDbViewModel.ExportListAction == ExportListAction.NewList)
+                if (saveExportListToDbViewModel.ExportListAction == ExportListAction.CreateNew)
                 {
                     NewExportListDTO newExportListDTO = new NewExportListDTO
                     {
