@@ -45,9 +45,13 @@ namespace ReserveProEngine
 
         public virtual bool IsReadOnly => HasFormula;
 
+        /// <summary>Column -1 names the last column (the only one of a single-column table).</summary>
+        protected int Col(int c) => c == -1 ? Cols - 1 : c;
+
         /// <summary>Plain get: the incremental view of the stored cumulative values.</summary>
         public virtual double GetValue(int r, int c)
         {
+            c = Col(c);
             var cum = Cumulative(r, c);
             if (double.IsNaN(cum) || c == 0)
                 return cum;
@@ -61,6 +65,7 @@ namespace ReserveProEngine
         /// </summary>
         public virtual void SetValue(int r, int c, double v)
         {
+            c = Col(c);
             CheckWritable(r, c);
             var row = Data.Values[r];
             var later = Enumerable.Range(c + 1, Cols - c - 1).Select(k => GetValue(r, k)).ToArray();
@@ -77,12 +82,14 @@ namespace ReserveProEngine
 
         public virtual double Cumulative(int r, int c)
         {
+            c = Col(c);
             CheckCell(r, c);
             return HasFormula ? FormulaEvaluator.Evaluate(this, r, c) : Data.Values[r][c];
         }
 
         public virtual void SetCumulative(int r, int c, double v)
         {
+            c = Col(c);
             CheckWritable(r, c);
             Data.Values[r][c] = v;
             Changed(EngineCodes.Cell, r * 10000 + c);
@@ -94,6 +101,7 @@ namespace ReserveProEngine
         /// </summary>
         public virtual CellState GetCellState(int r, int c)
         {
+            c = Col(c);
             if (r < 0 || c < 0 || r >= Rows || c >= Cols)
                 return CellState.Undefined;
             return IsReadOnly ? CellState.ReadOnly : CellState.Editable;
@@ -111,6 +119,7 @@ namespace ReserveProEngine
 
         protected void CheckCell(int r, int c)
         {
+            c = Col(c);
             if (r < 0 || c < 0 || r >= Rows || c >= Cols)
                 throw new ArgumentOutOfRangeException("cell", string.Format(CultureInfo.InvariantCulture, "Cell ({0},{1}) is outside table {2} ({3} x {4}).", r, c, Node.Id, Rows, Cols));
         }

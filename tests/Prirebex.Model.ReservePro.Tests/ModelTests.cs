@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using Moq;
+using Prirebex.Model.Interface;
+using Xunit;
+
+namespace Prirebex.Model.ReservePro.Tests
+{
+    /// <summary>
+    /// The table models over engine adapters, with the adapters faked (no engine).
+    /// </summary>
+    public class ModelTests
+    {
+        [Theory]
+        [InlineData(101000016, true)]
+        [InlineData(101000145, false)]
+        public void Input_model_shows_the_adapter_incremental_and_cumulative_unless_forced_incremental(int id, bool hasCumulative)
+        {
+            var adapter = new FakeInputAdapter(id, 2, 3, (r, c) => 10 * (r + 1) * (c + 1));
+            var input = new InputModel(Fakes.Segment(2).Object, adapter, new BlockCellNoteContainer());
+
+            Assert.Equal(20, input.Incremental.GetValue(1, 1));
+            Assert.Equal(hasCumulative, input.Cumulative != null);
+            if (hasCumulative)
+            {
+                input.Cumulative.SetValue(1, 2, 75);
+                Assert.Equal(75, adapter.Values[1, 2]);
+                Assert.Equal(35, input.Incremental.GetValue(1, 2));
+            }
+        }
+
+        [Theory]
+        [InlineData(DataObjectStatus.Input_Manual, true)]
+        [InlineData(DataObjectStatus.Absent, false)]
+        public void Scalar_model_sets_the_single_value_and_has_one_only_when_entered(DataObjectStatus status, bool hasValue)
+        {
+            var adapter = new FakeInputAdapter(104000803, 1, 1) { Status = status };
+            var scalar = new ScalarModel(Fakes.Segment(1).Object, adapter, new BlockCellNoteContainer());
+
+            scalar.SetValue(1.5);
+
+            Assert.Equal(1.5, scalar.Value);
+            Assert.Equal(hasValue, scalar.HasValue);
+        }
+
+        [Fact]
+        public void Method_model_keeps_its_columns_until_the_adapter_reports_a_new_dimension()
+        {
+            var updated = new Subject<TableUpdate>();
+            var columns = new List<Func<int, double>> { x => x + 0.5 };
+            var adapter = Fakes.Method(201000501, updated, x => x + 0.5);
+            adapter.Setup(m => m.ColumnCount).Returns(() => columns.Count);
+            var method = new MethodModel(Fakes.Segment(3).Object, adapter.Object, new BlockCellNoteContainer());
+
+            Assert.Equal(2.5, method.Columns[0].GetValue(2).Value);
+            columns.Add(x => x);
+            updated.OnNext(new TableUpdate(RpUpdateType.Value, 0, 0));
+            Assert.Single(method.Columns);
+            updated.OnNext(new TableUpdate(RpUpdateType.DimensionOrLength, 0, 0));
+            Assert.Equal(2, method.Columns.Count);
+        }
+
+        [Fact]
+        public void Method_column_as_input_is_one_column_table_named_after_the_method_unless_given_a_reference()
+        {
+            var method = new Mock<IMethodModel>();
+            method.Setup(m => m.CatalogRef).Returns(new CatalogItemReference(201000501, "Method", "M", DataObjectType.Method));
+            var series = new Mock<ISeriesModel>();
+            series.Setup(s => s.GetCount()).Returns(3);
+            series.Setup(s => s.GetValue(It.IsAny<int>())).Returns<int>(x => new DoubleValue(x * 2.0, false));
+
+            var input = new MethodColumnToInputAdapter(method.Object, series.Object);
+            var named = new MethodColumnToInputAdapter(method.Object, series.Object, catalogRef: new CatalogItemReference(101000023, "U", "U", DataObjectType.Input));
+
+            Assert.Same(input.Cumulative, input.Incremental);
+            Assert.Equal(3, input.Cumulative.GetCount(0));
+            Assert.Equal(4.0, input.Cumulative.GetValue(2, 0));
+            Assert.Equal(201000501, input.CatalogRef.RPID);
+            Assert.Equal(101000023, named.CatalogRef.RPID);
+        }
+
+        private static UltimateAutoSelector Selector(FakeInputAdapter target, MethodModel source, ISegmentModel segment)
+        {
+            var targetModel = new InputModel(segment, target, new BlockCellNoteContainer());
+            return new UltimateAutoSelector(source, targetModel, new BlockCellNoteContainer());
+        }
+
+        [Fact]
+        public void Ultimate_takes_the_override_else_the_selected_column_but_not_below_the_floor()
+        {
+            var segment = Fakes.Segment(3);
+            var target = new FakeInputAdapter(101000023, 3, 1);
+            var source = new MethodModel(segment.Object, Fakes.Method(301003012, new Subject<TableUpdate>(), x => 100 + x).Object, new BlockCellNoteContainer());
+            var selector = Selector(target, source, segment.Object);
+
+            selector.Override.SetValue(1, 90);
+            selector.SetSelectedSource(source.Columns[0]);
+            Assert.Equal(new[] { 100.0, 90, 102 }, Enumerable.Range(0, 3).Select(r => target.Values[r, 0]));
+
+            var floor = new InputModel(segment.Object, new FakeInputAdapter(101000027, 3, 1, (r, c) => 101.5), new BlockCellNoteContainer());
+            selector.SetFloor(floor, true);
+
+            Assert.Equal(new[] { 101.5, 90, 102 }, Enumerable.Range(0, 3).Select(r => target.Values[r, 0]));
+        }
+
+        [Fact]
+        public void Ultimate_fed_back_into_its_own_source_gets_a_feedback_note()
+        {
+            var segment = Fakes.Segment(2);
+            var target = new FakeInputAdapter(101000023, 2, 1);
+            var sourceUpdates = new Subject<TableUpdate>();
+            // The method's column is the ultimate plus one, recalculated when the ultimate changes.
+            var source = new MethodModel(segment.Object, Fakes.Method(301003012, sourceUpdates, x => target.Values[x, 0] + 1).Object, new BlockCellNoteContainer());
+            target.Written = (r, c) => sourceUpdates.OnNext(new TableUpdate(RpUpdateType.Value, r, 0));
+            var selector = Selector(target, source, segment.Object);
+            // The override column is taken from the blank ultimate, so no row is overridden.
+            Assert.True(double.IsNaN(selector.Override.GetValue(0)));
+            target.Values[0, 0] = 0;
+
+            selector.SetSelectedSource(source.Columns[0]);
+
+            Assert.StartsWith("Feedback loop", selector.Target.GetCellNote(0));
+        }
+    }
+}
