@@ -393,11 +393,12 @@ namespace ReserveProEngine
 
         /// <summary>
         /// A short id (below 1000) is matched against the last three digits within the section; a
-        /// full id must match exactly. Section 0 searches everything, folders included.
+        /// full id must match exactly, and a method's full id may name a report (reports are
+        /// methods to the engine). Section 0 searches everything, folders included.
         /// </summary>
         public EngineNode Find(int id, int section)
         {
-            var candidates = section == 0 ? AllNodes() : Objects().Where(n => n.Section == section);
+            var candidates = section == 0 ? AllNodes() : Objects().Where(n => n.Section == section || (id >= 1000 && section == Sections.Methods && n.Section == Sections.Reports));
             if (id < 1000 && id >= 0)
                 return candidates.FirstOrDefault(n => !n.IsFolder && n.Id % 1000 == id);
             return candidates.FirstOrDefault(n => n.Id == id);

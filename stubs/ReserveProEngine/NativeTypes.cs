@@ -34,7 +34,7 @@ public enum METHODTYPES { UNKNOWN = 0, CHAINLADDER = 1, CAPECOD = 2, BORNHUET = 
 
 public enum EXHIBITTYPE { UNDEFINED = -1, DEVELOPMENT = 0, RATIO = 1 }
 
-public enum ENUM_CURVE_TYPE { Undefined = 0, Linear = 1, LogLinear = 2, Logarithmic = 3 }
+public enum ENUM_CURVE_TYPE { Undefined = -1, Exponential = 0, InvPower = 1, Linear = 2, Weibull = 3, LogLinear = 4 }
 
 public enum ENUM_INPUT_TYPE { Undefined = 0, UsingFactors = 1, IncurredLoss = 2 }
 

@@ -11,19 +11,21 @@ namespace Solrotec.ReservePro.ObjectModel
     }
 
     /// <summary>
-    /// Curve fitted through the factors to interpolate them; Undefined when a saved name is not
-    /// known.
+    /// Curve fitted through the factors to interpolate them, numbered as the views label them
+    /// (Exponential, Inverse Power, Linear, Weibull); Undefined when a saved name is not known.
     /// </summary>
     public enum CurveTypeEnum
     {
-        Undefined = 0,
-        Linear = 1,
-        LogLinear = 2,
-        Logarithmic = 3
+        Undefined = -1,
+        Exponential = 0,
+        InvPower = 1,
+        Linear = 2,
+        Weibull = 3,
+        Logarithmic = 4
     }
 
     /// <summary>
-    /// What the interpolation curve is fitted to.
+    /// What the interpolation curve is fitted to, numbered from 1 as the views label them.
     /// </summary>
     public enum InputTypeEnum
     {

@@ -12,7 +12,7 @@ using Belnevan.Client.Common;
 
 namespace Solrotec.ReservePro.ObjectModel
 {
-    class PreviewLibraryManager : IObjectDefinitionManager, IDisposable
+    partial class PreviewLibraryManager : IObjectDefinitionManager, IDisposable
     {
         /// <summary>
         /// Per-object settings are keyed by id modulo 1000, so 2015 and 15 share one entry.

@@ -507,20 +507,21 @@ namespace Solrotec.ReservePro.Services
         }
 
         /// <summary>
-        /// A manager for previewing table-library changes on a throwaway project; resetting drops
-        /// the stored shapes and display totals.
+        /// A manager for previewing table-library changes on a copy of the engine's library;
+        /// resetting starts from a new project instead, without the user-defined tables and with
+        /// no stored shapes or display totals.
         /// </summary>
         public static IObjectDefinitionManager CreatePreviewObjectManager(bool resetUserDefined, IDictionary<int, ValueShape> extendedShapes, IDictionary<int, bool> fdaDisplayTotals)
         {
-            return resetUserDefined ? new PreviewLibraryManager(null, null) : new PreviewLibraryManager(extendedShapes, fdaDisplayTotals);
+            return resetUserDefined ? new PreviewLibraryManager(null, null) : new PreviewLibraryManager(Library, extendedShapes, fdaDisplayTotals);
         }
 
         /// <summary>
-        /// A preview manager that continues from another preview's maps.
+        /// A preview manager that continues from another preview's project and maps.
         /// </summary>
         public static IObjectDefinitionManager CreatePreviewObjectManager(Project source, IDictionary<int, ValueShape> extendedShapes, IDictionary<int, bool> fdaDisplayTotals)
         {
-            return new PreviewLibraryManager(extendedShapes, fdaDisplayTotals);
+            return new PreviewLibraryManager(source, extendedShapes, fdaDisplayTotals);
         }
 
         #endregion
