@@ -318,9 +318,9 @@ namespace Prirebex.Model.ReservePro
                 // Legacy factor notes are shifted down one row when loaded.
                 _selectedCellNoteContainer.AddRange(adapter.Selected.GetCellNotes().Select(AdjustFactorsRowIndex));
             }
-            if (adapter.Selected != null)
+            if (adapter.SelectedInterpolated != null)
             {
-                _interpolatedCellNoteContainer.AddRange(adapter.Selected.GetCellNotes().Select(AdjustFactorsRowIndex));
+                _interpolatedCellNoteContainer.AddRange(adapter.SelectedInterpolated.GetCellNotes().Select(AdjustFactorsRowIndex));
             }
         }
 

@@ -124,5 +124,29 @@ namespace Prirebex.Model.ReservePro.Tests
 
             Assert.StartsWith("Feedback loop", selector.Target.GetCellNote(0));
         }
+
+        [Fact]
+        public void Exhibit_legacy_notes_go_to_the_block_of_their_factor_series()
+        {
+            IFactorSeriesAdapter Series(string note)
+            {
+                var series = new Mock<IFactorSeriesAdapter>();
+                series.Setup(f => f.GetCellNotes()).Returns(new[] { new KeyValuePair<CellIndexes, string>(new CellIndexes { Row = 0, Col = 1 }, note) });
+                return series.Object;
+            }
+            var adapter = new Mock<IExhibitAdapter>();
+            adapter.Setup(a => a.Updated).Returns(Observable.Never<TableUpdate>());
+            adapter.Setup(a => a.CatalogRef).Returns(new CatalogItemReference(401000501, "Exhibit", "E", DataObjectType.Exhibit));
+            adapter.Setup(a => a.GetCellNotes()).Returns(Enumerable.Empty<KeyValuePair<CellIndexes, string>>());
+            adapter.Setup(a => a.Selected).Returns(Series("selected"));
+            adapter.Setup(a => a.SelectedInterpolated).Returns(Series("interpolated"));
+            var notes = new BlockCellNoteContainer();
+            var exhibit = new ExhibitModel(Fakes.Segment(2).Object, adapter.Object, notes);
+
+            exhibit.LoadLegacyCellNotes();
+
+            Assert.Equal("selected", notes.GetBlockContainer(ExhibitBlockType.Selected.ToString()).GetCellNote(1, 1));
+            Assert.Equal("interpolated", notes.GetBlockContainer(ExhibitBlockType.Interpolated.ToString()).GetCellNote(1, 1));
+        }
     }
 }
