@@ -1089,14 +1089,16 @@ internal unsafe partial class Module1
 
     /// <summary>
     /// .NET format of the object's display type and decimals: N (number), C (currency) or P
-    /// (percent), with the decimals when shown.
+    /// (percent), with no decimals when they are not shown, the format's own number for the
+    /// default decimals (-1), else the number given.
     /// </summary>
     internal static string CFormula_GetFormat(CFormula* pdo)
     {
         var node = O(pdo).Node;
         var letter = node.DisplayType == DisplayType.Currency ? "C" : node.DisplayType == DisplayType.Percent ? "P" : "N";
-        var decimals = node.DisplayDecimals ? Math.Max(0, (int)node.Decimals) : 0;
-        return letter + decimals.ToString(CultureInfo.InvariantCulture);
+        if (!node.DisplayDecimals)
+            return letter + "0";
+        return node.Decimals < 0 ? letter : letter + node.Decimals.ToString(CultureInfo.InvariantCulture);
     }
 
     #endregion
