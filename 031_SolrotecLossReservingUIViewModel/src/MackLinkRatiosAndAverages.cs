@@ -23,7 +23,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             dt.TransformMatrix2(MackTag.LinkRatios, (d) => DataPart = d);
 
             // VOLUME WEIGHTED AVERAGE EXPORT
-            dt.TransformRow(MackTag.A2A, (d) => VolWtdAverage = NovusShapeConversions.N_ToMatrixWithTranspose(d));
+            dt.TransformRow(MackTag.A2A, (d) => VolWtdAverage = SyvaLio.NovusShapeConversions.N_ToMatrixWithTranspose(d));
 
             return base.LoadFromMatlabResults(kvpInfo, segmentIndex);
         }

@@ -89,6 +89,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
             _baseTitle = title;
         }
 
+        /// <summary>
+        /// A header that shows the parent's title with no override.
+        /// </summary>
+        public TableHeaderObject(TableHeaderObjectParent parent) : this(parent, null)
+        {
+        }
+
         protected TableHeaderObject() { }
 
         /// <summary>

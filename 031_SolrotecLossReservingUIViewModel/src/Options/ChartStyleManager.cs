@@ -5,6 +5,7 @@ using System.Linq;
 using Prirebex.Model;
 using Belnevan.Client.Common.Interfaces;
 using Prism.Mvvm;
+using Solrotec.LossReserving.UI.ViewModel.Model;
 
 namespace Solrotec.LossReserving.UI.ViewModel.Options
 {

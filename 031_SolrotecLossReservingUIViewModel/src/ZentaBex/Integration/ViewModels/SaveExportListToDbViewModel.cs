@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
+using Solrotec.LossReserving.UI.ViewModel.Model;
 
 namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels
 {
