@@ -208,6 +208,13 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
+        /// <summary>Sizes the columns (or rows) to their contents; the in-memory sheet keeps no
+        /// widths or heights, so there is nothing to change.</summary>
+        public object AutoFit()
+        {
+            return true;
+        }
+
         /// <summary>Draws a border around the block: the outer edge cells get the weight.</summary>
         public object BorderAround(object LineStyle = null, object Weight = null, object ColorIndex = null, object Color = null)
         {
