@@ -434,6 +434,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
 		// Used by the export, validation and object-manager code; appended so earlier values keep their numbers.
 		Income_ProjectLevelLabels,
+		NotApplicable,
 		ODP_Bootstrap_Model_Options_Hoerl_Curve,
 		ReservePro_CapitalAtRiskAllRetentions,
 		ReservePro_CapitalAtRiskCompareRetentions,
