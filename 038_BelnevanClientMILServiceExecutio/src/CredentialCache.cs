@@ -1,7 +1,7 @@
 using System;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 
 namespace Belnevan.Client.MIL.ServiceExecutionLayer {

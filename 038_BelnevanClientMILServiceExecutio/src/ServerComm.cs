@@ -100,7 +100,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
 		/// </summary>
 		public override bool ExecuteService()
 		{
-			if (ModelStatusType.READY == this.ServiceData.InputStatus)
+			if (ModelStatusType.READY == this.ServiceData.Status)
 			{
 				BackgroundProcessor.RunWorkerAsync(this);
 				return true;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Belnevan.Client.Common;
+using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace Belnevan.Client.MIL.ServiceExecutionLayer
 {

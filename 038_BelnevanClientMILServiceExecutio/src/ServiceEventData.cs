@@ -400,7 +400,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
         /// This will guarantee that the UpdateStatus method is properly invoked on the object calling the service without
         /// the object implementing their own UpdateStatus mechanism outside of the service call
         /// </remarks>
-        public void UpdateStatus(string message, ModelStatusType? status = null)
+        public void UpdateStatus(string message = null, ModelStatusType? status = null)
         {
             // Blank or whitespace-only messages are not recorded, but the callback still fires.
             // Throws if StatusMessages is null, which happens when construction failed an input

@@ -181,7 +181,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
             _RVMSite = string.Empty;
             try
             {
-                var license = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ILicenseService>();
+                var license = CommonServiceLocator.ServiceLocator.Current.GetInstance<ILicenseService>();
                 if(license != null)
                 {
                     if(license.IsLicensed("SimServer"))
@@ -203,7 +203,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
         {
             // Input that did not parse successfully is never sent; the result is false with no
             // status update.
-            if(sed.InputStatus == ResultStatus.SUCCESS)
+            if(sed.InputStatus == ServiceEventData.InputStatusFlag.InputCorrect)
             {
                 var factory = new ServiceFactory(remoteServerUrl, progress);
                 // Several model names share one endpoint family; an unlisted service name falls
@@ -344,7 +344,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
         /// <returns>true if the request has been queued</returns>
         private bool DesktopExecute(ServiceEventData SED)
         {
-            if (SED.InputStatus == ResultStatus.SUCCESS)
+            if (SED.InputStatus == ServiceEventData.InputStatusFlag.InputCorrect)
             {
                 // The status update comes before queueing so the request already shows a status
                 // when the server picks it up.

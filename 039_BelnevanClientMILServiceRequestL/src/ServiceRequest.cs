@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using NovusEnumerations;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
 

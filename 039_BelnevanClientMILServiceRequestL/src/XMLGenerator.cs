@@ -4,7 +4,6 @@ namespace Belnevan.Client.MIL.ServiceRequestLayer
     using System.Collections.Generic;
     using System.Text.RegularExpressions;
     using Belnevan.Client.Common.Interfaces;
-    using Belnevan.Client.DAL.ServiceExecutionLayer;
 
     public class XMLGenerator
     {

@@ -108,7 +108,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer.Services
         {
             if(JobStatus != null)
             {
-                switch(JobStatus.Status.DisplayName)
+                switch(JobStatus.Status?.DisplayName)
                 {
                     case "Pending":
                         Progress?.Report("Pending...");
@@ -257,9 +257,8 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer.Services
             {
                 case HttpStatusCode.OK:
                     var result = await response.Content.ReadAsStringAsync();
-                    // The body arrives as a JSON string, so the surrounding quotes are trimmed
-                    // off.
-                    return (result.Trim('\"'), JobStatusEnum.Completed);
+                    // The body arrives as a JSON string, which is decoded to the XML it carries.
+                    return (JsonConvert.DeserializeObject<string>(result), JobStatusEnum.Completed);
                 case HttpStatusCode.NoContent:
                     return (@"<xml><StatusFlag>0</StatusFlag><StatusMessage>No Content</StatusMessage></xml>", JobStatusEnum.Failed);
                 default:
