@@ -430,7 +430,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
             _statusMessage = string.Empty;
             _statusFlag = string.Empty;
             var xmlLoader = new XMLLoader();
-            var data = xmlLoader.ParseInput(_original, ServiceName);
+            var data = xmlLoader.ParseInput(_original, ServiceName, includeStatus: true);
             // The "Status" section is moved out of the data into StatusFlag and StatusMessage, so
             // callers never see it as a data section.
             if (data != null && data.TryGetValue("Status", out var status))
