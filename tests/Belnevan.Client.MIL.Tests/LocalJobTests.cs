@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
@@ -31,10 +32,10 @@ namespace Belnevan.Client.MIL.Tests
 
         public LocalJobTests(LocalWorker worker) => _worker = worker;
 
-        private static StatusLog Run(string operation, IDataBag args)
+        private static async Task<StatusLog> Run(string operation, IDataBag args)
         {
             var log = new StatusLog();
-            Assert.True(ServiceRequests.Instance.ExecuteJob(CancellationToken.None, operation, args, Guid.NewGuid().ToString("N"), log.Callback).Result);
+            Assert.True(await ServiceRequests.Instance.ExecuteJob(CancellationToken.None, operation, args, Guid.NewGuid().ToString("N"), log.Callback));
             return log;
         }
 
@@ -47,9 +48,9 @@ namespace Belnevan.Client.MIL.Tests
         }
 
         [Fact]
-        public void MackFitComesBackWithTheChainLadderFactorsAndTheirGraphs()
+        public async Task MackFitComesBackWithTheChainLadderFactorsAndTheirGraphs()
         {
-            var log = Run("MackFit", FitArguments());
+            var log = await Run("MackFit", FitArguments());
 
             Assert.Equal(ModelStatusType.Completed, log.End());
             Assert.Contains(ModelStatusType.RUNNING, log.Statuses);
@@ -68,7 +69,7 @@ namespace Belnevan.Client.MIL.Tests
         [Theory]
         [InlineData("HayneFit", "MleFit", ModelStatusType.Failed)]
         [InlineData("HayneSim", "MleSimulate", ModelStatusType.Completed)]
-        public void TheHayneModelsEndInTheEngineStandInsError(string operation, string function, ModelStatusType end)
+        public async Task TheHayneModelsEndInTheEngineStandInsError(string operation, string function, ModelStatusType end)
         {
             var args = FitArguments();
             args.AddObject("FitResults", new ParameterResults());
@@ -76,7 +77,7 @@ namespace Belnevan.Client.MIL.Tests
             var logFile = Path.Combine(Utilities.ConfigurationDir, Utilities.ApplicationName + ".Log");
             var logged = File.Exists(logFile) ? new FileInfo(logFile).Length : 0;
 
-            var log = Run(operation, args);
+            var log = await Run(operation, args);
 
             Assert.Equal(end, log.End());
             Assert.False(log.Results != null && log.Results.TryGetObject<StandardExhibits>("Exhibits", out _));
@@ -88,16 +89,16 @@ namespace Belnevan.Client.MIL.Tests
         }
 
         [Fact]
-        public void AnOperationWithoutAHandlerGoesToTheEnginesRunService()
+        public async Task AnOperationWithoutAHandlerGoesToTheEnginesRunService()
         {
-            var log = Run("RvmDiagnostics", new XmlDataBag { Source = "<xml><LOB0001_SheetName>Paid</LOB0001_SheetName></xml>" });
+            var log = await Run("RvmDiagnostics", new XmlDataBag { Source = "<xml><LOB0001_SheetName>Paid</LOB0001_SheetName></xml>" });
 
             Assert.Equal(ModelStatusType.Failed, log.End());
             Assert.Contains("'RunService' needs the compiled MATLAB engine", log.Messages[log.Messages.Count - 1]);
         }
 
         [Fact]
-        public void RunCompilationAggregatesTwoSimulationFiles()
+        public async Task RunCompilationAggregatesTwoSimulationFiles()
         {
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "compilation-" + Guid.NewGuid())).FullName;
             try
@@ -114,8 +115,8 @@ namespace Belnevan.Client.MIL.Tests
 
                 var compiled = _worker.Engine.RunCompilation(input.ToString());
 
-                Assert.True(compiled.Wait(TimeSpan.FromSeconds(90)), "RunCompilation did not return");
-                var output = XElement.Parse(compiled.Result);
+                Assert.Same(compiled, await Task.WhenAny(compiled, Task.Delay(TimeSpan.FromSeconds(90))));
+                var output = XElement.Parse(await compiled);
                 Assert.Equal("1", output.Element("StatusFlag").Value);
                 Assert.Equal("88,22,0.25,66,110,88", output.Element("AGG0001_ReservesStatsTotal").Value);
             }
@@ -130,7 +131,7 @@ namespace Belnevan.Client.MIL.Tests
         /// opens the named pipe, which Mono's WCF cannot do.
         /// </summary>
         [Fact]
-        public void TheWorkerProgramStartsAndStopsAtThePipe()
+        public async Task TheWorkerProgramStartsAndStopsAtThePipe()
         {
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Solrotec.LossReserving.ML.Worker.exe");
             var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + Guid.NewGuid().ToString("N"))
@@ -149,8 +150,9 @@ namespace Belnevan.Client.MIL.Tests
                 }
 
                 Assert.NotEqual(0, worker.ExitCode);
-                Assert.Contains("IDuplexSessionChannel", error.Result);
-                Assert.Contains("LocalPipeChannel", error.Result);
+                var trace = await error;
+                Assert.Contains("IDuplexSessionChannel", trace);
+                Assert.Contains("LocalPipeChannel", trace);
             }
         }
     }

@@ -55,8 +55,8 @@ namespace Belnevan.Client.MIL.Tests
 
         public void Dispose()
         {
-            _host.Abort();
             _channels.Close();
+            _host.Abort();
         }
 
         public static int FreePort()

@@ -32,17 +32,17 @@ namespace Belnevan.Client.MIL.Tests
         /// from the server as the run's status.
         /// </summary>
         [Fact]
-        public void AQueuedModelRunEndsWithTheServicesAnswer()
+        public async Task AQueuedModelRunEndsWithTheServicesAnswer()
         {
             using (var server = new StochasticModelService(LocalWorker.FreePort(), TimeSpan.Zero))
             {
                 server.Start();
                 var log = new StatusLog();
                 var context = ServiceRequestContext.CreateContext(false);
-                context.Add(new ServiceRequest(log.Callback, CancellationToken.None, ProjectData(), ModelType.Bootstrap, Guid.NewGuid().ToString("N"),
-                    remoteServerUrl: server.BaseUrl) { OnError = () => throw new InvalidOperationException("the run was refused") }).Wait();
+                await context.Add(new ServiceRequest(log.Callback, CancellationToken.None, ProjectData(), ModelType.Bootstrap, Guid.NewGuid().ToString("N"),
+                    remoteServerUrl: server.BaseUrl) { OnError = () => throw new InvalidOperationException("the run was refused") });
 
-                context.Execute().Wait();
+                await context.Execute();
 
                 Assert.Equal(ModelStatusType.Completed, log.End());
                 Assert.Equal("0", log.Results.StatusFlag);
@@ -51,7 +51,7 @@ namespace Belnevan.Client.MIL.Tests
         }
 
         [Fact]
-        public void ACancelledSimulationStopsItsJob()
+        public async Task ACancelledSimulationStopsItsJob()
         {
             using (var server = new StochasticModelService(LocalWorker.FreePort(), TimeSpan.FromMinutes(5)))
             using (var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(2)))
@@ -60,8 +60,8 @@ namespace Belnevan.Client.MIL.Tests
                 var log = new StatusLog();
                 var watch = Stopwatch.StartNew();
 
-                Assert.True(ServiceRequests.Instance.ExecuteService(new ServiceRequest(log.Callback, cancel.Token, ProjectData(), ModelType.Mack,
-                    Guid.NewGuid().ToString("N"), remoteServerUrl: server.BaseUrl)).Result);
+                Assert.True(await ServiceRequests.Instance.ExecuteService(new ServiceRequest(log.Callback, cancel.Token, ProjectData(), ModelType.Mack,
+                    Guid.NewGuid().ToString("N"), remoteServerUrl: server.BaseUrl)));
 
                 Assert.Equal(ModelStatusType.Cancel, log.End());
                 Assert.Contains("Cancelled", log.Messages);
@@ -73,7 +73,7 @@ namespace Belnevan.Client.MIL.Tests
         /// A status request that fails is polled again, and the result, a JSON string, is decoded.
         /// </summary>
         [Fact]
-        public void AFailedStatusRequestIsPolledAgainAndTheResultIsDecoded()
+        public async Task AFailedStatusRequestIsPolledAgainAndTheResultIsDecoded()
         {
             const string result = "<xml>\n<StatusFlag>1</StatusFlag><LOB0001_SheetName>Paid \"A\"</LOB0001_SheetName></xml>";
             var port = LocalWorker.FreePort();
@@ -110,8 +110,8 @@ namespace Belnevan.Client.MIL.Tests
                 });
                 var log = new StatusLog();
 
-                Assert.True(new ServiceExecution().ExecuteService(log.Callback, CancellationToken.None, new XmlDataBag { Source = "<xml><LOB0001_SheetName>Paid</LOB0001_SheetName></xml>" },
-                    "RvmDiagnostics", Guid.NewGuid().ToString("N"), ExecuteLocally: false, remoteServerUrl: "http://127.0.0.1:" + port + "/api").Result);
+                Assert.True(await new ServiceExecution().ExecuteService(log.Callback, CancellationToken.None, new XmlDataBag { Source = "<xml><LOB0001_SheetName>Paid</LOB0001_SheetName></xml>" },
+                    "RvmDiagnostics", Guid.NewGuid().ToString("N"), ExecuteLocally: false, remoteServerUrl: "http://127.0.0.1:" + port + "/api"));
 
                 Assert.Equal(ModelStatusType.Completed, log.End());
                 Assert.Equal(2, statusCalls);
