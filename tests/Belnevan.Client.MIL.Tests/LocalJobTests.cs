@@ -23,9 +23,9 @@ namespace Belnevan.Client.MIL.Tests
     {
         private static readonly double[][] Triangle =
         {
-            new[] { 100.0, 150.0, 165.0 },
-            new[] { 110.0, 176.0, double.NaN },
-            new[] { 120.0, double.NaN, double.NaN },
+            new[] { 100.0, 180.0, 198.0 },
+            new[] { 120.0, 204.0, double.NaN },
+            new[] { 130.0, double.NaN, double.NaN },
         };
 
         private readonly LocalWorker _worker;
@@ -55,7 +55,7 @@ namespace Belnevan.Client.MIL.Tests
             Assert.Equal(ModelStatusType.Completed, log.End());
             Assert.Contains(ModelStatusType.RUNNING, log.Statuses);
             var fit = log.Results.GetObject<ParameterResults>("Parameters");
-            Assert.Equal(326.0 / 210.0, fit.A2A[0], 12);
+            Assert.Equal(384.0 / 220.0, fit.A2A[0], 12);
             Assert.Equal(1.1, fit.A2A[1], 12);
             Assert.Equal(2, log.Results.GetObject<NormPlotData>("NormPlot").N);
             Assert.Equal(new[] { 12.0, 24.0, 36.0 }, log.Results.GetObject<HeaderDates>("Labels").DevDate);
