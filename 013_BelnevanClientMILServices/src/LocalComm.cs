@@ -206,8 +206,8 @@ namespace Belnevan.Client.MIL.Services
             }
             else
             {
-                Status = ModelStatusType.Success;
-                result = true;
+                Status = ModelStatusType.Failure;
+                result = false;
             }
 
             return result;

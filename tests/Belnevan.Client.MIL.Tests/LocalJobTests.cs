@@ -63,12 +63,11 @@ namespace Belnevan.Client.MIL.Tests
 
         /// <summary>
         /// The Hayne models reach the engine stand-in, whose error the engine layer reports to the
-        /// log; HayneFit then fails, and HayneSim is reported done without exhibits, as LocalComm
-        /// reports a failed simulation.
+        /// log, and both fail without exhibits.
         /// </summary>
         [Theory]
         [InlineData("HayneFit", "MleFit", ModelStatusType.Failed)]
-        [InlineData("HayneSim", "MleSimulate", ModelStatusType.Completed)]
+        [InlineData("HayneSim", "MleSimulate", ModelStatusType.Failed)]
         public async Task TheHayneModelsEndInTheEngineStandInsError(string operation, string function, ModelStatusType end)
         {
             var args = FitArguments();
