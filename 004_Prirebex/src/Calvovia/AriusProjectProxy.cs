@@ -10,11 +10,11 @@ namespace Calvovia
     /// </summary>
     internal class AriusProjectProxy : IDisposable
     {
-        private AriusProjectProxyImpl m_pImpl;
+        private PrirebexProjectProxyImpl m_pImpl;
 
         public AriusProjectProxy(string proj)
         {
-            this.m_pImpl = new AriusProjectProxyImpl();
+            this.m_pImpl = new PrirebexProjectProxyImpl();
             // The path is quoted inside the command text. A failed load throws, so a proxy never
             // exists without a loaded project.
             string cmd = "load_project \"" + proj + "\"";

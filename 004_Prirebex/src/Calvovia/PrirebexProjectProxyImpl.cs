@@ -6,8 +6,6 @@ using System.Data.OleDb;
 using System.Collections;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using Calvovia.DNNSupport;
-using Calvovia.Data;
 using System.IO.Pipes;
 
 namespace Calvovia
@@ -23,7 +21,36 @@ namespace Calvovia
         private StreamHelper m_helper;
         private UInt32 m_pid = 0;
         
-        
+        /// <summary>
+        /// Starts a data server of its own (AriusDataServer.exe beside this assembly) with an
+        /// identity made of this process's id and the proxy's number, e.g. "4242_1", and connects
+        /// to its pipe AriusDataServerPipeLine_&lt;identity&gt;. The server greets first with
+        /// "Arius Data Server Ready!", which is not a reply and is read here.
+        /// </summary>
+        public PrirebexProjectProxyImpl()
+        {
+            m_pid = (UInt32)Process.GetCurrentProcess().Id;
+            string identity = string.Format("{0}_{1}", m_pid, System.Threading.Interlocked.Increment(ref m_instanceCount));
+            ProcessStartInfo info = new ProcessStartInfo(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(new Uri(typeof(PrirebexProjectProxyImpl).Assembly.CodeBase).LocalPath), "AriusDataServer.exe"), identity);
+            info.UseShellExecute = false;
+            m_process = Process.Start(info);
+            m_pipe = new NamedPipeClientStream(".", "AriusDataServerPipeLine_" + identity, PipeDirection.InOut);
+            try
+            {
+                m_pipe.Connect(60000);
+            }
+            catch
+            {
+                // A server that never opened its pipe is stopped rather than left waiting.
+                if (!m_process.HasExited)
+                    m_process.Kill();
+                con();
+                throw;
+            }
+            m_helper = new StreamHelper(m_pipe);
+            m_helper.ReadString();
+        }
+
 
         private void con()
         {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 
-using _DataObject = Arius.DataObject;
 namespace Prirebex
 { 
     internal partial class StochasticMetaTable

@@ -8,11 +8,7 @@ using PartCode = AriusAPI.PartCode;
 using System.Runtime.InteropServices;
 
 using _Bool = System.Boolean;
-using _ProjectFile = Arius.ProjectFile;
-using _RunTimeDataDict = Arius.RuntimeDataDictionary;
-using _Segment = Arius.Segment;
 using _StringBuilder = System.Text.StringBuilder;
-using _TableCollection = Arius.TableCollection;
 namespace Prirebex
 {
     /// <summary>
