@@ -72,6 +72,14 @@ namespace Solrotec.ReservePro.Service.Tests
         }
 
         [Fact]
+        public void FirstUseWithoutSource_LoadsTheEngineCatalogue()
+        {
+            var service = new NavigationService(new EventAggregator());
+
+            Assert.Equal("Inputs|Assumptions|Results", Names(service.GetNavigationTree("Data")));
+        }
+
+        [Fact]
         public void DataTree_FlattensAssumptionsAndResultsAndKeepsParents()
         {
             var (service, _) = Publish(new Source { Root = Catalogue() });
