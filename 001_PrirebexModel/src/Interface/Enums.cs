@@ -114,6 +114,7 @@ namespace Prirebex.Model.Interface
         Percent = 2,
         Number = Fixed,
         Percentage = Percent,
+        Numeric = Number,
         None = 3
     }
 

@@ -125,6 +125,7 @@ namespace Prirebex.Model.Interface
         STRING = 47,
         ROW_ARRAY = 48,
         COL_ARRAY = 49,
-        MATRIX = 50
+        MATRIX = 50,
+        None = 51
     }
 }

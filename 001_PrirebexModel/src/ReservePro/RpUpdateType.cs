@@ -39,7 +39,7 @@ namespace Prirebex.Model.ReservePro
         RpSelectedFactorChanged = 0x10C,
         RebuildColumnCollection = 0x10D,
         Indexes = 0x10E,
-        DimensionOrLength = 0x10F,
+        DimensionOrLength = DefinitionUpdated,
         Definition = 0x110,
         Compression = 0x111,
         ColumnValuesChanged = 0x112,
