@@ -206,7 +206,7 @@ namespace UDOCU
         {
             var dlg = new Microsoft.Win32.OpenFileDialog
             {
-                DefaultExt = "." + _EXT,
+                DefaultExt = _EXT,
                 Filter = "Arius Files |" + _ALL_EXT
             };
 
@@ -459,12 +459,11 @@ namespace UDOCU
                                 return;
                             }
                             int nextId = 0;
-                            string udType = dataObjectType.ToString() + "s";
                             ABIFormulaNamespace sourceProject = new ABFormulaNamespace(_catalogRoot);
                             if (projList.Count > 0)
                             {
                                 ABCatalogItem catalogRoot = projList[0].GetCatalog();
-                                nextId = GetNextId(catalogRoot[udType][_UD].Children, displayId);
+                                nextId = GetNextId(catalogRoot.Children.First(c => c.Id == (int)dataObjectType)[_UD].Children, displayId);
 
                                 newRow[_NEW_ID] = nextId.ToString();
                                 ABFormulaNamespace fns = new ABFormulaNamespace(catalogRoot);
