@@ -56,7 +56,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         private bool _isAllSimEnabled = true;
         private readonly DelegateCommand _loadCollectionViewCommand;
         private readonly DelegateCommand _saveCollectionViewCommand;
-        private readonly Dictionary<Tuple<Segment, Token>, Window> _openedWindows = new Dictionary<Tuple<Segment, Token>, Window>();
+        private OpenWindows _openWindows;
 
         public ProjectController()
         {
@@ -143,10 +143,29 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public ObservableCollection<RecentFolderVM> RecentFolders { get; } = new ObservableCollection<RecentFolderVM>();
 
+        /// <summary>
+        /// The calculation engine's runtime version, asked of the engine in the background the
+        /// first time it is read; a change notification follows when it is known.
+        /// </summary>
         public string MatlabVersion
         {
-            get { return _matlabVersion; }
-            set
+            get
+            {
+                if (_matlabVersion == null)
+                {
+                    _matlabVersion = string.Empty;
+                    Task.Run(() => Belnevan.Client.MIL.ServiceRequestLayer.ServiceRequests.Instance.GetRuntimeVersion())
+                        .ContinueWith(t =>
+                        {
+                            if (t.Status == TaskStatus.RanToCompletion)
+                                MatlabVersion = t.Result;
+                            else
+                                ErrorHandler.Log("Cannot read the calculation engine version", t.Exception, nameof(MatlabVersion));
+                        });
+                }
+                return _matlabVersion;
+            }
+            private set
             {
                 if (_matlabVersion != value)
                 {
@@ -156,34 +175,149 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
+        /// <summary>
+        /// The shell's open: loads the file and reports a failure to the user instead of throwing.
+        /// </summary>
         public void OpenProject(string fileName)
         {
-            LoadProject(fileName);
+            try
+            {
+                Telemetry?.TrackEvent("AriusDesktop.Open Project");
+                if (!LoadProject(fileName))
+                    ShowErrorNotification("The project '" + fileName + "' could not be opened.");
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.Log("Cannot open project " + fileName, ex, nameof(OpenProject));
+                ShowErrorNotification("The project '" + fileName + "' could not be opened: " + ex.Message);
+            }
         }
 
+        /// <summary>
+        /// Opens a project file (.apj) and makes it the open project, closing the one open before.
+        /// Returns false when the file's structure cannot be read; a file that cannot be opened
+        /// throws.
+        /// </summary>
         public bool LoadProject(string fileName)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrWhiteSpace(fileName))
+                return false;
+
+            CloseProject();
+
+            IAriusProject project = AriusProject.Open(fileName, false);
+            ProjectViewModel projectViewModel;
+            try
+            {
+                projectViewModel = ProjectViewModel.LoadProject(project, SystemDefaults);
+            }
+            catch
+            {
+                project.Dispose();
+                throw;
+            }
+
+            if (projectViewModel == null)
+            {
+                project.Dispose();
+                return false;
+            }
+
+            projectViewModel.ProjectMode = ProjectMode.Desktop;
+            ProjectVM = projectViewModel;
+            AddRecentProject(project.FilePath);
+            UpdateCommands();
+            return true;
         }
 
+        /// <summary>
+        /// Saves the open project to a project file: the file it came from when the name is the
+        /// same, otherwise a new file, which then becomes the project's file.
+        /// </summary>
         public bool SaveProject(string fileName)
         {
-            throw new NotImplementedException();
+            var projectViewModel = ProjectVM;
+            if (projectViewModel == null || string.IsNullOrWhiteSpace(fileName))
+                return false;
+
+            var current = projectViewModel.CurrentProject;
+            var target = current != null && string.Equals(current.FilePath, Path.GetFullPath(fileName), StringComparison.OrdinalIgnoreCase)
+                ? current
+                : AriusProject.OpenOrCreate(fileName, false);
+
+            var saved = projectViewModel.SaveProject(target);
+            AddRecentProject(target.FilePath);
+            UpdateCommands();
+            return saved;
         }
 
+        /// <summary>
+        /// Saves a project back to the file it was loaded from.
+        /// </summary>
         public bool SaveProjectSync(ProjectViewModel project)
         {
-            throw new NotImplementedException();
+            if (project?.CurrentProject == null)
+                return false;
+
+            return project.SaveProject(project.CurrentProject);
         }
 
         public void CloseProject()
         {
-            throw new NotImplementedException();
+            if (_openWindows != null)
+                CloseOpenWindows();
+
+            var projectViewModel = ProjectVM;
+            if (projectViewModel == null)
+                return;
+
+            projectViewModel.CloseProject();
+            ProjectVM = null;
+            UpdateCommands();
         }
 
-        public Task<bool> CanShutdown()
+        /// <summary>
+        /// Asks whether the program may close. A checked-out enterprise project is offered the same
+        /// choices as on closing it (save locally, save and check in, don't save); any other open
+        /// project asks for confirmation, since unsaved changes are lost.
+        /// </summary>
+        public async Task<bool> CanShutdown()
         {
-            throw new NotImplementedException();
+            var projectViewModel = ProjectVM;
+            if (projectViewModel == null)
+                return true;
+
+            if (projectViewModel.IsProjectCheckedOutForCurrentUser())
+            {
+                var closeViewModel = new CloseEnterpriseProjectViewModel(SaveAndCheckInProjectToDatabaseCommand, SaveInterimProjectCommand);
+                var closeConfirmation = await CloseEnterpriseProjectRequest.RaiseAsync(new Confirmation { Title = "Close Project", Content = closeViewModel });
+                if (!closeConfirmation.Confirmed)
+                    return false;
+
+                return await closeViewModel.Result.Execute<bool>();
+            }
+
+            var confirmation = await LossOfDataWarningRequest.RaiseAsync(new Confirmation
+            {
+                Title = "Exit",
+                Content = "Any changes made since the project was last saved will be lost." + Environment.NewLine + "Do you wish to continue?"
+            });
+            return confirmation.Confirmed;
+        }
+
+        private void AddRecentProject(string filePath)
+        {
+            if (string.IsNullOrWhiteSpace(filePath))
+                return;
+
+            var path = Path.GetDirectoryName(filePath);
+            var name = Path.GetFileName(filePath);
+            var existing = RecentProjects.FirstOrDefault(p => string.Equals(p.ProjectPath, path, StringComparison.OrdinalIgnoreCase)
+                                                              && string.Equals(p.ProjectName, name, StringComparison.OrdinalIgnoreCase));
+            if (existing != null)
+                RecentProjects.Remove(existing);
+
+            RecentProjects.Insert(0, new RecentProjectVM { ProjectPath = path, ProjectName = name });
         }
 
         public void AdjustSmoothingRangesForPartialPeriod()
@@ -216,9 +350,26 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public bool IsDataImportEnabled => LicenseService?.IsLicensed("DataImport") ?? false;
 
+        /// <summary>
+        /// Re-evaluates every command's availability and the state properties the shell binds to,
+        /// after the open project or the server connection changed.
+        /// </summary>
         public void UpdateCommands()
         {
-            throw new NotImplementedException();
+            foreach (var command in new[] { _loadCollectionViewCommand, _saveCollectionViewCommand, RefreshTrianglesCommand, ShowDataTypesCommand, ShowDimensionsCommand, UndoCheckOutProjectCommand })
+                command.RaiseCanExecuteChanged();
+
+            foreach (var command in new[] { SaveCollectionViewToDbCommand, LoadCollectionViewFromDbCommand, SaveExhibitOptionsToFileCommand })
+                (command as DelegateCommandBase)?.RaiseCanExecuteChanged();
+
+            SaveAndCheckInProjectToDatabaseCommand.RaiseCanExecuteChanged();
+            SaveInterimProjectCommand.RaiseCanExecuteChanged();
+
+            NotifyPropertyChanged(nameof(HasProject));
+            NotifyPropertyChanged(nameof(HasEnterpriseProject));
+            NotifyPropertyChanged(nameof(IsInterimProject));
+            NotifyPropertyChanged(nameof(CanSaveAndCheckInProjectToDb));
+            NotifyPropertyChanged(nameof(IsDataImportEnabled));
         }
 
         private void UpdateDataServerCommands()
@@ -285,9 +436,40 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return ReportErrorRequest.RaiseAsync(new Notification { Content = message, Title = "Error" });
         }
 
-        public Task<IList<string>> GetCellClaimsData(IDrillDownTarget target)
+        /// <summary>
+        /// The claims behind one cell (or column) of a triangle loaded from the data server: the
+        /// segment's data link names the query and splits, the project its shape and measures.
+        /// </summary>
+        public async Task<IList<string>> GetCellClaimsData(IDrillDownTarget target)
         {
-            throw new NotImplementedException();
+            var projectViewModel = ProjectVM;
+            var segment = projectViewModel?.Segments.FirstOrDefault(s => s.Name == target.SegmentName);
+            if (segment?.DataLink == null || Edm?.Current == null)
+                throw new InvalidOperationException("The table '" + target.TableName + "' was not loaded from a data server.");
+
+            var measures = (projectViewModel.MeasureMap ?? new List<DataField>())
+                .Where(f => string.Equals(f.Target, target.TableName, StringComparison.OrdinalIgnoreCase))
+                .Select(f => f.Name)
+                .ToArray();
+            var splitKey = segment.DataLink.SplitKey;
+
+            var request = new CellClaimsDataRequest
+            {
+                DataSourceRef = projectViewModel.DataSourceRef,
+                ValuationDate = projectViewModel.Settings.AsOfDateAsDateTime,
+                Shape = CurrentProjectConfig,
+                Measures = measures,
+                QueryRef = segment.DataLink.QueryRef,
+                Splits = new StringRecordSet
+                {
+                    FieldNames = splitKey.Select(k => k.Key).ToArray(),
+                    Records = new List<string[]> { splitKey.Select(k => k.Value).ToArray() }
+                },
+                RowIndex = target.RowIndex,
+                ColumnIndex = target.IsColumn ? -1 : target.ColIndex
+            };
+
+            return await Edm.Current.FetchInputCellClaimsDataAsync(request);
         }
 
         public static void ShowMessageBox(object sender, System.IO.ErrorEventArgs e)
@@ -305,21 +487,72 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         #region Windows
 
-        public IDictionary<Tuple<Segment, int>, Window> OpenedCompositeWindowDictionary { get; } = new Dictionary<Tuple<Segment, int>, Window>();
+        public IDictionary<Tuple<Segment, int>, Window> OpenedCompositeWindowDictionary => Windows.Composites;
 
+        /// <summary>
+        /// Shows the window of a table or view: the one already open for that segment and token is
+        /// brought to the front, otherwise a new one is made and remembered until it closes.
+        /// </summary>
         public async Task OpenWindow(Segment segment, Token token, Func<Segment, Token, Task<Window>> createWindow)
         {
-            throw new NotImplementedException();
+            var key = Tuple.Create(segment, token);
+            Window window;
+            if (Windows.Views.TryGetValue(key, out window))
+            {
+                if (window.WindowState == WindowState.Minimized)
+                    window.WindowState = WindowState.Normal;
+                window.Activate();
+                return;
+            }
+
+            window = await createWindow(segment, token);
+            if (window == null)
+                return;
+
+            Windows.Views[key] = window;
+            window.Show();
         }
 
+        /// <summary>
+        /// The open windows of one segment that show the table with the given id.
+        /// </summary>
         public IEnumerable<KeyValuePair<Token, Window>> GetWindowTokens(Segment segment, int id)
         {
-            throw new NotImplementedException();
+            return Windows.Views
+                .Where(kvp => kvp.Key.Item1 == segment && kvp.Key.Item2.Id == id)
+                .Select(kvp => new KeyValuePair<Token, Window>(kvp.Key.Item2, kvp.Value))
+                .ToList();
         }
 
         public void NotifyWindowClosed(Window window)
         {
-            throw new NotImplementedException();
+            foreach (var key in Windows.Views.Where(kvp => kvp.Value == window).Select(kvp => kvp.Key).ToList())
+                Windows.Views.Remove(key);
+
+            foreach (var key in Windows.Composites.Where(kvp => kvp.Value == window).Select(kvp => kvp.Key).ToList())
+                Windows.Composites.Remove(key);
+        }
+
+        private OpenWindows Windows => _openWindows ?? (_openWindows = new OpenWindows());
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void CloseOpenWindows()
+        {
+            foreach (var window in Windows.Views.Values.Concat(Windows.Composites.Values).ToList())
+                window.Close();
+
+            Windows.Views.Clear();
+            Windows.Composites.Clear();
+        }
+
+        /// <summary>
+        /// The windows opened for the project. Kept apart from the controller's own fields so that
+        /// the controller loads where the WPF assemblies are absent.
+        /// </summary>
+        private sealed class OpenWindows
+        {
+            public readonly Dictionary<Tuple<Segment, Token>, Window> Views = new Dictionary<Tuple<Segment, Token>, Window>();
+            public readonly Dictionary<Tuple<Segment, int>, Window> Composites = new Dictionary<Tuple<Segment, int>, Window>();
         }
 
         #endregion
@@ -341,7 +574,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         #region Enterprise
 
-        public ObservableCollection<WorkspaceDto> Workspaces { get; } = new ObservableCollection<WorkspaceDto>();
+        public List<WorkspaceDto> Workspaces { get; private set; } = new List<WorkspaceDto>();
 
         public WorkspaceDto SelectedWorkspace
         {
@@ -356,34 +589,254 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
+        /// <summary>
+        /// Points the enterprise server client at the given site.
+        /// </summary>
         public void EnterpriseConnect(string siteUrl)
         {
-            throw new NotImplementedException();
+            if (ZentaBexFacade == null || string.IsNullOrWhiteSpace(siteUrl))
+                return;
+
+            ZentaBexFacade.Connect(siteUrl);
+            EnterpriseServerConnected = true;
+            UpdateCommands();
         }
 
+        /// <summary>
+        /// Connects to the licensed enterprise server when not connected yet, and reads the
+        /// workspaces the user may use (the cached list when the server cannot be reached). The
+        /// selected workspace is kept when it is still listed, otherwise the first one is taken.
+        /// </summary>
         public async Task InitializeZentaBexIntegration()
         {
-            throw new NotImplementedException();
+            if (ZentaBexFacade == null)
+                throw new InvalidOperationException("The enterprise server is not available.");
+
+            if (!EnterpriseServerConnected)
+            {
+                var dataServer = LicenseService?.GetValue("DataServer");
+                if (string.IsNullOrWhiteSpace(dataServer) || LicenseService?.IsLicensed("Enterprise") != true)
+                    throw new UnauthorizedAccessException("The enterprise server is not licensed.");
+
+                EnterpriseConnect(dataServer);
+            }
+
+            var workspaces = await ZentaBexFacade.GetWorkspaces();
+            Workspaces = workspaces.Item1.ToList();
+            EnterpriseServerConnected = workspaces.Item2;
+
+            if (SelectedWorkspace == null || Workspaces.All(w => w.WorkspaceId != SelectedWorkspace.WorkspaceId))
+                SelectedWorkspace = Workspaces.FirstOrDefault();
+
+            UpdateCommands();
         }
 
+        /// <summary>
+        /// Opens a project of the enterprise server: a new project of the workspace (project id
+        /// -1), a read-only copy, or a checked-out copy. A project checked out before is opened from
+        /// its local interim copy; otherwise it is checked out and an interim copy is saved.
+        /// </summary>
         public async Task<bool> OpenEnterpriseProject(EnterpriseProjectId enterpriseProjectId)
         {
-            throw new NotImplementedException();
+            await InitializeZentaBexIntegration();
+
+            var workspace = Workspaces.FirstOrDefault(w => w.WorkspaceId == enterpriseProjectId.WorkspaceId)
+                            ?? await ZentaBexFacade.GetWorkspace(enterpriseProjectId.WorkspaceId);
+            if (workspace == null)
+                return false;
+
+            SelectedWorkspace = workspace;
+            CloseProject();
+
+            ProjectViewModel projectViewModel;
+            if (enterpriseProjectId.ProjectId == -1 || enterpriseProjectId.Mode == ProjectMode.New)
+            {
+                projectViewModel = await CreateNewEnterpriseProject(workspace);
+            }
+            else if (enterpriseProjectId.IsReadOnly())
+            {
+                var projectDto = await ZentaBexFacade.LoadProject(workspace.WorkspaceId, enterpriseProjectId.ProjectId);
+                projectViewModel = await ProjectViewModelFactory.CreateProjectViewModel(projectDto, workspace, SystemDefaults);
+                if (projectViewModel != null)
+                    projectViewModel.ProjectMode = ProjectMode.ReadOnly;
+            }
+            else
+            {
+                projectViewModel = await OpenCheckedOutProject(workspace, enterpriseProjectId.ProjectId);
+            }
+
+            if (projectViewModel == null)
+                return false;
+
+            UpdateNavigationDefinitions(projectViewModel);
+            UpdateHistoricalFactors(projectViewModel);
+            UpdateExternalFactorsLibraries(projectViewModel);
+            UpdateSegmentExternalFactorsSets(projectViewModel);
+
+            ProjectVM = projectViewModel;
+            UpdateCommands();
+            return true;
         }
 
+        private async Task<ProjectViewModel> OpenCheckedOutProject(WorkspaceDto workspace, int projectId)
+        {
+            var interimCopy = (await ZentaBexFacade.GetAllSavedInterimProjects())
+                .Where(d => d.WorkspaceId == workspace.WorkspaceId && d.ProjectId == projectId)
+                .OrderByDescending(d => d.LocalTimestamp)
+                .FirstOrDefault();
+
+            ProjectDto projectDto;
+            if (interimCopy != null)
+            {
+                projectDto = ZentaBexFacade.LoadInterimProject(interimCopy);
+            }
+            else
+            {
+                await CheckOutProjectFromDatabase(workspace.WorkspaceId, projectId);
+                projectDto = await ZentaBexFacade.LoadProject(workspace.WorkspaceId, projectId);
+            }
+
+            var projectViewModel = await ProjectViewModelFactory.CreateProjectViewModel(projectDto, workspace, SystemDefaults);
+            if (projectViewModel == null)
+                return null;
+
+            projectViewModel.ProjectMode = ProjectMode.CheckedOut;
+            projectViewModel.Descriptor = interimCopy ?? await ZentaBexFacade.SaveInterimProject(workspace.WorkspaceId, projectViewModel, true);
+            return projectViewModel;
+        }
+
+        /// <summary>
+        /// A new, empty project of the workspace, with the workspace's table library and
+        /// dimensions; it is stored on the server by its first save.
+        /// </summary>
+        private async Task<ProjectViewModel> CreateNewEnterpriseProject(WorkspaceDto workspace)
+        {
+            var library = await GetServerTableLibrary(workspace.WorkspaceId);
+
+            ObjectManager.Instance.ClearAll();
+            var template = string.IsNullOrWhiteSpace(library?.UdoDefinition) ? null : JObject.Parse(library.UdoDefinition);
+            var projectViewModel = new ProjectViewModel(SystemDefaults, template == null ? null : ProjectViewModelFactory.InitTableLibrary(template, false))
+            {
+                ProjectMode = ProjectMode.New,
+                TableLibraryVersion = library?.Version
+            };
+
+            ProjectVM = projectViewModel;
+            UpdateProjectDimensions();
+            return projectViewModel;
+        }
+
+        /// <summary>
+        /// Saves the open enterprise project to its local interim copy, without the server.
+        /// </summary>
         public async Task<bool> SaveInterimProject()
         {
-            throw new NotImplementedException();
+            var projectViewModel = ProjectVM;
+            if (projectViewModel == null || SelectedWorkspace == null)
+                return false;
+
+            try
+            {
+                SaveNavigationDefinitionsAsString(projectViewModel);
+                projectViewModel.Descriptor = await ExecuteTask(
+                    () => ZentaBexFacade.SaveInterimProject(SelectedWorkspace.WorkspaceId, projectViewModel, false),
+                    "Saving project locally...", "Project saved locally", "Failed to save project locally");
+                UpdateCommands();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.Log("Failed to save project locally", ex, nameof(SaveInterimProject));
+                ShowErrorNotification("Failed to save project locally: " + ex.Message);
+                return false;
+            }
         }
 
+        /// <summary>
+        /// Stores the open project on the server as a new project. With verbiage the user confirms
+        /// the name and gives a comment first; a changed table library is saved before the project.
+        /// </summary>
         private async Task<bool> SaveNewProjectToDatabase(bool useVerbiage)
         {
-            throw new NotImplementedException();
+            if (await IsTokenExpired())
+                return false;
+
+            var projectViewModel = ProjectVM;
+            var workspaceId = SelectedWorkspace.WorkspaceId;
+            var comment = string.Empty;
+
+            if (useVerbiage)
+            {
+                var confirmDto = new ProjectUpdateConfirmation(this) { Comment = comment, ProjectName = projectViewModel.Settings.ProjectName };
+                var confirmation = new Confirmation { Title = "Confirm Save Project", Content = confirmDto };
+                ContinueSavingProjectConfirmationRequest.Raise(confirmation);
+                if (!confirmation.Confirmed)
+                    return false;
+
+                comment = confirmDto.Comment;
+                projectViewModel.Settings.ProjectName = confirmDto.ProjectName;
+            }
+            else if (!await IsProjectNameUnique(projectViewModel.Settings.ProjectName))
+            {
+                throw new Exception("Project is not unique");
+            }
+
+            var task = CreateNewTask();
+            try
+            {
+                task.AsyncStart();
+                task.Status = "Saving project in database...";
+
+                if (TableLibraryDefinitionHasChanges(projectViewModel))
+                {
+                    if (IsRunningBatch)
+                        throw new Exception("Failed - Should not update UDO Library.");
+
+                    var serverLibrary = await GetServerTableLibrary(workspaceId);
+                    var udoDefinitions = MergeTableLibraries(workspaceId, serverLibrary, new List<CatalogUpdate>());
+                    if (!string.IsNullOrWhiteSpace(udoDefinitions.UdoDefinition))
+                        projectViewModel.TableLibraryVersion = await UpdateServerTableLibrary(udoDefinitions);
+                }
+
+                SaveNavigationDefinitionsAsString(projectViewModel);
+                var created = await ZentaBexFacade.CreateProject(workspaceId, projectViewModel, comment);
+                if (!created)
+                    throw new Exception("Failed to save project in database");
+
+                projectViewModel.ProjectMode = ProjectMode.ReadOnly;
+                task.Close("Project saved in database");
+                UpdateCommands();
+                return true;
+            }
+            catch (TemplateMergeException exception)
+            {
+                task.Close("Failed to save UDO library in database");
+                UpdateCommands();
+                await ShowEnterpriseTableConflicts(exception.Errors);
+                return false;
+            }
+            catch (Exception exception)
+            {
+                ReportEnterpriseProjectSaveError(task, "Failed to save project in database", exception);
+                return false;
+            }
         }
 
+        /// <summary>
+        /// True (after telling the user) when the server no longer accepts the sign-in.
+        /// </summary>
         public async Task<bool> IsTokenExpired()
         {
-            throw new NotImplementedException();
+            try
+            {
+                await ZentaBexFacade.GetCurrentUser();
+                return false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                ShowErrorNotification("Your session with the enterprise server has expired. Please sign in again.");
+                return true;
+            }
         }
 
         private void ReportEnterpriseProjectSaveError(ITask task, string message, Exception exception)
@@ -425,9 +878,11 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return projectViewModel.TableLibraryChanged;
         }
 
+        private const string TableLibraryPermission = "UdoLibrary.Edit";
+
         private bool HasTableLibraryPermission(WorkspaceDto workspace)
         {
-            throw new NotImplementedException();
+            return workspace?.Permissions != null && workspace.Permissions.Contains(TableLibraryPermission);
         }
 
         private async Task<bool> IsTableLibraryLocked()
@@ -435,14 +890,54 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return await ZentaBexFacade.GetWorkspaceUdoLibraryLockStatus(SelectedWorkspace.WorkspaceId);
         }
 
+        /// <summary>
+        /// Brings a newer server library into the project's (conflicts throw a
+        /// TemplateMergeException), then returns the library to store: the project's whole
+        /// library when it has changed tables, which are listed in catalogUpdates, and no
+        /// definition when nothing is left to store.
+        /// </summary>
         private WorkspaceUdoDefinitionsDto MergeTableLibraries(int workspaceId, WorkspaceUdoDefinitionsDto serverLibrary, List<CatalogUpdate> catalogUpdates)
         {
-            throw new NotImplementedException();
+            var projectViewModel = ProjectVM;
+            var definitionManager = projectViewModel.ObjectDefinitionManager;
+            var changedTables = projectViewModel.GetUpdatedTables(true).ToList();
+
+            if (!string.IsNullOrWhiteSpace(serverLibrary?.UdoDefinition) && serverLibrary.Version != projectViewModel.TableLibraryVersion)
+            {
+                var serverProcessor = new TemplateProcessor(definitionManager, null);
+                serverProcessor.SetUdoLibraryTemplate(JObject.Parse(serverLibrary.UdoDefinition));
+                var errors = serverProcessor.PreviewMerge(true);
+                if (errors.Any(e => e.Details != null && e.Details.Any(d => d.Severity >= TableErrorSeverity.DataLoss)))
+                    throw new TemplateMergeException { Errors = errors };
+
+                serverProcessor.MergeTemplate(true);
+            }
+
+            var result = new WorkspaceUdoDefinitionsDto { WorkspaceId = workspaceId, Version = serverLibrary?.Version };
+            if (changedTables.Count == 0)
+                return result;
+
+            foreach (var table in changedTables)
+            {
+                var updateType = table.DataObjectType == Prirebex.Model.DataObjectType.None || definitionManager.GetCatalogEntry(table.Id, Prirebex.Model.DataObjectType.None) == null
+                    ? CatalogUpdateType.Deleted
+                    : CatalogUpdateType.Modified;
+                catalogUpdates.Add(new CatalogUpdate(table.CatalogRef, updateType, ExhibitType.Undefined));
+            }
+
+            result.UdoDefinition = new TemplateProcessor(definitionManager, null).GetUdoLibraryTemplate().ToString(Formatting.None);
+            return result;
         }
 
+        /// <summary>
+        /// The comment offered for a table library update: one line per changed table.
+        /// </summary>
         private string ListChangedTables(ProjectViewModel projectViewModel, List<CatalogUpdate> catalogUpdates)
         {
-            throw new NotImplementedException();
+            var lines = catalogUpdates
+                .Where(u => u.Reference != null)
+                .Select(u => string.Format("{0}: {1} ({2})", u.UpdateType, u.Reference.Name ?? u.Reference.ShortName, u.Reference.RPID));
+            return string.Join(Environment.NewLine, lines);
         }
 
         private async Task<int?> UpdateServerTableLibrary(WorkspaceUdoDefinitionsDto udoDefinitions)
@@ -451,14 +946,30 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return version?.Version;
         }
 
+        /// <summary>
+        /// Puts the server's library back in the project in place of the local changes, which are
+        /// then no longer counted as changed.
+        /// </summary>
         private void DowngradeTableLibrary(WorkspaceUdoDefinitionsDto serverLibrary)
         {
-            throw new NotImplementedException();
+            var projectViewModel = ProjectVM;
+            if (!string.IsNullOrWhiteSpace(serverLibrary?.UdoDefinition))
+            {
+                var processor = new TemplateProcessor(projectViewModel.ObjectDefinitionManager, null);
+                processor.SetUdoLibraryTemplate(JObject.Parse(serverLibrary.UdoDefinition));
+                processor.MergeTemplate(false);
+            }
+
+            projectViewModel.TableLibraryVersion = serverLibrary?.Version;
         }
 
         private async Task ShowEnterpriseTableConflicts(IList<TableError> errors)
         {
-            throw new NotImplementedException();
+            await ShowEnterpriseTableConflictsRequest.RaiseAsync(new Confirmation
+            {
+                Title = "UDO Library Conflicts",
+                Content = errors
+            });
         }
 
         #endregion
@@ -482,21 +993,29 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         private void InvalidateCompositeManager()
         {
-            throw new NotImplementedException();
+            ServiceLocator.Current.GetInstance<ICompositeManager>()?.Invalidate();
         }
 
         #endregion
 
         #region Exhibit options and data defaults
 
+        /// <summary>
+        /// Applies a stored set of exhibit options (statistics and interpolation) to the project.
+        /// </summary>
         private void SetDefaultExhibitOptions(ExhibitSettingsDto exhibitSettings)
         {
-            throw new NotImplementedException();
+            var settings = new ProjectSettingsDto { ExhibitSettings = exhibitSettings };
+            ProjectViewModelFactory.ConfigureExhibits(ProjectVM, settings);
+            ProjectVM.InitializeInterpolatesStatistics(settings);
         }
 
+        /// <summary>
+        /// Applies a stored set of data defaults (fill values per table) to the project.
+        /// </summary>
         private void FillBlanksSettings(IDictionary<int, FillBlankItem> settings)
         {
-            throw new NotImplementedException();
+            ProjectVM.FillBlanksSettings.Update(settings.Select(kvp => Tuple.Create(kvp.Key, kvp.Value.Value, kvp.Value.AllCells)));
         }
 
         #endregion

@@ -204,7 +204,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration {
         /// Returns a deferred callback: the template is merged only when the definition manager
         /// invokes it, and the result lists the table ids to treat as changed.
         /// </summary>
-        private static Func<IObjectDefinitionManager, IEnumerable<int>> InitTableLibrary(JObject template, bool isModified) {
+        internal static Func<IObjectDefinitionManager, IEnumerable<int>> InitTableLibrary(JObject template, bool isModified) {
             return (IObjectDefinitionManager odm) => {
                 var tpl = new TemplateProcessor(odm);
                 tpl.SetUdoLibraryTemplate(template);
@@ -300,7 +300,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration {
         /// Rebuilds per-exhibit statistics; an unknown exhibit type name makes Enum.Parse throw,
         /// and a duplicate one makes the dictionary Add throw.
         /// </summary>
-        private static void ConfigureExhibits(ProjectViewModel projectViewModel, ProjectSettingsDto settings) {
+        internal static void ConfigureExhibits(ProjectViewModel projectViewModel, ProjectSettingsDto settings) {
             var statisticsOptions = new Dictionary<ExhibitType, StatOptions>();
 
             var displayStatistics = settings.ExhibitSettings.DisplaysStatistics.Select(displayStatistic =>

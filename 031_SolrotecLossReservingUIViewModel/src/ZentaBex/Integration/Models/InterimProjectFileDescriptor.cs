@@ -20,7 +20,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.Models
             WorkspaceId = workspaceId;
             // The structure string includes the exposure type, so two shapes differing only by
             // exposure type give different strings.
-            DataStructure = shape.AsString(includeExposureType: true);
+            DataStructure = shape.AsString(abbrev: false);
             ExposureType = shape.ExposureType;
             // Checkout state starts unknown; only code in this assembly can set it later.
             CheckedOut = null;
