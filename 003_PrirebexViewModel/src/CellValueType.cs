@@ -10,5 +10,12 @@ namespace Prirebex.ViewModel
         String,
         Boolean,
         Date,
+        Number = Numeric,
+        Double = Numeric,
+        CellValueTypeVariant = Numeric,
+        Text = String,
+        CellValueTypeString = String,
+        CellValueTypeDate = Date,
+        Empty = None,
     }
 }

@@ -7,6 +7,7 @@ namespace ZentaBex.DesktopIntegration.Dtos
     {
         public int Row { get; set; }
         public int Column { get; set; }
+        public int SubColumn { get; set; }
         public string Note { get; set; }
     }
 }

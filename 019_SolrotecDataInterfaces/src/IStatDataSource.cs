@@ -53,7 +53,7 @@ namespace Solrotec.Data.Interfaces
 
 		Task<ProfileSet> FetchDataProfiles(string datasetName);
 
-		Task<IEnumerable<ISegmentRef>> FetchSegmentsAsync(string datasetName, System.DateTime? asOf);
+		Task<IEnumerable<ISegmentRef>> FetchSegmentsAsync(string datasetName, System.DateTime? asOf = null);
 
 		Task<FilteredClasses> FetchClasses(string id, FieldCondition[] filter, string[] splitFields); 
 

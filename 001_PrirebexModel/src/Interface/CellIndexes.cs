@@ -26,13 +26,14 @@ namespace Prirebex.Model.Interface {
 		}
 		public int Row { get; set; }
 		public int Col { get; set; }
+		public int SubCol { get; set; }
 
 		public override bool Equals(object obj) {
 			// The types must match exactly, so a derived type never equals a base instance.
 			if(object.ReferenceEquals(obj, null) || this.GetType() != obj.GetType())
 				return false;
 			var other = (CellIndexes)obj;
-			return this.Row == other.Row && this.Col == other.Col;
+			return this.Row == other.Row && this.Col == other.Col && this.SubCol == other.SubCol;
 		}
 
 		public override int GetHashCode() {
@@ -45,6 +46,7 @@ namespace Prirebex.Model.Interface {
 		public CellIndexes AdjustRow(int rowOffset) {
 			return new CellIndexes() {
 				Col = Col,
+				SubCol = SubCol,
 				Row = Row + rowOffset
 			};
 		}

@@ -18,6 +18,7 @@ namespace Belnevan.Client.Common
         None = 0,
         Average = 0x01,
         LTrend = 0x02,
-        ExpCurve = 0x04
+        ExpCurve = 0x04,
+        ExpWeighted = ExpCurve
     }
 }

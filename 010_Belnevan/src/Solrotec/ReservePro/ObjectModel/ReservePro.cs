@@ -28,12 +28,19 @@ namespace Belnevan.Client.Common
         SalSub = 5,
         Ulae = 6,
         Assumption = 7,
-        Exposures = 8
+        Exposures = 8,
+        UNDEFINED = Undefined,
+        ALAE = Alae,
+        ULAE = Ulae,
+        Cl = Claims,
+        Subrogation = SalSub,
+        SuppStat = SalSub
     }
 
     public enum ReportBasis
     {
         Exposure = 0,
-        Development = 1
+        Development = 1,
+        Missing = -1
     }
 }

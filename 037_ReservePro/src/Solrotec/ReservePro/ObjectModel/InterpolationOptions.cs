@@ -35,13 +35,10 @@ namespace Solrotec.ReservePro.ObjectModel
             set { m_bAbbreviateLabels = value; }
         }
 
-        /// <summary>
-        /// Read-only here; nothing in this class assigns it, so it keeps its default unless set
-        /// elsewhere.
-        /// </summary>
         public PeriodEnum PeriodType
         {
             get { return m_eInterpolatedPeriodType; }
+            set { m_eInterpolatedPeriodType = value; }
         }
 
         public PeriodAdjustmentEnum PeriodAdjustment

@@ -22,7 +22,7 @@ namespace Belnevan.Client.Common.Interfaces
         int GetNextIndex(DataObjectType objType, int start);
 
         CatalogItem GetCatalogRoot();
-        CatalogItem GetCatalogEntry(int id, DataObjectType tableType);
+        CatalogItem GetCatalogEntry(int id, DataObjectType tableType = DataObjectType.None);
 
         ObjectDescription FindExisting(string name, DataObjectType objType);
         ObjectDescription FindExistingDuplicateUdoNameInSystemTables(string name, DataObjectType objType);
