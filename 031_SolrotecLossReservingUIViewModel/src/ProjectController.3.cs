@@ -191,7 +191,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     // pair, so the limit check and mapping setup below run while both are in
                     // flight.
                     Task<RecordDefinition> taskRecordDef = ds.FetchDataDescriptorAsync(DataSourceRef.Ref);
-                    Task<IEnumerable<ISegmentRef>> taskProfiles = ds.FetchSegmentsAsync(DataSourceRef.Ref, Edm.SelectedAsOfDate);
+                    Task<IEnumerable<ISegmentRef>> taskProfiles = ds.FetchSegmentsAsync(DataSourceRef.Ref);
                     await Task.WhenAll(taskRecordDef, taskProfiles);
 
                     DataField[] dataFields;
@@ -314,7 +314,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 ds = Edm.Current;
                 Task<RecordDefinition> recordDef = ds.FetchDataDescriptorAsync(DataSourceRef.Ref);
-                Task<IEnumerable<ISegmentRef>> profiles = ds.FetchSegmentsAsync(DataSourceRef.Ref, Edm.SelectedAsOfDate);
+                Task<IEnumerable<ISegmentRef>> profiles = ds.FetchSegmentsAsync(DataSourceRef.Ref);
                 await Task.WhenAll(recordDef, profiles);
 
                 foreach (ISegmentRef profile in profiles.Result)
