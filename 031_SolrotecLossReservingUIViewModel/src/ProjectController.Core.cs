@@ -11,6 +11,7 @@ using CommonServiceLocator;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
+using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;

@@ -26,7 +26,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
             // Data by the copy with the flag set to true.
             var lengths = GetRowLengths(model);
             var data = lengths.Select((int l) => new double[l]).ToArray();
-            model.CopyTo(data);
+            model.CopyTo(data, false);
             Incremental = data;
             data = lengths.Select((int l) => new double[l]).ToArray();
             model.CopyTo(data, true);
