@@ -977,19 +977,161 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         #region Navigation and collections
 
+        private static readonly JsonSerializerSettings NavigationJsonSettings = new JsonSerializerSettings
+        {
+            ContractResolver = new CamelCasePropertyNamesContractResolver(),
+            TypeNameHandling = TypeNameHandling.Auto
+        };
+
+        /// <summary>
+        /// The project's collections tree and collections as the JSON stored with an enterprise
+        /// project or a collection set; UpdateNavigationDefinitions reads it back.
+        /// </summary>
         private string GetNavigationDefinitionAsString()
         {
-            throw new NotImplementedException();
+            var navigation = (VM.Navigation)ObjectManager.Instance.FindObjectFromExportID(eDataObjectType.Navigation);
+            var composites = ProjectVM?.Composites?.AllComposites ?? new List<Composite>();
+
+            var definition = new ZentaBex.Integration.Models.Navigation
+            {
+                NavigationTree = ToNavigationNode(navigation?.NavigationRoot),
+                Composites = composites.Select(ToNavigationComposite).ToList()
+            };
+
+            return JsonConvert.SerializeObject(definition, NavigationJsonSettings);
+        }
+
+        private static NavigationNodeElement ToNavigationNode(NavNodeElement node)
+        {
+            if (node == null)
+                return null;
+
+            var result = new NavigationNodeElement
+            {
+                Name = node.Name,
+                Id = node.Id,
+                NodeType = node.NodeType.ToString(),
+                IsContextVisible = node.IsContextVisible,
+                IsSystemLink = node.IsSystemLink,
+                LicenseContext = node.LicenseContext,
+                IsSelected = node.IsSelected,
+                IsExpanded = node.IsExpanded,
+                IsSystemNode = node.IsSystemNode,
+                IsEditable = node.IsEditable
+            };
+            result.Children.AddRange(node.Children.Select(ToNavigationNode));
+            return result;
         }
 
         private NavNodeElement CloneNavigationTree(NavigationNodeElement navigationTree)
         {
-            throw new NotImplementedException();
+            if (navigationTree == null)
+                return null;
+
+            NavNodeElement.ItemType nodeType;
+            Enum.TryParse(navigationTree.NodeType, out nodeType);
+
+            var node = new NavNodeElement
+            {
+                Name = navigationTree.Name,
+                Id = navigationTree.Id,
+                NodeType = nodeType,
+                IsContextVisible = navigationTree.IsContextVisible,
+                IsSystemLink = navigationTree.IsSystemLink,
+                LicenseContext = navigationTree.LicenseContext,
+                IsSelected = navigationTree.IsSelected,
+                IsExpanded = navigationTree.IsExpanded,
+                IsSystemNode = navigationTree.IsSystemNode,
+                IsEditable = navigationTree.IsEditable
+            };
+            foreach (var child in navigationTree.Children)
+                node.Children.Add(CloneNavigationTree(child));
+            return node;
+        }
+
+        private static NavigationComposite ToNavigationComposite(Composite composite)
+        {
+            var result = new NavigationComposite
+            {
+                Name = composite.Name,
+                Description = composite.Description,
+                CompositeId = composite.CompositeID,
+                Rows = composite.Rows,
+                Columns = composite.Cols,
+                Uid = composite.UID
+            };
+            foreach (var element in composite.Composites)
+            {
+                result.Composites.Add(new NavigationCompositeElement
+                {
+                    Token = ToNavigationToken(element.Token),
+                    Row = element.Row,
+                    Column = element.Column,
+                    RowSpan = (element as CompositeElement)?.RowSpan ?? 1,
+                    ColumnSpan = (element as CompositeElement)?.ColSpan ?? 1
+                });
+            }
+            return result;
+        }
+
+        private static NavigationCompositeElementToken ToNavigationToken(Token token)
+        {
+            switch (token)
+            {
+                case RPToken rpToken:
+                    return new NavigationElementRpToken { Id = rpToken.Id, Name = rpToken.Name, GraphType = rpToken.GraphType };
+                case StochasticToken stochasticToken:
+                    return new NavigationElementStochasticToken { Id = stochasticToken.Id, Name = stochasticToken.Name, SerialPath = stochasticToken.SerialPath, SegmentId = stochasticToken.SegmentID };
+                case ViewReference viewReference:
+                    return new NavigationElementViewReferenceToken { Id = viewReference.Id, Name = viewReference.Name, DataPath = viewReference.DataPath, Tag = viewReference.Tag, ViewTypeAsString = viewReference.GetViewTypeAsString() };
+                default:
+                    return null;
+            }
         }
 
         private List<Composite> CloneNavigationCompositesList(IEnumerable<NavigationComposite> composites)
         {
-            throw new NotImplementedException();
+            var result = new List<Composite>();
+            foreach (var navigationComposite in composites ?? Enumerable.Empty<NavigationComposite>())
+            {
+                var elements = navigationComposite.Composites
+                    .Where(e => e.Token != null)
+                    .Select(e => new CompositeElement
+                    {
+                        Token = ToToken(e.Token),
+                        Row = e.Row,
+                        Column = e.Column,
+                        RowSpan = e.RowSpan,
+                        ColSpan = e.ColumnSpan,
+                        GraphType = (e.Token as NavigationElementRpToken)?.GraphType
+                    });
+
+                result.Add(new Composite(elements)
+                {
+                    Name = navigationComposite.Name,
+                    Description = navigationComposite.Description,
+                    CompositeID = navigationComposite.CompositeId,
+                    Rows = navigationComposite.Rows,
+                    Cols = navigationComposite.Columns,
+                    UID = navigationComposite.Uid
+                });
+            }
+            return result;
+        }
+
+        private static Token ToToken(NavigationCompositeElementToken token)
+        {
+            switch (token)
+            {
+                case NavigationElementStochasticToken stochastic:
+                    return new StochasticToken(stochastic.SerialPath, stochastic.SegmentId, stochastic.Name);
+                case NavigationElementViewReferenceToken viewReference:
+                    return new ViewReference(viewReference.DataPath, viewReference.ViewTypeAsString) { Name = viewReference.Name, Tag = viewReference.Tag };
+                case NavigationElementRpToken rp:
+                    return new RPToken(rp.Id, rp.Name) { GraphType = rp.GraphType };
+                default:
+                    return new RPToken(token.Id, token.Name);
+            }
         }
 
         private void InvalidateCompositeManager()
