@@ -564,11 +564,128 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public string CurrentCSVFileName { get; set; }
 
-        private ProjectConfig CurrentProjectConfig => throw new NotImplementedException();
-
-        private Task<IEnumerable<Tuple<string, IEnumerable<Tuple<string, double, double>>>>[]> LoadTriangleData(IStatDataSource ds, DataLoadRequest request, ProjectViewModel projectViewModel)
+        /// <summary>
+        /// The open project's shape as the data server asks for it: the first exposure period and
+        /// the valuation date, the period lengths and counts, and the all-prior row.
+        /// </summary>
+        private ProjectConfig CurrentProjectConfig
         {
-            throw new NotImplementedException();
+            get
+            {
+                var settings = ProjectVM.Settings;
+                return new ProjectConfig
+                {
+                    HasAllPrior = settings.IsFirstExpPerIncAllPrior,
+                    BaseDate = new DateTime(settings.FirstExposurePeriodYear, settings.FirstExposurePeriodEndMonth, 1).AddMonths(1 - settings.ExpoPeriodLength),
+                    EvalDate = settings.AsOfDateAsDateTime,
+                    Base = new BaseAxisConfig { PeriodType = ToPeriodUnit(settings.ExpoPeriodLength), Number = settings.nExpoPeriods },
+                    Development = new DevAxisConfig { PeriodType = ToPeriodUnit(settings.DevPeriodLength), First = settings.FirstDevelopmentMonth }
+                };
+            }
+        }
+
+        private static DatePeriodUnit ToPeriodUnit(int months)
+        {
+            switch (months)
+            {
+                case 1: return DatePeriodUnit.Month;
+                case 3: return DatePeriodUnit.Quarter;
+                case 6: return DatePeriodUnit.HalfYear;
+                case 12: return DatePeriodUnit.Year;
+                default: throw new ArgumentOutOfRangeException(nameof(months), months, "No data server period unit has this length in months.");
+            }
+        }
+
+        /// <summary>
+        /// Loads the chosen segments' triangles from the data server, one request per segment and
+        /// measure, into the tables the measures are mapped to. A segment of the project with the
+        /// same name is filled, otherwise a new one is added; each is linked to its query and split.
+        /// For each request: the segments with, per table loaded, its name, the number of rows and
+        /// the total of the values.
+        /// </summary>
+        private async Task<IEnumerable<Tuple<string, IEnumerable<Tuple<string, double, double>>>>[]> LoadTriangleData(IStatDataSource ds, DataLoadRequest request, ProjectViewModel projectViewModel)
+        {
+            var results = new List<IEnumerable<Tuple<string, IEnumerable<Tuple<string, double, double>>>>>();
+            foreach (var segmentRequest in request.Segments)
+            {
+                var loaded = new Dictionary<string, List<Tuple<string, double, double>>>();
+                foreach (var mapping in request.Mapping)
+                {
+                    var dataRequest = new DataRequest
+                    {
+                        DataSourceRef = DataSourceRef?.Ref,
+                        ValuationDate = request.AsOf,
+                        Shape = request.ProjectConfiguration,
+                        Measures = new[] { mapping.Key },
+                        QueryRef = segmentRequest.QueryRef,
+                        Splits = segmentRequest.SelectedSplits,
+                        HasLimit = request.HasLimit,
+                        Limit = request.Limit,
+                        PriorRow = Edm.PriorRow.ToString()
+                    };
+
+                    var data = await ds.FetchDataAsync(dataRequest, System.Threading.CancellationToken.None);
+                    foreach (var segmentData in data?.Segments ?? Enumerable.Empty<SegmentDataObject>())
+                    {
+                        var name = SegmentName(segmentData);
+                        var segment = projectViewModel.Segments.FirstOrDefault(s => s.Name == name)
+                                      ?? projectViewModel.AddSegment(name, string.Empty);
+                        if (segment.DataLink == null)
+                            segment.DataLink = new ExternalDataReference { QueryRef = segmentRequest.QueryRef, SplitKey = SplitKey(segmentData) };
+
+                        List<Tuple<string, double, double>> tables;
+                        if (!loaded.TryGetValue(name, out tables))
+                            loaded[name] = tables = new List<Tuple<string, double, double>>();
+
+                        foreach (var measure in segmentData.Measures ?? Enumerable.Empty<MeasureDataObject>())
+                        {
+                            var model = segment.GetInputModel(mapping.Value.Id);
+                            if (model == null)
+                                continue;
+
+                            tables.Add(WriteMeasure(model, measure, request.TreatMissingDataAsZero, mapping.Value.Name));
+                        }
+                    }
+                }
+
+                results.Add(loaded.Select(kvp => Tuple.Create(kvp.Key, (IEnumerable<Tuple<string, double, double>>)kvp.Value)).ToList());
+            }
+
+            return results.ToArray();
+        }
+
+        private static string SegmentName(SegmentDataObject segmentData)
+        {
+            var values = (segmentData.SplitKey ?? new List<string[]>()).Where(k => k.Length > 1).Select(k => k[1]).ToList();
+            return values.Count > 0 ? string.Join(" - ", values) : segmentData.Id;
+        }
+
+        private static KeyValuePair<string, string>[] SplitKey(SegmentDataObject segmentData)
+        {
+            return (segmentData.SplitKey ?? new List<string[]>())
+                .Where(k => k.Length > 1)
+                .Select(k => new KeyValuePair<string, string>(k[0], k[1]))
+                .ToArray();
+        }
+
+        /// <summary>
+        /// Writes one measure's developments (one list per exposure period) into the input table,
+        /// as incremental or cumulative values as the server sent them. A missing value is a blank
+        /// cell, or zero when missing data counts as zero.
+        /// </summary>
+        private static Tuple<string, double, double> WriteMeasure(IInputModel model, MeasureDataObject measure, bool treatMissingDataAsZero, string tableName)
+        {
+            var developments = measure.Developments ?? new List<DevelopmentDataObject>();
+            var rows = developments.Select(d => d.Select(v => v ?? (treatMissingDataAsZero ? 0.0 : double.NaN)).ToArray()).ToArray();
+            var total = rows.SelectMany(r => r).Where(v => !double.IsNaN(v)).Sum();
+
+            using (TableUpdateLock.Lock(model))
+            {
+                var target = measure.IsIncremental ? model.Incremental : model.Cumulative;
+                target.CopyFrom(new RowsArrayAdapter(rows));
+            }
+
+            return Tuple.Create(tableName, (double)rows.Length, total);
         }
 
         #endregion
