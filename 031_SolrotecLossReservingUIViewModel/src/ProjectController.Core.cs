@@ -496,22 +496,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// </summary>
         public async Task OpenWindow(Segment segment, Token token, Func<Segment, Token, Task<Window>> createWindow)
         {
-            var key = Tuple.Create(segment, token);
-            Window window;
-            if (Windows.Views.TryGetValue(key, out window))
-            {
-                if (window.WindowState == WindowState.Minimized)
-                    window.WindowState = WindowState.Normal;
-                window.Activate();
-                return;
-            }
-
-            window = await createWindow(segment, token);
-            if (window == null)
+            if (Windows.Activate(segment, token))
                 return;
 
-            Windows.Views[key] = window;
-            window.Show();
+            var window = await createWindow(segment, token);
+            if (window != null)
+                Windows.Show(segment, token, window);
         }
 
         /// <summary>
@@ -519,19 +509,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// </summary>
         public IEnumerable<KeyValuePair<Token, Window>> GetWindowTokens(Segment segment, int id)
         {
-            return Windows.Views
-                .Where(kvp => kvp.Key.Item1 == segment && kvp.Key.Item2.Id == id)
-                .Select(kvp => new KeyValuePair<Token, Window>(kvp.Key.Item2, kvp.Value))
-                .ToList();
+            return Windows.GetTokens(segment, id);
         }
 
         public void NotifyWindowClosed(Window window)
         {
-            foreach (var key in Windows.Views.Where(kvp => kvp.Value == window).Select(kvp => kvp.Key).ToList())
-                Windows.Views.Remove(key);
-
-            foreach (var key in Windows.Composites.Where(kvp => kvp.Value == window).Select(kvp => kvp.Key).ToList())
-                Windows.Composites.Remove(key);
+            Windows.Remove(window);
         }
 
         private OpenWindows Windows => _openWindows ?? (_openWindows = new OpenWindows());
@@ -539,21 +522,62 @@ namespace Solrotec.LossReserving.UI.ViewModel
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void CloseOpenWindows()
         {
-            foreach (var window in Windows.Views.Values.Concat(Windows.Composites.Values).ToList())
-                window.Close();
-
-            Windows.Views.Clear();
-            Windows.Composites.Clear();
+            Windows.CloseAll();
         }
 
         /// <summary>
-        /// The windows opened for the project. Kept apart from the controller's own fields so that
-        /// the controller loads where the WPF assemblies are absent.
+        /// The windows opened for the project. Kept apart from the controller (with the code that
+        /// names the window type) so that the controller loads where the WPF assemblies are absent.
         /// </summary>
         private sealed class OpenWindows
         {
-            public readonly Dictionary<Tuple<Segment, Token>, Window> Views = new Dictionary<Tuple<Segment, Token>, Window>();
+            private readonly Dictionary<Tuple<Segment, Token>, Window> _views = new Dictionary<Tuple<Segment, Token>, Window>();
+
             public readonly Dictionary<Tuple<Segment, int>, Window> Composites = new Dictionary<Tuple<Segment, int>, Window>();
+
+            public bool Activate(Segment segment, Token token)
+            {
+                Window window;
+                if (!_views.TryGetValue(Tuple.Create(segment, token), out window))
+                    return false;
+
+                if (window.WindowState == WindowState.Minimized)
+                    window.WindowState = WindowState.Normal;
+                window.Activate();
+                return true;
+            }
+
+            public void Show(Segment segment, Token token, Window window)
+            {
+                _views[Tuple.Create(segment, token)] = window;
+                window.Show();
+            }
+
+            public IEnumerable<KeyValuePair<Token, Window>> GetTokens(Segment segment, int id)
+            {
+                return _views
+                    .Where(kvp => kvp.Key.Item1 == segment && kvp.Key.Item2.Id == id)
+                    .Select(kvp => new KeyValuePair<Token, Window>(kvp.Key.Item2, kvp.Value))
+                    .ToList();
+            }
+
+            public void Remove(Window window)
+            {
+                foreach (var key in _views.Where(kvp => kvp.Value == window).Select(kvp => kvp.Key).ToList())
+                    _views.Remove(key);
+
+                foreach (var key in Composites.Where(kvp => kvp.Value == window).Select(kvp => kvp.Key).ToList())
+                    Composites.Remove(key);
+            }
+
+            public void CloseAll()
+            {
+                foreach (var window in _views.Values.Concat(Composites.Values).ToList())
+                    window.Close();
+
+                _views.Clear();
+                Composites.Clear();
+            }
         }
 
         #endregion
