@@ -47,6 +47,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         private ProjectViewModel _project;
         private ExternalDataManager edm;
         private bool _enterpriseServerConnected;
+        private bool _isRunningBatch;
         private WorkspaceDto _selectedWorkspace;
         private string _matlabVersion;
         private bool _isSelHeteroEnabled = true;
@@ -138,7 +139,20 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public bool HasSegments => _project?.Segments != null && _project.Segments.Count > 0;
 
-        public bool IsRunningBatch { get; set; }
+        /// <summary>
+        /// Set while a batch script runs: the controller's questions are then answered by the
+        /// batch-mode handler (confirmations accepted, notifications dropped).
+        /// </summary>
+        public bool IsRunningBatch
+        {
+            get { return _isRunningBatch; }
+            set
+            {
+                _isRunningBatch = value;
+                if (value && BatchModeEventHandler == null)
+                    BatchModeEventHandler = new ProjectControllerEventHandlerInBatchMode(this);
+            }
+        }
 
         public ObservableCollection<RecentProjectVM> RecentProjects { get; } = new ObservableCollection<RecentProjectVM>();
 

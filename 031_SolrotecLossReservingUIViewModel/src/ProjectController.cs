@@ -167,8 +167,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         }
 
         /// <summary>
-        /// Undoes the check-out on the server, then runs a second step that is reported as deleting
-        /// the interim project. Returns false when nothing was attempted, when the user cancels, or
+        /// Undoes the check-out on the server, then deletes the local interim project. Returns false when nothing was attempted, when the user cancels, or
         /// when the server undo fails. Returns true once the server undo succeeded, even if the
         /// second step fails, because the check-out is already gone at that point.
         /// </summary>
@@ -252,11 +251,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             try
             {
-                // This step calls UndoCheckOutProject again, the same call as the first step, not
-                // DeleteInterimProject.
                 result = await task.ExecuteAsync(async () =>
                 {
-                    var deleted = await ZentaBexFacade.UndoCheckOutProject(SelectedWorkspace.WorkspaceId, projectViewModel.Id);
+                    var deleted = await ZentaBexFacade.DeleteInterimProject(projectViewModel.Descriptor);
 
                     return deleted;
 

@@ -96,6 +96,20 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             Assert.Equal(cancelled, await NewController().IsBatchJobCancelled(1, Guid.Parse(jobId)));
         }
 
+        [Fact]
+        public void BatchMode_AcceptsTheControllersConfirmations()
+        {
+            var controller = NewController();
+            var before = new Prism.Interactivity.InteractionRequest.Confirmation();
+            controller.CompressRowsConfirmationRequest.Raise(before);
+            Assert.False(before.Confirmed);
+
+            controller.IsRunningBatch = true;
+            var during = new Prism.Interactivity.InteractionRequest.Confirmation();
+            controller.CompressRowsConfirmationRequest.Raise(during);
+            Assert.True(during.Confirmed);
+        }
+
         [Theory]
         [InlineData(13, "segments", "All", true)]
         [InlineData(14, "Segments", "selected", false)]
