@@ -104,7 +104,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public IDataConfigurationStore DataConfigurationStore { get; set; }
 
         [Import(AllowDefault = true)]
-        public ISystemDefaultSettings SystemDefaults { get; set; }
+        public IChartDefaultOptionsProvider ChartDefaultOptions { get; set; }
+
+        /// <summary>
+        /// What a project opened here starts from: the chart defaults and the deterministic
+        /// licence.
+        /// </summary>
+        private ISystemDefaultSettings SystemDefaults => new Options.SystemDefaultSettings(ChartDefaultOptions, LicenseService);
 
         public IDialogService DialogService => ServiceLocator.Current.GetInstance<IDialogService>();
 
