@@ -399,7 +399,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 // This throws rather than returning null, so template processing cannot start
                 // without a navigation tree.
-                var navigationItem = this.ObjectManager.FindObjectFromExportID(eDataObjectType.Navigation) as Navigation;
+                var navigationItem = this.ObjectManager.FindObjectFromExportID(eDataObjectType.Navigation) as VM.Navigation;
                 if (navigationItem == null)
                 {
                     throw new InvalidOperationException("Cannot obtain reference to navigation root");

@@ -71,6 +71,46 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return dependencyTuples.ToList();
         }
 
+        /// <summary>
+        /// The tables the item uses: those its definition's formulas reference, in every segment,
+        /// and the ultimates its method selects, in the segments where it selects them. An item
+        /// that uses none gives one entry without a dependency.
+        /// </summary>
+        private List<Tuple<CatalogItem, CatalogItem, List<string>>> GetExhibitTemplateRelationships(CatalogItem item)
+        {
+            var segments = OrderedSegments.ToList();
+            var result = new TableEnumerator(ObjectDefinitionManager).GetSources(item)
+                .Where(source => source != null)
+                .Distinct(new CatalogItemSimilarityComparer())
+                .Select(source => Tuple.Create(item, source, segments.Select(s => s.Name).ToList()))
+                .ToList();
+
+            var comparer = new ReserverProIdComparer();
+            var selected = new Dictionary<int, List<string>>();
+            foreach (Segment seg in segments)
+            {
+                var methods = seg.Model.GetLoadedTables<IMethodModel>().Where(t => comparer.Equals(t.CatalogRef.RPID, item.Id));
+                foreach (var reference in methods.SelectMany(m => m.GetSelectedUltimatesReferences()))
+                {
+                    List<string> names;
+                    if (!selected.TryGetValue(reference.RPID, out names))
+                        selected[reference.RPID] = names = new List<string>();
+                    if (!names.Contains(seg.Name))
+                        names.Add(seg.Name);
+                }
+            }
+            foreach (var kvp in selected)
+            {
+                var dependency = ObjectDefinitionManager.GetCatalogEntry(kvp.Key, Prirebex.Model.DataObjectType.Any);
+                if (dependency != null)
+                    result.Add(Tuple.Create(item, dependency, kvp.Value));
+            }
+
+            if (result.Count == 0)
+                result.Add(Tuple.Create(item, (CatalogItem)null, new List<string>()));
+            return result;
+        }
+
         protected bool UltimateMatchesTableId(IMethodModel table, int matchingTableId)
         {
             // A null table never matches.
@@ -261,7 +301,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             var names = this.Segments?.Select(s => s.Name) ?? Enumerable.Empty<string>();
             Aggregation = new Aggregation(names);
 
-            Composites = new CompositeVMData();
+            Composites = new CompositeVMData(false);
             ProjectNavNodes = new VM.Navigation();
             SystemNavNodes = new VM.Navigation(true);
 
@@ -399,7 +439,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             // calls return the same instance.
             if (!comparisons.TryGetValue(id, out result))
             {
-                result = InitializeComparisonSet(id);
+                result = InitializeComparisonSet(id, null);
                 comparisons[id] = result;
             }
 

@@ -30,6 +30,23 @@ namespace Solrotec.LossReserving.UI.ViewModel.Navigation
         public abstract DataObjectType DataObjectType { get; }
         public abstract DataObjectStatus DataObjectStatus { get; }
         public bool IsCompilation { get; protected set; }
+
+        private bool _isSelected;
+
+        /// <summary>
+        /// The token the row was made for.
+        /// </summary>
+        public Token Token { get; set; }
+
+        public CatalogItemReference CatalogRef { get; set; }
+
+        public bool IsExportable { get; set; }
+
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set { SetProperty(ref _isSelected, value); }
+        }
     }
 
     public class RPListItemVM : ListItemVM
