@@ -98,6 +98,16 @@ namespace Prirebex.Model.ReservePro.Tests
         }
 
         [Fact]
+        public void The_catalogue_items_answer_to_the_ReservePro_type_names_the_segment_filters_by()
+        {
+            using (NewSegment("a"))
+            {
+                var leaves = XEngine.SelectProject("a", "Net").GetCatalogRoot().TraverseLeafs().ToList();
+                Assert.Contains(leaves, ci => ci.Id == Triangle && ci.DataObjectType == DataObjectType.ReservePro_InputVM);
+            }
+        }
+
+        [Fact]
         public void An_all_prior_row_moves_the_values_and_the_cell_notes_down()
         {
             using (var segment = NewSegment("a"))
