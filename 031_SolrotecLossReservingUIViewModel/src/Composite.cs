@@ -150,7 +150,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// </summary>
         private bool TablesMatch(int id1, int id2)
         {
-            return ReserverProIdComparer.GetInvariantId(id1 % 1000000000) == ReserverProIdComparer.GetInvariantId(id2 % 1000000000);
+            return new ReserverProIdComparer().Equals(id1, id2);
         }
 
         /// <summary>
