@@ -243,7 +243,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// </summary>
         public TableDefinitionModel OpenDefinition(int rpid)
         {
-            var item = new UserInputDefinitionVM(this);
+            var item = new UserInputDefinitionVM(this, DataObjectType.UserInput);
             if (!item.LoadExisting(rpid, DataObjectType.UserInput))
             {
                 return null;
@@ -422,7 +422,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     _fdaDisplayTotals.Remove(objectId);
                 }
 
-                _catalogUpdated.OnNext(new CatalogUpdate(entry.CatalogRef, CatalogUpdateType.Deleted));
+                _catalogUpdated.OnNext(new CatalogUpdate(entry.CatalogRef, CatalogUpdateType.Deleted, ExhibitType.Undefined));
                 return true;
             }
             return false;

@@ -105,13 +105,13 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
             var mt = (MethodType) mtid;
             switch (mt)
             {
-                case MethodType.ALAE:
+                case MethodType.Alae:
                     return "ALAE";
-                case MethodType.Subrogation:
+                case MethodType.SalSub:
                     return "Salvage & Subrogation";
-                case MethodType.ULAE:
+                case MethodType.Ulae:
                     return "ULAE";
-                case MethodType.UNDEFINED:
+                case MethodType.Undefined:
                     return "UNDEFINED";
             }
             return mt.ToString();

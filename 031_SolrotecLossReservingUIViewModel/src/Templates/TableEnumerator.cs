@@ -17,6 +17,13 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
     /// </summary>
     internal class TableEnumerator
     {
+        // The catalogue types whose items hold a table formula (inputs, exhibits) or column
+        // formulas (methods, summary reports).
+        private const Prirebex.Model.DataObjectType ActuarialTable = Input;
+        private const Prirebex.Model.DataObjectType ExpertAssumption = Exhibit;
+        private const Prirebex.Model.DataObjectType ProjectionMethod = Method;
+        private const Prirebex.Model.DataObjectType ExposureMethod = SummaryReport;
+
         private readonly IObjectDefinitionManager _defMgr;
         /// <summary>
         /// Tables are de-duplicated by similarity rather than by reference, so equal catalog

@@ -7,7 +7,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
         /// </summary>
         Informational = 0,
         Warning = 1,
-        DataLoss = 2,
-        Fatal = 3
+        BrokenDependency = 2,
+        DataLoss = 3,
+        Fatal = 4
     }
 }

@@ -145,7 +145,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
             {
                 switch (token.Type)
                 {
-                    case ReserveProLexer.IDENTIFIER:
+                    case ReserveProLexer.ID:
                         // Bare identifiers have to be known function names or the user-history
                         // keyword. Table names only get in through the extended-name form.
                         if (!IsReserved(token.Text))
@@ -156,7 +156,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
                         result.Add(new DeferredReference(token.Text));
                         break;
 
-                    case ReserveProLexer.EXTENDED_NAME:
+                    case ReserveProLexer.STRING:
                         result.Add(ParseTableReference(StripQuotes(token.Text)));
                         break;
 
@@ -205,7 +205,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
             return go;
         }
 
-        protected IEnumerable<TableErrorDetail> AssertUniqueNames(IObjectDefinitionManager definitionManager, CatalogItem ci)
+        protected IEnumerable<TableErrorDetail> AssertUniqueNames(IObjectDefinitionManager definitionManager, CatalogItem ci = null)
         {
             ObjectDescription od = null;
 

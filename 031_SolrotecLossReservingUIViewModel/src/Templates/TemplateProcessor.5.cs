@@ -568,7 +568,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
                     // A null collection here means a system link was created, and it has no views
                     // to assign.
                     if (collection != null)
-                        collection.Views = collTemplate.Views.ToList();
+                        collection.Views = collTemplate.Views.ToList<ICompositeElement>();
                 }
                 else
                 {

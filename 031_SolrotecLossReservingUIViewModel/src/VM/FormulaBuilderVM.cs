@@ -1359,7 +1359,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             {
                 switch (t.Type)
                 {
-                    case ReserveProParser.Function:
+                    case ReserveProParser.ID:
                         // An unknown function name still becomes a token, so the list keeps its
                         // shape even though the hint marks the formula as invalid.
                         if (!IsReserved(t.Text))
@@ -1369,7 +1369,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
                         formula.Add(new FormulaToken(t.Text));
                         break;
 
-                    case ReserveProParser.QuotedText:
+                    case ReserveProParser.STRING:
                         var user = t.Text;
                         // The surrounding double quotes are stripped for lookup; the quoted form
                         // is kept as the token text when the lookup fails.
