@@ -27,6 +27,14 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
         private IEnumerable<FolderTemplate> topLevelFolders;
         private readonly ICollectionsFolder rootFolder;
 
+        /// <summary>
+        /// A processor for tables only, with no collections folder.
+        /// </summary>
+        public TemplateProcessor(IObjectDefinitionManager definitionManager)
+            : this(definitionManager, null)
+        {
+        }
+
         public TemplateProcessor
         (
             IObjectDefinitionManager definitionManager,
