@@ -67,7 +67,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
                 {
                     switch (catalogItem.DataObjectType)
                     {
-                        case DataObjectType.Unspecified:
+                        case DataObjectType.Input:
                         case DataObjectType.LookupTable:
                             AddTemplate(inputs, ExportInput(catalogItem));
                             break;
