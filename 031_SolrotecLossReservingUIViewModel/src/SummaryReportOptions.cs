@@ -66,14 +66,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
 		private static Dictionary<MethodType, string> MethodTypeNames = new Dictionary<MethodType, string>
 		{
-			{ MethodType.Alae, "ALAE" },
+			{ MethodType.ALAE, "ALAE" },
 			{ MethodType.Assumption, "Assumption" },
 			{ MethodType.Claims, "Claims" },
 			{ MethodType.Exposures, "Exposures" },
 			{ MethodType.Loss, "Loss"},
 			{ MethodType.Premiums, "Premiums" },
-			{ MethodType.SalSub, "S&S" },
-			{ MethodType.Ulae, "ULAE" },
+			{ MethodType.SuppStat, "S&S" },
+			{ MethodType.ULAE, "ULAE" },
 		};
 
 		private void SelectDefaultObjectsForReport(int reportId)

@@ -105,13 +105,13 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
             var mt = (MethodType) mtid;
             switch (mt)
             {
-                case MethodType.Alae:
+                case MethodType.ALAE:
                     return "ALAE";
-                case MethodType.SalSub:
+                case MethodType.Subrogation:
                     return "Salvage & Subrogation";
-                case MethodType.Ulae:
+                case MethodType.ULAE:
                     return "ULAE";
-                case MethodType.Undefined:
+                case MethodType.UNDEFINED:
                     return "UNDEFINED";
             }
             return mt.ToString();

@@ -124,7 +124,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
 
                 this.IncludeAverage = (original.IncludedStatistics & Belnevan.Client.Common.StatisticsType.Average) != 0;
                 this.IncludeLTrend = (original.IncludedStatistics & StatisticsType.LTrend) != 0;
-                this.IncludeExpCurve = (original.IncludedStatistics & StatisticsType.ExpCurve) != 0;
+                this.IncludeExpCurve = (original.IncludedStatistics & StatisticsType.ExpWeighted) != 0;
                 this.Header = original.Header;
                 this.Formula = formula;
             }
@@ -192,7 +192,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             if (IncludeLTrend)
                 includedStatistics |= StatisticsType.LTrend;
             if (IncludeExpCurve)
-                includedStatistics |= StatisticsType.ExpCurve;
+                includedStatistics |= StatisticsType.ExpWeighted;
 
             return new ColumnDefinition
             {
@@ -215,7 +215,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             if (IncludeLTrend)
                 includedStatistics |= StatisticsType.LTrend;
             if (IncludeExpCurve)
-                includedStatistics |= StatisticsType.ExpCurve;
+                includedStatistics |= StatisticsType.ExpWeighted;
 
             // Same as GetDefinition, except that formula tokens are passed on as they are, without
             // any column-reference remapping.
