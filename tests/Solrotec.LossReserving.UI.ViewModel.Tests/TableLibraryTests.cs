@@ -61,7 +61,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
                     Assert.Equal(claims.Id, odm.FindExisting("Claims", DataObjectType.Input).Id);
                     Assert.True(odm.DeleteObject(claims.Id, new Dictionary<int, IList<string>>()));
 
-                    Assert.Equal(new[] { CatalogUpdateType.Added, CatalogUpdateType.Deleted }, updates.Select(u => u.UpdateType));
+                    Assert.Equal(new[] { "Added", "Deleted" }, updates.Select(u => u.UpdateType.ToString()));
                     Assert.All(updates, u => Assert.Equal(claims.Id, u.Reference.RPID));
                     Assert.Null(odm.FindExisting("Claims", DataObjectType.Input));
                 }
