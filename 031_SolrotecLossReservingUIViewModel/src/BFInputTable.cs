@@ -1,6 +1,7 @@
 namespace Solrotec.LossReserving.UI.ViewModel
 {
     using SyvaLio;
+    using static Belnevan.Client.BIL.BusinessLogic.CalculationCore;
     using Belnevan.Client.Common;
     using System;
     using System.Collections.Generic;

@@ -342,27 +342,27 @@ namespace Solrotec.LossReserving.UI.ViewModel
             value = KVPInfo.ContainsKey(id) ? KVPInfo[id] : string.Empty;
             // Only the paid key is read back for the premium index. The incurred key written by
             // AddToMatlabInput is not read here.
-            CC_PremiumIndx = CalsavexMatlabFormatConversions.N_FromColVectorString(value);
+            CC_PremiumIndx = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(value);
 
             // Paid_Trend
             id = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_PaidCC_Trend";
             value = KVPInfo.ContainsKey(id) ? KVPInfo[id] : string.Empty;
-            Paid_CC_Trend = CalsavexMatlabFormatConversions.N_FromColVectorString(value);
+            Paid_CC_Trend = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(value);
 
             // Paid_Weights
             id = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_PaidCC_Weights";
             value = KVPInfo.ContainsKey(id) ? KVPInfo[id] : string.Empty;
-            Paid_CC_Weights = CalsavexMatlabFormatConversions.N_FromColVectorString(value);
+            Paid_CC_Weights = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(value);
 
             // Incd_Trend
             id = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_IncdCC_Trend";
             value = KVPInfo.ContainsKey(id) ? KVPInfo[id] : string.Empty;
-            Incd_CC_Trend = CalsavexMatlabFormatConversions.N_FromColVectorString(value);
+            Incd_CC_Trend = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(value);
 
             // Incd_Weights
             id = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_IncdCC_Weights";
             value = KVPInfo.ContainsKey(id) ? KVPInfo[id] : string.Empty;
-            Incd_CC_Weights = CalsavexMatlabFormatConversions.N_FromColVectorString(value);
+            Incd_CC_Weights = CalsavexMatlabFormatConversions.N_FromColVectorString<double>(value);
 
             // Trend indexes are not loaded from the KVPs. They come from GetTrendIndex during
             // recalculation.

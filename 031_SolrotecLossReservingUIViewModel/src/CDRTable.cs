@@ -18,7 +18,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
         protected override string InternalTitle {
             get {
                 var theString = $"{this.GetModelName()} Claim Development Result – {this.GetSourceName(true)}{this.GetSubModelName(true)}";
-                return this.AppendKeywords(this.AppendSimOptions(theString), isResult: true);
+                return this.AppendKeywords(this.AppendSimOptions(theString), true);
             }
         }
 

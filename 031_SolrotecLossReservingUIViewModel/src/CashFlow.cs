@@ -244,7 +244,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 var title = String.Format("{0} Cash Flow – {1}{2}",
                    GetModelName(), GetSourceName(true), GetSubModelName(true));
 
-                return AppendKeywords(AppendSimOptions(title), appendTemplate: true, appendValidateOverride: true);
+                return AppendKeywords(AppendSimOptions(title), true, true);
             }
 
         }

@@ -124,4 +124,17 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <summary>The <see cref="ViewModel.CompilationModel"/> the table belongs to.</summary>
         public object CompilationModel { get; set; }
     }
+
+    /// <summary>
+    /// A compilation's result tables are not project data objects of a segment: each is stored
+    /// inside its compilation, as a property named after its table class.
+    /// </summary>
+    public static class CompilationResultTableSerialization
+    {
+        public static void SerializeDirect<T>(this T table, Serializer serializer, bool isLoading)
+            where T : Table, ICompilationResultTable
+        {
+            serializer.Serialize(() => table, typeof(T).Name);
+        }
+    }
 }

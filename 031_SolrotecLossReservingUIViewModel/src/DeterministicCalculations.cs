@@ -26,7 +26,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
                 // The first GetModelName call discards its result; the interpolated title makes
                 // its own call.
                 var title = this.TableType == TableExtension.eMethodTableTypes.PaidGL ? "Results" : "Calculations";
-                return this.AppendKeywords($"{this.GetModelName()} Deterministic {title} – {this.GetSourceName(true)}{this.GetSubModelName(true)}", isResult: false);
+                return this.AppendKeywords($"{this.GetModelName()} Deterministic {title} – {this.GetSourceName(true)}{this.GetSubModelName(true)}", false);
             }
         }
 

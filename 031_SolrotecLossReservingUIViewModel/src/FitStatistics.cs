@@ -124,7 +124,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             double result = 0;
             bool GetScalarResult(string tagName)
             {
-                var k = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(tagName: tagName, primaryMethodTable: true, includeLobPrefix:true);
+                var k = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", tagName);
                 // A missing key leaves the current value unchanged.
                 if (KVPInfo.TryGetValue(k, out var v))
                 {

@@ -32,9 +32,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (ObjectManager.ProjectStructure != null)
             {
                 DataPart = NovusTypeConversions.MatrixSetToDefaultValues(
-                    myDefaultValue: double.NaN,
-                    rows: ObjectManager.ProjectStructure.NumExpPeriods,
-                    cols: ObjectManager.ProjectStructure.NumDevPeriods);
+                    double.NaN,
+                    ObjectManager.ProjectStructure.NumExpPeriods,
+                    ObjectManager.ProjectStructure.NumDevPeriods);
             }
         }
         public override bool LoadFromMatlabResults(Dictionary<String, String> KVPInfo, int SegmentIndex = -1)

@@ -214,7 +214,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         private void Options_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(GLMModelOptions.GlmString))
+            if (e.PropertyName == nameof(GLMOptions.GlmString))
             {
                 ParseGlmString();
             }

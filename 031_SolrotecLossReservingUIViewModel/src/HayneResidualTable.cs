@@ -134,7 +134,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         var datum = data[i, j];
                         // The offset of 127 centres the range index on the 255-entry gradient; NaN
                         // cells are drawn transparent.
-                        result[i, j] = double.IsNaN(datum) ? Colors.Transparent : gradient[colorMap.GetIndexInRange(datum) + 127];
+                        result[i, j] = double.IsNaN(datum) ? Colors.Transparent : gradient[colorMap.GetIndexInRange(datum, 127) + 127];
                     }
                 }
             }

@@ -139,14 +139,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
             // The weak handler lets the outlier table's grid source hold this table without
             // keeping it alive.
-            WeakEventManager<INotifyCellChanged, CellChangedEventArgs>.RemoveHandler(GridViewSource.Get(outlierTable, nameof(Table.DataPart)), nameof(INotifyCellChanged.CellChanged), this.OutlierCellChanged);
+            WeakEventManager<INotifyCellChanged, CellChangedEventArgs>.RemoveHandler(GridViewSource.Get(outlierTable, nameof(Triangle.DataPart)), nameof(INotifyCellChanged.CellChanged), this.OutlierCellChanged);
         }
 
         private void OutlierCellChanged(object sender, CellChangedEventArgs e)
         {
             // Re-raises the outlier cell's row and column on this table's DataPart, so the grid
             // redraws that cell's strikethrough.
-            GridViewSource.NotifyCellChanged(this, nameof(Table.DataPart), e.Row, e.Column);
+            GridViewSource.NotifyCellChanged(this, nameof(Triangle.DataPart), e.Row, e.Column);
         }
 
         private void AttachOutliers(OutlierTable outlierTable)
@@ -155,7 +155,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 return;
             }
-            WeakEventManager<INotifyCellChanged, CellChangedEventArgs>.AddHandler(GridViewSource.Get(outlierTable, nameof(Table.DataPart)), nameof(INotifyCellChanged.CellChanged), this.OutlierCellChanged);
+            WeakEventManager<INotifyCellChanged, CellChangedEventArgs>.AddHandler(GridViewSource.Get(outlierTable, nameof(Triangle.DataPart)), nameof(INotifyCellChanged.CellChanged), this.OutlierCellChanged);
         }
 
 		/// <summary>

@@ -327,7 +327,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// part can be empty; for example, Summary gives "Best Estimate" and PaidBF gives "Paid
         /// Bornhuetter-Ferguson". Only Summary is flagged as a summary title.
         /// </summary>
-        public static IUnpaidGraphDataSet GetUnpaidGraphWrapper(IUnpaidGraphProvider owner, eMethodTableTypes methodType)
+        public static IUnpaidGraphDataSet GetUnpaidGraphWrapper(this IUnpaidGraphProvider owner, eMethodTableTypes methodType)
         {
             Func<UnpaidGraph, double[]>[] funcs;
             if (!unpaidGraphAccessorMap.TryGetValue(methodType, out funcs))
@@ -369,7 +369,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
-        public static IMethodDataSet GenerateMethodTables(ODPBootstrap owner, Segment segment, eMethodTableTypes methodType)
+        public static IMethodDataSet GenerateMethodTables(this ODPBootstrap owner, Segment segment, eMethodTableTypes methodType)
         {
             return new MethodDataSet(owner, segment, methodType);
         }
@@ -501,7 +501,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             compilation.LOBAggrGrph = Create<CompilationUnpaidGraph>(null, eMethodTableTypes.Compilation, compilation);
         }
 
-        public static string GetMapName(this Table table, string prefix, string postfix, bool underScore = true, bool upperCase = true, bool runLocal = true)
+        public static string GetMapName(this Table table, string prefix, string postfix, bool underScore = true, bool upperCase = true, bool runLocalResults = true)
         {
             // Hayne types skip every rule below and always map to prefix + "_" + postfix. For
             // example, prefix "X" and postfix "Y" give "X_Y", even when prefix is empty or "_".
@@ -527,7 +527,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             // MackName is used.
             if (exct == eMethodTableTypesEx.Mack)
             {
-                if (runLocal)
+                if (runLocalResults)
                 {
                     table_type = eMethodTableTypes.PaidCL.ToString();
                 }

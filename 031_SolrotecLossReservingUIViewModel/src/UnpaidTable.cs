@@ -26,7 +26,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
                 var theString = $"{this.GetModelName()} Unpaid – {this.GetSourceName(true)}{this.GetSubModelName(true)}";
                 // Unlike the deterministic table, the title carries the simulation options and is
                 // marked as a result.
-                return this.AppendKeywords(this.AppendSimOptions(theString), isResult: true);
+                return this.AppendKeywords(this.AppendSimOptions(theString), true);
             }
         }
 

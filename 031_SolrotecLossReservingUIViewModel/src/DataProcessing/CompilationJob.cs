@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
+using Belnevan.Client.MIL.ServiceExecutionLayer;
 using Belnevan.Client.MIL.ServiceRequestLayer;
 
 namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
@@ -30,7 +31,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
         {
             initialMessage = $"Running compilation {_compilation.Name}....";
             UpdateStatus(ModelStatusType.Processing, initialMessage);
-            var args = new DataBag { Source = _input.ToString() };
+            var args = new XmlDataBag { Source = _input.ToString() };
 
             var status = await ServiceRequests.Instance.ExecuteJob(CancellationToken.None, "Compilation", args, renderId,
                 new ExecutionStatus(ServiceCallback));

@@ -118,9 +118,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder
         private void SetupSegmentInfo()
         {
             Segment owner = null;
-            if (_novusObject is Prirebex.Model.Services.Domain.Table)
+            if (_novusObject is Table)
             {
-                owner = ((Prirebex.Model.Services.Domain.Table)_novusObject).SegmentOwner;
+                owner = ((Table)_novusObject).SegmentOwner;
             }
             else if (_novusObject is IExportable)
             {
@@ -197,9 +197,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder
         protected void SetupTableName()
         {
             string ownerName = string.Empty;
-            if (_novusObject is Prirebex.Model.Services.Domain.Table)
+            if (_novusObject is Table)
             {
-                ownerName = ((Prirebex.Model.Services.Domain.Table)_novusObject).SegmentOwner == null ? string.Empty : ((Prirebex.Model.Services.Domain.Table)_novusObject).SegmentOwner.Name;
+                ownerName = ((Table)_novusObject).SegmentOwner == null ? string.Empty : ((Table)_novusObject).SegmentOwner.Name;
             }
             else if (_novusObject is IExportable)
             {

@@ -461,6 +461,12 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
         {
             private readonly TailFactorAnalysis _fitModel;
 
+            public SourceRow(TailFactorSource source, TailFactorAnalysis fitModel)
+                : base(source.Age, source.Original ?? double.NaN, source.Override ?? double.NaN, source.IsExcluded)
+            {
+                _fitModel = fitModel;
+            }
+
             public override bool IsExcluded
             {
                 // A row is treated as excluded whenever the model rejects its value, regardless of
