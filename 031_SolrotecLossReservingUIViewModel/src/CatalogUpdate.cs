@@ -13,7 +13,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public CatalogUpdateType UpdateType { get; }
         public ExhibitType ExhibitType { get; }
 
-        public CatalogUpdate(CatalogItemReference reference, CatalogUpdateType updateType, ExhibitType exhibitType)
+        public CatalogUpdate(CatalogItemReference reference, CatalogUpdateType updateType, ExhibitType exhibitType = ExhibitType.Undefined)
         {
             Reference = reference;
             UpdateType = updateType;

@@ -37,8 +37,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 // After each checkbox change the Save state is worked out again, so the button
                 // follows the current choices.
-                SetProperty(ref _clearSdfs, value, () => ClearSdfs);
-                FirePropertyChanged(() => ClearSdfs);
+                SetProperty(ref _clearSdfs, value, nameof(ClearSdfs));
+                FirePropertyChanged(nameof(ClearSdfs));
                 UpdateSaveStatus();
             }
         }
@@ -54,8 +54,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
             set
             {
-                SetProperty(ref _clearInterpolatedSdfs, value, () => ClearInterpolatedSdfs);
-                FirePropertyChanged(() => ClearInterpolatedSdfs);
+                SetProperty(ref _clearInterpolatedSdfs, value, nameof(ClearInterpolatedSdfs));
+                FirePropertyChanged(nameof(ClearInterpolatedSdfs));
                 UpdateSaveStatus();
             }
         }
@@ -71,8 +71,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
             set
             {
-                SetProperty(ref _clearUltimates, value, () => ClearUltimates);
-                FirePropertyChanged(() => ClearUltimates);
+                SetProperty(ref _clearUltimates, value, nameof(ClearUltimates));
+                FirePropertyChanged(nameof(ClearUltimates));
                 UpdateSaveStatus();
             }
         }

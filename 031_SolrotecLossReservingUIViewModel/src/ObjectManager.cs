@@ -105,7 +105,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 using (var stream = File.OpenRead(systemCollectionsPath))
                 {
-                    fileImpl.ReadAll(stream);
+                    fileImpl.ReadAll(stream, null);
                 }
 
             }
@@ -497,7 +497,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             // The ID is the key, and a duplicate keeps the object already registered, reports the
             // problem, and still returns true.
-            string SegmentOwnerID = AnObject.SegmentOwner;
+            string SegmentOwnerID = AnObject.SegmentOwnerID;
             // An empty segment ID registers the object under the project-level label, which is
             // created if needed.
             var Segment = GetSegmentDictionary(SegmentID);
@@ -532,7 +532,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <returns></returns>
         public bool UnRegister(VMBase AnObject)
         {
-            string SegmentOwnerID = AnObject.SegmentOwner;
+            string SegmentOwnerID = AnObject.SegmentOwnerID;
             // A segment is never created here. An unknown owner returns false, while a missing
             // object still returns true.
             var Segment = GetSegmentDictionary(AnObject.SegmentOwnerID, false);
@@ -866,7 +866,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// SINGLE_OBJECT - calls retrieve search method above for single object</param>
         /// <param name="IDList">The IDs of the objects, can be ProjectLevel or Segment (Whole System) or actual dimension ID/Segment</param>
         /// <returns></returns>
-        public bool Resize(BehaviorScope Scope, List<string> IDList, int rowOffset)
+        public bool Resize(BehaviorScope Scope, List<string> IDList = null, int rowOffset = 0)
         {
             int numSegments = GetNumberSegments();
 
@@ -1814,7 +1814,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <returns>A stream enumerable.</returns>
         private IEnumerable<Belnevan.Client.Common.IStreamProvider<Stream>> EnumerateStreams(Stream xmlStream)
         {
-            var projects = FindObjectsFromExportID(eDataObjectType.ReservePro_Project).Cast<Project>();
+            var projects = FindObjectsFromExportID(eDataObjectType.ReservePro_Project).Cast<ReservePro.Project>();
             // The XML part is always yielded first. One binary part follows for each ReservePro
             // project, named after its tag.
             yield return new Belnevan.Client.Common.StreamProviderImpl<Stream>("Novus.xml",

@@ -2061,7 +2061,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
           break;
 
         case StructureChangeType.CompressCols:
-          this.AfterStructureChangeRule = this.IsLastDiagonalPartialPer ? AfterStructureChangeRule.LCP_Should_Be_LCP : AfterStructureChangeRule.NoChange;
+          this.AfterStructureChangeRule = this.IsLastDiagonalPartialPer ? AfterStructureChangeRule.Keep_LCP_The_Same : AfterStructureChangeRule.NoChange;
           // Only column compression records the old development length. Calc_New_Based_On_Old uses
           // this field, so for row changes it keeps whatever it held before.
           this.oldLenDevPeriods = (int)this._LenDevPeriods;

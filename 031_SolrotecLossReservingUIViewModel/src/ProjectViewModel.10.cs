@@ -566,8 +566,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
         }
         public Dictionary<ExhibitType, StatOptions> ExhibitTypesStatisticsDictionary { get; set; }
 
-        private StatItem CreateStatItem(StatTypeEnum statType, StatWeightEnum weight, int useLast, bool exclHiLow,
-            int exclFirst, int exclLast, bool inclZeros)
+        private StatItem CreateStatItem(StatTypeEnum statType, StatWeightEnum weight, int useLast, bool exclHiLow = false,
+            int exclFirst = 0, int exclLast = 0, bool inclZeros = false)
         {
             return new StatItem
             {

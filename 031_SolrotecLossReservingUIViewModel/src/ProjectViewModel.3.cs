@@ -510,7 +510,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		{
 			if (!ObjectManager.isFromAutomation && ProjectLoaded != null)
 			{
-				TaskManager.Invoke(() =>
+				Solrotec.LossReserving.UI.Common.Global.TaskManager.Invoke(() =>
 				{
 					ProjectLoaded();
 				});

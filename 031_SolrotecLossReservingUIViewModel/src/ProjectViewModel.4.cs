@@ -511,7 +511,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         }
 
 
-        private Solrotec.ReservePro.ObjectModel.Project CreateProject(Guid guid)
+        internal Solrotec.ReservePro.ObjectModel.Project CreateProject(Guid guid)
         {
             var structure = this.ObjectManager.ProjectStructure;
             var settings = ProjectSettings;
@@ -563,7 +563,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
        #endregion
 
 
-        public Segment CopySegmentForAPI(Segment source, string copyName, Guid? newGuid)
+        public Segment CopySegmentForAPI(Segment source, string copyName, Guid? newGuid = null)
         {
             var rawBinary = source.Project.GetRPProject().GetBinary();
 
@@ -606,7 +606,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         private void LoadSegmentFile(Segment segment, Stream stream)
         {
-            ObjectManager.CreateFileLoader().ReadSegment(stream, segment, this);
+            ObjectManager.CreateFileLoader().ReadSegment(stream, segment, this, false);
             segment.CompleteFileLoading();
             RefreshLabels();
         }

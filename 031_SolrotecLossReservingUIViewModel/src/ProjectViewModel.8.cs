@@ -442,8 +442,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             foreach (Segment segment in Segments)
             {
-                // setOnXl is false, so only segment state changes here.
-                segment.SetSummaryReportMethods(tableRef, options, setOnXl: false);
+                // The project is not closing, so the floor is set along with the options.
+                segment.SetSummaryReportMethods(tableRef, options, isProjectClosing: false);
             }
         }
 

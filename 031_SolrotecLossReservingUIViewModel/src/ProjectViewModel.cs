@@ -419,7 +419,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
 
             //Once initialized or not found, look up the exhibit and set additional properties based on what's available
-            using (var exhibitLock = TableUpdateLock.LazyLock<ExhibitModelBase>(() => (ExhibitModelBase)segment.GetExhibitModel(tableId)))
+            using (var exhibitLock = TableUpdateLock.LazyLock<IExhibitModel>(() => segment.GetExhibitModel(tableId)))
             {
                 if (!string.IsNullOrWhiteSpace(data.Footnote))
                 {

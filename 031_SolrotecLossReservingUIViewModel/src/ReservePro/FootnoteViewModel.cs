@@ -40,6 +40,11 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
         private IProjectModel ProjectModel { get; set; }
 
         /// <summary>
+        /// The segment whose table the footnote is written for: the project's current segment.
+        /// </summary>
+        private Segment SegmentOwner => ObjectManager.Instance.ProjectModel?.CurrentLOB;
+
+        /// <summary>
         /// ApplyToAllSegments set by the user
         /// </summary>
         public bool ApplyToAllSegments
