@@ -28,7 +28,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         protected override eDataObjectType _ExportID =>
             _isSystemDefined ? eDataObjectType.System_Composite_Views : eDataObjectType.Composite_Views;
 
-        public CompositeVMData(bool isSystemDefined) : base(null)
+        public CompositeVMData(bool isSystemDefined = false) : base(null)
         {
             _isSystemDefined = isSystemDefined;
             _AllComposites = new List<Composite>();

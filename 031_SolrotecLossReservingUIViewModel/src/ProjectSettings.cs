@@ -1359,7 +1359,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
     }
 
     // rowOffset represents how many rows on the table were removed form the start (if addOptionForRows <= 0) and how many rows were added (if addOptionForRows > 0)
-    public void UpdateProjectFromStructureChanges(int rowOffset, bool clearAssumptions)
+    public void UpdateProjectFromStructureChanges(int rowOffset = 0, bool clearAssumptions = false)
     {
       // A change in the number of periods means a resize. Any change, including other date or
       // length fields, also means a recalculation.

@@ -105,7 +105,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 			return ObjectDefinitionManager.GetCatalogEntry(id, objType) != null;
 		}
 
-		private ObservableTableSet InitializeComparisonSet(int id, int[] initialSet)
+		private ObservableTableSet InitializeComparisonSet(int id, int[] initialSet = null)
 		{
             var chartHelperKey = ObjectDefinitionManager.GetCatalogEntry(id, DataObjectType.ChartCategory)?.CatalogRef;
 
