@@ -160,7 +160,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             var tablesCatalogFolder = this.GetDataInputsBranch();
             var inputMappingTables = LoadTableCategory(tablesCatalogFolder,
-                                                       ci => filter(ci) && ci.DataObjectType != eDataObjectType.LI_Paid,
+                                                       ci => filter(ci) && ci.DataObjectType != DataObjectType.LI_Paid,
                                                        DataObjectCategory.DataInput);
 
             var tablesCatalogFolder2 = this.GetCurrentUltimatesBranch();

@@ -288,7 +288,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                         if (segmentSettingsJson.TryGetValue("Calculation", out object calc))
                         {
-                            var calculatedSegmentDefinition = CalculatedSegmentDefinitionSerializer.Deserialize(calc as JObject, triUid => _currentProject.GetSegmentCatalogItemByTriUid(triUid, true));
+                            var calculatedSegmentDefinition = CalculatedSegmentDefinitionSerializer.Deserialize(calc as JObject, triUid => newSegment.Model.GetReference(triUid)?.CatalogRef);
                             if (calculatedSegmentDefinition != null)
                             {
                                 newSegment.CalculatedSegmentDefinition = calculatedSegmentDefinition;

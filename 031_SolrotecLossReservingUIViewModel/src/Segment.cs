@@ -1006,7 +1006,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 return;
             }
 
-            segmentModel.LoadDeterministicCellNotes(json);
+            segmentModel.LoadDeterministicCellNotes(json, null);
         }
 
         #region RP's Model

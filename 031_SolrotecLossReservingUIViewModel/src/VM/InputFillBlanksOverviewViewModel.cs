@@ -140,7 +140,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             if (project == null) return;
 
             _tables = new List<InputFillBlanksListItemViewModel>();
-            using (IObjectDefinitionManager objectDefinitionManager = project.ObjectDefinitionManager.CreatePreviewObjectManager(false))
+            IObjectDefinitionManager objectDefinitionManager = project.ObjectDefinitionManager.CreatePreviewObjectManager(false);
+            using (objectDefinitionManager as IDisposable)
             {
                 foreach (CatalogItem ci in objectDefinitionManager.GetCatalogRoot().TraverseLeafs().ToList())
                 {
