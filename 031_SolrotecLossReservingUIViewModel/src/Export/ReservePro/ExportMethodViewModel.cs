@@ -194,7 +194,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export.ReservePro
         /// </summary>
         public bool HasTotals()
         {
-            return (MethodModel.AvailableAggregates & Aggregate.TotalAllExposures) != 0 && MethodModel.DisplayTotals;
+            return (MethodModel.AvailableAggregates & Prirebex.Model.ReservePro.AggregateFunctions.Total) != 0 && MethodModel.DisplayTotals;
         }
 
         /// <summary>
