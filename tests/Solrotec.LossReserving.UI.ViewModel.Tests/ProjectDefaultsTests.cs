@@ -8,6 +8,7 @@ using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
 using Solrotec.LossReserving.UI.ViewModel.Model;
+using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 using Solrotec.LossReserving.UI.ViewModel.Serialization;
 using Solrotec.ReservePro.Services;
 using Xunit;
@@ -17,7 +18,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
     /// <summary>
     /// The project's data defaults, exhibit defaults, external factors and export choices as the
     /// project file and the import files keep them; data defaults applied to a segment (002's
-    /// SegmentModel over the engine stand-in).
+    /// SegmentModel over the engine stand-in); the print window's list.
     /// </summary>
     [Collection("XEngine")]
     public class ProjectDefaultsTests
@@ -135,6 +136,49 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
 
             Assert.Equal(Export.ExportToExcelFormattingOption.WithoutFormatting, loaded.FormattingOption);
             Assert.Equal(segments, loaded.Segments);
+        }
+
+        [Fact]
+        public void Print_list_file_loads_into_the_print_window_and_its_page_setup_stays_first()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".aplst");
+            try
+            {
+                Printing.PrintingHelper.SavePrintList(file, new PrintingItem[] { new PrintingNextPageNumberItem(5), new PrintingPageBreakItem(), new PrintingNextPrintLevelItem(2) });
+                var list = new Printing.PrintingToFileViewModel(new ProjectController(), null);
+                list.LoadPrintingList(file);
+
+                // The file had no page setup: the list gets one at the top.
+                var items = list.PrintingItems.ToList();
+                Assert.Equal(new[] { typeof(PrintingPageSetupCompositeItem), typeof(PrintingNextPageNumberItem), typeof(PrintingPageBreakItem), typeof(PrintingNextPrintLevelItem) },
+                    items.Select(i => i.PrintingItem.GetType()));
+                Assert.Same(items[0].PrintingItem, list.GetPrintingPageSetupCompositeItem());
+
+                list.MovePrintingItemDown(3, new List<Printing.IPrintingItemViewModel> { items[1] });
+                Assert.Equal(new[] { items[0], items[2], items[3], items[1] }, list.PrintingItems);
+                list.MovePrintingItemUp(1, new List<Printing.IPrintingItemViewModel> { items[1], items[3] });
+                Assert.Equal(new[] { items[0], items[3], items[1], items[2] }, list.PrintingItems);
+                // Dragging the page setup along does not move it.
+                list.MovePrintingItemsUnderSelectedItem(null, new List<Printing.IPrintingItemViewModel> { items[0], items[3] });
+                Assert.Equal(new[] { items[0], items[1], items[2], items[3] }, list.PrintingItems);
+
+                items[2].IsSelected = true;
+                var directive = new Printing.PrintingDirectiveItemViewModel(new PrintingPageBreakItem());
+                list.AddPrintingDirective(directive);
+                Assert.Equal(3, list.PrintingItems.IndexOf(directive));
+
+                list.SavePrintingList(file);
+                list.RemovePrintingItemCommand.Execute(list.PrintingItems);
+                Assert.Equal(new[] { items[0] }, list.PrintingItems);
+                Assert.False(list.HasPrintableItems());
+
+                list.LoadPrintingList(file);
+                Assert.Equal(5, list.PrintingItems.Count);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         private static SegmentModel NewSegment(string tag, IProjectModel project)
