@@ -7,6 +7,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
 	{
 		ExposurePeriod,
 		DevelopmentPeriod,
-		CalendarPeriod
+		CalendarPeriod,
+
+		// The residual plots name the axis by their own graph: the exposure period plot is the
+		// error term graph, the development period plot the averages, the calendar period plot
+		// the residuals.
+		ErrorTermGraph = ExposurePeriod,
+		Average = DevelopmentPeriod,
+		Residual = CalendarPeriod
 	}
 }
