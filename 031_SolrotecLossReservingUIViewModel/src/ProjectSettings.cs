@@ -1359,7 +1359,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
     }
 
     // rowOffset represents how many rows on the table were removed form the start (if addOptionForRows <= 0) and how many rows were added (if addOptionForRows > 0)
-    public void UpdateProjectFromStructureChanges(int rowOffset, bool clearAssumptions)
+    public void UpdateProjectFromStructureChanges(int rowOffset = 0, bool clearAssumptions = false)
     {
       // A change in the number of periods means a resize. Any change, including other date or
       // length fields, also means a recalculation.
@@ -2061,7 +2061,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
           break;
 
         case StructureChangeType.CompressCols:
-          this.AfterStructureChangeRule = this.IsLastDiagonalPartialPer ? AfterStructureChangeRule.LCP_Should_Be_LCP : AfterStructureChangeRule.NoChange;
+          this.AfterStructureChangeRule = this.IsLastDiagonalPartialPer ? AfterStructureChangeRule.Keep_LCP_The_Same : AfterStructureChangeRule.NoChange;
           // Only column compression records the old development length. Calc_New_Based_On_Old uses
           // this field, so for row changes it keeps whatever it held before.
           this.oldLenDevPeriods = (int)this._LenDevPeriods;

@@ -105,7 +105,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 			return ObjectDefinitionManager.GetCatalogEntry(id, objType) != null;
 		}
 
-		private ObservableTableSet InitializeComparisonSet(int id, int[] initialSet)
+		private ObservableTableSet InitializeComparisonSet(int id, int[] initialSet = null)
 		{
             var chartHelperKey = ObjectDefinitionManager.GetCatalogEntry(id, DataObjectType.ChartCategory)?.CatalogRef;
 
@@ -442,8 +442,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             foreach (Segment segment in Segments)
             {
-                // setOnXl is false, so only segment state changes here.
-                segment.SetSummaryReportMethods(tableRef, options, setOnXl: false);
+                // The project is not closing, so the floor is set along with the options.
+                segment.SetSummaryReportMethods(tableRef, options, isProjectClosing: false);
             }
         }
 

@@ -288,7 +288,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                         if (segmentSettingsJson.TryGetValue("Calculation", out object calc))
                         {
-                            var calculatedSegmentDefinition = CalculatedSegmentDefinitionSerializer.Deserialize(calc as JObject, triUid => _currentProject.GetSegmentCatalogItemByTriUid(triUid, true));
+                            var calculatedSegmentDefinition = CalculatedSegmentDefinitionSerializer.Deserialize(calc as JObject, triUid => newSegment.Model.GetReference(triUid)?.CatalogRef);
                             if (calculatedSegmentDefinition != null)
                             {
                                 newSegment.CalculatedSegmentDefinition = calculatedSegmentDefinition;
@@ -419,7 +419,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
 
             //Once initialized or not found, look up the exhibit and set additional properties based on what's available
-            using (var exhibitLock = TableUpdateLock.LazyLock<ExhibitModelBase>(() => (ExhibitModelBase)segment.GetExhibitModel(tableId)))
+            using (var exhibitLock = TableUpdateLock.LazyLock<IExhibitModel>(() => segment.GetExhibitModel(tableId)))
             {
                 if (!string.IsNullOrWhiteSpace(data.Footnote))
                 {
