@@ -81,11 +81,16 @@ namespace AriusDataServer
                 switch (this._name)
                 {
                     case "load_project":
+                        // The file's time at loading is what is_flush_needed compares with.
                         var filename = this.Text(0);
-                        this._proxy.Filename = filename;
-                        this._proxy.LastWriteTime = File.GetLastWriteTime(filename);
+                        var loadedTime = File.GetLastWriteTime(filename);
                         if (!this._proxy.LoadProject(filename))
+                        {
                             message = "The project '" + filename + "' could not be loaded.";
+                            return null;
+                        }
+                        this._proxy.Filename = filename;
+                        this._proxy.LastWriteTime = loadedTime;
                         return null;
                     case "run_service":
                         var segment = this.Text(0);

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using Moq;
+using Prirebex.Model.Interface;
+using Xunit;
+
+namespace AriusDataServer.Tests
+{
+    /// <summary>
+    /// The rules of the table adapters behind get_data / set_data / get_column_labels, over model
+    /// fakes (the server reaches them through 031's ProjectViewModel, which can't load under Mono).
+    /// Blank cells travel as null.
+    /// </summary>
+    public class AdapterTests
+    {
+        private static Mock<IDataTable> Table(params double[] row)
+        {
+            var table = new Mock<IDataTable>();
+            table.Setup(t => t.GetValue(0, It.IsAny<int>())).Returns((int x, int y) => row[y]);
+            return table;
+        }
+
+        private static T Axis<T>(int count) where T : class, IDateAxis
+        {
+            var axis = new Mock<T>();
+            axis.Setup(a => a.Count).Returns(count);
+            return axis.Object;
+        }
+
+        // partref is a comma list read token by token, untrimmed; the last of cumulative/incremental
+        // wins, and a missing representation falls back to the other one.
+        [Theory]
+        [InlineData("cumulative", true, 10.0)]
+        [InlineData("Cumulative,ignoreblanks", true, 10.0)]
+        [InlineData("cumulative,incremental", true, 1.0)]
+        [InlineData(" cumulative", true, 1.0)]
+        [InlineData(null, true, 1.0)]
+        [InlineData("incremental", false, 10.0)]
+        public void InputData_FollowsThePartRef(string partref, bool hasIncremental, double first)
+        {
+            var input = new Mock<IInputModel>();
+            input.Setup(m => m.ExposureAxis).Returns(Axis<IAbsoluteAxis>(1));
+            input.Setup(m => m.DevelopmentAxis).Returns(Axis<IRelativeAxis>(2));
+            input.Setup(m => m.Cumulative).Returns(Table(10.0, double.NaN).Object);
+            input.Setup(m => m.Incremental).Returns(hasIncremental ? Table(1.0, double.NaN).Object : null);
+
+            Assert.Equal(new object[,] { { first, null } }, new InputAdapter(Mock.Of<ISegmentModel>(), input.Object).GetData(partref));
+        }
+
+        // A blank clears the scalar, an array (the spreadsheet's, 1-based) gives its first cell, and
+        // text that is no number is refused.
+        [Fact]
+        public void ScalarWrites_ClearTakeTheFirstCellOrRefuse()
+        {
+            var scalar = new Mock<IScalarModel>();
+            var adapter = new ScalarAdapter(scalar.Object);
+            var range = Array.CreateInstance(typeof(object), new[] { 1, 2 }, new[] { 1, 1 });
+            range.SetValue("12.5", 1, 1);
+            range.SetValue(3.0, 1, 2);
+
+            Assert.True(adapter.SetData(null, " "));
+            scalar.Verify(m => m.ClearValue(), Times.Once());
+            Assert.True(adapter.SetData(null, range));
+            scalar.Verify(m => m.SetValue(12.5), Times.Once());
+            Assert.False(adapter.SetData(null, "twelve"));
+        }
+
+        // Columns are picked by 1-based number (the auto-selector's columns counted after the
+        // method's) or by name token by token; an unknown name has one empty label.
+        [Fact]
+        public void MethodColumns_ByNumberOrName()
+        {
+            var axis = Axis<IDateAxis>(2);
+            Func<string, double, ISeriesModel> column = (title, value) =>
+            {
+                var series = new Mock<ISeriesModel>();
+                series.Setup(s => s.Title).Returns(title);
+                series.Setup(s => s.GetValue(0)).Returns(value);
+                series.Setup(s => s.GetValue(1)).Returns(double.NaN);
+                return series.Object;
+            };
+            var selector = new Mock<IAutoSelector>();
+            selector.Setup(s => s.AutoSelected).Returns(column("Auto Selected", 3));
+            selector.Setup(s => s.Override).Returns(column("Override", 4));
+            selector.Setup(s => s.Target).Returns(column("Target", 5));
+            var method = new Mock<IMethodModel>();
+            method.Setup(m => m.Axis).Returns(axis);
+            method.Setup(m => m.Columns).Returns(new List<ISeriesModel> { column("Paid Losses", 1), column("Incurred Losses", 2) });
+            method.Setup(m => m.AutoSelector).Returns(selector.Object);
+            var adapter = new MethodAdapter(method.Object);
+
+            Assert.Equal(new object[,] { { 4.0 }, { null } }, adapter.GetData("4"));
+            Assert.Equal(new object[,] { { 2.0 }, { null } }, adapter.GetData("incurred   LOSSES"));
+            Assert.Equal(new object[,] { { 1.0, 2.0, 3.0, 4.0, 5.0 }, { null, null, null, null, null } }, adapter.GetData(null));
+            Assert.Equal(new[] { "" }, adapter.GetColumnLabels("Ultimate"));
+            Assert.Equal(new[] { "Paid Losses", "Incurred Losses", "Auto Selected", "Override", "Target" }, adapter.GetColumnLabels(null));
+        }
+    }
+}
