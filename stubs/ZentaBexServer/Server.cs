@@ -26,8 +26,13 @@ namespace ZentaBexServer
     {
         private static readonly JsonSerializerSettings Camel = new JsonSerializerSettings { ContractResolver = new CamelCasePropertyNamesContractResolver() };
         private static readonly object NoContent = new object();
-        private static readonly string[] ExportListTypes = typeof(ExportListType).GetFields(BindingFlags.Public | BindingFlags.Static)
-            .Select(f => f.GetCustomAttribute<DescriptionAttribute>().Description).ToArray();
+        // Export-list types, each kept under its name: the program sends the member names of 031's
+        // ExportListType (006's members plus ExtractTable); 006's [Description] short codes are
+        // taken as the same types.
+        private static readonly Dictionary<string, string> ExportListTypes = typeof(ExportListType).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .SelectMany(f => new[] { f.Name, f.GetCustomAttribute<DescriptionAttribute>().Description }.Select(key => Tuple.Create(key, f.Name)))
+            .Concat(new[] { Tuple.Create("ExtractTable", "ExtractTable") })
+            .ToDictionary(t => t.Item1, t => t.Item2, StringComparer.OrdinalIgnoreCase);
 
         private readonly Store _store;
         private readonly object _sync = new object();
@@ -413,13 +418,14 @@ namespace ZentaBexServer
 
             // Export lists: one name per list type in a database.
             Map("GET", "aeexportedlists/{db}/{type}", c =>
-                ExportLists(c).Where(l => string.Equals(l.ListType, c.Args["type"], StringComparison.OrdinalIgnoreCase)).ToList());
+                ExportLists(c).Where(l => l.ListType == ExportListTypeName(c.Args["type"])).ToList());
             Map("POST", "aeexportedlists/{db}", c =>
             {
                 var lists = ExportLists(c);
                 var list = c.Read<NewExportListDTO>();
-                if (!ExportListTypes.Contains(list.ListType))
+                if (!ExportListTypes.TryGetValue(list.ListType ?? "", out var type))
                     throw new HttpError(400, "Unknown list type: " + list.ListType);
+                list.ListType = type;
                 if (FindExportList(lists, list.ListType, list.ListName) != null)
                     throw new HttpError(409, "An export list of this type and name exists.", "ExportList");
                 var id = _store.NextId();
@@ -607,8 +613,10 @@ namespace ZentaBexServer
             return lists;
         }
 
+        private static string ExportListTypeName(string type) => type != null && ExportListTypes.TryGetValue(type, out var name) ? name : type;
+
         private static ExportListDTO FindExportList(IEnumerable<ExportListDTO> lists, string type, string name) =>
-            lists.FirstOrDefault(l => string.Equals(l.ListType, type, StringComparison.OrdinalIgnoreCase)
+            lists.FirstOrDefault(l => l.ListType == ExportListTypeName(type)
                                       && string.Equals(l.ListName, name, StringComparison.OrdinalIgnoreCase));
     }
 }

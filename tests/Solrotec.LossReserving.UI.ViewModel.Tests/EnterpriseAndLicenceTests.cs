@@ -88,6 +88,18 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             Assert.False(controller.GetTreatMissingDataAsZeroFromMapper(stored));
         }
 
+        [Fact]
+        public async Task ExportList_IsSavedAndLoadedUnderTheTypeNameTheProgramSends()
+        {
+            var controller = NewController();
+            var type = ZentaBex.Integration.ViewModels.ExportListType.ExtractTable.ToString();
+
+            var id = await controller.CreateExportedList(2, new NewExportListDTO { ListName = "Extract", ListType = type, ListData = "a" });
+            Assert.True(await controller.UpdateExportedListData(2, new UpdateExportListDataDTO { ListName = "Extract", ListType = type, ListData = "b" }));
+            var list = Assert.Single(await controller.GetExportedLists(2, type));
+            Assert.Equal((id, "b"), (list.ExportListId, list.ListData));
+        }
+
         [Theory]
         [InlineData("6f1c7e9a-0b4d-4c5e-9a51-2d3e4f5a6b7c", true)]
         [InlineData("0d2b4c6e-8f10-4a3b-9c5d-7e8f9a0b1c2d", false)]
