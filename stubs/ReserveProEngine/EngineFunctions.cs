@@ -1040,6 +1040,8 @@ internal unsafe partial class Module1
 
     internal static void RPSetValue(CDataObject* pdo, int r, int c, double v) => O(pdo).SetValue(r, c, v);
 
+    internal static int RPTranslateColumn(CDataObject* pdo, int r, int c) => O(pdo).Column(r, c);
+
     internal static int RPGetCellState(CDataObject* pdo, int r, int c) => (int)O(pdo).GetCellState(r, c);
 
     internal static void RPFillBlanks(CDataObject* pdo, double value, bool allCells) => O(pdo).FillBlanks(value, allCells);

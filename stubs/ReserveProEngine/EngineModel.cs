@@ -481,7 +481,6 @@ namespace ReserveProEngine
                 case ValueShape.Column:
                 case ValueShape.Ultimate:
                 case ValueShape.Comparison:
-                case ValueShape.TrendIndex:
                 case ValueShape.COL_ARRAY:
                 case ValueShape.Rectangular_1_Column:
                 case ValueShape.Vector:
@@ -504,9 +503,9 @@ namespace ReserveProEngine
         }
 
         /// <summary>
-        /// The development ages row r of a triangle has reached at the valuation: the latest
-        /// exposure period has the first, each earlier one as many more as an exposure period
-        /// spans; an all-prior first row has all of them.
+        /// The development ages row r of a triangle has reached at the valuation: the oldest
+        /// exposure period (an all-prior first row too) has all of them, each later one as many
+        /// fewer as an exposure period spans.
         /// </summary>
         public int AgesReached(int r)
         {
@@ -514,7 +513,7 @@ namespace ReserveProEngine
             if (s.HasAllPrior && r == 0)
                 return s.NumDev;
             var perExposure = Math.Max(1, s.ExpLen / Math.Max(1, s.DevLen));
-            return Math.Max(0, Math.Min(s.NumDev, s.NumDev - (s.NumExp - 1 - r) * perExposure));
+            return Math.Max(0, Math.Min(s.NumDev, s.NumDev - r * perExposure));
         }
 
         public EngineData GetData(int layer, EngineNode node)

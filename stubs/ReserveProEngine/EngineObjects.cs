@@ -45,13 +45,21 @@ namespace ReserveProEngine
 
         public virtual bool IsReadOnly => HasFormula;
 
-        /// <summary>Column -1 names the last column (the only one of a single-column table).</summary>
-        protected int Col(int c) => c == -1 ? Cols - 1 : c;
+        /// <summary>
+        /// A negative column counts the diagonals back from the row's latest one: -1 is the cell of
+        /// the latest diagonal (the last age the row has reached in a triangle, the only column of
+        /// a column, the last column of a row), -2 the one before, and so on. The trend-index
+        /// table is written so and the last-diagonal readers read so. Where the row does not reach
+        /// the diagonal, the column is negative: no cell, read as blank, writing changes nothing.
+        /// </summary>
+        public int Column(int r, int c) => c >= 0 ? c : (Rows > 1 && Cols > 1 ? Math.Min(Cols, Project.AgesReached(r)) : Cols) + c;
 
         /// <summary>Plain get: the incremental view of the stored cumulative values.</summary>
         public virtual double GetValue(int r, int c)
         {
-            c = Col(c);
+            c = Column(r, c);
+            if (c < 0)
+                return double.NaN;
             var cum = Cumulative(r, c);
             if (double.IsNaN(cum) || c == 0)
                 return cum;
@@ -65,7 +73,9 @@ namespace ReserveProEngine
         /// </summary>
         public virtual void SetValue(int r, int c, double v)
         {
-            c = Col(c);
+            c = Column(r, c);
+            if (c < 0)
+                return;
             CheckWritable(r, c);
             var row = Data.Values[r];
             var later = Enumerable.Range(c + 1, Cols - c - 1).Select(k => GetValue(r, k)).ToArray();
@@ -82,14 +92,18 @@ namespace ReserveProEngine
 
         public virtual double Cumulative(int r, int c)
         {
-            c = Col(c);
+            c = Column(r, c);
+            if (c < 0)
+                return double.NaN;
             CheckCell(r, c);
             return HasFormula ? FormulaEvaluator.Evaluate(this, r, c) : Data.Values[r][c];
         }
 
         public virtual void SetCumulative(int r, int c, double v)
         {
-            c = Col(c);
+            c = Column(r, c);
+            if (c < 0)
+                return;
             CheckWritable(r, c);
             Data.Values[r][c] = v;
             Changed(EngineCodes.Cell, r * 10000 + c);
@@ -101,7 +115,7 @@ namespace ReserveProEngine
         /// </summary>
         public virtual CellState GetCellState(int r, int c)
         {
-            c = Col(c);
+            c = Column(r, c);
             if (r < 0 || c < 0 || r >= Rows || c >= Cols)
                 return CellState.Undefined;
             return IsReadOnly ? CellState.ReadOnly : CellState.Editable;
@@ -119,7 +133,7 @@ namespace ReserveProEngine
 
         protected void CheckCell(int r, int c)
         {
-            c = Col(c);
+            c = Column(r, c);
             if (r < 0 || c < 0 || r >= Rows || c >= Cols)
                 throw new ArgumentOutOfRangeException("cell", string.Format(CultureInfo.InvariantCulture, "Cell ({0},{1}) is outside table {2} ({3} x {4}).", r, c, Node.Id, Rows, Cols));
         }

@@ -98,6 +98,28 @@ namespace Prirebex.Model.ReservePro.Tests
         }
 
         [Fact]
+        public void A_trend_index_writes_its_cumulated_factors_along_the_diagonals_up_to_the_cut_off()
+        {
+            var model = Mock.Get(ProjectModel());
+            model.Setup(m => m.GetInputShape(It.IsAny<int>())).Returns(ValueShape.TrendIndex);
+            var project = XEngine.Create(5, 12, 2015, 12, 5, 12, 12, 12, false);
+            project.Tag = "a";
+            using (var segment = new SegmentModel(project, model.Object))
+            {
+                var trend = XEngine.AddNewInput(502, "Trend", "TRD", ValueShape.TrendIndex, DisplayType.Fixed, 3, null, false);
+                segment.InitializeTrendIndex(trend.Id, new TrendIndexConfig { Factors = Enumerable.Repeat(0.1, 5).ToArray(), DiagonalIndex = 4, CutOffIndex = 2 });
+
+                // Diagonal d (row + column) holds the factors cumulated from the base diagonal 4 back
+                // to d; columns past the cut-off and cells beyond the latest diagonal are blank.
+                var table = segment.GetInput(trend.Id).Incremental;
+                var cumulated = new[] { 1.4641, 1.331, 1.21, 1.1, 1.0 };
+                for (int r = 0; r < 5; r++)
+                    for (int c = 0; c < 5; c++)
+                        Assert.Equal(c <= 2 && r + c <= 4 ? cumulated[r + c] : double.NaN, table.GetValue(r, c), 10);
+            }
+        }
+
+        [Fact]
         public void The_catalogue_items_answer_to_the_ReservePro_type_names_the_segment_filters_by()
         {
             using (NewSegment("a"))

@@ -105,9 +105,15 @@ namespace Solrotec.ReservePro.ObjectModel
             GC.KeepAlive(this);
         }
 
-        public override int TranslateColumn(int expoIndex, int devIndex)
+        /// <summary>
+        /// The stored column of a displayed one; a negative column names a diagonal (see the
+        /// engine's column addressing).
+        /// </summary>
+        public override unsafe int TranslateColumn(int expoIndex, int devIndex)
         {
-            return devIndex;
+            var result = Module1.RPTranslateColumn(GetNativeObject(), expoIndex, devIndex);
+            GC.KeepAlive(this);
+            return result;
         }
 
         public override unsafe double GetCumulativeValue(int expoIndex, int devIndex)
