@@ -109,7 +109,11 @@ namespace Prirebex.Model
         RunReportObject = 59,
         ScalarInput = 60,
         TableData = 61,
-        UserInput = 62,
+        /// <summary>
+        /// The type an input table's catalogue entry and definition carry (031 compares them with
+        /// UserInput, 037 with UserDefinedObject): the input code.
+        /// </summary>
+        UserInput = Input,
         UsrIndex = 63,
         ArrayDescription = 64,
         CalculatedOutputData = 65,
@@ -117,7 +121,7 @@ namespace Prirebex.Model
         PaidAndIncurredData = 67,
         IncurredData = 68,
         GenericData = 69,
-        UserDefinedObject = 70,
+        UserDefinedObject = Input,
         LI_Paid = 71
     }
 

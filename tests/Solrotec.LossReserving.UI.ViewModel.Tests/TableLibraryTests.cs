@@ -68,6 +68,22 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             }
         }
 
+        [Fact]
+        public void User_table_definitions_carry_their_catalogue_type_and_requested_shape()
+        {
+            using (XEngine.Create(5, 12, 2015, 12, 5, 12, 12, 12, false))
+            {
+                var odm = new ObjectDefinitionManager();
+                var node = odm.CreateNewArray(501, "Claims", "CLM", ValueShape.Node, DisplayType.None, 0, new List<FormulaToken>(), false);
+                var exhibit = odm.CreateNewExhibit(502, "Claims development", "CLD", DisplayType.None, -1, true, new List<FormulaToken>(), ExhibitType.Development);
+
+                Assert.Equal(ValueShape.Node, odm.GetTableDefinition(node.Id).Shape);
+                // The editor (UserInputDefinitionVM.LoadExisting, a WPF class) opens a table only
+                // when its definition carries the type its catalogue entry names.
+                Assert.All(new[] { node, exhibit }, table => Assert.Equal(table.DataObjectType, odm.GetTableDefinition(table.Id).TableType));
+            }
+        }
+
         private const string ExhibitTemplate = "{{ exhibits: [ {{ id: {0}, name: 'Claims development', shortName: '{1}', exhibitType: 'Development', factors: {2} }} ] }}";
 
         [Theory]

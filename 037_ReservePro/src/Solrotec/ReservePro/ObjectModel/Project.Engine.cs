@@ -374,10 +374,6 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             var def = Module1.RPGetDefinition(m_hProject, Module1.DelGraphIDOf(id));
             GC.KeepAlive(this);
-            if (def != null && XEngine.IsUserDefined(id))
-            {
-                def.TableType = DataObjectType.UserDefinedObject;
-            }
             return def;
         }
 
