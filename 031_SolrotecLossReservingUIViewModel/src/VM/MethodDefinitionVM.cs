@@ -50,11 +50,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
         {
             _definitionManager = definitionManager;
             CurrentObjectType = objectType;
-            if (definition == null)
-            {
-                throw new ArgumentNullException(nameof(definition));
-            }
-
             if (!isReplica)
             {
                 _id = definition.Id;
@@ -146,7 +141,10 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             set
             {
                 _selectedColumnIndex = value;
-                ShowSelectedColumnFormula();
+                if (_formulaBuilder != null)
+                {
+                    ShowSelectedColumnFormula();
+                }
             }
         }
 
@@ -175,6 +173,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
 
         /// <summary>
         /// The formula builder of the selected column, made when the editor first asks for it.
+        /// Every other use of the builder sits in a method of its own that runs only once the
+        /// builder exists: the builder is a WPF dialog model, which Mono cannot load, and the
+        /// column editing and storing run without it.
         /// </summary>
         public FormulaBuilderVM FormulaBuilder
         {
@@ -194,10 +195,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
 
         private void ShowSelectedColumnFormula()
         {
-            if (_formulaBuilder == null)
-            {
-                return;
-            }
             _formulaBuilder.CurrentColumnId = SelectedColumn?.Id ?? -1;
             _formulaBuilder.SetFormula(SelectedColumn?.Formula);
         }
@@ -205,7 +202,10 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
         private void InsertColumn(int index)
         {
             Columns.Insert(index, new ColumnDefinitionVM(null, 0, null));
-            _formulaBuilder?.UpdateNamespace();
+            if (_formulaBuilder != null)
+            {
+                UpdateFormulaBuilderNames();
+            }
             SelectedColumnIndex = index;
         }
 
@@ -221,7 +221,10 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
                 return;
             }
             Columns.RemoveAt(index);
-            _formulaBuilder?.UpdateNamespace();
+            if (_formulaBuilder != null)
+            {
+                UpdateFormulaBuilderNames();
+            }
             SelectedColumnIndex = Math.Min(index, Columns.Count - 1);
         }
 
@@ -236,10 +239,15 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             }
             if (_formulaBuilder != null)
             {
-                _formulaBuilder.UpdateNamespace();
+                UpdateFormulaBuilderNames();
                 ShowSelectedColumnFormula();
             }
             CheckColumnsIfRequested();
+        }
+
+        private void UpdateFormulaBuilderNames()
+        {
+            _formulaBuilder.UpdateNamespace();
         }
 
         /// <summary>
@@ -253,16 +261,36 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             {
                 return;
             }
-            if (_formulaBuilder != null && _formulaBuilder.CurrentColumnId == column.Id)
+            if (_formulaBuilder != null)
             {
-                if (_formulaBuilder.IsValid && _formulaBuilder.Formula != null)
-                {
-                    column.Formula = _formulaBuilder.Formula;
-                }
-                column.IsValid = _formulaBuilder.IsValid;
+                TakeFormulaFromBuilder(column);
             }
             CheckColumnsIfRequested();
             UpdateColumnDefinitionsGridForColumnCallBack?.Invoke(column.IsValid);
+        }
+
+        private void TakeFormulaFromBuilder(ColumnDefinitionVM column)
+        {
+            if (_formulaBuilder.CurrentColumnId != column.Id)
+            {
+                return;
+            }
+            if (_formulaBuilder.IsValid && _formulaBuilder.Formula != null)
+            {
+                column.Formula = _formulaBuilder.Formula;
+            }
+            column.IsValid = _formulaBuilder.IsValid;
+        }
+
+        /// <summary>
+        /// The text being edited in the builder must parse before the method is stored.
+        /// </summary>
+        private void CheckFormulaInBuilder()
+        {
+            if (SelectedColumn != null && !_formulaBuilder.IsValid)
+            {
+                throw new InvalidOperationException($"Column '{SelectedColumn.Name}': {_formulaBuilder.Hint}");
+            }
         }
 
         private void CheckColumnsIfRequested()
@@ -366,17 +394,17 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
                 {
                     throw new InvalidOperationException(Error);
                 }
-                if (_formulaBuilder != null && SelectedColumn != null && !_formulaBuilder.IsValid)
+                if (_formulaBuilder != null)
                 {
-                    throw new InvalidOperationException($"Column '{SelectedColumn.Name}': {_formulaBuilder.Hint}");
+                    CheckFormulaInBuilder();
                 }
+                var definition = BuildDefinition(true);
                 var error = ValidateColumns();
                 if (error != null)
                 {
                     throw new InvalidOperationException(error);
                 }
 
-                var definition = BuildDefinition(true);
                 if (_id == null)
                 {
                     _id = _definitionManager.CreateNewMethod(definition).Id;
