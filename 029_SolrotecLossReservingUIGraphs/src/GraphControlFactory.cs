@@ -14,7 +14,6 @@ using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.InputModel;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.MethodModel;
-using Solrotec.LossReserving.UI.Graphs.Helpers.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.Options;

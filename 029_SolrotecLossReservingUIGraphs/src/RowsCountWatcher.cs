@@ -129,7 +129,7 @@ namespace Solrotec.LossReserving.UI.Graphs
 
         private void OnNext(TableUpdateFeedback tableUpdateFeedback)
         {
-            var isDelete = tableUpdateFeedback.Update.UpdateType == UpdateValueType.TableDeleted;
+            var isDelete = tableUpdateFeedback.Update.UpdateType == Prirebex.Model.ReservePro.RpUpdateType.TableDeleted;
             if (isDelete || _lastRowsCount != GetLastRowsCount())
             {
                 // The feedback is acknowledged before teardown and rebuild, regardless of how

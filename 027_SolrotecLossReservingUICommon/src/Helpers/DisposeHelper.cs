@@ -45,7 +45,7 @@ namespace Solrotec.LossReserving.UI.Common.Helpers
         /// Descendants are disposed before their parent, and the object passed in is never
         /// disposed.
         /// </summary>
-        public static void DisposeAllChildren(DependencyObject o)
+        public static void DisposeAllChildren(this DependencyObject o)
         {
             FrameworkElement element = o as FrameworkElement;
             if (element != null)

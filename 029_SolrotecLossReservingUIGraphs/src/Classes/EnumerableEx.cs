@@ -16,6 +16,11 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
       return new System.Collections.ObjectModel.Collection<T>(list);
     }
 
+    public static ICollection<T> ToCollection<T>(this IEnumerable<T> self)
+    {
+      return new System.Collections.ObjectModel.Collection<T>(self.ToList());
+    }
+
     /// <summary>
     /// Returns at most the final length items; for a list of 5 and length 3 it skips 2, and a
     /// length above the count returns everything.

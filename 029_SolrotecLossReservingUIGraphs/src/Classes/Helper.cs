@@ -1,7 +1,6 @@
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.MethodModel;
 
-using Prirebex.Model.Model;
 using Prirebex.Model.Interface;
 
 namespace Solrotec.LossReserving.UI.Graphs.Classes

@@ -22,6 +22,15 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
     }
 
     /// <summary>
+    /// Adds the items one by one, in order; a NotifyCollection in a bulk update reports them once.
+    /// </summary>
+    public static void AddRange<T>(this ObservableCollection<T> self, IEnumerable<T> items)
+    {
+      foreach (var item in items)
+        self.Add(item);
+    }
+
+    /// <summary>
     /// Returns an observable sequence that notifies of <see cref="INotifyCollectionChanged"/> subscribers.
     /// </summary>
     public static IObservable<EventPattern<NotifyCollectionChangedEventArgs>> CollectionChangedObservable<T>(this T self)

@@ -1,7 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using System.Windows;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prism.Mvvm;
 
 namespace Solrotec.LossReserving.UI.Graphs.Classes

@@ -10,7 +10,6 @@ using Prirebex.Model.ReservePro;
 using Solrotec.LossReserving.UI.Graphs.Classes;
 using Solrotec.LossReserving.UI.Graphs.Configs.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
-using Solrotec.LossReserving.UI.Graphs.Views;
 
 namespace Solrotec.LossReserving.UI.Graphs.Data
 {

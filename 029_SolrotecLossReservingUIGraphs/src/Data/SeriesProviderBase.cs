@@ -157,7 +157,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data
 
 				// A dead source is flagged after global listeners have seen the update, and no
 				// further name or data notifications follow.
-				if (upd.UpdateType == UpdateType.SourceIsDead)
+				if (upd.UpdateType == RpUpdateType.SourceIsDead)
 				{
 					SourceIsDead = true;
 					return;
@@ -240,6 +240,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data
 			// recalculation are wired once, keeping the first call's excludeNaNs.
 			if (LabelsSource == null)
 			{
+				_labelsExcludeNaNs = excludeNaNs;
 				LabelsSource = labels;
 				GetLabelsSourceAdapters().ToList().ForEach(
 					adapter =>

@@ -54,7 +54,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data
             ITableModel model,
             IChartConfiguration configuration,
             ProjectDisplayFormatSettings displaySettings,
-            int? mappedToColumn)
+            int? mappedToColumn = null)
             where TType : ISeriesProvider
         {
             SeriesProviderCreationDelegate<ISeriesProvider> creationDelegate;

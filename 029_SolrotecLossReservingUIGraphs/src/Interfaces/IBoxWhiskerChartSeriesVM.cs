@@ -17,4 +17,8 @@ namespace Solrotec.LossReserving.UI.Graphs.Interfaces
 		/// </summary>
 		void ExcludeOutlier(ICellData point);
 	}
+
+	public interface IBoxWhiskerChartSeriesVM<out TAdapter> : IBoxWhiskerChartSeriesVM, IChartSeriesBaseVM<TAdapter>
+	{
+	}
 }

@@ -9,4 +9,8 @@ namespace Solrotec.LossReserving.UI.Graphs.Interfaces
 	{
 		int StackingOrder { get; set; }
 	}
+
+	public interface IMethodChartSeriesVM<out TAdapter> : IMethodChartSeriesVM, IChartSeriesBaseVM<TAdapter>
+	{
+	}
 }

@@ -13,7 +13,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Interfaces
 		/// (unlike Series.SourceIndex, which is not neccessarily a row)
 		/// This collection is used to quickly determine at what position row appear on the plot.
 		/// </summary>
-		IList<IMethodChartSeriesVM> StackingSeries { get; }
+		IList<IMethodChartSeriesVM<IDataAdapter>> StackingSeries { get; }
 
 		/// <summary>
 		/// Rebuilds the chart series in stacking order, which also refreshes StackingSeries.

@@ -28,4 +28,8 @@ namespace Solrotec.LossReserving.UI.Graphs.Interfaces
 		/// </summary>
 		void ExcludeFromStatistics(int? pointIndex);
 	}
+
+	public interface ISeriesAsColumnsChartSeriesVM<out TAdapter> : ISeriesAsColumnsChartSeriesVM, IChartSeriesBaseVM<TAdapter>
+	{
+	}
 }

@@ -8,6 +8,18 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
         InverseCumulative,
         Rows,
         BoxWhiskers,
-        Columns
+        Columns,
+
+        // The names 029's graph factory (first) and its chart view models (second) use for the
+        // same four graphs.
+        InverseCumulativeRatios = InverseCumulative,
+        RatioToUltimateChart = InverseCumulative,
+        Averages = Rows,
+        ReportGraph = Rows,
+        AverageBoxAndWhisker = BoxWhiskers,
+        BoxWhiskerChart = BoxWhiskers,
+        StandTransform = Columns,
+        AverageAndRangeChart = Columns,
+        Exposure = Columns
     }
 }

@@ -11,6 +11,14 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
         /// Rows is the default for input graphs.
         /// </summary>
         Rows,
-        Column
+        Column,
+
+        // The names 029's graph factory and providers use: by origin row (one line per row, the
+        // development periods along the axis) and by development (the last diagonal as columns).
+        Values = Rows,
+        ByOrigin = Rows,
+        Historical = Rows,
+        DataGraph = Rows,
+        ByDevelopment = Column
     }
 }

@@ -9,6 +9,12 @@ namespace Prism.Commands
     {
         public event EventHandler CanExecuteChanged;
 
+        /// <summary>
+        /// Whether the command's view is active; composite commands read it, the command itself
+        /// runs either way.
+        /// </summary>
+        public bool IsActive { get; set; }
+
         public void RaiseCanExecuteChanged()
         {
             CanExecuteChanged?.Invoke(this, EventArgs.Empty);

@@ -1,4 +1,3 @@
-using Prirebex.Model.Data;
 using Prirebex.Model.Interface;
 using Prirebex.ViewModel.Interactions;
 using Solrotec.LossReserving.UI.Graphs.Classes;
@@ -50,7 +49,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
         public GraphToolbarVM(IGraphControlVM graph)
         {
             Graph = graph;
-            _configurationService = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IChartConfigurationService>();
+            _configurationService = CommonServiceLocator.ServiceLocator.Current.GetInstance<IChartConfigurationService>();
 
             OpenSourceCommand = new DelegateCommand(OpenSource);
             OpenSettingsCommand = new DelegateCommand(OpenSettings);

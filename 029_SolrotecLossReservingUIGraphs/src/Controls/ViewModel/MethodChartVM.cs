@@ -1,4 +1,3 @@
-using Prirebex.Model.Data;
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.Graphs.Classes;
 using Solrotec.LossReserving.UI.Graphs.Configs.Interfaces;
@@ -8,7 +7,6 @@ using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.MethodModel;
 using Solrotec.LossReserving.UI.Graphs.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.SyncfusionExt;
-using Solrotec.LossReserving.UI.ViewModel.Adapters;
 using Prism.Commands;
 using Syncfusion.UI.Xaml.Charts;
 using System;
@@ -42,7 +40,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
             _model = model;
             // The field is also marked for import, but it is resolved here directly because the
             // constructor needs it before any composition would fill it.
-            _configurationService = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IChartConfigurationService>();
+            _configurationService = CommonServiceLocator.ServiceLocator.Current.GetInstance<IChartConfigurationService>();
 
             if (_model == null)
             {

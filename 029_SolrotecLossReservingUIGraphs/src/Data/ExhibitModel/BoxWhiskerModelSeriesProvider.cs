@@ -86,7 +86,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel
 			// adapter then.
 			return _selectedDataAdapter ?? (_selectedDataAdapter =
 				  ((SourceModel as IFactorSeriesHolder)?.Selected != null) ?
-				  new SelectedAsDefaultDataAdapter(this) : null);
+				  new SelectedAsDefaultDataAdapter(this, null) : null);
 		}
 		public OutliersDataModelAdapter GetOutliersSeries()
 		{

@@ -6,14 +6,12 @@ using System.Windows.Threading;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.Graphs.Classes;
-using Solrotec.LossReserving.UI.Graphs.Configs.ChartConfig;
 using Solrotec.LossReserving.UI.Graphs.Configs.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Cells;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Entities;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
-using Solrotec.LossReserving.UI.ViewModel.Exhibit;
 using Solrotec.LossReserving.UI.ViewModel.ReservePro;
 
 namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel

@@ -5,7 +5,6 @@ using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.Graphs.Classes;
 using Solrotec.LossReserving.UI.Graphs.Configs.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters;
-using Solrotec.LossReserving.UI.Graphs.Data.Exceptions;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
 using Syncfusion.Linq;
@@ -18,7 +17,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel
 		private bool _zeroFirst;
 
 		public InverseCumulativeExhibitModelSeriesProvider(IExhibitModel model, IDisplaySettings displaySettings)
-			: base(model, displaySettings)
+			: base(model, displaySettings, null, false)
 		{
 			// Series are added before zero-first is set, because the setting is only pushed to
 			// series already in the list.

@@ -8,7 +8,6 @@ using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
 
-using Solrotec.LossReserving.UI.Common.Classes;
 
 namespace Solrotec.LossReserving.UI.Graphs.Data.Interfaces
 {

@@ -8,7 +8,7 @@ using Solrotec.LossReserving.UI.Graphs.Configs;
 using Solrotec.LossReserving.UI.Graphs.Configs.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Interfaces;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prism.Commands;
 using Syncfusion.Linq;
 using Syncfusion.UI.Xaml.Charts;

@@ -199,7 +199,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ChartBase.ViewModel
             }
             var catRef = obj.GetData("CatalogItemReference") as CatalogItemReference;
             // Only exhibits include
-            if (catRef == null || catRef.ObjectType != CatalogItemType.Exhibit)
+            if (catRef == null || catRef.ObjectType != DataObjectType.Exhibit)
             {
                 return;
             }

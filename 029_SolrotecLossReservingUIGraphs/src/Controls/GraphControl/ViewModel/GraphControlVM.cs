@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel.Composition;
 using System.Linq.Expressions;
 using Prirebex.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common.Printing;
 using Solrotec.LossReserving.UI.Graphs.Classes;
 using Solrotec.LossReserving.UI.Graphs.Controls.BoxWhiskerChart.ViewModel;
@@ -259,9 +259,8 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphControl.ViewModel
 		{
 			get
 			{
-				// Compared as ints because the two enums differ; report entries always print as
-				// "Reports".
-				if ((int)Model.SourceModelBase.CatalogRef.ObjectType == (int)CatalogType.Report)
+				// Report entries always print as "Reports".
+				if ((int)Model.SourceModelBase.CatalogRef.ObjectType == (int)Prirebex.Model.DataObjectType.Report)
 				{
 					return "Reports";
 				}

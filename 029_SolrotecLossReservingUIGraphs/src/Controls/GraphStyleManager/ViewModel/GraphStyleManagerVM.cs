@@ -236,7 +236,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphStyleManager.ViewModel
             {
                 // Copies into the repository's existing instance rather than swapping it, so
                 // anything holding that instance sees the new values.
-                StylesRepository.Styles.First((IStyleConfigModelAdapter i) => i.Entry.Id == item.Entry.Id).Entry.CopyFrom(item.Entry, convertEnums: false);
+                StylesRepository.Styles.First((IStyleConfigModelAdapter i) => i.Entry.Id == item.Entry.Id).Entry.CopyFrom(item.Entry, skipIds: false);
             }
             StylesRepository.Styles.AddRange(toAdd);
         }
@@ -295,7 +295,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphStyleManager.ViewModel
                 {
                     SelectionCursorStyle.Entry.Name = "Default";
                 }
-                SelectionCursorStyle.Entry.CopyFrom(SelectionCursorStyle.Entry, convertEnums: false);
+                SelectionCursorStyle.Entry.CopyFrom(SelectionCursorStyle.Entry, skipIds: false);
                 // The instance itself is unchanged, so the notification is raised by hand to make
                 // bindings reread its values.
                 OnPropertyChanged(() => SelectionCursorStyle);
@@ -335,7 +335,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphStyleManager.ViewModel
                 IStyleConfigModelAdapter current = Styles.FirstOrDefault((IStyleConfigModelAdapter a) => a.Entry.Id == backup.Entry.Id);
                 if (current != null)
                 {
-                    current.Entry.CopyFrom(backup.Entry, convertEnums: false);
+                    current.Entry.CopyFrom(backup.Entry, skipIds: false);
                 }
                 else
                 {

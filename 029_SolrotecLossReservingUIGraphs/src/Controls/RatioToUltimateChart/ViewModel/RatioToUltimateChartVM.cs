@@ -1,4 +1,3 @@
-using Prirebex.ViewModel.Models;
 using Solrotec.LossReserving.UI.Graphs.Classes;
 using Solrotec.LossReserving.UI.Graphs.Controls.ChartBase.ViewModel;
 using Solrotec.LossReserving.UI.Graphs.Controls.ViewModel;

@@ -4,20 +4,14 @@ using System.Diagnostics;
 using System.Linq;
 using System.Linq.Expressions;
 using Prirebex.Model;
-using Prirebex.Model.Exhibit;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
-using Solrotec.LossReserving.Common;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Graphs.Classes;
 using Solrotec.LossReserving.UI.Graphs.Configs.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Cells;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
-using Solrotec.LossReserving.UI.Graphs.Data.ViewModels;
-using Solrotec.LossReserving.UI.Graphs.Serialization;
-using Solrotec.LossReserving.UI.Graphs.Serialization.ExhibitModel.Exhibits;
-using Syncfusion.Linq;
 
 namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
 {

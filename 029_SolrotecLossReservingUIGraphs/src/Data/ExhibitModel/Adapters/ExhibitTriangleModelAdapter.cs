@@ -8,7 +8,6 @@ using Solrotec.LossReserving.UI.Graphs.Configs.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Cells;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
-using Syncfusion.Linq;
 
 namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
 {

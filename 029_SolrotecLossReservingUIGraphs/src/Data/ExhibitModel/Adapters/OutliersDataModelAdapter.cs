@@ -5,7 +5,6 @@ using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
 using Solrotec.LossReserving.UI.Graphs.Classes;
 using Solrotec.LossReserving.UI.Graphs.Data.Cells;
-using Solrotec.LossReserving.UI.Graphs.Data.Extensions;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
 using MathNet.Numerics.Statistics;
 using Syncfusion.Linq;

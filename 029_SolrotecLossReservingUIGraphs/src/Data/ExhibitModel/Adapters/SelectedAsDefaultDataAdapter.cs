@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Xaml;
-using Solrotec.LossReserving.Interface;
 using Prirebex.Model.Interface;
 using Prirebex.Model.ReservePro;
 using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Cells;
+using Solrotec.LossReserving.UI.Graphs.Classes;
+using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel;
 

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.Graphs.Classes;
-using Solrotec.LossReserving.UI.Graphs.Classes.Markers;
 using Solrotec.LossReserving.UI.Graphs.Configs.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.Cells;
-using Solrotec.LossReserving.UI.Graphs.Data.Exceptions;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
 using Syncfusion.Linq;
 

@@ -1,3 +1,0 @@
-namespace Solrotec.LossReserving.UI.Graphs.Data.InputModel.Adapters
-{
-}
