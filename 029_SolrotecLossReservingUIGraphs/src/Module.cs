@@ -97,11 +97,10 @@ namespace Solrotec.LossReserving.UI.Graphs
             #region Fields
 
             var displaySettings = provider.DisplaySettings;
-            // The cast is to the concrete InputModelSeriesProvider even though the source here is
-            // a method provider, so the cast only succeeds if the source is actually of that type.
+            // Method graphs use the "N" number format, as the provider registration does.
             DisplaySettings settings = new DisplaySettings(displaySettings.SourceChartConfiguration,
                 displaySettings.SourceDisplaySettingsProvider,
-                ((InputModelSeriesProvider) provider).SourceModel);
+                "N");
 
             #endregion
 

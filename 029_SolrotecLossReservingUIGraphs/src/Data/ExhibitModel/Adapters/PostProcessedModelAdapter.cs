@@ -58,11 +58,12 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
         public override double GetValue(int row, int col)
         {
             // _converted is filled by GetCellsData, so values must be read after cells are built;
-            // a column past the end yields NaN. Its index is the position in the filtered list,
-            // not necessarily the development column.
-            if (col >= _converted.Length)
+            // it holds the non-NaN factors only, so the column is looked up by its position, and a
+            // column without a factor yields NaN.
+            var index = Array.FindIndex(_converted, x => x.Position == col);
+            if (index < 0)
                 return double.NaN;
-            return _converted[col].InverseCumulative;
+            return _converted[index].InverseCumulative;
         }
 
         public override CellState GetCellState(int row, int col)
