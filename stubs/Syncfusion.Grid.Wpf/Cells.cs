@@ -89,6 +89,26 @@ namespace Syncfusion.Windows.Controls.Cells
             set { Left = Top = Right = Bottom = value; }
         }
 
+        public bool HasLeft
+        {
+            get { return Left != null; }
+        }
+
+        public bool HasTop
+        {
+            get { return Top != null; }
+        }
+
+        public bool HasRight
+        {
+            get { return Right != null; }
+        }
+
+        public bool HasBottom
+        {
+            get { return Bottom != null; }
+        }
+
         public CellBordersInfo Clone()
         {
             return (CellBordersInfo)MemberwiseClone();

@@ -213,9 +213,10 @@ namespace Syncfusion.Windows.Controls.Grid
                     break;
                 case Key.Enter:
                     CurrentCell.EndEdit();
-                    if (Model.Options.EnterKeyBehaviour == EnterKeyBehaviour.SameColumnNextRow)
+                    var enter = Model.Options.EnterKeyBehaviour;
+                    if (enter == EnterKeyBehaviour.SameColumnNextRow || enter == EnterKeyBehaviour.CommitAndMove)
                         CurrentCell.MoveDown();
-                    else if (Model.Options.EnterKeyBehaviour == EnterKeyBehaviour.NextColumn)
+                    else if (enter == EnterKeyBehaviour.MoveToNextCell)
                         CurrentCell.MoveRight();
                     e.Handled = true;
                     break;

@@ -3,7 +3,8 @@
 // draws no cells of its own. Its model shows the items of ItemsSource (through a filterable
 // collection view) as rows under one header row, one column per visible column (made from the
 // items' properties when none are given); a cell's value is read from and written back to the
-// item's property; the selected items follow the selected rows.
+// item's property; rows whose values fail a column's filters are left out; the selected items
+// follow the selected rows.
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -15,6 +16,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Syncfusion.Windows.ComponentModel;
+using Syncfusion.Windows.Data;
 
 namespace Syncfusion.Windows.Controls.Grid
 {
@@ -48,6 +50,9 @@ namespace Syncfusion.Windows.Controls.Grid
 
         /// <summary>Turns the item's value into the shown value.</summary>
         public IValueConverter ValueConverter { get; set; }
+
+        /// <summary>The conditions a row's value in this column must meet to be shown.</summary>
+        public ObservableCollection<FilterPredicate> Filters { get; } = new ObservableCollection<FilterPredicate>();
     }
 
     /// <summary>Asks for the settings of a visible column while the columns are set up.</summary>
@@ -115,7 +120,7 @@ namespace Syncfusion.Windows.Controls.Grid
         {
             if (View != null)
                 ((INotifyCollectionChanged)View).CollectionChanged -= OnViewChanged;
-            View = source == null ? null : new GridDataCollectionView(source);
+            View = source == null ? null : new GridDataCollectionView(source) { Filter = PassesColumnFilters };
             if (View != null)
                 ((INotifyCollectionChanged)View).CollectionChanged += OnViewChanged;
             SetUpColumns(source);
@@ -123,6 +128,28 @@ namespace Syncfusion.Windows.Controls.Grid
             var handler = Initialized;
             if (handler != null)
                 handler(this, EventArgs.Empty);
+        }
+
+        /// <summary>Whether a record meets every filter of every visible column.</summary>
+        private bool PassesColumnFilters(object record)
+        {
+            foreach (var column in _owner.VisibleColumns)
+            {
+                if (column.Filters.Count == 0)
+                    continue;
+                var property = Property(record, column);
+                var value = property == null ? null : property.GetValue(record);
+                if (!column.Filters.All(f => f.Matches(value)))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>Applies changed column filters to the rows.</summary>
+        internal void RefreshColumnFilters()
+        {
+            if (View != null)
+                View.Refresh();
         }
 
         private void SetUpColumns(IEnumerable source)
@@ -256,6 +283,7 @@ namespace Syncfusion.Windows.Controls.Grid
         public GridDataControl()
         {
             VisibleColumns = new ObservableCollection<GridDataVisibleColumn>();
+            VisibleColumns.CollectionChanged += OnVisibleColumnsChanged;
             SelectedItems = new ObservableCollection<object>();
             Model = new GridDataTableModel(this);
             _view.Model = Model;
@@ -298,6 +326,14 @@ namespace Syncfusion.Windows.Controls.Grid
         {
             add { AddHandler(GridControlBase.CellClickEvent, value); }
             remove { RemoveHandler(GridControlBase.CellClickEvent, value); }
+        }
+
+        /// <summary>A column's filters take effect as they change.</summary>
+        private void OnVisibleColumnsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.NewItems != null)
+                foreach (GridDataVisibleColumn column in e.NewItems)
+                    column.Filters.CollectionChanged += (s, a) => Model.RefreshColumnFilters();
         }
 
         /// <summary>Raised once the control is loaded and its model is ready.</summary>

@@ -42,17 +42,21 @@ namespace Syncfusion.Windows.Controls.Grid
     public enum GridControlLengthUnitType
     {
         None,
+        Pixel,
         Auto,
         AutoFillLastColumn,
         Star,
         AutoWithLastColumnFill
     }
 
+    /// <summary>What Enter does after it ends an edit: nothing more, move down (SameColumnNextRow,
+    /// CommitAndMove) or move right (MoveToNextCell).</summary>
     public enum EnterKeyBehaviour
     {
         None,
-        NextColumn,
-        SameColumnNextRow
+        SameColumnNextRow,
+        CommitAndMove,
+        MoveToNextCell
     }
 
     public enum GridWrapCellBehavior
@@ -68,14 +72,16 @@ namespace Syncfusion.Windows.Controls.Grid
         None = 0,
         NoAutoShrink = 1,
         ResizeCoveredCells = 2,
-        IncludeHeaders = 4
+        IncludeHeaders = 4,
+        IncludeCellsWithinCoveredRange = 8
     }
 
     public enum GridQueryBounds
     {
         Width,
         Height,
-        Both
+        Both,
+        NotNeeded
     }
 
     public enum GridSelectionReason
@@ -267,7 +273,7 @@ namespace Syncfusion.Windows.Controls.Grid
         }
     }
 
-    public class GridModel
+    public class GridModel : IDisposable
     {
         private readonly Dictionary<long, GridStyleInfo> _cells = new Dictionary<long, GridStyleInfo>();
         private int _rowCount;
@@ -507,6 +513,21 @@ namespace Syncfusion.Windows.Controls.Grid
                 _cells.Remove(pair.Key);
             foreach (var pair in moved)
                 _cells[newKey(Row(pair.Key), Column(pair.Key))] = pair.Value;
+        }
+
+        /// <summary>Drops the stored cells, selections and listeners; the model is not used after.</summary>
+        public void Dispose()
+        {
+            _cells.Clear();
+            SelectedRanges.Clear();
+            CoveredCells.Clear();
+            QueryCellInfo = null;
+            CommittedCellInfo = null;
+            SelectionChanged = null;
+            QueryContextMenuInfo = null;
+            TableChanged = null;
+            GridCopyPaste = null;
+            ActiveGridView = null;
         }
 
         /// <summary>Clears the stored data of every cell.</summary>

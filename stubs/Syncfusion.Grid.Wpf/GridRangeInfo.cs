@@ -272,5 +272,12 @@ namespace Syncfusion.Windows.Controls.Grid
         {
             return this.Aggregate(GridRangeInfo.Empty, GridRangeInfo.UnionRange);
         }
+
+        /// <summary>The smallest range holding every range of the list, within the bounds given
+        /// (e.g. the table).</summary>
+        public GridRangeInfo GetOuterRange(GridRangeInfo bounds)
+        {
+            return GetOuterRange().IntersectRange(bounds);
+        }
     }
 }

@@ -32,6 +32,11 @@ namespace Syncfusion.Windows.Controls.Grid
 
         public TextDecorationCollection TextDecorations { get; set; }
 
+        public bool HasTextDecorations
+        {
+            get { return TextDecorations != null && TextDecorations.Count > 0; }
+        }
+
         public GridFontInfo Clone()
         {
             var clone = (GridFontInfo)MemberwiseClone();

@@ -38,11 +38,16 @@ namespace Solrotec.LossReserving.UI.Controls
             {
                 // Overwrites slot 0 rather than adding, so repeated picks replace the previous
                 // predicate instead of stacking Equals filters that no row could satisfy together.
-                this.Grid.VisibleColumns[2].Filters[0] = new FilterPredicate()
+                var predicate = new FilterPredicate()
                 {
                     FilterType = FilterType.Equals,
                     FilterValue = args.AddedItems[0]
                 };
+                // The first pick finds no slot 0 yet, so it adds one.
+                if (this.Grid.VisibleColumns[2].Filters.Count == 0)
+                    this.Grid.VisibleColumns[2].Filters.Add(predicate);
+                else
+                    this.Grid.VisibleColumns[2].Filters[0] = predicate;
             }
         }
 

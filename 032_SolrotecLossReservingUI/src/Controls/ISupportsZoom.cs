@@ -1,4 +1,4 @@
-namespace Solrotec.LossReserving.UI.Controls
+namespace Solrotec.LossReserving.UI.Common
 {
     /// <summary>
     /// Marks window content that can be zoomed: the window shows its zoom panel for it.
