@@ -282,7 +282,6 @@ namespace Syncfusion.Windows.Controls.Grid
 
         public GridDataControl()
         {
-            VisibleColumns = new ObservableCollection<GridDataVisibleColumn>();
             VisibleColumns.CollectionChanged += OnVisibleColumnsChanged;
             SelectedItems = new ObservableCollection<object>();
             Model = new GridDataTableModel(this);
@@ -294,7 +293,7 @@ namespace Syncfusion.Windows.Controls.Grid
 
         public GridDataTableModel Model { get; private set; }
 
-        public ObservableCollection<GridDataVisibleColumn> VisibleColumns { get; private set; }
+        public ObservableCollection<GridDataVisibleColumn> VisibleColumns { get; } = new ObservableCollection<GridDataVisibleColumn>();
 
         public ObservableCollection<object> SelectedItems { get; private set; }
 
