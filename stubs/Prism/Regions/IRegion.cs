@@ -2,7 +2,7 @@
 // object its views are shown for, and navigation to a named view.
 namespace Prism.Regions
 {
-    public interface IRegion
+    public partial interface IRegion
     {
         object Context { get; set; }
 

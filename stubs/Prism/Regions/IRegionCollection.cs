@@ -2,7 +2,7 @@
 // region manager by name.
 namespace Prism.Regions
 {
-    public interface IRegionCollection
+    public partial interface IRegionCollection
     {
         IRegion this[string regionName] { get; }
 

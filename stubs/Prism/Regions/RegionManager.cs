@@ -4,7 +4,7 @@ using System.Windows;
 
 namespace Prism.Regions
 {
-    public class RegionManager
+    public partial class RegionManager
     {
         public static readonly DependencyProperty RegionNameProperty =
             DependencyProperty.RegisterAttached("RegionName", typeof(string), typeof(RegionManager), new PropertyMetadata(null));
