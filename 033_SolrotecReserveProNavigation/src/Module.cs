@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prism.Mef.Modularity;
 using Solrotec.ReservePro.Navigation.View;
 using Solrotec.ReservePro.Navigation.ViewModel;

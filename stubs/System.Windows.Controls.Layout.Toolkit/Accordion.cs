@@ -38,9 +38,9 @@ namespace System.Windows.Controls
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var accordion = (Accordion)d;
-            if (accordion.ItemContainerGenerator.ContainerFromItem(e.OldValue) is AccordionItem oldItem)
+            if ((e.OldValue as AccordionItem ?? accordion.ItemContainerGenerator.ContainerFromItem(e.OldValue)) is AccordionItem oldItem)
                 oldItem.IsSelected = false;
-            if (accordion.ItemContainerGenerator.ContainerFromItem(e.NewValue) is AccordionItem newItem)
+            if ((e.NewValue as AccordionItem ?? accordion.ItemContainerGenerator.ContainerFromItem(e.NewValue)) is AccordionItem newItem)
                 newItem.IsSelected = true;
             accordion.RaiseEvent(new SelectionChangedEventArgs(SelectionChangedEvent,
                 e.OldValue == null ? new object[0] : new[] { e.OldValue },
@@ -62,9 +62,9 @@ namespace System.Windows.Controls
         private static void OnIsSelectedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var container = (AccordionItem)d;
-            if (!(ItemsControl.ItemsControlFromItemContainer(container) is Accordion accordion))
+            if (!((LogicalTreeHelper.GetParent(container) ?? ItemsControl.ItemsControlFromItemContainer(container)) is Accordion accordion))
                 return;
-            var item = accordion.ItemContainerGenerator.ItemFromContainer(container);
+            var item = accordion.Items.Contains(container) ? container : accordion.ItemContainerGenerator.ItemFromContainer(container);
             if ((bool)e.NewValue)
                 accordion.SelectedItem = item;
             else if (Equals(accordion.SelectedItem, item))

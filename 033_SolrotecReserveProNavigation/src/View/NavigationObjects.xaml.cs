@@ -8,15 +8,12 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using static Solrotec.LossReserving.UI.Common.UIHelper;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Controls.Navigation;
 using Solrotec.LossReserving.UI.ViewModel.Navigation;
 using ListItemVM = Solrotec.LossReserving.UI.ViewModel.Navigation.ListItemVM;
 using Prism.Events;
-using Solrotec.ReservePro.Navigation.DomainInterface;
-using CommonNet.MiscUtils;
 using Belnevan.Client.Common;
 using Solrotec.ReservePro.Navigation.ViewModelInterface;
 

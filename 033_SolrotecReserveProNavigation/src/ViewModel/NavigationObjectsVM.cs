@@ -28,7 +28,7 @@ namespace Solrotec.ReservePro.Navigation.ViewModel
 		/// The event aggregator is accepted for composition but not kept.
 		/// </summary>
 		[ImportingConstructor]
-		public NavigationObjectsVM(INavigationService navigationService, Prism.Events.IEventAggregator eventAggregator) {
+		public NavigationObjectsVM(INavigationService navigationService, global::Prism.Events.IEventAggregator eventAggregator) {
 			_navigationService = navigationService;
 			// Any change in the navigation service reloads the whole tree with a null object type.
 			_navigationService.TreeChanged += NavigationTreeChanged;

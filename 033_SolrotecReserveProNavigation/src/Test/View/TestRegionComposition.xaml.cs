@@ -1,5 +1,4 @@
 using Solrotec.ReservePro.Navigation.ViewModel;
-using Solrotec.ReservePro.Navigation.ViewModel.Navigation;
 using Solrotec.Prism;
 using System.ComponentModel.Composition;
 using System.Windows;
