@@ -7,12 +7,9 @@ using System.Windows.Media;
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.Controls.Grid;
 using Solrotec.LossReserving.UI.ViewModel.VM;
-using Solrotec.LossReserving.UI.Controls.Grid.SystemDataTemplateSelectors;
 using Solrotec.LossReserving.UI.ViewModel;
 using Belnevan.Client.Common;
 using Syncfusion.Windows.Controls.Grid;
-using Arius.Core;
-using Arius.Common;
 using Syncfusion.Windows.ComponentModel;
 using System.Windows.Input;
 
@@ -253,7 +250,7 @@ namespace Solrotec.LossReserving.UI.Controls
             gridControl.ColumnWidths[0] = 120;
 
             // Hide the ultimate row for advanced method definitions
-            if (MethodDefinitionVM != null && MethodDefinitionVM.CurrentObjectType == ObjectType.MethodAdvancedDefinition)
+            if (MethodDefinitionVM != null && MethodDefinitionVM.CurrentObjectType == Prirebex.Model.DataObjectType.FunctionMethodDefinition)
             {
                 // A row height of 0 hides the "Column is Ultimate" row instead of removing it, so
                 // the row index constants stay valid.
@@ -309,7 +306,7 @@ namespace Solrotec.LossReserving.UI.Controls
             gridControl.Model[IsUltimateRowIndex, index].HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
             gridControl.Model[IsUltimateRowIndex, index].VerticalAlignment = System.Windows.VerticalAlignment.Center;
 
-            if (MethodDefinitionVM != null && MethodDefinitionVM.CurrentObjectType == ObjectType.MethodAdvancedDefinition)
+            if (MethodDefinitionVM != null && MethodDefinitionVM.CurrentObjectType == Prirebex.Model.DataObjectType.FunctionMethodDefinition)
             {
                 gridControl.RowHeights[1] = 0;
             }

@@ -3,10 +3,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Solrotec.LossReserving.UI.Common;
-using Solrotec.LossReserving.UI.Common.UISupportClasses;
 using Solrotec.LossReserving.UI.Dialogs;
 using Solrotec.LossReserving.UI.ViewModel.Navigation;
-using Solrotec.LossReserving.UI.ViewModel.VM.FormulaBuilderVM;
+using static Solrotec.LossReserving.UI.ViewModel.VM.FormulaBuilderVM;
 
 namespace Solrotec.LossReserving.UI.Views
 {
