@@ -19,6 +19,7 @@ namespace Prism.Regions
         {
             get
             {
+                RegionManager.UpdateRegions();
                 if (regionName == null || !_regions.TryGetValue(regionName, out var region))
                     throw new KeyNotFoundException("The region manager has no region named '" + regionName + "'.");
                 return region;
@@ -39,6 +40,7 @@ namespace Prism.Regions
 
         public bool ContainsRegionWithName(string regionName)
         {
+            RegionManager.UpdateRegions();
             return regionName != null && _regions.ContainsKey(regionName);
         }
 

@@ -8,7 +8,7 @@ namespace Prism.Regions
     public partial class RegionManager : IRegionManager
     {
         public static readonly DependencyProperty RegionManagerProperty =
-            DependencyProperty.RegisterAttached("RegionManager", typeof(IRegionManager), typeof(RegionManager), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("RegionManager", typeof(IRegionManager), typeof(RegionManager), new PropertyMetadata(null, (d, e) => UpdateRegions()));
 
         public RegionManager()
         {

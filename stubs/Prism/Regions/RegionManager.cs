@@ -7,7 +7,7 @@ namespace Prism.Regions
     public partial class RegionManager
     {
         public static readonly DependencyProperty RegionNameProperty =
-            DependencyProperty.RegisterAttached("RegionName", typeof(string), typeof(RegionManager), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("RegionName", typeof(string), typeof(RegionManager), new PropertyMetadata(null, OnRegionNameChanged));
 
         public static void SetRegionName(DependencyObject regionTarget, string regionName)
         {
