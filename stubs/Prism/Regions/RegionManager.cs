@@ -4,10 +4,10 @@ using System.Windows;
 
 namespace Prism.Regions
 {
-    public class RegionManager
+    public partial class RegionManager
     {
         public static readonly DependencyProperty RegionNameProperty =
-            DependencyProperty.RegisterAttached("RegionName", typeof(string), typeof(RegionManager), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("RegionName", typeof(string), typeof(RegionManager), new PropertyMetadata(null, OnRegionNameChanged));
 
         public static void SetRegionName(DependencyObject regionTarget, string regionName)
         {
