@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Collections.Generic;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.CompositeManager.API;
 using Solrotec.LossReserving.CompositeManager.Common;
 using Solrotec.LossReserving.UI.Common;
@@ -16,14 +16,10 @@ using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.CompositesViewModel;
 using Solrotec.LossReserving.UI.ViewModel.Navigation;
 using Belnevan.Client.Common;
-using Belnevan.Client.Common.Constants;
 using Belnevan.Client.Common.Interfaces;
 using Prism.Events;
 using Segment = Solrotec.LossReserving.UI.ViewModel.Segment;
-using Solrotec.LossReserving.ViewModel;
 using Belnevan.Client.Common.Events;
-using Belnevan.Client.Common.ViewModel.HelperWindows;
-using Belnevan.Client.Common.Views;
 using Application = System.Windows.Application;
 using UserControl = System.Windows.Controls.UserControl;
 
@@ -51,6 +47,9 @@ namespace Solrotec.LossReserving.CompositeManager
             return Token;
         }
     }
+
+    /// <summary>Handles a docked window being moved over or dropped on the collection windows.</summary>
+    public delegate void DockingWindowEventHandler(DockingWindowEventArgs args);
    
     /// <summary>
     /// Exported through MEF as ICompositeManager. Instance resolves it through the service locator,

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.ViewModel;
 using static Solrotec.LossReserving.UI.ViewModel.eDataObjectType;
 
@@ -21,12 +21,12 @@ namespace Solrotec.LossReserving.CompositeManager
         /// </summary>
         private CompositeVMData UserData
         {
-            get { return ObjectManager.Instance.FindObjectFromExportID(eCompositeExportID) as CompositeVMData; }
+            get { return ObjectManager.Instance.FindObjectFromExportID(Composite_Views) as CompositeVMData; }
         }
 
         private CompositeVMData SystemData
         {
-            get { return ObjectManager.Instance.FindObjectFromExportID(eCompositeSystemExportID) as CompositeVMData; }
+            get { return ObjectManager.Instance.FindObjectFromExportID(System_Composite_Views) as CompositeVMData; }
         }
 
         public List<Composite> AllComposites

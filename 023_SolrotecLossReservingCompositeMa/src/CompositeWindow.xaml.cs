@@ -16,7 +16,7 @@ using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Common.Events;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.CompositesViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interaction;
 using Prism.Events;
@@ -33,7 +33,7 @@ namespace Solrotec.LossReserving.CompositeManager
         private int zoomedRow, zoomedColumn;
         public CompositeEditorVM ViewModel { get; set; }
 
-        public CompositeManager Manager => CompositeManager.Instance;
+        public CompositeManager Manager => (CompositeManager)CompositeManager.Instance;
 
         public bool ViewModeOnly { get { return _ViewModeOnly; } }
 
@@ -216,7 +216,7 @@ namespace Solrotec.LossReserving.CompositeManager
             // before it does.
             if (!_ViewModeOnly && IsDirty)
             {
-                if (MessageBox.Show($"Do you want to save your changes to collection '{CompositeName.Text}'?", "Collection Changes", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                if (System.Windows.MessageBox.Show($"Do you want to save your changes to collection '{CompositeName.Text}'?", "Collection Changes", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     SaveChanges();
                 }
@@ -483,7 +483,7 @@ namespace Solrotec.LossReserving.CompositeManager
             }
             while (column < newColumns)
             {
-                ContentGrid.ColumnDefinitions.Add(new ColumnDefinition
+                ContentGrid.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition
                 {
                     Width = new GridLength(1, GridUnitType.Star)
                 });

@@ -10,7 +10,6 @@ using Solrotec.LossReserving.UI.Common;
 using Belnevan.Client.Common;
 using Solrotec.LossReserving.UI.ViewModel.ReservePro;
 using Prirebex.Model;
-using Belnevan.Client.Main;
 using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.CompositeManager.View;

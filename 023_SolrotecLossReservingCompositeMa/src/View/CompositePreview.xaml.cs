@@ -1,6 +1,5 @@
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.Common;
-using Solrotec.LossReserving.UI.Controls.UserControls.CompositeManager;
 using Solrotec.LossReserving.UI.ViewModel;
 using Belnevan.Client.Common;
 using System;
@@ -12,7 +11,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static Solrotec.LossReserving.UI.ViewModel.CompositesViewModel;
+using Solrotec.LossReserving.UI.ViewModel.CompositesViewModel;
 
 namespace Solrotec.LossReserving.CompositeManager.View {
   public partial class CompositePreview : UserControl, IDisposable {
@@ -233,7 +232,7 @@ namespace Solrotec.LossReserving.CompositeManager.View {
       // this is an alternative to something like ContentGrid.ColumnDefinitions.AddRange(...);
       while (num < newNumberOfColumns)
       {
-        ContentGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Star) });
+        ContentGrid.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Star) });
         ++num;
       }
     }
