@@ -81,6 +81,12 @@ namespace Solrotec.LossReserving.CompositeManager
             _ViewModeOnly = ViewMode;
             ViewModel = compositeEditorVm;
             ConfirmOverlay = new NovusInteractionRequest<Confirmation>();            
+            // The window itself asks the overlay's Yes/No question.
+            ConfirmOverlay.Raised += (sender, e) =>
+            {
+                var confirmation = (Confirmation)e.Context;
+                confirmation.Confirmed = System.Windows.MessageBox.Show(this, confirmation.Content?.ToString(), confirmation.Title, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
+            };
 
             DataContext = ViewModel;
             InitializeComponent();
