@@ -33,8 +33,8 @@ namespace Prirebex.Model.ReservePro
             // The note containers must exist before the blocks are built, because the Selected and
             // Interpolated block factories hand them to their blocks.
             _triangleCellNoteContainer = new TriangleNoteWrapper(this, cellNoteContainerProvider.GetBlockContainer(String.Empty));
-            _selectedCellNoteContainer = cellNoteContainerProvider.GetBlockContainer(ExhibitBlockType.Selected.ToString());
-            _interpolatedCellNoteContainer = cellNoteContainerProvider.GetBlockContainer(ExhibitBlockType.Interpolated.ToString());
+            _selectedCellNoteContainer = cellNoteContainerProvider.GetBlockContainer(nameof(ExhibitBlockType.Selected));
+            _interpolatedCellNoteContainer = cellNoteContainerProvider.GetBlockContainer(nameof(ExhibitBlockType.SelectedInterpolated));
             
             BlockManager.BuildItWith(this, out _block);
 

@@ -145,8 +145,8 @@ namespace Prirebex.Model.ReservePro.Tests
 
             exhibit.LoadLegacyCellNotes();
 
-            Assert.Equal("selected", notes.GetBlockContainer(ExhibitBlockType.Selected.ToString()).GetCellNote(1, 1));
-            Assert.Equal("interpolated", notes.GetBlockContainer(ExhibitBlockType.Interpolated.ToString()).GetCellNote(1, 1));
+            Assert.Equal("selected", notes.GetBlockContainer("Selected").GetCellNote(1, 1));
+            Assert.Equal("interpolated", notes.GetBlockContainer("SelectedInterpolated").GetCellNote(1, 1));
         }
     }
 }
