@@ -95,5 +95,26 @@ namespace AriusDataServer.Tests
             Assert.Equal(new[] { "" }, adapter.GetColumnLabels("Ultimate"));
             Assert.Equal(new[] { "Paid Losses", "Incurred Losses", "Auto Selected", "Override", "Target" }, adapter.GetColumnLabels(null));
         }
+
+        // The spreadsheet's SDF names reach the rows of the exhibit's Selected block (as 002's
+        // exhibit numbers them: 3 selected, 4 cumulative, 5 ratio to ultimate), and written factors
+        // land only on the cells the exhibit reports Editable.
+        [Fact]
+        public void SelectedFactors_ReadFromTheSelectedBlockAndWrittenWhereEditable()
+        {
+            var factors = new Mock<IFactorSeries>();
+            factors.Setup(f => f.GetCellState(0)).Returns(CellState.Editable);
+            factors.Setup(f => f.GetCellState(1)).Returns(CellState.ReadOnly);
+            var exhibit = new Mock<IExhibitModel>();
+            exhibit.Setup(m => m.DevelopmentAxis).Returns(Axis<IRelativeAxis>(2));
+            exhibit.Setup(m => m.Selected).Returns(factors.Object);
+            exhibit.Setup(m => m.GetValue(ExhibitBlockType.Selected, 4, It.IsAny<int>())).Returns((ExhibitBlockType b, int r, int d) => d + 1.5);
+            var adapter = new ExhibitAdapter(exhibit.Object);
+
+            Assert.Equal(new object[,] { { 1.5, 2.5 } }, adapter.GetData("Cumulative Selected"));
+            Assert.True(adapter.SetData("SDF", new object[] { 1.1, 1.2 }));
+            factors.Verify(f => f.SetValue(0, 1.1), Times.Once());
+            factors.Verify(f => f.SetValue(1, It.IsAny<double>()), Times.Never());
+        }
     }
 }

@@ -17,25 +17,28 @@ namespace Prirebex.Model.Interface
         Normal = 0,
         ReadOnly = 1,
         Missing = 2,
+
+        // The names the callers use for the states above.
         Readonly = ReadOnly,
-        Editable = 3,
+        Editable = Normal,
+        NotLocked = Normal,
+
         Undefined = 4,
         Unavailable = 5,
+        NotApplicable = Unavailable,
         Standard = 6,
         Formula = 7,
         Calculated = 8,
+        IsCalculated = Calculated,
         Disabled = 9,
         HasValue = 10,
-        IsCalculated = 11,
-        NotApplicable = 12,
         CoveredByMinMaxDates = 13,
         EmptyFill = 14,
         EmptyNA = 15,
         Filled = 16,
         NotExist = 17,
         Null = 18,
-        Unknown = 19,
-        NotLocked = 20
+        Unknown = 19
     }
 
     public enum DataObjectCategory
