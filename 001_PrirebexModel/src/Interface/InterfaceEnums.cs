@@ -15,16 +15,19 @@ namespace Prirebex.Model.Interface
         Hidden = 1,
         Weight = 2,
         Factors = 3,
-        ManualWeight = 4,
+
+        // The names the callers use for the kinds above.
+        Informative = Hidden,
+        ManualWeight = Weight,
+        Secondary = Weight,
+        AverageWeights = Weight,
+
         Actual = 5,
         Unweighted = 6,
-        Secondary = 7,
         Regular = 8,
         ManualFactor = 9,
         Input = 10,
-        Informative = 11,
-        Reserve = 12,
-        AverageWeights = 13
+        Reserve = 12
     }
 
     /// <summary>
