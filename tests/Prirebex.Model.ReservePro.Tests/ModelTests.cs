@@ -148,5 +148,37 @@ namespace Prirebex.Model.ReservePro.Tests
             Assert.Equal("selected", notes.GetBlockContainer("Selected").GetCellNote(1, 1));
             Assert.Equal("interpolated", notes.GetBlockContainer("SelectedInterpolated").GetCellNote(1, 1));
         }
+
+        // 003 makes Linear and Exponential ranges on the selected row. The model spreads a range's
+        // product over its columns evenly (Linear) or in a geometric progression (Exponential);
+        // either way the product stays.
+        [Theory]
+        [InlineData(ExhibitSmoothingType.Linear, 1.0)]
+        [InlineData(ExhibitSmoothingType.Exponential, 1.0559)]
+        public void Selected_row_smoothing_keeps_the_product_of_the_range(ExhibitSmoothingType type, double step)
+        {
+            var factors = new Mock<ISeriesModel>();
+            factors.Setup(f => f.GetValue(It.IsAny<int>())).Returns<int>(c => new[] { 1.2, 1.1, 1.05 }[c]);
+            var axis = new Mock<IRelativeAxis>();
+            axis.Setup(a => a.Count).Returns(3);
+            var segment = Fakes.Segment(2);
+            segment.Setup(s => s.DevelopmentAxis).Returns(axis.Object);
+            segment.Setup(s => s.GetExternalFactors(It.IsAny<CatalogItemReference>())).Returns(new[] { factors.Object });
+            var adapter = new Mock<IExhibitAdapter>();
+            adapter.Setup(a => a.Updated).Returns(Observable.Never<TableUpdate>());
+            adapter.Setup(a => a.CatalogRef).Returns(new CatalogItemReference(401000501, "Exhibit", "E", DataObjectType.Exhibit));
+            adapter.Setup(a => a.GetCellNotes()).Returns(Enumerable.Empty<KeyValuePair<CellIndexes, string>>());
+            adapter.Setup(a => a.Selected).Returns(Mock.Of<IFactorSeriesAdapter>());
+            var exhibit = new ExhibitModel(segment.Object, adapter.Object, new BlockCellNoteContainer());
+            for (var c = 0; c < 3; c++)
+                exhibit.Selected.SetReference(c, new ExhibitReference(ExhibitBlockType.ExternalFactors, 0));
+
+            exhibit.AddSmoothingRanges(new ExhibitSmoothingRange { BlockType = ExhibitBlockType.Selected, Row = -1, StartingColumn = 0, EndingColumn = 2, SmoothingType = type });
+
+            var smoothed = Enumerable.Range(0, 3).Select(c => exhibit.Selected.GetDefault(c).Value).ToArray();
+            Assert.Equal(1.2 * 1.1 * 1.05, smoothed[0] * smoothed[1] * smoothed[2], 6);
+            Assert.Equal(step, smoothed[0] / smoothed[1], 4);
+            Assert.Equal(step, smoothed[1] / smoothed[2], 4);
+        }
     }
 }

@@ -205,8 +205,11 @@ namespace Prirebex.Model.Interface
     {
         Linear = 0,
         Exponential = 1,
-        Volume = 2,
-        Development = 3
+
+        // The names the model uses for the two kinds above: Volume spreads a range's product
+        // evenly, Development in a geometric progression.
+        Volume = Linear,
+        Development = Exponential
     }
 
     public enum ExhibitType
