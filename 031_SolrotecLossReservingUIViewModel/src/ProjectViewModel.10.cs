@@ -198,7 +198,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                                 NumberOfPeriods = item.NumberOfDevelopmentPeriods,
                                 PeriodName =
                                     DevelopmentPeriodHelper.GetFixedDevelopmentPeriodLengthAsString(item.LengthOfDevelopmentPeriod),
-                                SdfType = item.Type.ToString(),
+                                SdfType = HistoricalFactorsLibrary.SdfTypeOf(item.Type),
                                 ValuationDate = item.ValuationDate,
                                 Comments = string.Empty
                             };
@@ -280,7 +280,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                                 NumberOfPeriods = item.NumberOfDevelopmentPeriods,
                                 PeriodName =
                                     DevelopmentPeriodHelper.GetFixedDevelopmentPeriodLengthAsString(item.LengthOfDevelopmentPeriod),
-                                SdfType = item.Type.ToString(),
+                                SdfType = HistoricalFactorsLibrary.SdfTypeOf(item.Type),
                                 ValuationDate = item.ValuationDate,
                                 Comments = string.Empty
                             };

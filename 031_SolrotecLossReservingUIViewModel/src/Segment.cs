@@ -1312,7 +1312,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         FirstPeriod = f.Item2.FirstPeriod,
                         NumberOfPeriods = f.Item2.NumberOfDevelopmentPeriods,
                         PeriodName = DevelopmentPeriodHelper.GetFixedDevelopmentPeriodLengthAsString(f.Item2.LengthOfDevelopmentPeriod),
-                        SdfType = f.Item2.Type.ToString(),
+                        SdfType = HistoricalFactorsLibrary.SdfTypeOf(f.Item2.Type),
                         ValuationDate = f.Item2.ValuationDate,
                         Comments = string.Empty
                     };

@@ -257,8 +257,8 @@ namespace Prirebex.Model.Interface
         Interpolated = 1,
         SelectedFactors = Selected,
         SelectedInterpolatedFactors = Interpolated,
-        Factors = 2,
-        AgeToAgeFactors = 3,
-        SelectedAndInterpolatedDevelopmentFactors = 4
+        AgeToAgeFactors = Selected,
+        SelectedAndInterpolatedDevelopmentFactors = Interpolated,
+        Factors = 2
     }
 }

@@ -94,6 +94,18 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model
             set { _sdfType = value; }
         }
 
+        /// <summary>
+        /// The SdfType a library of factors of this type carries ("Selected" or "Interpolated", the
+        /// names Type and the saved libraries use). HistoricalFactorsType has several names for
+        /// each of these values, so ToString may give any of them.
+        /// </summary>
+        public static string SdfTypeOf(HistoricalFactorsType type)
+        {
+            return type == HistoricalFactorsType.Selected ? "Selected"
+                : type == HistoricalFactorsType.Interpolated ? "Interpolated"
+                : type.ToString();
+        }
+
         public int NumberOfPeriods
         {
             get { return _numberOfPeriods; }
