@@ -261,7 +261,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
                 {
                     var template = InitializeTemplate(null, column.Name);
                     template.Add("decimals", (int)column.ShowDecimals);
-                    template.Add("displayType", column.DisplayType.ToString());
+                    template.Add("displayType", DisplayTypeName(column.DisplayType));
                     if (column.Formula != null && column.Formula.Count > 0)
                     {
                         template.Add("formula", SerializeFormula(column.Formula, nameSpace));
@@ -320,7 +320,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
             // Decimals is written as -1 when the table shows decimals and as 0 otherwise, not as a
             // digit count; the input and scalar exports use the same rule.
             template.Add("decimals", tableDef.DisplayDecimals ? -1 : 0);
-            template.Add("displayType", tableDef.DisplayType.ToString());
+            template.Add("displayType", DisplayTypeName(tableDef.DisplayType));
             if (tableDef.Formula != null && tableDef.Formula.Count > 0)
             {
                 template.Add("formula", SerializeFormula(tableDef.Formula, root.Value));
@@ -345,7 +345,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
 
             var template = InitializeTemplate(ci.DisplayId, tableDef.Name, tableDef.ShortName);
             template.Add("decimals", tableDef.DisplayDecimals ? -1 : 0);
-            template.Add("displayType", tableDef.DisplayType.ToString());
+            template.Add("displayType", DisplayTypeName(tableDef.DisplayType));
             if (tableDef.Formula != null && tableDef.Formula.Count > 0)
             {
                 template.Add("formula", SerializeFormula(tableDef.Formula, root.Value));
@@ -361,7 +361,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
             var tableDef = root.Value.DefinitionManager.GetTableDefinition(ci.Id);
             var template = InitializeTemplate(ci.DisplayId, tableDef.Name, tableDef.ShortName);
             template.Add("decimals", tableDef.DisplayDecimals ? -1 : 0);
-            template.Add("displayType", tableDef.DisplayType.ToString());
+            template.Add("displayType", DisplayTypeName(tableDef.DisplayType));
             if (tableDef.Formula != null && tableDef.Formula.Count > 0)
             {
                 template.Add("formula", SerializeFormula(tableDef.Formula, root.Value));
@@ -457,6 +457,15 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
         private string GetUniqueName(FormulaToken token)
         {
             return root.Value.GetUniqueName(token);
+        }
+
+        /// <summary>
+        /// The display type as templates write it, the names GetDisplayType reads back ("Currency",
+        /// "Percent"). DisplayType has two names for a percentage, so ToString may give either.
+        /// </summary>
+        private static string DisplayTypeName(DisplayType displayType)
+        {
+            return displayType == DisplayType.Percent ? nameof(DisplayType.Percent) : displayType.ToString();
         }
 
         private JObject InitializeTemplate(int? id, string name, string shortName = null)
