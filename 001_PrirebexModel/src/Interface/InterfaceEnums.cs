@@ -70,7 +70,7 @@ namespace Prirebex.Model.Interface
         Weibull = 2,
         Inverse_Power = InversePower,
         Inverse = InversePower,
-        Power = 3
+        Power = Weibull
     }
 
     /// <summary>

@@ -219,9 +219,23 @@ namespace Solrotec.ReservePro.ObjectModel
             return result;
         }
 
+        /// <summary>
+        /// TFACurveType has several names for one curve, so ToString may give any of them; the
+        /// titles are the curves' own names.
+        /// </summary>
         public virtual string GetFitCurveName(TFACurveType tFACurveType)
         {
-            return tFACurveType.ToString().Replace('_', ' ');
+            switch (tFACurveType)
+            {
+                case TFACurveType.InversePower:
+                    return "Inverse Power";
+                case TFACurveType.Exponential:
+                    return "Exponential";
+                case TFACurveType.Weibull:
+                    return "Weibull";
+                default:
+                    return tFACurveType.ToString();
+            }
         }
 
         public virtual unsafe double GetFitValue(TFACurveType tFACurveType, int secondaryIndex)
