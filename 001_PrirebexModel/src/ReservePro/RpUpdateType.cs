@@ -24,11 +24,13 @@ namespace Prirebex.Model.ReservePro
         InterpolatedFactorUpdated = 0xFF02,
 
         // Update kinds the model and the views raise themselves, kept apart from the engine codes.
+        // The names the views and the model test for a deleted table and a changed definition
+        // are the engine's DefinitionDeleted and DefinitionUpdated, which the adapters raise.
         None = 0x100,
         Value = 0x101,
         Reset = 0x102,
-        Deleted = 0x103,
-        Delete = 0x104,
+        Deleted = DefinitionDeleted,
+        Delete = DefinitionDeleted,
         COUNT = 0x105,
         Revision = 0x106,
         Resize = 0x107,
@@ -43,11 +45,11 @@ namespace Prirebex.Model.ReservePro
         Definition = 0x110,
         Compression = 0x111,
         ColumnValuesChanged = 0x112,
-        HeaderChanged = 0x113,
+        HeaderChanged = DefinitionUpdated,
         DataChanged = 0x114,
-        TableClosed = 0x115,
-        Unknown = 0x116,
-        Rename = 0x117,
+        TableClosed = DefinitionDeleted,
+        Unknown = DefinitionUpdated,
+        Rename = DefinitionUpdated,
         AddColumn = 0x118,
         AddIteration = 0x119,
         AddRow = 0x11A,
@@ -70,8 +72,8 @@ namespace Prirebex.Model.ReservePro
         Set = 0x12B,
         RUT_SDF = 0x12C,
         ReloadRequested = 0x12D,
-        InvalidateTable = 0x12E,
-        SourceIsDead = 0x12F,
+        InvalidateTable = DefinitionDeleted,
+        SourceIsDead = DefinitionDeleted,
         TableDeleted = Deleted,
         RenameTable = Rename
     }
