@@ -774,16 +774,19 @@ namespace Prirebex.Model.ReservePro
 
         public int GetBlockLength(ExhibitBlockType block)
         {
-            return GetBlock(block).Length;
+            // A block the exhibit lacks (no tail analysis, no interpolation) has no rows; the
+            // views and the spreadsheet server ask for optional blocks by their length.
+            return GetBlock(block)?.Length ?? 0;
         }
 
         public ExhibitReference GetBlockReference(ExhibitBlockType block, int relativeIndex)
         {
             // This block value routes to the tail-analysis block with the flag bit set on the
-            // index, so that block resolves a curve type to a row position.
+            // index, so that block resolves a curve type to a row position; without a tail
+            // analysis there is no curve to point at.
             if (block == (ExhibitBlockType) 0x100)
             {
-                return GetBlock(ExhibitBlockType.TailAnalysis).GetReference(relativeIndex | 0x100);
+                return GetBlock(ExhibitBlockType.TailAnalysis)?.GetReference(relativeIndex | 0x100);
             }
 
             return GetBlock(block).GetReference(relativeIndex);

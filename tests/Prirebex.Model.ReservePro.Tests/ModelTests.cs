@@ -180,5 +180,22 @@ namespace Prirebex.Model.ReservePro.Tests
             Assert.Equal(step, smoothed[0] / smoothed[1], 4);
             Assert.Equal(step, smoothed[1] / smoothed[2], 4);
         }
+
+        // The views and 005 ask for optional blocks by length; automation may point the selected
+        // factors at a tail curve. Without a tail analysis the block has no rows and the curve
+        // reference is refused.
+        [Fact]
+        public void Exhibit_without_tail_analysis_has_no_tail_rows_and_refuses_tail_curves()
+        {
+            var adapter = new Mock<IExhibitAdapter>();
+            adapter.Setup(a => a.Updated).Returns(Observable.Never<TableUpdate>());
+            adapter.Setup(a => a.CatalogRef).Returns(new CatalogItemReference(401000501, "Exhibit", "E", DataObjectType.Exhibit));
+            adapter.Setup(a => a.Selected).Returns(Mock.Of<IFactorSeriesAdapter>());
+            var exhibit = new ExhibitModel(Fakes.Segment(2).Object, adapter.Object, new BlockCellNoteContainer());
+
+            Assert.Equal(0, exhibit.GetBlockLength(ExhibitBlockType.TailFactor));
+            exhibit.Selected.SetReference(0, new ExhibitReference(ExhibitBlockType.TailFactorCurve, (int)TFACurveType.Weibull));
+            Assert.Null(exhibit.Selected.GetReference(0));
+        }
     }
 }
