@@ -33,8 +33,8 @@ namespace Prirebex.Model.ReservePro
             // The note containers must exist before the blocks are built, because the Selected and
             // Interpolated block factories hand them to their blocks.
             _triangleCellNoteContainer = new TriangleNoteWrapper(this, cellNoteContainerProvider.GetBlockContainer(String.Empty));
-            _selectedCellNoteContainer = cellNoteContainerProvider.GetBlockContainer(ExhibitBlockType.Selected.ToString());
-            _interpolatedCellNoteContainer = cellNoteContainerProvider.GetBlockContainer(ExhibitBlockType.Interpolated.ToString());
+            _selectedCellNoteContainer = cellNoteContainerProvider.GetBlockContainer(nameof(ExhibitBlockType.Selected));
+            _interpolatedCellNoteContainer = cellNoteContainerProvider.GetBlockContainer(nameof(ExhibitBlockType.SelectedInterpolated));
             
             BlockManager.BuildItWith(this, out _block);
 
@@ -774,16 +774,19 @@ namespace Prirebex.Model.ReservePro
 
         public int GetBlockLength(ExhibitBlockType block)
         {
-            return GetBlock(block).Length;
+            // A block the exhibit lacks (no tail analysis, no interpolation) has no rows; the
+            // views and the spreadsheet server ask for optional blocks by their length.
+            return GetBlock(block)?.Length ?? 0;
         }
 
         public ExhibitReference GetBlockReference(ExhibitBlockType block, int relativeIndex)
         {
             // This block value routes to the tail-analysis block with the flag bit set on the
-            // index, so that block resolves a curve type to a row position.
+            // index, so that block resolves a curve type to a row position; without a tail
+            // analysis there is no curve to point at.
             if (block == (ExhibitBlockType) 0x100)
             {
-                return GetBlock(ExhibitBlockType.TailAnalysis).GetReference(relativeIndex | 0x100);
+                return GetBlock(ExhibitBlockType.TailAnalysis)?.GetReference(relativeIndex | 0x100);
             }
 
             return GetBlock(block).GetReference(relativeIndex);

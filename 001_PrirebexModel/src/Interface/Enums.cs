@@ -17,25 +17,28 @@ namespace Prirebex.Model.Interface
         Normal = 0,
         ReadOnly = 1,
         Missing = 2,
+
+        // The names the callers use for the states above.
         Readonly = ReadOnly,
-        Editable = 3,
+        Editable = Normal,
+        NotLocked = Normal,
+
         Undefined = 4,
         Unavailable = 5,
+        NotApplicable = Unavailable,
         Standard = 6,
         Formula = 7,
         Calculated = 8,
+        IsCalculated = Calculated,
         Disabled = 9,
         HasValue = 10,
-        IsCalculated = 11,
-        NotApplicable = 12,
         CoveredByMinMaxDates = 13,
         EmptyFill = 14,
         EmptyNA = 15,
         Filled = 16,
         NotExist = 17,
         Null = 18,
-        Unknown = 19,
-        NotLocked = 20
+        Unknown = 19
     }
 
     public enum DataObjectCategory
@@ -139,51 +142,51 @@ namespace Prirebex.Model.Interface
         Statistic = Statistics,
         StatisticsFactors = StatisticFactors,
         InterpolationAges = InterpolationAge,
+        Development1 = Triangle,
+        MainBlock = Triangle,
+        Factors = Triangle,
+        Cumulative = Triangle,
+        Development2 = Statistics,
+        HistoricalFactors = Historical,
+        HistoricalFactor = Historical,
+        ExternalFactors = External,
+        ExternalFactor = External,
+        Comparable = External,
+        TailAnalysis = TailFactor,
+        TailFactors = TailFactor,
+        TFAs = TailFactor,
+        TailFactorAnalysis = TailFactor,
+        Tail = TailFactor,
+        HardCoded = TailFactor,
+        Free = HardCoded,
+        NominalSDF = Selected,
+        SelectedDevelopmentFactor = Selected,
+        SelectedManualOverride = Selected,
+        Interpolated = SelectedInterpolated,
+        InterpolatedSelected = SelectedInterpolated,
+        InterpolatedSDF = SelectedInterpolated,
+        InterpolatedSelectedManualOverride = SelectedInterpolated,
+        InterpolatedStatistic = StatisticsInterpolated,
+        InterpolatedStatistics = StatisticsInterpolated,
+        InterpolatedRatioToUltimate = InterpolationAge,
+        StatSummary = StatisticFactors,
+        Average = StatisticFactors,
+        FactorExhibit = StatSummary,
 
         Interpolation = 10,
-        Interpolated = 11,
-        HistoricalFactors = 12,
-        ExternalFactors = 13,
-        TailAnalysis = 14,
-        Development1 = 15,
-        Development2 = 16,
         Additional = 17,
-        InterpolatedSelected = 18,
         RatioToUltimate = 19,
-        InterpolatedRatioToUltimate = 20,
         BestEstimateBlock = 21,
+        FactorSeries = BestEstimateBlock,
         BodyBlock = 22,
-        Comparable = 23,
-        FactorSeries = 24,
         FooterBlock = 25,
         GWBlock = 26,
         HeadBlock = 27,
         HistoricalTable = 28,
-        MainBlock = 29,
-        TailFactors = 30,
         AY = 31,
         AddAll = 32,
-        Average = 33,
-        Cumulative = 34,
-        ExternalFactor = 35,
-        FactorExhibit = 36,
-        Factors = 37,
-        Free = 38,
-        HardCoded = 39,
-        HistoricalFactor = 40,
-        InterpolatedSDF = 41,
-        InterpolatedSelectedManualOverride = 42,
-        InterpolatedStatistic = 43,
-        InterpolatedStatistics = 44,
         NCY = 45,
-        NominalSDF = 46,
         PriorSelected = 47,
-        SelectedDevelopmentFactor = 48,
-        SelectedManualOverride = 49,
-        StatSummary = 50,
-        TFAs = 51,
-        Tail = 52,
-        TailFactorAnalysis = 53,
 
         /// <summary>
         /// Interpolated selections point at the Interpolation block, the only source the interpolated
@@ -202,8 +205,11 @@ namespace Prirebex.Model.Interface
     {
         Linear = 0,
         Exponential = 1,
-        Volume = 2,
-        Development = 3
+
+        // The names the model uses for the two kinds above: Volume spreads a range's product
+        // evenly, Development in a geometric progression.
+        Volume = Linear,
+        Development = Exponential
     }
 
     public enum ExhibitType
@@ -251,8 +257,8 @@ namespace Prirebex.Model.Interface
         Interpolated = 1,
         SelectedFactors = Selected,
         SelectedInterpolatedFactors = Interpolated,
-        Factors = 2,
-        AgeToAgeFactors = 3,
-        SelectedAndInterpolatedDevelopmentFactors = 4
+        AgeToAgeFactors = Selected,
+        SelectedAndInterpolatedDevelopmentFactors = Interpolated,
+        Factors = 2
     }
 }

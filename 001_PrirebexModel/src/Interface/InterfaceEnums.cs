@@ -15,16 +15,19 @@ namespace Prirebex.Model.Interface
         Hidden = 1,
         Weight = 2,
         Factors = 3,
-        ManualWeight = 4,
+
+        // The names the callers use for the kinds above.
+        Informative = Hidden,
+        ManualWeight = Weight,
+        Secondary = Weight,
+        AverageWeights = Weight,
+
         Actual = 5,
         Unweighted = 6,
-        Secondary = 7,
         Regular = 8,
         ManualFactor = 9,
         Input = 10,
-        Informative = 11,
-        Reserve = 12,
-        AverageWeights = 13
+        Reserve = 12
     }
 
     /// <summary>
@@ -67,7 +70,7 @@ namespace Prirebex.Model.Interface
         Weibull = 2,
         Inverse_Power = InversePower,
         Inverse = InversePower,
-        Power = 3
+        Power = Weibull
     }
 
     /// <summary>
@@ -98,9 +101,9 @@ namespace Prirebex.Model.Interface
         Cumulative_upper_triangular = 20,
         DevelopmentMap = 21,
         Diagonal = 22,
-        Formula = 23,
+        Formula = Node,
         Full = 24,
-        FullDevelopmentArray = 25,
+        FullDevelopmentArray = Node,
         Generic = 26,
         Grid = 27,
         Incremental = 28,
