@@ -7,19 +7,15 @@ using System.Windows.Threading;
 using System.Configuration;
 using System.Windows.Shapes;
 using Solrotec.LossReserving.UI.ViewModel;
-using Prism.Mef.Wpf;
 using Line = System.Windows.Shapes.Line;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.ComponentModel;
 using System.Globalization;
 using System.Threading;
 using System.Windows.Markup;
 using System.ServiceModel;
 
-using Solrotec.LossReserving.UI.Controls.Utils;
 
-using Belnevan.Client.Common.EF;
-using Belnevan.Client.Data.WCF;
 
 using Arius = Belnevan.Client.Common;
 
@@ -72,7 +68,7 @@ namespace Solrotec.LossReserving.UI
 			pc.Telemetry?.TrackException(e.Exception);
 			pc.Telemetry?.Flush();
 
-			ErrorHandler.Report("Oops!  Something has gone terribly wrong. :(", e.Exception);
+			Arius.ErrorHandler.Report("Oops!  Something has gone terribly wrong. :(", e.Exception);
 
 			TrySaveProject();
 
@@ -87,14 +83,14 @@ namespace Solrotec.LossReserving.UI
 			{
 				var pc = ServiceLocator.Current.GetInstance<ProjectController>();
 				// Always the same path, so each crash overwrites the previous crash copy.
-				using (var proj = Arius.AriusProject.OpenOrCreate(GetPanicProjectName()))
+				using (var proj = Arius.AriusProject.OpenOrCreate(GetPanicProjectName(), false))
 					pc.ProjectVM.SaveProject(proj, true);
 			}
 			catch (Exception e)
 			{
 				// Only logged. A throw from here would escape the unhandled-exception handler
 				// itself.
-				ErrorHandler.Log("Cannot save crash project: " + e.ToString(), "TrySaveProject");
+				Arius.ErrorHandler.Log("Cannot save crash project: " + e.ToString(), "TrySaveProject");
 			}
 		}
 

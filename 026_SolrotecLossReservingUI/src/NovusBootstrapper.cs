@@ -1,6 +1,6 @@
 using System.Windows;
 using Prism.Mef;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prism.Regions;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.Prism.RegionAdapter;

@@ -19,12 +19,11 @@ using System.Windows.Interactivity;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml;
-using ZentaBex.DesktopIntegration.WebApi.Sdk.AdoNet.Contracts;
 using LicenseManager;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Common.Events;
-using Solrotec.LossReserving.UI.Common.Global;
+using static Solrotec.LossReserving.UI.Common.Global;
 using Solrotec.LossReserving.UI.Controls.FloatingWindow;
 using Solrotec.LossReserving.UI.Infrastructure;
 using Solrotec.LossReserving.UI.Views;
@@ -34,15 +33,10 @@ using Solrotec.LossReserving.UI.Views.RibbonHelper;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.VM;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration;
-using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.Common;
-using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.Extraction;
 using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels;
-using Solrotec.LossReserving.UI.ViewModel.Common;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.Navigation;
 using Solrotec.LossReserving.UI.ViewModel.Printing;
-using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels.Extraction.ExtractionActionTables;
-using Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels.ExtractionJob.Common;
 using Solrotec.LossReserving.UI.Views.ExportHelper.ViewModels;
 using Solrotec.Prism.Interfaces;
 using Solrotec.ReservePro.Navigation.ViewModelInterface;
@@ -375,6 +369,20 @@ namespace Solrotec.LossReserving.UI
                 DataContext = ServiceLocator.Current.GetInstance<PrintingToFileViewModel>(),
                 Owner = this
             }.Show();
+        }
+
+        private void StochasticSettings_Click(object sender, RoutedEventArgs e)
+        {
+            NovusCommands.ShowDialog.Execute(typeof(Views.ProjectSettings));
+        }
+
+        private void RecentProject_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (((ListBox)sender).SelectedItem is RecentProjectVM recent)
+            {
+                MyRibbon.HideBackStage();
+                ProjectController.OpenProject(Path.Combine(recent.ProjectPath, recent.ProjectName));
+            }
         }
 
         private void MyRibbon_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e)

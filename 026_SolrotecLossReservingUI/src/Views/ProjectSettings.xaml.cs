@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.VM;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Solrotec.LossReserving.UI.Views
 {
@@ -24,6 +24,7 @@ namespace Solrotec.LossReserving.UI.Views
             // table list.
             _projectSettings.StochasticTableMapper.RerfeshAvailableTables();
             InitializeComponent();
+            LayoutRoot.DataContext = _projectSettings;
             // An edit session opens only if a DataContext is already present. Every close path
             // checks the same condition.
             if (LayoutRoot.DataContext != null) 

@@ -3,7 +3,7 @@ using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.Controls.Navigation;
 using Solrotec.LossReserving.UI.Infrastructure;
 using Solrotec.LossReserving.UI.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System;
 using System.Windows;
 using System.Windows.Controls;

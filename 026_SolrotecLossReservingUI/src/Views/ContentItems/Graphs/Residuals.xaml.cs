@@ -5,13 +5,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows.Controls.DataVisualization.Charting;
-using System.Windows.Controls.DataVisualization.Charting.Primitives;
 using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.Views;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.Controls.Graph;
 using Solrotec.LossReserving.UI.ViewModel.VM;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common;
 using Range = Solrotec.LossReserving.UI.Common.Range;
 

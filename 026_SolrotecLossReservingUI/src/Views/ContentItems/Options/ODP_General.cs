@@ -9,7 +9,6 @@ using Solrotec.Data.Interfaces;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.Controls;
-using Solrotec.LossReserving.UI.Infrastructure.Operations;
 
 namespace Solrotec.LossReserving.UI.Views.ContentItems.Options
 {
