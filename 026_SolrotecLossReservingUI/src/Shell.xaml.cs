@@ -46,6 +46,7 @@ using Belnevan.Client.Common.Interfaces;
 using Prism.Events;
 using Prism.Regions;
 using Syncfusion.Windows.Tools.Controls;
+using MessageBox = System.Windows.MessageBox;
 
 namespace Solrotec.LossReserving.UI
 {

@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using Belnevan.Client.Common;
+using CommonServiceLocator;
+using Prirebex.Model;
+using Prism.Events;
+using Prism.Logging;
+using Prism.Mef.Events;
+using Prism.Mef.Modularity;
+using Prism.Mef.Regions;
+using Prism.Modularity;
+using Prism.Regions;
+using Solrotec.Data.Interfaces;
+using Solrotec.LossReserving.UI.ViewModel.Interfaces;
+using Xunit;
+
+// The service locator and the configuration folder are static: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Solrotec.LossReserving.UI.Tests
+{
+    /// <summary>
+    /// One run of the program's NovusBootstrapper over the MefBootstrapper stand-in, with the
+    /// steps that need WPF (the shell, the adapters of WPF controls, the default services that
+    /// adapt WPF controls) left out: its own container set-up, the region behaviours and the
+    /// modules of two of its catalog's assemblies run as in the program.
+    /// </summary>
+    public class BootstrapperRun
+    {
+        public BootstrapperRun()
+        {
+            TestFolders.Init();
+            // The chart defaults the bootstrapper reads from the run directory.
+            File.WriteAllText(Path.Combine(Utilities.GetRunDirectory(false), "SysCharts.dat"),
+                "{ 'columnCharts': [ { 'tables': [ 1005 ], 'options': { 'SelectedSeries': [ { 'ChartType': 'Column' } ] } } ]," +
+                "  'comparisons': [ { 'Base': 12, 'Compared': [ 13 ] }, { 'Base': 1005, 'Compared': [ 1006, 1007 ] } ] }");
+            Bootstrapper = new TestBootstrapper();
+            Bootstrapper.Run();
+        }
+
+        public TestBootstrapper Bootstrapper { get; }
+    }
+
+    public class TestBootstrapper : NovusBootstrapper
+    {
+        public TestBootstrapper() : base(pc => { })
+        {
+        }
+
+        public List<string> Steps { get; } = new List<string>();
+
+        public CompositionContainer Composed => Container;
+
+        public IModuleCatalog Modules => ModuleCatalog;
+
+        protected override ILoggerFacade CreateLogger()
+        {
+            Steps.Add("Logger");
+            return new TextLogger(TextWriter.Null);
+        }
+
+        protected override IModuleCatalog CreateModuleCatalog()
+        {
+            Steps.Add("ModuleCatalog");
+            return base.CreateModuleCatalog();
+        }
+
+        protected override void ConfigureAggregateCatalog()
+        {
+            Steps.Add("AggregateCatalog");
+            AggregateCatalog.Catalogs.Add(new AssemblyCatalog(typeof(Solrotec.Data.Net.Module).Assembly));
+            AggregateCatalog.Catalogs.Add(new AssemblyCatalog(typeof(ZentaBex.DesktopIntegration.WebApi.Sdk.Module).Assembly));
+            AggregateCatalog.Catalogs.Add(new TypeCatalog(typeof(RecordingModule)));
+        }
+
+        protected override void RegisterDefaultTypesIfMissing()
+        {
+            Steps.Add("Defaults");
+            AggregateCatalog.Catalogs.Add(new TypeCatalog(typeof(MefEventAggregator), typeof(MefRegionViewRegistry),
+                                                          typeof(MefRegionBehaviorFactory), typeof(MefModuleManager)));
+        }
+
+        protected override void ConfigureContainer()
+        {
+            Steps.Add("Container");
+            base.ConfigureContainer();
+        }
+
+        protected override void ConfigureServiceLocator()
+        {
+            Steps.Add("ServiceLocator");
+            base.ConfigureServiceLocator();
+        }
+
+        protected override RegionAdapterMappings ConfigureRegionAdapterMappings()
+        {
+            Steps.Add("RegionAdapters");
+            return null;
+        }
+
+        protected override IRegionBehaviorFactory ConfigureDefaultRegionBehaviors()
+        {
+            Steps.Add("RegionBehaviors");
+            return base.ConfigureDefaultRegionBehaviors();
+        }
+
+        protected override DependencyObject CreateShell()
+        {
+            Steps.Add("Shell");
+            return null;
+        }
+
+        protected override void InitializeModules()
+        {
+            Steps.Add("Modules");
+            base.InitializeModules();
+        }
+    }
+
+    [ModuleExport("Recording", typeof(RecordingModule))]
+    public class RecordingModule : IModule
+    {
+        public static IEventAggregator InitializedWith;
+
+        private readonly IEventAggregator _eventAggregator;
+
+        [ImportingConstructor]
+        public RecordingModule(IEventAggregator eventAggregator)
+        {
+            _eventAggregator = eventAggregator;
+        }
+
+        public void Initialize()
+        {
+            InitializedWith = _eventAggregator;
+        }
+    }
+
+    public class BootstrapperTests : IClassFixture<BootstrapperRun>
+    {
+        private readonly TestBootstrapper _bootstrapper;
+
+        public BootstrapperTests(BootstrapperRun run)
+        {
+            _bootstrapper = run.Bootstrapper;
+        }
+
+        // Run takes Prism's steps in order and initializes every [ModuleExport] module of the
+        // catalog once, with its imports from the container.
+        [Fact]
+        public void RunConfiguresInOrderAndInitializesTheModules()
+        {
+            Assert.Equal(new[] { "Logger", "ModuleCatalog", "AggregateCatalog", "Defaults", "Container", "ServiceLocator",
+                                 "RegionAdapters", "RegionBehaviors", "Shell", "Modules" }, _bootstrapper.Steps);
+            Assert.Equal(new[] { "Recording", "ZentaBex.DesktopIntegration.WebApi.Sdk.Module" },
+                         _bootstrapper.Modules.Modules.Select(m => m.ModuleName).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.All(_bootstrapper.Modules.Modules, m => Assert.Equal(ModuleState.Initialized, m.State));
+            Assert.Same(ServiceLocator.Current.GetInstance<IEventAggregator>(), RecordingModule.InitializedWith);
+        }
+
+        // The program's container: the remote statistics data source is the preferred one, data
+        // configurations are kept in files, and every region gets the RegionAwareBehaviour.
+        [Fact]
+        public void ContainerHoldsTheProgramsServices()
+        {
+            var selector = _bootstrapper.Composed.GetExportedValue<IServiceSelector<IStatDataSourceManager>>();
+            Assert.IsType<Solrotec.Data.Net.RemoteStatDataSourceManager>(selector.Selected);
+            Assert.IsType<LocalDataConfigurationStore>(ServiceLocator.Current.GetInstance<IDataConfigurationStore>());
+            var behaviors = ServiceLocator.Current.GetInstance<IRegionBehaviorFactory>();
+            Assert.True(behaviors.ContainsKey("RegionAwareBehaviour"));
+            Assert.True(behaviors.ContainsKey(AutoPopulateRegionBehavior.BehaviorKey));
+        }
+
+        // SysCharts.dat gives a triangle its column-chart series, a table its comparison set (both
+        // ways for a single comparison), and an LDF without a set of its own its factor's set.
+        [Fact]
+        public void ChartDefaultsComeFromSysCharts()
+        {
+            var options = _bootstrapper.Composed.GetExportedValue<IChartDefaultOptionsProvider>();
+
+            Assert.Equal("Column", options.Get("Column", new CatalogItemReference(1005, "Paid", "P", DataObjectType.Triangle)).Single().ChartType);
+            Assert.Null(options.Get("Column", new CatalogItemReference(1005, "Paid", "P", DataObjectType.Method)));
+            Assert.Equal(new[] { 1006, 1007 }, options.GetComparisonSet(new CatalogItemReference(1005, "Paid", "P", DataObjectType.Triangle)));
+            Assert.Equal(new[] { 12 }, options.GetComparisonSet(new CatalogItemReference(13, "B", "B", DataObjectType.Triangle)));
+            Assert.Equal(new[] { 13 }, options.GetComparisonSet(new CatalogItemReference(5012, "LDF", "LDF", DataObjectType.Exhibit)));
+            Assert.Null(options.GetComparisonSet(new CatalogItemReference(6012, "M", "M", DataObjectType.Method)));
+        }
+    }
+}
