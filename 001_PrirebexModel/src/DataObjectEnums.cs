@@ -57,6 +57,8 @@ namespace Prirebex.Model
         Local = Triangle,
         Global = Scalar,
         Data = Triangle,
+        // 032's print-level service: an input triangle, printed twice when both array formats are on.
+        ReserveAnalysis_ArrayOfTriangle = Triangle,
         DataAlternate = Scalar,
         Table = 11,
         Assumption = 12,

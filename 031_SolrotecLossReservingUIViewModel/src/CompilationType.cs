@@ -6,6 +6,10 @@ namespace Solrotec.LossReserving.UI.ViewModel
 	public enum CompilationType
 	{
 		WeightedAverage,
-		Sum
+		Sum,
+		// The names 032's compilation dialog uses: a weighted average of model CSVs (the weights
+		// grid) and a sum of correlated reserve runs (the correlation matrix grid).
+		CSVs = WeightedAverage,
+		CorrelatedReserveRuns = Sum
 	}
 }

@@ -199,6 +199,13 @@ namespace Syncfusion.Windows.Controls.Grid
             set { Set("Tag", value); }
         }
 
+        /// <summary>The choices of a drop-down cell as objects (a data grid column's style).</summary>
+        public System.Collections.IEnumerable ItemsSource
+        {
+            get { return Get<System.Collections.IEnumerable>("ItemsSource"); }
+            set { Set("ItemsSource", value); }
+        }
+
         public StringCollection ChoiceList
         {
             get { return Get<StringCollection>("ChoiceList"); }

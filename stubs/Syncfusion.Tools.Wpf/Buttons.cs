@@ -1,6 +1,6 @@
 // Stand-in for Syncfusion's buttons and drop-downs (Syncfusion.Windows.Tools.Controls, not
 // served): ButtonAdv (a button showing its Label), SizeMode, DropDownButton (a labelled list of
-// menu items that is open or not), SplitButtonAdv, DropDownMenuGroup and DropDownMenuItem. Plain
+// menu items that is open or not), SplitButtonAdv, DropDownMenuGroup, DropDownMenuItem and ColorPickerPalette. Plain
 // WPF controls.
 using System.Windows;
 using System.Windows.Controls;
@@ -98,5 +98,24 @@ namespace Syncfusion.Windows.Tools.Controls
 
     public class DropDownMenuItem : MenuItem
     {
+    }
+}
+
+namespace Syncfusion.Windows.Tools.Controls
+{
+    /// <summary>
+    /// Stand-in for Syncfusion's ColorPickerPalette: the colour chosen (Color), a plain WPF control.
+    /// </summary>
+    public class ColorPickerPalette : Control
+    {
+        public static readonly DependencyProperty ColorProperty =
+            DependencyProperty.Register("Color", typeof(System.Windows.Media.Color), typeof(ColorPickerPalette),
+                new FrameworkPropertyMetadata(System.Windows.Media.Colors.Black, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public System.Windows.Media.Color Color
+        {
+            get { return (System.Windows.Media.Color)GetValue(ColorProperty); }
+            set { SetValue(ColorProperty, value); }
+        }
     }
 }

@@ -9,6 +9,10 @@ namespace Solrotec.LossReserving.UI.Common.Events
     {
         Update,
         Delete,
+        // 032's collection preview reloads on a requested update (the editor's Update) and
+        // clears on a completed one.
+        UpdateCompleted,
+        UpdateRequested = Update,
     }
 
     public class CollectionUpdatedEvent : PubSubEvent<CollectionUpdateInfo>

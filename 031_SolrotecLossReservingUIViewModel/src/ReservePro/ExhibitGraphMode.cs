@@ -20,6 +20,11 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
         BoxWhiskerChart = BoxWhiskers,
         StandTransform = Columns,
         AverageAndRangeChart = Columns,
-        Exposure = Columns
+        Exposure = Columns,
+        // The names 032's print helper maps the graph types RatioToUltimate, Columns and the
+        // normality plot to.
+        RateLevelChange = InverseCumulative,
+        Loss2 = Columns,
+        NormalityPlot = BoxWhiskers
     }
 }

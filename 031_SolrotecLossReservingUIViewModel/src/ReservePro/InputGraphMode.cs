@@ -19,6 +19,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
         ByOrigin = Rows,
         Historical = Rows,
         DataGraph = Rows,
-        ByDevelopment = Column
+        ByDevelopment = Column,
+        // The name 032's print helper uses.
+        Columns = Column
     }
 }

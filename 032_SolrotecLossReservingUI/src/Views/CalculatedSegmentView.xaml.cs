@@ -1,17 +1,11 @@
 using System;
 using System.ComponentModel.Composition;
-using Solrotec.LossReserving.UI.Common.Resources.Colors;
 using System.Windows;
 using Syncfusion.Windows.Controls.Grid;
 using Solrotec.LossReserving.UI.ViewModel;
 using System.Windows.Controls;
 using Syncfusion.Windows.ComponentModel;
-using Syncfusion.Data;
 using Syncfusion.Windows.Data;
-using Solrotec.LossReserving.Core.Model;
-using Solrotec.LossReserving.UI.ViewModel.Support;
-using Solrotec.LossReserving.Core.Tables;
-using Solrotec.LossReserving.UI.DataAccess;
 using System.ComponentModel;
 
 namespace Solrotec.LossReserving.UI.Views

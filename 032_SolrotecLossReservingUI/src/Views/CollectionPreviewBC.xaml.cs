@@ -8,7 +8,7 @@ using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.VM;
 using Prism.Events;
 using Prism.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Solrotec.LossReserving.UI.Views
 {

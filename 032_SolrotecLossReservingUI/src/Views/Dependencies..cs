@@ -1,6 +1,5 @@
 using Prirebex.Model;
 using Solrotec.LossReserving.UI.Common.Helpers;
-using Solrotec.LossReserving.UI.Infrastructure.Converters;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.Navigation;
 using Belnevan.Client.Common;

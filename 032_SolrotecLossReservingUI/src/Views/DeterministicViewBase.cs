@@ -9,7 +9,7 @@ using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Common.Events;
 using System.Windows.Data;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Solrotec.LossReserving.UI.Views
 {

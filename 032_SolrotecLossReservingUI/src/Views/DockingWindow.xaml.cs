@@ -6,7 +6,7 @@ using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.Infrastructure;
 using Solrotec.LossReserving.UI.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
 using System.Windows;

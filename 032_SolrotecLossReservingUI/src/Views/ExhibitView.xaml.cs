@@ -9,7 +9,7 @@ using Solrotec.LossReserving.UI.Common.Events;
 using Solrotec.LossReserving.UI.ViewModel;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Syncfusion.Windows.Controls.Grid;
 using MessageBox = System.Windows.MessageBox;
 

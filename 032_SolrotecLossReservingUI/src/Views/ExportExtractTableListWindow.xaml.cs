@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using Token = Belnevan.Client.Common.Token;
-using ViewModel = Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels.TableListViewModelForExtractTableListExport;
+using ExtractListViewModel = Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels.TableListViewModelForExtractTableListExport;
 
 namespace Solrotec.LossReserving.UI.Views
 {
@@ -27,9 +27,9 @@ namespace Solrotec.LossReserving.UI.Views
         /// Set by MEF composition. The getter returns null if DataContext holds another type.
         /// </summary>
         [Import]
-        public ViewModel ViewModel
+        public ExtractListViewModel ViewModel
         {
-            get { return DataContext as ViewModel;}
+            get { return DataContext as ExtractListViewModel;}
             set { DataContext = value; }
         }
 

@@ -13,7 +13,6 @@ using Syncfusion.PivotAnalysis.Base;
 using Syncfusion.XlsIO;
 using System.IO;
 using Syncfusion.Windows.Tools.Controls;
-using Solrotec.LossReserving.UI.ViewModel.Comparison;
 using System.ComponentModel;
 using Solrotec.LossReserving.UI.ViewModel.Navigation;
 

@@ -35,7 +35,7 @@ namespace Solrotec.LossReserving.UI.Views
         {
             // Fields from the formula are appended after the fields from the file, so duplicates
             // are not removed.
-            List<string> allFieldsFromFile = PrintingHelper.VariableFieldsHelper.GetTableFootnoteFields();
+            List<string> allFieldsFromFile = Printing.PrintingHelper.VariableFieldsHelper.GetTableFootnoteFields();
             List<string> fieldsFromFormula = ViewModel.FieldsFromFormula;
             if (fieldsFromFormula.Count > 0)
             {

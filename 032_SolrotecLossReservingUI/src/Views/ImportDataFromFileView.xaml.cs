@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.Utility;
 using Syncfusion.Windows.Controls.Grid;
 using Syncfusion.Windows.Tools.Controls;

@@ -7,7 +7,7 @@ using System.Windows.Input;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Common.Events;
 using Solrotec.LossReserving.UI.Controls.Grid;

@@ -1,7 +1,7 @@
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
-using ServiceLocator = Microsoft.Practices.ServiceLocation.ServiceLocator;
+using ServiceLocator = CommonServiceLocator.ServiceLocator;
 
 namespace Solrotec.LossReserving.UI.Views
 {

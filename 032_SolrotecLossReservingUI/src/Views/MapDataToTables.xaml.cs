@@ -36,7 +36,7 @@ namespace Solrotec.LossReserving.UI.Views
             {
                 // Column 1's choices follow the current view model; with none, it gets an empty
                 // list instead of null.
-                datagrid1.VisibleColumns[1].ColumnStyle.ItemsSource = VM?.AvailableTables ?? new string[] { };
+                datagrid1.VisibleColumns[1].ColumnStyle.ItemsSource = (System.Collections.IEnumerable)VM?.AvailableTables ?? new string[] { };
             }
         }
 

@@ -9,13 +9,11 @@ using Prirebex.ViewModel;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.Common.Events;
 using Solrotec.LossReserving.UI.ViewModel;
-using Solrotec.LossReserving.UI.Views.Behaviors.TileDataLoader;
 using Solrotec.LossReserving.UI.Views.GridSupport;
-using Solrotec.LossReserving.UI.Views.grid;
-using Solrotec.ReservePro.Service.Utils;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Belnevan.Client.Common;
 using Syncfusion.Windows.Controls.Grid;
+using MessageBox = System.Windows.MessageBox;
 
 namespace Solrotec.LossReserving.UI.Views
 {

@@ -15,5 +15,11 @@ namespace Solrotec.LossReserving.UI.Views
             // Every control in the form binds against this view model.
             this.DataContext = vm;
         }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((PaymentPatternSettingsVM)DataContext).Apply();
+            DialogResult = true;
+        }
     }
 }

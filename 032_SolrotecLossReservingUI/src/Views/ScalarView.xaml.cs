@@ -7,9 +7,7 @@ using Solrotec.LossReserving.UI.Common.Events;
 using Solrotec.LossReserving.UI.Views.Behaviors;
 
 using Syncfusion.Windows.Controls.Grid;
-using Arius.CommandsCommon;
 using Syncfusion.Windows.Shared;
-using Syncfusion.UI.Xaml.Grid;
 
 namespace Solrotec.LossReserving.UI.Views
 {

@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using Solrotec.LossReserving.UI.Infrastructure;
-using Solrotec.LossReserving.UI.Config.Entities;
 using Syncfusion.Windows.Controls.Grid;
 using System.Data;
 using Solrotec.LossReserving.UI.Controls.Grid;

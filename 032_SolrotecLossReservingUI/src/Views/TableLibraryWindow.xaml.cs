@@ -35,10 +35,11 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
 using Prism.Mvvm;
-using DelegateCommand = Prism.Commands.DelegateCommand;
+using DelegateCommand = global::Prism.Commands.DelegateCommand;
 using IEventAggregator = Prism.Events.IEventAggregator;
 using IRegionManager = Prism.Regions.IRegionManager;
 using MessageBox = System.Windows.MessageBox;
+using MessageBoxResult = System.Windows.MessageBoxResult;
 
 namespace Solrotec.LossReserving.UI.Views
 {
@@ -89,9 +90,9 @@ namespace Solrotec.LossReserving.UI.Views
         /// These are resolved through the service locator on every access, not cached.
         /// ProjectViewModel is null when no ProjectController is registered.
         /// </summary>
-        private ReservePro.Service.INavigationService NavigationService { get { return Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ReservePro.Service.INavigationService>(); } }
-        private ProjectController ProjectController { get { return Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ProjectController>(); } }
-        private ProjectViewModel ProjectViewModel { get { return Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ProjectController>()?.ProjectVM; } }
+        private ReservePro.Service.INavigationService NavigationService { get { return CommonServiceLocator.ServiceLocator.Current.GetInstance<ReservePro.Service.INavigationService>(); } }
+        private ProjectController ProjectController { get { return CommonServiceLocator.ServiceLocator.Current.GetInstance<ProjectController>(); } }
+        private ProjectViewModel ProjectViewModel { get { return CommonServiceLocator.ServiceLocator.Current.GetInstance<ProjectController>()?.ProjectVM; } }
 
         private string _searchString;
         public string SearchString
@@ -124,7 +125,7 @@ namespace Solrotec.LossReserving.UI.Views
             // treats that as licensed and shows all groups.
             try
             {
-                _licenseService = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ILicenseService>();
+                _licenseService = CommonServiceLocator.ServiceLocator.Current.GetInstance<ILicenseService>();
             }
             catch
             {
@@ -132,15 +133,15 @@ namespace Solrotec.LossReserving.UI.Views
             // All command and property bindings in the XAML resolve against the window itself.
             DataContext = this;
 
-            NewObjectCommand = new Prism.Commands.DelegateCommand<object>(CreateNewUserDataObject);
+            NewObjectCommand = new global::Prism.Commands.DelegateCommand<object>(CreateNewUserDataObject);
             NewCompilationCommand = new DelegateCommand(CreateNewCompilation);
-            EditCompilationCommand = new Prism.Commands.DelegateCommand<CompilationModel>(EditCompilation);
+            EditCompilationCommand = new global::Prism.Commands.DelegateCommand<CompilationModel>(EditCompilation);
             // The command returns at the first await, and the run continues while the UI stays
             // responsive.
-            RunCompilationCommand = new Prism.Commands.DelegateCommand<CompilationModel>(async _ => await RunCompilation(_));
-            DeleteCompilationCommand = new Prism.Commands.DelegateCommand<CompilationModel>(DeleteCompilation);
-            ReorderCompilationsCommand = new Prism.Commands.DelegateCommand<object>(ReorderCompilations);
-            RunAllCompilationsCommand = new Prism.Commands.DelegateCommand<object>(async _ => await RunAllCompilations(_));
+            RunCompilationCommand = new global::Prism.Commands.DelegateCommand<CompilationModel>(async _ => await RunCompilation(_));
+            DeleteCompilationCommand = new global::Prism.Commands.DelegateCommand<CompilationModel>(DeleteCompilation);
+            ReorderCompilationsCommand = new global::Prism.Commands.DelegateCommand<object>(ReorderCompilations);
+            RunAllCompilationsCommand = new global::Prism.Commands.DelegateCommand<object>(async _ => await RunAllCompilations(_));
             ShowCompilationOptionsCommand = new DelegateCommand(ShowCompilationOptions);
 
             _editUserDefinedObjectCommand = new DelegateCommand( EditUserDefinedObject, CanEditUserDefinedObject );
@@ -156,7 +157,7 @@ namespace Solrotec.LossReserving.UI.Views
             ReportErrorRequest = new InteractionRequest<Notification>();
             UdoLibraryLoadedConfirmationRequest = new InteractionRequest<Notification>();
 
-            var eventAggregator = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IEventAggregator>();
+            var eventAggregator = CommonServiceLocator.ServiceLocator.Current.GetInstance<IEventAggregator>();
             navigationSourceChangedEvent = eventAggregator.GetEvent<NavigationSourceChangedEvent>();
             ExportDependenciesCommand = new DelegateCommand( ExportDependencies);
             SearchCommand = new DelegateCommand(Search, CanSearch);
@@ -446,7 +447,7 @@ namespace Solrotec.LossReserving.UI.Views
                     viewName = name;
                 }
 
-                var item = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<T>();
+                var item = CommonServiceLocator.ServiceLocator.Current.GetInstance<T>();
                 item.DoIf((IDependOnViewName a) =>
                 {
                     a.SetName(name, viewName);
@@ -918,7 +919,7 @@ namespace Solrotec.LossReserving.UI.Views
             var tdef = DefinitionManager.GetTableDefinition(id);
             if(tdef==null)
                 return;
-            if (tdef.TableType != Belnevan.Client.Common.TableType.ArrayDescription)
+            if (tdef.TableType != DataObjectType.ArrayDescription)
                 return;
 
             if (tdef.Shape != ValueShape.Formula)
@@ -959,7 +960,7 @@ namespace Solrotec.LossReserving.UI.Views
             if (XEngine.IsInput(id))
             {
                 var def = DefinitionManager.GetTableDefinition(id);
-                if (def != null && def.TableType == Belnevan.Client.Common.TableType.ArrayDescription &&
+                if (def != null && def.TableType == DataObjectType.ArrayDescription &&
                         (def.Shape == ValueShape.Formula || def.Shape == ValueShape.Triangle))
                 {
                     return FindDependencies(id);
@@ -1098,7 +1099,7 @@ namespace Solrotec.LossReserving.UI.Views
                     }
                 }
 
-                Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<ColumnArrayChangedIntoFdaEvent>().Publish(
+                CommonServiceLocator.ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<ColumnArrayChangedIntoFdaEvent>().Publish(
                     new ColumnArrayChangedIntoFdaEventArgs()
                     {
                         Id = rpItem.RPID,
@@ -1141,7 +1142,7 @@ namespace Solrotec.LossReserving.UI.Views
         /// </summary>
         public void NotifyNavigationChanged()
         {
-            var controller = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ProjectController>();
+            var controller = CommonServiceLocator.ServiceLocator.Current.GetInstance<ProjectController>();
             if (controller == null)
                 return;
 
@@ -1408,7 +1409,7 @@ namespace Solrotec.LossReserving.UI.Views
         {
             // The member call is bound at run time. It throws if the window registered as
             // "MainWindow" has no accessible NotifyNavigationChanged.
-            dynamic view = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance< Window >( "MainWindow" );
+            dynamic view = CommonServiceLocator.ServiceLocator.Current.GetInstance< Window >( "MainWindow" );
             view.NotifyNavigationChanged();
         }
 

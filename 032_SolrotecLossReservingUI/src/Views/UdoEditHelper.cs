@@ -7,7 +7,7 @@ using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.ViewModel.VM;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.ViewModel;
 using MessageBox = Belnevan.Client.Common.MessageBox;
 

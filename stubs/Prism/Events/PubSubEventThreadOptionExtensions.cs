@@ -1,5 +1,7 @@
-// Stand-in for Prism 6's PubSubEvent<TPayload>.Subscribe(Action<TPayload>, ThreadOption) (Prism is
-// not served): the handler is called on the thread the option names.
+// Stand-in for Prism 6's PubSubEvent<TPayload>.Subscribe(Action<TPayload>, ThreadOption) and
+// Subscribe(action, ThreadOption, keepSubscriberReferenceAlive, filter) (Prism is not served): the
+// handler is called on the thread the option names, for the payloads the filter accepts; every
+// subscriber is held strongly.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -8,6 +10,18 @@ namespace Prism.Events
 {
     public static class PubSubEventThreadOptionExtensions
     {
+        public static void Subscribe<TPayload>(this PubSubEvent<TPayload> pubSubEvent, Action<TPayload> action, ThreadOption threadOption,
+            bool keepSubscriberReferenceAlive, Predicate<TPayload> filter)
+        {
+            if (action == null)
+                throw new ArgumentNullException(nameof(action));
+            pubSubEvent.Subscribe(payload =>
+            {
+                if (filter == null || filter(payload))
+                    action(payload);
+            }, threadOption);
+        }
+
         public static void Subscribe<TPayload>(this PubSubEvent<TPayload> pubSubEvent, Action<TPayload> action, ThreadOption threadOption)
         {
             if (action == null)

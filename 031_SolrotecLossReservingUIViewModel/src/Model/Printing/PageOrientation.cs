@@ -6,6 +6,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
         /// <summary>
         /// Sets the page direction for printing.
         /// </summary>
-        Portrait
+        Portrait,
+        // The names 032's print-to-file window uses.
+        LANDSCAPE = Landscape,
+        PORTRAIT = Portrait
     }
 }

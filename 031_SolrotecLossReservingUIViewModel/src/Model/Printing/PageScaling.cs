@@ -9,6 +9,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
         /// </summary>
         ManuallyScalePercent,
         FitColumnsToPage,
-        FitRowsToPage
+        FitRowsToPage,
+        // The name 032's print-level service uses.
+        AdjustToXNumberOfObjects = NumberOfObjectsPerPage
     }
 }

@@ -1,7 +1,6 @@
-using CommonNet.Contracts;
 using Solrotec.Data;
 using Prism.Interactivity.InteractionRequest;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using Solrotec.LossReserving.UI.ViewModel.Interactions;
 using Solrotec.LossReserving.UI.Views.Dialogs;

@@ -1,6 +1,5 @@
-using CommonNet.Contracts;
 using Prism.Interactivity.InteractionRequest;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using Solrotec.LossReserving.UI.ViewModel.Interactions;
 using Solrotec.LossReserving.UI.ViewModel.Model;
@@ -8,10 +7,7 @@ using Solrotec.LossReserving.UI.Views.Dialogs;
 using System.Windows;
 using System.Windows.Interactivity;
 using Solrotec.LossReserving.UI.Controls;
-using Solrotec.LossReserving.UI.Views.MapDataToTables;
 using System.Collections.Generic;
-using Solrotec.LossReserving.UI.Views.MapDataToTables.ViewModels;
-using Solrotec.LossReserving.UI.Controls.BasicControls;
 
 namespace Solrotec.LossReserving.UI.Views.Actions
 {

@@ -1,7 +1,4 @@
 using Prism.Interactivity.InteractionRequest;
-using Solrotec.LossReserving.Catalog;
-using Solrotec.LossReserving.UI.Views.MapDataToTables;
-using Solrotec.LossReserving.UI.Views.MapDataToTables.ViewModels;
 using Solrotec.LossReserving.UI.ViewModel.Interactions;
 using System.Linq;
 using System.Windows;
@@ -18,7 +15,7 @@ namespace Solrotec.LossReserving.UI.Views.Actions
 
             var confirmation = (ConfigureDataMapping)interaction.Context;
 
-            MapDataToTables.MapDataToTables dialog = new MapDataToTables.MapDataToTables() { DataContext = confirmation.Content };
+            MapDataToTables dialog = new MapDataToTables() { DataContext = confirmation.Content };
             // On cancel, or when no mapping was produced, the method returns without calling back,
             // so the requester hears nothing.
             if (dialog.ShowDialog() != true)

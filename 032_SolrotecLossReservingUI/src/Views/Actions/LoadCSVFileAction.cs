@@ -1,6 +1,5 @@
-using CommonNet.Contracts;
 using Prism.Interactivity.InteractionRequest;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using Solrotec.Data;
 using Solrotec.Data.Interfaces;

@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.Infrastructure;
 using Solrotec.LossReserving.UI.ViewModel.VM;

@@ -1,7 +1,5 @@
 using Prism.Interactivity.InteractionRequest;
-using Solrotec.LossReserving.Catalog;
 using Solrotec.LossReserving.UI.ViewModel.Interactions;
-using Solrotec.LossReserving.UI.Views.ExportToExcel;
 using System.Windows;
 using System.Windows.Interactivity;
 

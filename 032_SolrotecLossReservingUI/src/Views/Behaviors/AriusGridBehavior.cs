@@ -24,18 +24,16 @@ using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Syncfusion.Windows.ComponentModel;
 using Syncfusion.Windows.Controls.Cells;
 using Syncfusion.Windows.Controls.Grid;
-using Syncfusion.Windows.Controls.Scroll;
-using Syncfusion.Windows.Controls.ScrollAxis;
 using Syncfusion.Windows.Styles;
 using Belnevan.Client.Common;
 using Syncfusion;
-using Belnevan.Client.Common.WPF;
 using System.Windows.Interactivity;
 using Solrotec.LossReserving.CompositeManager.View;
 using IBooleanCell = Solrotec.LossReserving.UI.ViewModel.ReservePro.IBooleanCell;
 using IInputCell = Solrotec.LossReserving.UI.Common.IInputCell;
 using IViewModel = Solrotec.LossReserving.UI.ViewModel.ReservePro.IViewModel;
 using TableTemplate = Solrotec.LossReserving.UI.Common.TableTemplate;
+using MessageBox = System.Windows.MessageBox;
 
 namespace Solrotec.LossReserving.UI.Views.Behaviors
 {

@@ -31,6 +31,7 @@ using Syncfusion.Windows.ComponentModel;
 using Syncfusion.Windows.Controls.Cells;
 using Syncfusion.Windows.Controls.Grid;
 using Syncfusion.Windows.Styles;
+using MessageBox = System.Windows.MessageBox;
 
 namespace Solrotec.LossReserving.UI.Views.Behaviors
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Prirebex.Model.Interface;
 using Prirebex.ViewModel;
-using Solrotec.LossReserving.UI.Controls.Utilities;
 using Solrotec.LossReserving.UI.Views.GridSupport;
 using Solrotec.LossReserving.UI.ViewModel.Commands;
 using Syncfusion.Windows.Controls.Grid;
@@ -204,7 +203,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
             itemSmoothing.Items.Add(new MenuItem { Header = "Remove Smoothing", Command = ViewModel.ClearSmoothingCommand });
             menu.Items.Add(itemSmoothing);
 
-            menu.Items.Add(new MenuItem { Header = "Show Formula", Command = NovusCommands.ShowFormula });
+            menu.Items.Add(new MenuItem { Header = "Show Formula", Command = ViewCommands.ShowFormula });
             var item = new MenuItem { Header = "Source Data" };
             // Bound by path, so the command comes from the menu's inherited DataContext rather
             // than from ViewModel.
@@ -279,7 +278,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
             itemSmoothing.Items.Add(new MenuItem { Header = "Remove Smoothing", Command = ViewModel.ClearSmoothingCommand });
             menu.Items.Add(itemSmoothing);
 
-            menu.Items.Add(new MenuItem { Header = "Show Formula", Command = NovusCommands.ShowFormula });
+            menu.Items.Add(new MenuItem { Header = "Show Formula", Command = ViewCommands.ShowFormula });
             item = new MenuItem { Header = "Source Data" };
             BindingOperations.SetBinding(item, MenuItem.CommandProperty, new Binding("OpenSourceCommand"));
             menu.Items.Add(item);

@@ -93,7 +93,7 @@ namespace Solrotec.LossReserving.UI.Views.Converters
       {
         // A project structure exposure length takes precedence over the assigned value; the setter
         // only applies when none is present.
-        return Project?.Data is ProjectViewModel ? ((ProjectViewModel)Project.Data).Structure.LenExpPeriod ?? _exposureLength : _exposureLength;
+        return Project?.Data is ProjectViewModel ? ((ProjectViewModel)Project.Data).Structure.LenExpPeriod : _exposureLength;
       }
       set { _exposureLength = value; }
     }

@@ -218,7 +218,7 @@ namespace Solrotec.LossReserving.UI.Views.Dialogs
         /// Acts only on the first selection range, and only when it is a column range; row or cell
         /// selections do nothing.
         /// </summary>
-        static void DoForGridRange(Controls.Grid.AriusGrid grid, Action<GridRangeInfo> action)
+        static void DoForGridRange(UI.Controls.Grid.AriusGrid grid, Action<GridRangeInfo> action)
         {
             if (grid.Model.Selections.Ranges.Count > 0)
             {

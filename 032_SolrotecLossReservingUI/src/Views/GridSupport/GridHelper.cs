@@ -11,7 +11,7 @@ namespace Solrotec.LossReserving.UI.Views.GridSupport
         /// Yields each selected cell lazily, one range after another. When includeRows is set, a
         /// whole-row range first yields a marker with Column -1 for its first row.
         /// </summary>
-        public static IEnumerable<CellPosition> EnumerateSelectedCells(this GridControl grid, bool includeRows)
+        public static IEnumerable<CellPosition> EnumerateSelectedCells(this GridControl grid, bool includeRows = false)
         {
             for (int i = 0; i < grid.Model.SelectedRanges.Count; i++)
             {

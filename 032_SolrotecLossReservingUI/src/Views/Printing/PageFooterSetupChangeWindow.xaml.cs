@@ -3,11 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.Printing;
-using Solrotec.LossReserving.UI.Controls.Dialogs;
-using Solrotec.LossReserving.UI.Controls.Utility;
-using Solrotec.LossReserving.UI.ViewModel.Common;
-using Solrotec.LossReserving.UI.ViewModel.Dialogs;
-using Solrotec.LossReserving.UI.Views.UserControls;
 using Solrotec.LossReserving.UI.Views.Dialogs;
 
 

@@ -7,11 +7,8 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.Printing;
-using Solrotec.LossReserving.UI.Common.Utility;
 using Solrotec.LossReserving.UI.Controls.Grid;
 using Solrotec.LossReserving.UI.Common.Helpers;
-using Solrotec.LossReserving.UI.ViewModel.Common;
-using Solrotec.LossReserving.UI.ViewModel.Faults;
 
 namespace Solrotec.LossReserving.UI.Views.Printing
 {

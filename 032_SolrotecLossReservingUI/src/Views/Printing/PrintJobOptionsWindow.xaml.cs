@@ -7,9 +7,6 @@ using System.Windows.Forms;
 using System.IO;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.Printing;
-using Solrotec.LossReserving.UI.ViewModel.Common;
-using Solrotec.LossReserving.UI.ViewModel.Dialogs;
-using Solrotec.LossReserving.UI.Common.Utility;
 using Prirebex.ViewModel;
 
 namespace Solrotec.LossReserving.UI.Views.Printing

@@ -20,6 +20,7 @@ using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 using Solrotec.LossReserving.UI.ViewModel.Printing;
 using Solrotec.LossReserving.UI.ViewModel.VM;
+using MessageBox = System.Windows.MessageBox;
 
 namespace Solrotec.LossReserving.UI.Views.Printing
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Solrotec.LossReserving.UI.Common;
-using Solrotec.LossReserving.UI.Common.TreeViewSupport;
 using Solrotec.ReservePro.Navigation;
 
 namespace Solrotec.LossReserving.UI.Views.StyleSelectors

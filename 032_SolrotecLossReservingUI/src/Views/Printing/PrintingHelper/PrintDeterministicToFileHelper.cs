@@ -2,21 +2,18 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using Arius.Common.Wpf.Resources;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.ViewModel;
 using Solrotec.LossReserving.CompositeManager;
-using Solrotec.LossReserving.UI.Common.ReservePro;
 using Solrotec.LossReserving.UI.Controls;
 using Solrotec.LossReserving.UI.Views.Printing.Views.Deterministic.Tables;
 using Solrotec.LossReserving.UI.ViewModel;
-using Solrotec.LossReserving.UI.ViewModel.Factories;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel.Options;
 using Solrotec.LossReserving.UI.ViewModel.ReservePro;
 using Solrotec.LossReserving.UI.Common;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 using Solrotec.ReservePro.Services;
@@ -261,11 +258,11 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                 bool needSecondPass = passNum == 0 &&
                                       printOptions.SummaryReportOption == SummaryReportPrintOptions.BothWeightsAndDefaults;                 
 
-                PrintingMethodView control = new PrintingMethodView(vmMethod, printOptions.DisplayMethodDefaultsBorders);
+                PrintingMethodView methodControl = new PrintingMethodView(vmMethod, printOptions.DisplayMethodDefaultsBorders);
 
-                await control.AutoSizing;
+                await methodControl.AutoSizing;
                 
-                return Tuple.Create((UserControl)control, !needSecondPass);
+                return Tuple.Create((UserControl)methodControl, !needSecondPass);
             }
 
             FrameworkElement extension = null;

@@ -4,7 +4,6 @@ using System.Windows.Interactivity;
 using Prirebex.ViewModel;
 using Solrotec.LossReserving.UI.Common.Printing;
 using Solrotec.LossReserving.UI.Controls.Printing;
-using Solrotec.LossReserving.UI.ViewModel.Grid;
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 
 namespace Solrotec.LossReserving.UI.Views.Printing.Views.Deterministic.Tables

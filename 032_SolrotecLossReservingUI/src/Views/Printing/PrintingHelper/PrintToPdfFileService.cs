@@ -1,0 +1,332 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using Solrotec.LossReserving.UI.Common.Printing;
+using Solrotec.LossReserving.UI.ViewModel;
+using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
+using Solrotec.LossReserving.UI.ViewModel.Printing;
+
+namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
+{
+    /// <summary>
+    /// The print-to-PDF job of the printing list: one PDF per selected segment, named after the
+    /// project and the segment in the chosen folder. The list is walked as PrintLevelService walks
+    /// it: directives set the page setup, options, titles and numbering for the items after them;
+    /// each table or graph is built by its print helper (one control per pass), rendered to an
+    /// image at the job's quality and laid out by PdfPageComposer, ObjectsPerPage to a page, with
+    /// the page header and footer labels filled in (VariableFieldsHelper).
+    /// </summary>
+    public class PrintToPdfFileService : IPrintToFileService
+    {
+        private readonly IPrintToFileHelper _deterministicHelper = new PrintDeterministicToFileHelper();
+        private readonly IPrintToFileHelper _stochasticHelper = new PrintStochasticToFileHelper();
+        private readonly IControlToImageConverter _imageConverter = new GridToImageConverter();
+
+        private PrintingToFileViewModel _viewModel;
+        private PrintJobOptions _jobOptions;
+        private PdfPageComposer _composer;
+        private Segment _segment;
+        private PrintingPrintOptionsItem _currentOptions = new PrintingPrintOptionsItem();
+        private PrintingPageHeaderItem _currentHeader;
+        private PrintingPageFooterItem _currentFooter;
+        private IPrintingItemViewModel _firstItemOnPage;
+        private string _lastTitle = string.Empty;
+        private bool _cancelled;
+
+        /// <summary>
+        /// The dispatcher of the window that started the job; the print levels are numbered on it.
+        /// </summary>
+        public Dispatcher UiDispatcher { get; set; }
+
+        /// <summary>The files written by the last job.</summary>
+        public List<string> WrittenFiles { get; } = new List<string>();
+
+        public PrintingPrintOptionsItem CurrentOptions => new PrintingPrintOptionsItem(_currentOptions);
+
+        public void SetupPrintJob(PrintingToFileViewModel viewModel)
+        {
+            _viewModel = viewModel;
+            _jobOptions = viewModel.ProjectController.ProjectVM.PrintJobOptions;
+        }
+
+        public async Task StartPrintJob()
+        {
+            _cancelled = false;
+            WrittenFiles.Clear();
+
+            // The print levels of each item (PrintLevel1..5), which the page labels show.
+            var levels = new PrintLevelService { UIDispatcher = UiDispatcher ?? Dispatcher.CurrentDispatcher };
+            levels.SetupPrintLevelJob(_viewModel);
+            await levels.StartPrintLevelJob();
+
+            foreach (var segment in _viewModel.Segments ?? new List<Segment>())
+            {
+                if (_cancelled)
+                    break;
+
+                var path = GetFilePath(segment);
+                if (File.Exists(path))
+                {
+                    if (_jobOptions.AskBeforeDeletingFile &&
+                        MessageBox.Show("The file " + path + " already exists. Do you want to replace it?", "Arius",
+                            MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                    {
+                        continue;
+                    }
+                    File.Delete(path);
+                }
+
+                _segment = segment;
+                _composer = new PdfPageComposer();
+                await ProcessPrintItems();
+                if (_cancelled)
+                    break;
+
+                if (_composer.PageCount > 0)
+                {
+                    _composer.Save(path);
+                    WrittenFiles.Add(path);
+                    if (_jobOptions.AutomaticallyOpenFile)
+                        Process.Start(path);
+                }
+                CleanUpJob();
+            }
+        }
+
+        public async Task ProcessPrintItems()
+        {
+            var setup = _viewModel.GetPrintingPageSetupCompositeItem();
+            if (setup != null)
+                ApplyPageSetup(setup);
+
+            foreach (var itemViewModel in _viewModel.GetSegmentLevelItems())
+            {
+                if (_cancelled)
+                    return;
+
+                if (itemViewModel.IsPrintable())
+                    await PrintItem(itemViewModel);
+                else
+                    ApplyDirective(itemViewModel.PrintingItem);
+            }
+            ClosePage();
+        }
+
+        public void CancelPrintJob()
+        {
+            _cancelled = true;
+        }
+
+        public void CleanUpJob()
+        {
+            _composer = null;
+            _segment = null;
+            _firstItemOnPage = null;
+        }
+
+        private string GetFilePath(Segment segment)
+        {
+            var project = _viewModel.ProjectController.ProjectVM;
+            var projectName = project.Settings?.ProjectName;
+            if (string.IsNullOrWhiteSpace(projectName))
+                projectName = Path.GetFileNameWithoutExtension(project.ProjectSaveFilePath ?? string.Empty);
+            var name = string.Join("_", new[] { projectName, segment.Name }.Where(s => !string.IsNullOrWhiteSpace(s)));
+            foreach (var c in Path.GetInvalidFileNameChars())
+                name = name.Replace(c, '_');
+            return Path.Combine(_jobOptions.Folder ?? string.Empty, (name.Length == 0 ? "Print" : name) + ".pdf");
+        }
+
+        private async Task PrintItem(IPrintingItemViewModel itemViewModel)
+        {
+            var item = itemViewModel.PrintingItem as PrintingPageItem;
+            var helper = itemViewModel.IsStochastic() ? _stochasticHelper : _deterministicHelper;
+            bool completed = false;
+            for (int pass = 0; !completed && !_cancelled; pass++)
+            {
+                var result = await helper.GetPrintableControl(_segment, item, this, pass);
+                completed = result?.Item2 ?? true;
+                var control = result?.Item1;
+                if (control == null)
+                    continue;
+
+                ContentControl wrapped = helper.WrapPrintableControl(control);
+                var title = helper.GetTitle(_segment, item, wrapped);
+                var contentSize = new Size(
+                    ContentWidthInInches(),
+                    ContentHeightInInches());
+                using (var image = _imageConverter.Convert(control, _jobOptions.ImageQuality,
+                    ImageQualityHelper.GetImageDpi(_jobOptions.ImageQuality), contentSize))
+                {
+                    if (_composer.PendingObjectCount == 0)
+                        _firstItemOnPage = itemViewModel;
+                    _lastTitle = title ?? string.Empty;
+                    if (_composer.AddObject(image, title))
+                        ClosePage();
+                }
+                (control as IDisposePrint)?.Dispose();
+            }
+        }
+
+        private double ContentWidthInInches()
+        {
+            var size = PdfSharp.PageSizeConverter.ToSize(ParsePageSize(_composer.PageSize));
+            var width = _composer.Landscape ? Math.Max(size.Width, size.Height) : Math.Min(size.Width, size.Height);
+            return width / 72.0 - _composer.LeftMargin - _composer.RightMargin;
+        }
+
+        private double ContentHeightInInches()
+        {
+            var size = PdfSharp.PageSizeConverter.ToSize(ParsePageSize(_composer.PageSize));
+            var height = _composer.Landscape ? Math.Min(size.Width, size.Height) : Math.Max(size.Width, size.Height);
+            return height / 72.0 - _composer.TopMargin - _composer.BottomMargin;
+        }
+
+        private static PdfSharp.PageSize ParsePageSize(string name)
+        {
+            PdfSharp.PageSize size;
+            return Enum.TryParse(name, true, out size) ? size : PdfSharp.PageSize.Letter;
+        }
+
+        private void ClosePage()
+        {
+            if (_composer == null || _composer.PendingObjectCount == 0)
+                return;
+            var fields = GetFields();
+            _composer.ClosePage(
+                Labels(fields, _currentHeader?.LeftLabel, _currentHeader?.CenterLabel, _currentHeader?.RightLabel),
+                Labels(fields, _currentFooter?.LeftLabel, _currentFooter?.CenterLabel, _currentFooter?.RightLabel));
+            _firstItemOnPage = null;
+        }
+
+        private static string[] Labels(Dictionary<string, string> fields, params string[] labels)
+        {
+            return labels.Select(l => VariableFieldsHelper.ConvertLabel(fields, l)).ToArray();
+        }
+
+        /// <summary>
+        /// The values of the page label fields for the page being closed.
+        /// </summary>
+        private Dictionary<string, string> GetFields()
+        {
+            var project = _viewModel.ProjectController.ProjectVM;
+            var settings = project.Settings;
+            var filePath = project.ProjectSaveFilePath ?? string.Empty;
+            var fileTime = File.Exists(filePath) ? File.GetLastWriteTime(filePath) : (DateTime?)null;
+            var now = DateTime.Now;
+            var item = _firstItemOnPage;
+            return new Dictionary<string, string>
+            {
+                { VariableFieldsHelper.ValuationDate, settings == null ? string.Empty : settings.ValuationDate.ToShortDateString() },
+                { VariableFieldsHelper.ProjectTitle, settings?.ProjectName ?? string.Empty },
+                { VariableFieldsHelper.CompanyBusinessUnit, settings?.CompanyName ?? string.Empty },
+                { VariableFieldsHelper.Author, Environment.UserName },
+                { VariableFieldsHelper.Description, settings?.Description ?? string.Empty },
+                { VariableFieldsHelper.Notes, string.Empty },
+                { VariableFieldsHelper.SegmentAbbreviation, _segment?.Name ?? string.Empty },
+                { VariableFieldsHelper.SegmentDescription, _segment?.Description ?? string.Empty },
+                { VariableFieldsHelper.PrintDate, now.ToShortDateString() },
+                { VariableFieldsHelper.PrintTime, now.ToShortTimeString() },
+                { VariableFieldsHelper.FileName, Path.GetFileName(filePath) },
+                { VariableFieldsHelper.FilePath, Path.GetDirectoryName(filePath) ?? string.Empty },
+                { VariableFieldsHelper.FileDate, fileTime?.ToShortDateString() ?? string.Empty },
+                { VariableFieldsHelper.FileTime, fileTime?.ToShortTimeString() ?? string.Empty },
+                { VariableFieldsHelper.TableName, _lastTitle },
+                { VariableFieldsHelper.TableId, item?.ShortId ?? string.Empty },
+                { VariableFieldsHelper.Page, _composer.NextPageNumber.ToString() },
+                { VariableFieldsHelper.PrintLevel1, item?.PrintLevel1 ?? string.Empty },
+                { VariableFieldsHelper.PrintLevel2, item?.PrintLevel2 ?? string.Empty },
+                { VariableFieldsHelper.PrintLevel3, item?.PrintLevel3 ?? string.Empty },
+                { VariableFieldsHelper.PrintLevel4, item?.PrintLevel4 ?? string.Empty },
+                { VariableFieldsHelper.PrintLevel5, item?.PrintLevel5 ?? string.Empty },
+                { VariableFieldsHelper.TableFootnote, string.Empty },
+                { VariableFieldsHelper.TableCellNotes, string.Empty },
+            };
+        }
+
+        private void ApplyPageSetup(PrintingPageSetupCompositeItem setup)
+        {
+            var pageSetup = setup.PageSetupItem;
+            if (pageSetup != null)
+            {
+                _composer.PageSize = pageSetup.Size;
+                _composer.Landscape = pageSetup.Orientation == PageOrientation.Landscape;
+                SetMargin(pageSetup.Margin);
+                SetScaling(pageSetup.Scaling, pageSetup.NumberOfObjectsPerPage);
+            }
+            if (setup.PrintOptionsItem != null)
+                _currentOptions = setup.PrintOptionsItem;
+            if (setup.PageTitlesItem != null)
+            {
+                _currentHeader = setup.PageTitlesItem.PageHeader;
+                _currentFooter = setup.PageTitlesItem.PageFooter;
+            }
+        }
+
+        /// <summary>
+        /// A directive closes the page in progress (as PrintLevelService counts pages) and sets
+        /// what it names for the items after it.
+        /// </summary>
+        private void ApplyDirective(PrintingItem directive)
+        {
+            ClosePage();
+            switch (directive)
+            {
+                case PrintingPageSetupCompositeItem setup:
+                    ApplyPageSetup(setup);
+                    break;
+                case PrintingPrintOptionsItem options:
+                    _currentOptions = options;
+                    break;
+                case PrintingPageScalingItem scaling:
+                    SetScaling(scaling.Scaling, scaling.NumberOfObjectsPerPage);
+                    break;
+                case PrintingPageOrientationItem orientation:
+                    _composer.Landscape = orientation.IsLandscape();
+                    break;
+                case PrintingPageSizeItem size:
+                    _composer.PageSize = size.Size;
+                    break;
+                case PrintingPageMarginItem margin:
+                    SetMargin(margin.Margin);
+                    break;
+                case PrintingPageHeaderItem header:
+                    _currentHeader = header;
+                    break;
+                case PrintingPageFooterItem footer:
+                    _currentFooter = footer;
+                    break;
+                case PrintingPageTitlesItem titles:
+                    _currentHeader = titles.PageHeader;
+                    _currentFooter = titles.PageFooter;
+                    break;
+                case PrintingNextPageNumberItem nextPage:
+                    _composer.NextPageNumber = nextPage.NextPageNumber;
+                    break;
+            }
+        }
+
+        private void SetMargin(Margin margin)
+        {
+            if (margin == null)
+                return;
+            _composer.LeftMargin = margin.Left;
+            _composer.TopMargin = margin.Top;
+            _composer.RightMargin = margin.Right;
+            _composer.BottomMargin = margin.Bottom;
+        }
+
+        /// <summary>
+        /// Any scaling other than a fixed number of objects puts one object on each page.
+        /// </summary>
+        private void SetScaling(PageScaling scaling, int numberOfObjectsPerPage)
+        {
+            _composer.ObjectsPerPage = scaling == PageScaling.AdjustToXNumberOfObjects ? Math.Max(1, numberOfObjectsPerPage) : 1;
+        }
+    }
+}
