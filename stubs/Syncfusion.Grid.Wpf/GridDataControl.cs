@@ -4,7 +4,7 @@
 // collection view) as rows under one header row, one column per visible column (made from the
 // items' properties when none are given); a cell's value is read from and written back to the
 // item's property; rows whose values fail a column's filters are left out; the selected items
-// follow the selected rows.
+// follow the selected rows (until the grid is disposed).
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -265,7 +265,7 @@ namespace Syncfusion.Windows.Controls.Grid
         }
     }
 
-    public class GridDataControl : Control
+    public class GridDataControl : Control, IDisposable
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             "ItemsSource", typeof(IEnumerable), typeof(GridDataControl), new PropertyMetadata(null, OnItemsSourceChanged));
@@ -325,6 +325,15 @@ namespace Syncfusion.Windows.Controls.Grid
         {
             add { AddHandler(GridControlBase.CellClickEvent, value); }
             remove { RemoveHandler(GridControlBase.CellClickEvent, value); }
+        }
+
+        /// <summary>
+        /// Stops following the model's selection and lets go of the selected items.
+        /// </summary>
+        public void Dispose()
+        {
+            Model.SelectionChanged -= OnModelSelectionChanged;
+            SelectedItems.Clear();
         }
 
         /// <summary>A column's filters take effect as they change.</summary>

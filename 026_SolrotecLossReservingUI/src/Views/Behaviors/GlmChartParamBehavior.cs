@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
@@ -14,14 +13,14 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
     {
         public const string ColumnBarTag = "ColumnBar";
 
-        public static IList GetGlmChartParamColumns(DependencyObject element)
+        public static IList<DependencyObject> GetGlmChartParamColumns(DependencyObject element)
         {
-            var columns = new List<Rectangle>();
+            var columns = new List<DependencyObject>();
             Collect(element, columns);
             return columns;
         }
 
-        private static void Collect(DependencyObject parent, List<Rectangle> columns)
+        private static void Collect(DependencyObject parent, List<DependencyObject> columns)
         {
             int count = VisualTreeHelper.GetChildrenCount(parent);
             for (int i = 0; i < count; i++)
