@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using Belnevan.Client.Common;
+using Belnevan.Client.Common.Interfaces;
 using CommonServiceLocator;
 using Prirebex.Model;
 using Prism.Events;
