@@ -1,6 +1,7 @@
 // Stand-in for Blend's System.Windows.Interactivity.Interaction and BehaviorCollection (not
 // served): the attached Behaviors collection XAML writes as <i:Interaction.Behaviors>; a
-// behaviour added to it attaches to the element that owns the collection.
+// behaviour added to it attaches to the element that owns the collection. The attached Triggers
+// collection (<i:Interaction.Triggers>, Triggers.cs) does the same for triggers.
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -11,7 +12,7 @@ using System.Windows.Markup;
 
 namespace System.Windows.Interactivity
 {
-    public static class Interaction
+    public static partial class Interaction
     {
         private static readonly DependencyProperty BehaviorsProperty =
             DependencyProperty.RegisterAttached("ShadowBehaviors", typeof(BehaviorCollection), typeof(Interaction), new FrameworkPropertyMetadata(null));
