@@ -82,6 +82,18 @@ namespace Solrotec.LossReserving.UI
 
             _eventAggregator = eventAggregator;
             VM = viewModel;
+            // The program's shared interaction request (ErrorHandler.Report, 010's MessageBox):
+            // a confirmation asks Yes/No, anything else is shown as a message.
+            VM.NovusInteractionRequest.Raised += (sender, e) =>
+            {
+                var notification = e.Context as Belnevan.Client.Common.Interaction.Notification;
+                var text = notification != null ? notification.Content?.ToString() : e.Context?.ToString();
+                var title = notification?.Title ?? "Arius";
+                if (e.Context is Belnevan.Client.Common.Interaction.Confirmation confirmation)
+                    confirmation.Confirmed = MessageBox.Show(this, text, title, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
+                else
+                    MessageBox.Show(this, text, title);
+            };
 
             var projectController = ProjectController;
             var b = new Binding { Path = new PropertyPath("ProjectVM"), Source = projectController };
