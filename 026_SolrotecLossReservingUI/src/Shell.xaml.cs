@@ -384,7 +384,9 @@ namespace Solrotec.LossReserving.UI
 
         private void StochasticSettings_Click(object sender, RoutedEventArgs e)
         {
-            NovusCommands.ShowDialog.Execute(typeof(Views.ProjectSettings));
+            // The dialog edits the open project's settings.
+            if (Project != null)
+                NovusCommands.ShowDialog.Execute(typeof(Views.ProjectSettings));
         }
 
         private void RecentProject_MouseDoubleClick(object sender, MouseButtonEventArgs e)
