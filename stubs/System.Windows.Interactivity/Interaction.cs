@@ -1,7 +1,7 @@
 // Stand-in for Blend's System.Windows.Interactivity.Interaction and BehaviorCollection (not
-// served): the attached Behaviors and Triggers collections XAML writes as
-// <i:Interaction.Behaviors> and <i:Interaction.Triggers>; a behaviour or trigger added to them
-// attaches to the element that owns the collection.
+// served): the attached Behaviors collection XAML writes as <i:Interaction.Behaviors>; a
+// behaviour added to it attaches to the element that owns the collection. The attached Triggers
+// collection (<i:Interaction.Triggers>, Triggers.cs) does the same for triggers.
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -12,25 +12,10 @@ using System.Windows.Markup;
 
 namespace System.Windows.Interactivity
 {
-    public static class Interaction
+    public static partial class Interaction
     {
         private static readonly DependencyProperty BehaviorsProperty =
             DependencyProperty.RegisterAttached("ShadowBehaviors", typeof(BehaviorCollection), typeof(Interaction), new FrameworkPropertyMetadata(null));
-
-        private static readonly DependencyProperty TriggersProperty =
-            DependencyProperty.RegisterAttached("ShadowTriggers", typeof(TriggerCollection), typeof(Interaction), new FrameworkPropertyMetadata(null));
-
-        public static TriggerCollection GetTriggers(DependencyObject obj)
-        {
-            var triggers = (TriggerCollection)obj.GetValue(TriggersProperty);
-            if (triggers == null)
-            {
-                triggers = new TriggerCollection();
-                obj.SetValue(TriggersProperty, triggers);
-                triggers.Owner = obj;
-            }
-            return triggers;
-        }
 
         public static BehaviorCollection GetBehaviors(DependencyObject obj)
         {

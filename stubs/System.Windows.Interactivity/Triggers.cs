@@ -1,17 +1,77 @@
-// Stand-in for Blend's System.Windows.Interactivity triggers (not served): TriggerBase with its
-// Actions, EventTrigger (runs its actions when the named event of SourceObject, or of the element
-// it is attached to, is raised, with the event's arguments) and the attached Interaction.Triggers
-// collection XAML writes as <i:Interaction.Triggers>. Triggers and actions are Freezables held in
-// the element's collection, so their bindings see the element's DataContext.
-using System;
+// Stand-in for Blend's triggers (System.Windows.Interactivity.TriggerBase, TriggerCollection,
+// TriggerActionCollection, EventTrigger; not served): a trigger in an element's attached Triggers
+// collection invokes its actions with a parameter. The collections are freezable values of the
+// element, so bindings on triggers and actions read the element's DataContext. An EventTrigger
+// listens to the event named by its EventName on its source (SourceObject when set, else the
+// element, which need not have the event) and invokes its actions with the event's arguments.
+using System.Collections.Specialized;
 using System.Reflection;
-using System.Windows;
 using System.Windows.Markup;
 
 namespace System.Windows.Interactivity
 {
+    public static partial class Interaction
+    {
+        private static readonly DependencyProperty TriggersProperty =
+            DependencyProperty.RegisterAttached("ShadowTriggers", typeof(TriggerCollection), typeof(Interaction), new FrameworkPropertyMetadata(null));
+
+        public static TriggerCollection GetTriggers(DependencyObject obj)
+        {
+            var triggers = (TriggerCollection)obj.GetValue(TriggersProperty);
+            if (triggers == null)
+            {
+                triggers = new TriggerCollection(obj);
+                obj.SetValue(TriggersProperty, triggers);
+            }
+            return triggers;
+        }
+    }
+
+    /// <summary>The triggers of one element; a trigger added is attached to the element.</summary>
+    public sealed class TriggerCollection : FreezableCollection<TriggerBase>
+    {
+        private readonly DependencyObject _owner;
+
+        internal TriggerCollection(DependencyObject owner)
+        {
+            _owner = owner;
+            ((INotifyCollectionChanged)this).CollectionChanged += OnCollectionChanged;
+        }
+
+        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.OldItems != null)
+                foreach (TriggerBase trigger in e.OldItems)
+                    trigger.Detach();
+            if (e.NewItems != null)
+                foreach (TriggerBase trigger in e.NewItems)
+                    trigger.Attach(_owner);
+        }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return new TriggerCollection(_owner);
+        }
+    }
+
+    /// <summary>The actions of one trigger, attached to the element the trigger is attached to.</summary>
     public sealed class TriggerActionCollection : FreezableCollection<TriggerAction>
     {
+        internal DependencyObject AssociatedObject { get; set; }
+
+        internal TriggerActionCollection()
+        {
+            ((INotifyCollectionChanged)this).CollectionChanged += (s, e) =>
+            {
+                if (e.OldItems != null)
+                    foreach (TriggerAction action in e.OldItems)
+                        action.Detach();
+                if (e.NewItems != null && AssociatedObject != null)
+                    foreach (TriggerAction action in e.NewItems)
+                        action.Attach(AssociatedObject);
+            };
+        }
+
         protected override Freezable CreateInstanceCore()
         {
             return new TriggerActionCollection();
@@ -22,31 +82,16 @@ namespace System.Windows.Interactivity
     public abstract class TriggerBase : Freezable
     {
         private static readonly DependencyPropertyKey ActionsPropertyKey =
-            DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new FrameworkPropertyMetadata(null));
-
-        public static readonly DependencyProperty ActionsProperty = ActionsPropertyKey.DependencyProperty;
+            DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new PropertyMetadata(null));
 
         protected TriggerBase()
         {
-            var actions = new TriggerActionCollection();
-            SetValue(ActionsPropertyKey, actions);
-            // Actions added once the trigger is attached (XAML may add them later) attach too.
-            ((System.Collections.Specialized.INotifyCollectionChanged)actions).CollectionChanged += (s, e) =>
-            {
-                if (AssociatedObject == null)
-                    return;
-                if (e.OldItems != null)
-                    foreach (TriggerAction action in e.OldItems)
-                        action.Detach();
-                if (e.NewItems != null)
-                    foreach (TriggerAction action in e.NewItems)
-                        action.Attach(AssociatedObject);
-            };
+            SetValue(ActionsPropertyKey, new TriggerActionCollection());
         }
 
         public TriggerActionCollection Actions
         {
-            get { return (TriggerActionCollection)GetValue(ActionsProperty); }
+            get { return (TriggerActionCollection)GetValue(ActionsPropertyKey.DependencyProperty); }
         }
 
         protected DependencyObject AssociatedObject { get; private set; }
@@ -58,6 +103,7 @@ namespace System.Windows.Interactivity
             if (AssociatedObject != null)
                 throw new InvalidOperationException("The trigger is already attached to another object.");
             AssociatedObject = dependencyObject;
+            Actions.AssociatedObject = dependencyObject;
             foreach (var action in Actions)
                 action.Attach(dependencyObject);
             OnAttached();
@@ -68,10 +114,11 @@ namespace System.Windows.Interactivity
             OnDetaching();
             foreach (var action in Actions)
                 action.Detach();
+            Actions.AssociatedObject = null;
             AssociatedObject = null;
         }
 
-        /// <summary>Runs every action, in order, with the parameter.</summary>
+        /// <summary>Invokes every action, in order, with the parameter.</summary>
         protected void InvokeActions(object parameter)
         {
             foreach (var action in Actions)
@@ -95,23 +142,12 @@ namespace System.Windows.Interactivity
     public class EventTrigger : TriggerBase
     {
         public static readonly DependencyProperty SourceObjectProperty =
-            DependencyProperty.Register("SourceObject", typeof(object), typeof(EventTrigger),
-                new PropertyMetadata(null, (d, e) => ((EventTrigger)d).OnSourceChanged()));
+            DependencyProperty.Register("SourceObject", typeof(object), typeof(EventTrigger), new PropertyMetadata(null, OnSourceObjectChanged));
+
+        private static readonly MethodInfo OnEventMethod = typeof(EventTrigger).GetMethod(nameof(OnEvent), BindingFlags.Instance | BindingFlags.NonPublic);
 
         private object _source;
-        private EventInfo _event;
         private Delegate _handler;
-
-        public EventTrigger()
-        {
-        }
-
-        public EventTrigger(string eventName)
-        {
-            EventName = eventName;
-        }
-
-        public string EventName { get; set; }
 
         public object SourceObject
         {
@@ -119,68 +155,55 @@ namespace System.Windows.Interactivity
             set { SetValue(SourceObjectProperty, value); }
         }
 
+        public string EventName { get; set; }
+
+        protected virtual string GetEventName()
+        {
+            return EventName;
+        }
+
         protected override void OnAttached()
         {
-            OnSourceChanged();
+            Listen(SourceObject ?? AssociatedObject);
         }
 
         protected override void OnDetaching()
         {
-            Unhook();
+            Listen(null);
         }
 
-        private void OnSourceChanged()
+        private static void OnSourceObjectChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            Unhook();
-            var source = SourceObject ?? AssociatedObject;
-            if (source == null || AssociatedObject == null || string.IsNullOrEmpty(EventName))
-                return;
-            _event = source.GetType().GetEvent(EventName);
-            if (_event == null)
-                throw new ArgumentException(string.Format("{0} has no event {1}.", source.GetType().Name, EventName));
-            _handler = Delegate.CreateDelegate(_event.EventHandlerType, this,
-                typeof(EventTrigger).GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance));
-            _event.AddEventHandler(source, _handler);
-            _source = source;
+            var trigger = (EventTrigger)d;
+            if (trigger.AssociatedObject != null)
+                trigger.Listen(e.NewValue ?? trigger.AssociatedObject);
         }
 
-        private void Unhook()
+        private void Listen(object source)
         {
+            var eventName = GetEventName();
             if (_source != null)
-                _event.RemoveEventHandler(_source, _handler);
+                _source.GetType().GetEvent(eventName).RemoveEventHandler(_source, _handler);
             _source = null;
-            _event = null;
-            _handler = null;
+            if (source == null)
+                return;
+            var eventInfo = source.GetType().GetEvent(eventName);
+            if (eventInfo == null)
+            {
+                // The element itself (no SourceObject yet, e.g. before its binding is resolved)
+                // need not have the event.
+                if (SourceObject == null)
+                    return;
+                throw new ArgumentException(string.Format("{0} has no event {1}.", source.GetType().Name, eventName));
+            }
+            _handler = Delegate.CreateDelegate(eventInfo.EventHandlerType, this, OnEventMethod);
+            eventInfo.AddEventHandler(source, _handler);
+            _source = source;
         }
 
         private void OnEvent(object sender, EventArgs e)
         {
             InvokeActions(e);
-        }
-    }
-
-    public sealed class TriggerCollection : FreezableCollection<TriggerBase>
-    {
-        internal DependencyObject Owner { get; set; }
-
-        public TriggerCollection()
-        {
-            ((System.Collections.Specialized.INotifyCollectionChanged)this).CollectionChanged += (s, e) =>
-            {
-                if (Owner == null)
-                    return;
-                if (e.OldItems != null)
-                    foreach (TriggerBase trigger in e.OldItems)
-                        trigger.Detach();
-                if (e.NewItems != null)
-                    foreach (TriggerBase trigger in e.NewItems)
-                        trigger.Attach(Owner);
-            };
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return new TriggerCollection();
         }
     }
 }
