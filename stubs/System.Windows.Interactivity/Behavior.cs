@@ -1,12 +1,13 @@
 // Stand-in for Blend's System.Windows.Interactivity.Behavior and Behavior<T> (not served): a
 // behaviour attaches to one object, which it sees as AssociatedObject from OnAttached until
-// OnDetaching.
+// OnDetaching. Like Blend's, it is a Freezable, so its bindings read the DataContext of the element
+// whose Behaviors collection holds it.
 using System;
 using System.Windows;
 
 namespace System.Windows.Interactivity
 {
-    public abstract class Behavior : DependencyObject
+    public abstract class Behavior : Freezable
     {
         private readonly Type _associatedType;
 
@@ -41,6 +42,11 @@ namespace System.Windows.Interactivity
 
         protected virtual void OnDetaching()
         {
+        }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return (Freezable)Activator.CreateInstance(GetType());
         }
     }
 

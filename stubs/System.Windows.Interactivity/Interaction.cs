@@ -29,39 +29,31 @@ namespace System.Windows.Interactivity
         }
     }
 
-    public sealed class BehaviorCollection : ObservableCollection<Behavior>
+    /// <summary>
+    /// The behaviours of one element, a freezable value of it (so bindings on the behaviours read
+    /// the element's DataContext); a behaviour added is attached to the element.
+    /// </summary>
+    public sealed class BehaviorCollection : FreezableCollection<Behavior>
     {
         private readonly DependencyObject _owner;
 
         internal BehaviorCollection(DependencyObject owner)
         {
             _owner = owner;
+            ((INotifyCollectionChanged)this).CollectionChanged += (s, e) =>
+            {
+                if (e.OldItems != null)
+                    foreach (Behavior behavior in e.OldItems)
+                        behavior.Detach();
+                if (e.NewItems != null)
+                    foreach (Behavior behavior in e.NewItems)
+                        behavior.Attach(_owner);
+            };
         }
 
-        protected override void InsertItem(int index, Behavior item)
+        protected override Freezable CreateInstanceCore()
         {
-            base.InsertItem(index, item);
-            item.Attach(_owner);
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Detach();
-            base.RemoveItem(index);
-        }
-
-        protected override void SetItem(int index, Behavior item)
-        {
-            this[index].Detach();
-            base.SetItem(index, item);
-            item.Attach(_owner);
-        }
-
-        protected override void ClearItems()
-        {
-            foreach (var item in this)
-                item.Detach();
-            base.ClearItems();
+            return new BehaviorCollection(_owner);
         }
     }
 }
