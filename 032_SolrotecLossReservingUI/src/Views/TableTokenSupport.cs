@@ -1,0 +1,85 @@
+using System.ComponentModel.Composition;
+using System.Threading.Tasks;
+using System.Windows.Controls;
+using Belnevan.Client.Common;
+using Prirebex.Model;
+using Prirebex.Model.Interface;
+using Prirebex.ViewModel;
+using Solrotec.LossReserving.UI.ViewModel;
+using Solrotec.ReservePro.Services;
+
+namespace Solrotec.LossReserving.UI.Views
+{
+    /// <summary>
+    /// Opens a table of the catalogue (an RPToken) in the view of its kind, on the view model of its
+    /// model in the segment, as the collections and the composite manager ask (ISupportTokens):
+    /// exhibits in ExhibitView, methods, assumptions and reports in MethodView, scalars in
+    /// ScalarView, inputs in InputView (an adjustment with its diagonal and cutoff strip; an input
+    /// computed by a method in MethodView). Graphs and other tokens are left to other handlers.
+    /// </summary>
+    [Export(typeof(ISupportTokens))]
+    public class TableTokenSupport : ISupportTokens
+    {
+        public bool CanAccept(object segment, Token token)
+        {
+            var rpToken = token as RPToken;
+            if (rpToken == null || XEngine.IsIDForGraph(rpToken.Id))
+                return false;
+            switch (XEngine.GetDataObjectType(rpToken.Id))
+            {
+                case DataObjectType.Triangle:
+                case DataObjectType.Exhibit:
+                case DataObjectType.Method:
+                case DataObjectType.Assumption:
+                case DataObjectType.Report:
+                case DataObjectType.Scalar:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        public Task<Control> GetObjectForToken(object segment, Token token)
+        {
+            var seg = (Segment)segment;
+            int id = ((RPToken)token).Id;
+            var displaySettings = seg.Owner.Settings.DisplaySettings;
+            Control view = null;
+            switch (XEngine.GetDataObjectType(id))
+            {
+                case DataObjectType.Exhibit:
+                    view = new ExhibitView { DataContext = new ExhibitViewModel(seg.GetExhibitModel(id)) { DisplaySettings = displaySettings } };
+                    break;
+                case DataObjectType.Method:
+                case DataObjectType.Assumption:
+                    view = new MethodView(new MethodViewModel(seg.GetMethodModel(id)) { DisplaySettings = displaySettings });
+                    break;
+                case DataObjectType.Report:
+                    view = new MethodView(new MethodViewModel(seg.GetReportModel(id)) { DisplaySettings = displaySettings });
+                    break;
+                case DataObjectType.Scalar:
+                    view = new ScalarView { DataContext = new ScalarViewModel(seg.GetScalarModel(id)) { DisplaySettings = displaySettings } };
+                    break;
+                case DataObjectType.Triangle:
+                    var input = seg.GetInputModel(id);
+                    if (input is IMethodModel method)
+                    {
+                        view = new MethodView(new MethodViewModel(method) { DisplaySettings = displaySettings });
+                    }
+                    else if (input is IAdjustmentModel adjustment)
+                    {
+                        view = new InputView(new AdjustmentViewModel(adjustment) { DisplaySettings = displaySettings }, token.Name)
+                        {
+                            Extension = new AdjustmentTriangleControl()
+                        };
+                    }
+                    else
+                    {
+                        view = new InputView(new InputViewModel(input) { DisplaySettings = displaySettings }, token.Name);
+                    }
+                    break;
+            }
+            return Task.FromResult(view);
+        }
+    }
+}
