@@ -6,10 +6,6 @@ namespace Solrotec.LossReserving.UI.ViewModel
 	public enum CompilationType
 	{
 		WeightedAverage,
-		Sum,
-		// The names 032's compilation dialog uses: a weighted average of model CSVs (the weights
-		// grid) and a sum of correlated reserve runs (the correlation matrix grid).
-		CSVs = WeightedAverage,
-		CorrelatedReserveRuns = Sum
+		Sum
 	}
 }

@@ -9,9 +9,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
         Warning = 1,
         BrokenDependency = 2,
         DataLoss = 3,
-        Fatal = 4,
-        // The names 032's table library stops an import on: data loss and fatal.
-        Severe = DataLoss,
-        Error = Fatal
+        Fatal = 4
     }
 }

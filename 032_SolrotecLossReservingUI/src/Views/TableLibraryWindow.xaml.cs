@@ -1505,13 +1505,13 @@ namespace Solrotec.LossReserving.UI.Views
 
             string title = string.Empty;
             Notification dialog = null;
-            // The most severe entry decides the dialog. Error or Severe gives a plain Notification
+            // The most severe entry decides the dialog. Fatal or DataLoss gives a plain Notification
             // with only a Close button. Any lower severity gives a Confirmation the user can
             // accept.
             switch (errors.Max(c => c.Severity))
             {
-                case TableErrorSeverity.Severe:
-                case TableErrorSeverity.Error:
+                case TableErrorSeverity.DataLoss:
+                case TableErrorSeverity.Fatal:
                     {
                         title = " User Defined Tables - Import Stopped";
                         vm.Message = "Import stopped." + Environment.NewLine

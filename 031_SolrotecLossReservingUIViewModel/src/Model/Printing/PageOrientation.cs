@@ -6,9 +6,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
         /// <summary>
         /// Sets the page direction for printing.
         /// </summary>
-        Portrait,
-        // The names 032's print-to-file window uses.
-        LANDSCAPE = Landscape,
-        PORTRAIT = Portrait
+        Portrait
     }
 }

@@ -103,7 +103,7 @@ namespace Solrotec.LossReserving.UI.Views.Dialogs
             // other type it marks the removal as failed.
             DoForGridRange(this.WeightsDataGrid, (GridRangeInfo range) =>
             {
-                if (compilation.CompilationType == CompilationType.CSVs)
+                if (compilation.CompilationType == CompilationType.WeightedAverage)
                 {
                     // Grid column indices are shifted down by one before they are passed to
                     // RemoveCSVFiles.
@@ -119,7 +119,7 @@ namespace Solrotec.LossReserving.UI.Views.Dialogs
             // overwrites one from the weights grid.
             DoForGridRange(this.CorrMatrixDataGrid, (GridRangeInfo range) =>
             {
-                if (compilation.CompilationType == CompilationType.CorrelatedReserveRuns)
+                if (compilation.CompilationType == CompilationType.Sum)
                 {
                     removed = compilation?.RemoveCSVFiles(range.Left - 1, range.Right - 1);
                 }
@@ -135,7 +135,7 @@ namespace Solrotec.LossReserving.UI.Views.Dialogs
         {
             var compilation = (CompilationCreateEditVM)this.DataContext;
 
-            if (compilation.CompilationType == CompilationType.CSVs)
+            if (compilation.CompilationType == CompilationType.WeightedAverage)
             {
                 DoForGridRange(this.WeightsDataGrid, (GridRangeInfo range) =>
                 {
@@ -171,7 +171,7 @@ namespace Solrotec.LossReserving.UI.Views.Dialogs
 
             // Visibility is set from the type before SwitchCompilationType is called.
             this.CorrMatrixDataGridContainer.Visibility =
-                compilation.CompilationType == CompilationType.CorrelatedReserveRuns
+                compilation.CompilationType == CompilationType.Sum
                 ? Visibility.Visible
                 : Visibility.Collapsed;
 

@@ -736,12 +736,12 @@ namespace Solrotec.LossReserving.UI.Views.Printing
 
         private void PortraitMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            AddPageOrientationChange(PageOrientation.PORTRAIT);
+            AddPageOrientationChange(PageOrientation.Portrait);
         }
 
         private void LandscapeMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            AddPageOrientationChange(PageOrientation.LANDSCAPE);
+            AddPageOrientationChange(PageOrientation.Landscape);
         }
 
         private void PageOrientationMenuItem_Click(object sender, RoutedEventArgs e)
