@@ -9,8 +9,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
         /// </summary>
         ManuallyScalePercent,
         FitColumnsToPage,
-        FitRowsToPage,
-        // The name 032's print-level service uses.
-        AdjustToXNumberOfObjects = NumberOfObjectsPerPage
+        FitRowsToPage
     }
 }

@@ -576,7 +576,7 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                     // Any scaling other than a fixed number of objects puts one object on each
                     // page.
                     if (item.PageSetupItem.Scaling ==
-                        PageScaling.AdjustToXNumberOfObjects)
+                        PageScaling.NumberOfObjectsPerPage)
                     {
                         _currentNumberOfObjectsPerPage =
                             item.PageSetupItem.NumberOfObjectsPerPage;
@@ -622,7 +622,7 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                         (PrintingPageScalingItem)
                         itemViewModel.PrintingItem;
                     if (item.Scaling ==
-                        PageScaling.AdjustToXNumberOfObjects)
+                        PageScaling.NumberOfObjectsPerPage)
                     {
                         _currentNumberOfObjectsPerPage =
                             item.NumberOfObjectsPerPage;

@@ -326,7 +326,7 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
         /// </summary>
         private void SetScaling(PageScaling scaling, int numberOfObjectsPerPage)
         {
-            _composer.ObjectsPerPage = scaling == PageScaling.AdjustToXNumberOfObjects ? Math.Max(1, numberOfObjectsPerPage) : 1;
+            _composer.ObjectsPerPage = scaling == PageScaling.NumberOfObjectsPerPage ? Math.Max(1, numberOfObjectsPerPage) : 1;
         }
     }
 }
