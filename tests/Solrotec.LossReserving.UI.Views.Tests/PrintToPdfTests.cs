@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using Solrotec.LossReserving.UI.Views.Printing.PrintingHelper;
@@ -16,13 +15,6 @@ namespace Solrotec.LossReserving.UI.Views.Tests
     /// </summary>
     public class PrintToPdfTests
     {
-        static PrintToPdfTests()
-        {
-            // PDFsharp finds no system fonts off Windows; the pages' labels use a font of the machine.
-            if (GlobalFontSettings.FontResolver == null)
-                GlobalFontSettings.FontResolver = new AnyFontResolver();
-        }
-
         // A 4x2 grey PNG, as the job's image converter hands over.
         private static MemoryStream Png() => new MemoryStream(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAQAAAACCAYAAAB/qH1jAAAAEUlEQVR4nGNoaGj4j4wZ0AUATbUT+Utx2uUAAAAASUVORK5CYII="));
 
@@ -123,20 +115,6 @@ namespace Solrotec.LossReserving.UI.Views.Tests
                 VariableFieldsHelper.ConvertLabel(fields, "&[ReferTo Method Nope] &[ReferTo Exhibit Ex.1]"));
             Assert.Equal("&[ReferTo Data open", VariableFieldsHelper.ConvertLabel(fields, "&[ReferTo Data open"));
             Assert.Null(VariableFieldsHelper.ConvertLabel(fields, null));
-        }
-
-        /// <summary>Serves the first TrueType font of the machine for every face.</summary>
-        private class AnyFontResolver : IFontResolver
-        {
-            private static readonly string FontFile = new[] { "/usr/share/fonts", "/usr/local/share/fonts", @"C:\Windows\Fonts" }
-                .Where(Directory.Exists)
-                .SelectMany(d => Directory.EnumerateFiles(d, "*.ttf", SearchOption.AllDirectories))
-                .OrderBy(f => Path.GetFileName(f).StartsWith("DejaVuSans.") ? 0 : 1)
-                .FirstOrDefault();
-
-            public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic) => new FontResolverInfo("any");
-
-            public byte[] GetFont(string faceName) => File.ReadAllBytes(FontFile);
         }
     }
 }

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using PdfSharp;
 using PdfSharp.Drawing;
+using PdfSharp.Fonts;
 using PdfSharp.Pdf;
+using PdfSharp.WPFonts;
 
 namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
 {
@@ -21,6 +23,17 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
         private const double TitleHeight = 16.0;
 
         private readonly List<Tuple<XImage, string>> _pending = new List<Tuple<XImage, string>>();
+
+        static PdfPageComposer()
+        {
+            // PDFsharp's Core build resolves no font by itself: it is told to use the Windows fonts
+            // under Windows, and the Segoe WP fonts it ships wherever a face is not found otherwise.
+            if (GlobalFontSettings.FontResolver == null && GlobalFontSettings.FallbackFontResolver == null)
+            {
+                GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+                GlobalFontSettings.FallbackFontResolver = new SegoeWpFontResolver();
+            }
+        }
 
         public PdfPageComposer()
         {
@@ -130,6 +143,22 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
         {
             PageSize size;
             return Enum.TryParse(name, true, out size) ? size : PdfSharp.PageSize.Letter;
+        }
+    }
+
+    /// <summary>
+    /// Serves PDFsharp's own Segoe WP faces (regular and bold) for any family.
+    /// </summary>
+    internal sealed class SegoeWpFontResolver : IFontResolver
+    {
+        public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
+        {
+            return new FontResolverInfo(isBold ? "SegoeWPBold" : "SegoeWP");
+        }
+
+        public byte[] GetFont(string faceName)
+        {
+            return faceName == "SegoeWPBold" ? FontDataHelper.SegoeWPBold : FontDataHelper.SegoeWP;
         }
     }
 }
