@@ -8,13 +8,12 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Input;
-using Belnevan.Client.Common;
 namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
 {
     /// <summary>
     /// Holds two lists of exhibits, those that get default selected factors (SDFs) and those that
     /// do not, and moves the selected ones between them, as DisplayStatisticsVm does for
-    /// statistics. SaveChanges hands the choice to the project (UpdateExhibitDefaultSdfs).
+    /// statistics, over the same catalogue exhibits. SaveChanges hands the choice to the project (UpdateExhibitDefaultSdfs).
     /// </summary>
     public class ChooseExhibitsForDefaultSdfsViewModel : DialogViewModel, INotifyPropertyChanged
     {
@@ -30,7 +29,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
             _withoutDefaultSdfs = new ObservableCollection<ExhibitDescriptionData>();
             _withDefaultSdfs = new ObservableCollection<ExhibitDescriptionData>();
 
-            foreach (var exhibit in GetExhibits())
+            foreach (var exhibit in DisplayStatisticsVm.GetExhibits())
             {
                 if (_projectViewModel.ShouldHaveDefaultSdfs(exhibit))
                     _withDefaultSdfs.Add(exhibit);
@@ -77,21 +76,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
                 _canUnselect = value;
                 ((DelegateCommand)UnselectCommand).RaiseCanExecuteChanged();
             }
-        }
-
-        private IEnumerable<ExhibitDescriptionData> GetExhibits()
-        {
-            var catalog = global::Solrotec.ReservePro.Services.XEngine.GetCatalog();
-            if (catalog == null)
-                return Enumerable.Empty<ExhibitDescriptionData>();
-            return catalog.TraverseLeafs()
-                .Where(ci => ci.DataObjectType == CatalogDataObjectType.Exhibit)
-                .Select(ci => new ExhibitDescriptionData
-                {
-                    Rpid = ci.DisplayId,
-                    ExhibitType = global::Solrotec.ReservePro.Services.XEngine.GetTableDefinition(ci.Id).ExhibitType,
-                    ExhibitName = ci.Name
-                }).ToList();
         }
 
         private void Select()

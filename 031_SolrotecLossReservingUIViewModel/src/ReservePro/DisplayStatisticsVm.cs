@@ -111,7 +111,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
         public ICommand DisplayStatisticsOnExhibitCommand { get; private set; }
         public ICommand HideStatisticsOnExhibitCommand { get; private set; }
 
-        private IEnumerable<ExhibitDescriptionData> GetExhibits()
+        internal static IEnumerable<ExhibitDescriptionData> GetExhibits()
         {
             var catalog = global::Solrotec.ReservePro.Services.XEngine.GetCatalog();
             // With no catalog both lists start empty, and a later save stores an empty dictionary.
@@ -126,7 +126,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
             return exhibits;
         }
 
-        private ExhibitDescriptionData CreateExhibitEntry(CatalogItem ci)
+        private static ExhibitDescriptionData CreateExhibitEntry(CatalogItem ci)
         {
             // The table definition is read without a null check, so a catalog exhibit with no
             // definition fails here.
