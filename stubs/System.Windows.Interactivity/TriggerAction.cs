@@ -6,33 +6,10 @@ using System.Windows;
 
 namespace System.Windows.Interactivity
 {
-    public abstract class TriggerAction : Freezable
+    public abstract class TriggerAction : AttachableObject
     {
-        private readonly Type _associatedType;
-
-        protected TriggerAction(Type associatedType)
+        protected TriggerAction(Type associatedType) : base(associatedType, "action")
         {
-            _associatedType = associatedType;
-        }
-
-        protected DependencyObject AssociatedObjectCore { get; private set; }
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            if (dependencyObject == AssociatedObjectCore)
-                return;
-            if (AssociatedObjectCore != null)
-                throw new InvalidOperationException("The action is already attached to another object.");
-            if (dependencyObject != null && !_associatedType.IsInstanceOfType(dependencyObject))
-                throw new InvalidOperationException(string.Format("The action attaches only to a {0}.", _associatedType.Name));
-            AssociatedObjectCore = dependencyObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObjectCore = null;
         }
 
         /// <summary>Runs the action with the trigger's parameter.</summary>
@@ -42,19 +19,6 @@ namespace System.Windows.Interactivity
         }
 
         protected abstract void Invoke(object parameter);
-
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
-        {
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return (Freezable)Activator.CreateInstance(GetType());
-        }
     }
 
     public abstract class TriggerAction<T> : TriggerAction where T : DependencyObject
