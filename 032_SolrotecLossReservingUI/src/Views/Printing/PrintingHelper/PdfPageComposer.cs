@@ -63,6 +63,11 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
 
         public int PendingObjectCount => _pending.Count;
 
+        /// <summary>The room inside the margins of the next page, in inches.</summary>
+        public double ContentWidthInInches => PageSizeInPoints().Width / PointsPerInch - LeftMargin - RightMargin;
+
+        public double ContentHeightInInches => PageSizeInPoints().Height / PointsPerInch - TopMargin - BottomMargin;
+
         public int PageCount => Document.PageCount;
 
         /// <summary>
@@ -137,6 +142,14 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                 if (!string.IsNullOrEmpty(labels[i]))
                     gfx.DrawString(labels[i], font, XBrushes.Black, new XRect(left, top, width, LabelHeight), formats[i]);
             }
+        }
+
+        private XSize PageSizeInPoints()
+        {
+            var size = PageSizeConverter.ToSize(ToPageSize(PageSize));
+            return Landscape
+                ? new XSize(Math.Max(size.Width, size.Height), Math.Min(size.Width, size.Height))
+                : new XSize(Math.Min(size.Width, size.Height), Math.Max(size.Width, size.Height));
         }
 
         private static PageSize ToPageSize(string name)

@@ -157,9 +157,7 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
 
                 ContentControl wrapped = helper.WrapPrintableControl(control);
                 var title = helper.GetTitle(_segment, item, wrapped);
-                var contentSize = new Size(
-                    ContentWidthInInches(),
-                    ContentHeightInInches());
+                var contentSize = new Size(_composer.ContentWidthInInches, _composer.ContentHeightInInches);
                 using (var image = _imageConverter.Convert(control, _jobOptions.ImageQuality,
                     ImageQualityHelper.GetImageDpi(_jobOptions.ImageQuality), contentSize))
                 {
@@ -171,26 +169,6 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                 }
                 (control as IDisposePrint)?.Dispose();
             }
-        }
-
-        private double ContentWidthInInches()
-        {
-            var size = PdfSharp.PageSizeConverter.ToSize(ParsePageSize(_composer.PageSize));
-            var width = _composer.Landscape ? Math.Max(size.Width, size.Height) : Math.Min(size.Width, size.Height);
-            return width / 72.0 - _composer.LeftMargin - _composer.RightMargin;
-        }
-
-        private double ContentHeightInInches()
-        {
-            var size = PdfSharp.PageSizeConverter.ToSize(ParsePageSize(_composer.PageSize));
-            var height = _composer.Landscape ? Math.Min(size.Width, size.Height) : Math.Max(size.Width, size.Height);
-            return height / 72.0 - _composer.TopMargin - _composer.BottomMargin;
-        }
-
-        private static PdfSharp.PageSize ParsePageSize(string name)
-        {
-            PdfSharp.PageSize size;
-            return Enum.TryParse(name, true, out size) ? size : PdfSharp.PageSize.Letter;
         }
 
         private void ClosePage()
