@@ -419,9 +419,19 @@ namespace Solrotec.LossReserving.CompositeManager
         /// Async void, so exceptions from opening the window are not returned to the caller. Cells
         /// without a view are ignored.
         /// </summary>
-        public static async void OpenExternal(View.CompositeCell cell, Segment segment = null)
+        public static void OpenExternal(View.CompositeCell cell, Segment segment = null)
         {
             if (cell != null && cell.HasView)
+                OpenExternal(cell.Token, segment);
+        }
+
+        /// <summary>
+        /// Opens a table or view token of the segment (else the current one) in its own window, as
+        /// a cell's open does; the table lists open their tables here too.
+        /// </summary>
+        public static async void OpenExternal(Token windowToken, Segment segment = null)
+        {
+            if (windowToken != null)
             {
                 var controller = ServiceLocator.Current.GetInstance<ProjectController>();
                 if(segment == null)
@@ -433,7 +443,7 @@ namespace Solrotec.LossReserving.CompositeManager
                     return;
                 }
 
-                await controller.OpenWindow(segment, cell.Token, async (seg, token) =>
+                await controller.OpenWindow(segment, windowToken, async (seg, token) =>
                  {
                      // The docking window is created before the null check on view, so the factory
                      // receives view even when it is null.

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Belnevan.Client.Common;
-using CommonServiceLocator;
 using Prism.Regions;
 using Solrotec.LossReserving.UI.Common;
 using Solrotec.LossReserving.UI.ViewModel;
@@ -19,7 +17,7 @@ namespace Solrotec.LossReserving.UI.Views
     /// The table list of the main window (region MainNavigationListViewRegion): the tables of the
     /// collection the collections tree selected (the region's context), one row each, in the
     /// collection's order. A double-click opens a table in its own window, as a collection cell's
-    /// open does (the composite manager builds the view, the project controller keeps the window).
+    /// open does (OpenExternalWindowHelper).
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.NonShared)]
@@ -49,25 +47,11 @@ namespace Solrotec.LossReserving.UI.Views
             DataContext = _items.GetItems(node);
         }
 
-        private async void ListView_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void ListView_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var item = ListView.SelectedItem as RPListItemVM;
-            var controller = ServiceLocator.Current.GetInstance<ProjectController>();
-            var segment = controller.ProjectVM?.CurrentLOB;
-            if (item?.Token == null || segment == null)
-                return;
-
-            await controller.OpenWindow(segment, item.Token, async (seg, token) =>
-            {
-                var view = await ((CompositeManager.CompositeManager)CompositeManager.CompositeManager.Instance).CreateWindow(token, seg);
-                if (view == null)
-                    return null;
-                var window = ServiceLocator.Current.GetInstance<IDockingWindowFactory>().Create(view);
-                window.Token = token;
-                window.DataTitle = token.Name;
-                window.CompositeManager = CompositeManager.CompositeManager.Instance;
-                return (Window)window;
-            });
+            if (item?.Token != null)
+                CompositeManager.OpenExternalWindowHelper.OpenExternal(item.Token);
         }
 
         /// <summary>
