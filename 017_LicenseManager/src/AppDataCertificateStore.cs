@@ -7,7 +7,7 @@ using Solrotec.LicenseManager.Interface;
 namespace LicenseManager
 {
   /// <summary>
-  /// Keeps the installed certificate in a folder (the program's configuration folder), encrypted
+  /// Keeps the licence certificate in a folder (the program's configuration folder), encrypted
   /// for the current user with the system's data protection, beside a marker file that records an
   /// outstanding offline request.
   /// </summary>

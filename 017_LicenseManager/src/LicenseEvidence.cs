@@ -2,7 +2,7 @@ namespace LicenseManager
 {
   /// <summary>
   /// What the user offers to get a certificate: an e-mail address to ask the licence server
-  /// with, or a certificate file to install.
+  /// with, or a certificate file (which the licence manager refuses).
   /// </summary>
   public class LicenseEvidence
   {

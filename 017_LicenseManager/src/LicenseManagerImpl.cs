@@ -7,10 +7,10 @@ using Solrotec.LicenseManager.Interface;
 namespace LicenseManager
 {
   /// <summary>
-  /// Gets, checks and keeps the licence certificate: from the store, from a certificate file, or
-  /// from the licence server (021's ILicenseService over WCF at the address it is given), and
-  /// writes offline request files. Only a certificate that passes its checks is installed or
-  /// handed out; no answer from the server counts as a licence.
+  /// Gets, checks and keeps the licence certificate: from the store or from the licence server
+  /// (021's ILicenseService over WCF at the address it is given), and writes offline request
+  /// files. Only a stored certificate that passes its checks is handed out; a certificate file is
+  /// refused, and no answer from the server counts as a licence.
   /// </summary>
   public class LicenseManagerImpl : ILicenseManager
   {
@@ -29,7 +29,7 @@ namespace LicenseManager
 
     /// <summary>
     /// The stored certificate when it is valid. Otherwise, or when forced, the interaction is
-    /// asked (it may install one); then the stored certificate counts only if it is valid.
+    /// asked; then the stored certificate counts only if it is valid.
     /// Returns null when there is no valid certificate.
     /// </summary>
     public IAriusCertificate GetCertificate( Func<ILicenseManager, IAriusCertificate, IAriusCertificate> interaction, bool force )
@@ -70,19 +70,14 @@ namespace LicenseManager
     }
 
     /// <summary>
-    /// Reads a certificate from the stream and stores it if it passes the checks; else throws
-    /// LicenseException.
+    /// Always throws LicenseException: certificates are issued by the licence server, and nothing
+    /// here can tell a certificate the server issued from one written by hand, so none read from
+    /// a file or stream is installed.
     /// </summary>
     public IAriusCertificate InstallCertificate( LicenseEvidence evidence, Stream fs )
     {
-      var cert = _storage.LoadStream( fs );
-      if (!string.IsNullOrWhiteSpace( evidence?.Email ) && !string.Equals( cert.Email?.Trim(), evidence.Email.Trim(), StringComparison.OrdinalIgnoreCase ))
-        throw new LicenseException( $"The licence certificate was issued for {cert.Email}, not {evidence.Email}." );
-      cert.Validate();
-      _storage.StoreCertificate( cert );
-      _storage.RequestOutstanding = false;
-      Logger.Log( "Licence certificate installed for " + cert.Email );
-      return cert;
+      throw new LicenseException( "A licence certificate read from a file is refused: certificates are issued by the licence server, "
+        + "and this licence manager cannot tell an issued one from one written by hand. Request the licence with your e-mail address instead." );
     }
 
     public void ClearStoredCertificate()
@@ -99,8 +94,9 @@ namespace LicenseManager
 
     /// <summary>
     /// Asks the licence server for this e-mail and computer. A refusal (a fault or no
-    /// certificate) or a certificate failing the checks gives LicenseException; an unreachable
-    /// or unset server gives a CommunicationException or TimeoutException.
+    /// certificate) gives LicenseException, and so does a certificate in the answer, which
+    /// InstallCertificate refuses; an unreachable or unset server gives a CommunicationException
+    /// or TimeoutException.
     /// </summary>
     public IAriusCertificate FetchFromServer( LicenseEvidence evidence )
     {

@@ -103,7 +103,7 @@ namespace Solrotec.LossReserving.UI
 		{
 			if (e.Args.Length > 1 && string.Equals("/cert", e.Args[0]))
 			{
-				// force certificate installation
+				// a certificate file: the licence manager refuses it and the message says why
 				try
 				{
 					_licenseManager.LoadFile(e.Args[1]);

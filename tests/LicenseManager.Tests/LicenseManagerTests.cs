@@ -44,9 +44,10 @@ namespace LicenseManager.Tests
         }
 
         /// <summary>
-        /// Certificate XML that expired some days ago with five days' grace: never a usable one.
+        /// Certificate XML, as anyone could write it, that expired some days ago (negative: expires
+        /// in the future) with five days' grace.
         /// </summary>
-        private string ExpiredCertificate(int expiredDaysAgo, bool thisComputer, string email)
+        private string CertificateXml(int expiredDaysAgo, bool thisComputer, string email)
         {
             var computer = thisComputer
                 ? SaveRequest().ComputerId.FromXml<ComputerIdDataObject>(ComputerIdDataObject.Serializer)
@@ -75,28 +76,40 @@ namespace LicenseManager.Tests
             Assert.True(Manager().RequestOutstanding);
         }
 
-        [Theory]
-        [InlineData(10, true, Email, null, "expired")]                              // past the grace period
-        [InlineData(2, false, Email, null, "another computer")]                     // in grace, so the computer is checked
-        [InlineData(2, true, "", null, "no e-mail")]                                // this computer, so the e-mail is checked
-        [InlineData(2, true, Email, "other@example.com", "not other@example.com")] // asked for another e-mail
-        public void ACertificateFailingTheChecksIsRefusedAndNotStored(int expiredDaysAgo, bool thisComputer, string email, string askedEmail, string reason)
+        [Fact]
+        public void ACertificateFileWrittenForThisComputerIsRefusedAndNotStored()
         {
             var file = Path.Combine(_dir, "user.cert");
             Directory.CreateDirectory(_dir);
-            File.WriteAllText(file, ExpiredCertificate(expiredDaysAgo, thisComputer, email));
+            File.WriteAllText(file, CertificateXml(-30, true, Email));
 
-            var ex = Assert.Throws<LicenseException>(() =>
+            // /cert and the dialog's "load" both call LoadFile; the dialog runs inside the gate.
+            var ex = Assert.Throws<LicenseException>(() => Manager().LoadFile(file));
+            Assert.Contains("cannot tell an issued one from one written by hand", ex.Message);
+            using (var fs = File.OpenRead(file))
+                Assert.Throws<LicenseException>(() => Manager().InstallCertificate(LicenseEvidence.FromEmail(Email), fs));
+            string shown = null;
+            Assert.Null(Manager().GetCertificate((lm, old) =>
             {
-                if (askedEmail == null)
-                    Manager().LoadFile(file);
-                else
-                    using (var fs = File.OpenRead(file))
-                        Manager().InstallCertificate(LicenseEvidence.FromEmail(askedEmail), fs);
-            });
+                try { return lm.LoadFile(file); }
+                catch (LicenseException e) { shown = e.Message; return null; }
+            }, false));
+
+            Assert.Equal(ex.Message, shown);
+            Assert.Null(_store.LoadCertificate());
+        }
+
+        [Theory]
+        [InlineData(10, true, Email, "expired")]           // past the grace period
+        [InlineData(2, false, Email, "another computer")]  // in grace, so the computer is checked
+        [InlineData(2, true, "", "no e-mail")]             // this computer, so the e-mail is checked
+        public void AStoredCertificateFailingTheChecksIsRefused(int expiredDaysAgo, bool thisComputer, string email, string reason)
+        {
+            _store.StoreCertificate(_store.LoadStream(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(CertificateXml(expiredDaysAgo, thisComputer, email)))));
+
+            var ex = Assert.Throws<LicenseException>(() => _store.LoadCertificate().Validate());
 
             Assert.Contains(reason, ex.Message);
-            Assert.Null(_store.LoadCertificate());
             Assert.Null(Manager().GetCertificate((lm, old) => null, false));
         }
 
@@ -133,7 +146,7 @@ namespace LicenseManager.Tests
         [Fact]
         public void AStoredCertificateIsKeptEncryptedCheckedOnLoadAndCanBeForgotten()
         {
-            _store.StoreCertificate(_store.LoadStream(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(ExpiredCertificate(10, true, Email)))));
+            _store.StoreCertificate(_store.LoadStream(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(CertificateXml(10, true, Email)))));
             Assert.Equal(Email, _store.LoadCertificate().Email);
             foreach (var file in Directory.GetFiles(_dir))
                 Assert.DoesNotContain(Email, File.ReadAllText(file));

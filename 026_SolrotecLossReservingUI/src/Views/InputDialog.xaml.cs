@@ -101,7 +101,8 @@ namespace Solrotec.LossReserving.UI.Views
             IAriusCertificate cert = null;
             try
             {
-                // Evidence with a licence file loads locally; otherwise the server is asked.
+                // Evidence with a licence file is refused by the licence manager (LicenseException);
+                // otherwise the server is asked.
                 if (evidence.LicenseFile != null)
                 {
                     cert = LicenseManager.LoadFile(evidence.LicenseFile);

@@ -8,7 +8,8 @@ namespace Solrotec.LossReserving.UI.Views.Actions
     /// <summary>
     /// The licence gate of the program's start. The licence manager's stored certificate counts
     /// when it is valid; otherwise the authentication dialog (the "InputDialog" export) asks for an
-    /// e-mail address (sent to the licence server) or a certificate file. The certificate obtained
+    /// e-mail address (sent to the licence server) or a certificate file, which the licence manager
+    /// refuses with a LicenseException the dialog shows. The certificate obtained
     /// sets the licensed features of the project controller's licence service.
     /// </summary>
     public static class AuthenticateAction
