@@ -453,8 +453,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
             task.Status = $"Recalculating segment '{seg.Name}'";
             task.Running += (a, b) => { seg.Calculate(); };
             task.Completed += (a, b) => { task.Status = $"Segment {seg.Name} was recalculated"; };
-            // The calculation runs as a background task, so this method returns before the segment
-            // is recalculated.
+            // Without threading the calculation runs on the calling thread, so the segment is
+            // recalculated when this method returns.
             task.Execute(false);
         }
 
