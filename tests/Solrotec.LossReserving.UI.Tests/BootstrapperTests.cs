@@ -17,6 +17,7 @@ using Prism.Mef.Regions;
 using Prism.Modularity;
 using Prism.Regions;
 using Solrotec.Data.Interfaces;
+using Solrotec.LossReserving.UI.Common.TaskManager;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
 using Xunit;
 
@@ -77,6 +78,9 @@ namespace Solrotec.LossReserving.UI.Tests
             AggregateCatalog.Catalogs.Add(new AssemblyCatalog(typeof(Solrotec.Data.Net.Module).Assembly));
             AggregateCatalog.Catalogs.Add(new AssemblyCatalog(typeof(ZentaBex.DesktopIntegration.WebApi.Sdk.Module).Assembly));
             AggregateCatalog.Catalogs.Add(new TypeCatalog(typeof(RecordingModule)));
+            // Mono can't list the types of the program's WPF assemblies: their two exports that
+            // run here are taken by type.
+            AggregateCatalog.Catalogs.Add(new TypeCatalog(typeof(NovusTaskManager), typeof(LogTelemetry)));
         }
 
         protected override void RegisterDefaultTypesIfMissing()
@@ -120,6 +124,23 @@ namespace Solrotec.LossReserving.UI.Tests
         {
             Steps.Add("Modules");
             base.InitializeModules();
+        }
+    }
+
+    /// <summary>
+    /// The program's own catalog, as NovusBootstrapper builds it, without the rest of the run.
+    /// </summary>
+    public class CatalogBootstrapper : NovusBootstrapper
+    {
+        public CatalogBootstrapper() : base(pc => { })
+        {
+        }
+
+        public AggregateCatalog ProgramCatalog()
+        {
+            AggregateCatalog = CreateAggregateCatalog();
+            ConfigureAggregateCatalog();
+            return AggregateCatalog;
         }
     }
 
@@ -175,6 +196,28 @@ namespace Solrotec.LossReserving.UI.Tests
             var behaviors = ServiceLocator.Current.GetInstance<IRegionBehaviorFactory>();
             Assert.True(behaviors.ContainsKey("RegionAwareBehaviour"));
             Assert.True(behaviors.ContainsKey(AutoPopulateRegionBehavior.BehaviorKey));
+        }
+
+        // The program's catalog holds the assemblies of the task manager and the telemetry, and the
+        // program's container gives Global.TaskManager, the service locator's task manager, and the
+        // telemetry, which writes each event, with the properties set at the time, to 010's log.
+        [Fact]
+        public void TheProgramsCatalogComposesTheTaskManagerAndTelemetry()
+        {
+            var assemblies = new CatalogBootstrapper().ProgramCatalog().Catalogs.OfType<AssemblyCatalog>().Select(c => c.Assembly).ToList();
+            Assert.Contains(typeof(NovusTaskManager).Assembly, assemblies);
+            Assert.Contains(typeof(LogTelemetry).Assembly, assemblies);
+
+            Assert.IsType<NovusTaskManager>(ServiceLocator.Current.GetInstance<ITaskManager>());
+            Assert.Same(ServiceLocator.Current.GetInstance<ITaskManager>(), Solrotec.LossReserving.UI.Common.Global.TaskManager);
+            var telemetry = _bootstrapper.Composed.GetExportedValue<Solrotec.LossReserving.UI.Infrastructure.ITelemetry>();
+            telemetry.SetTelemetryProperty("Data Shape Parameters", "12x12");
+            telemetry.TrackEvent("AriusDesktop.Open Project");
+            telemetry.RemoveTelemetryProperty("Data Shape Parameters");
+            telemetry.TrackException(new InvalidOperationException("no engine"));
+            var log = File.ReadAllText(Path.Combine(Utilities.ConfigurationDir, "Arius.Log"));
+            Assert.Contains("Telemetry event AriusDesktop.Open Project [Data Shape Parameters=12x12]", log);
+            Assert.Contains("TrackException --> Telemetry exception: System.InvalidOperationException: no engine", log);
         }
 
         // SysCharts.dat gives a triangle its column-chart series, a table its comparison set (both
