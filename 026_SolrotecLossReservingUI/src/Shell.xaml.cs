@@ -389,6 +389,34 @@ namespace Solrotec.LossReserving.UI
                 NovusCommands.ShowDialog.Execute(typeof(Views.ProjectSettings));
         }
 
+        private void DeterministicSettings_Click(object sender, RoutedEventArgs e)
+        {
+            // The dialog edits the open project's statistics, interpolation and factor libraries.
+            if (Project != null)
+                new DeterministicSettings { DataContext = new ViewModel.ReservePro.DeterministicSettingsVM(), Owner = this }.ShowDialog();
+        }
+
+        private void TableLibraryButton_Click(object sender, RoutedEventArgs e) => ShowLibraryWindow<TableLibraryWindow>();
+
+        private void CompilationLibraryButton_Click(object sender, RoutedEventArgs e) => ShowLibraryWindow<CompilationLibraryWindow>();
+
+        /// <summary>
+        /// A library window only hides when closed: the one of this kind is shown again, else MEF
+        /// creates it (CompilationLibraryWindow derives from TableLibraryWindow, hence the exact type).
+        /// </summary>
+        private void ShowLibraryWindow<T>() where T : TableLibraryWindow
+        {
+            var window = Application.Current.Windows.OfType<T>().FirstOrDefault(w => w.GetType() == typeof(T));
+            if (window == null)
+            {
+                window = ServiceLocator.Current.GetInstance<T>();
+                window.Owner = this;
+            }
+            window.Show();
+            window.WindowState = WindowState.Normal;
+            window.Activate();
+        }
+
         private void RecentProject_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             if (((ListBox)sender).SelectedItem is RecentProjectVM recent)
@@ -573,7 +601,15 @@ namespace Solrotec.LossReserving.UI
                 Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(async () =>
                 {
                     await Task.Delay(100);
-                    await ProjectController.InitializeZentaBexIntegration();
+                    try
+                    {
+                        await ProjectController.InitializeZentaBexIntegration();
+                    }
+                    catch (UnauthorizedAccessException exception)
+                    {
+                        // No Enterprise licence entry: told as the controller tells its other enterprise errors.
+                        await ProjectController.RaiseErrorMessageAsync(exception.Message);
+                    }
                 }));
             }
             else if (MyRibbon.Items[MyRibbon.SelectedIndex] == DataTab)
