@@ -994,7 +994,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 await ZentaBexFacade.GetCurrentUser();
                 return false;
             }
-            catch (UnauthorizedAccessException)
+            catch (Exception e) when (e is UnauthorizedAccessException || (e as Refit.ApiException)?.StatusCode == System.Net.HttpStatusCode.Unauthorized)
             {
                 ShowErrorNotification("Your session with the enterprise server has expired. Please sign in again.");
                 return true;

@@ -58,6 +58,46 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             Assert.Equal(1, controller.SelectedWorkspace.WorkspaceId);
         }
 
+        // The server answers 401 to a token it no longer accepts: the controller tells the user
+        // and answers true, so the saves stop; a valid sign-in answers false.
+        [Fact]
+        public async Task TokenExpired_OnA401_TellsTheUser()
+        {
+            var sdk = new ZentaBexSdk("expired-token", null, new LicenseService());
+            _fixture.Compose(sdk);
+            sdk.SiteUrl = _fixture.Server.BaseUrl;
+            var controller = NewController();
+            controller.ZentaBexFacade = new ZentaBexFacade { ZentaBexSdk = sdk };
+            var messages = new List<string>();
+            controller.ReportErrorRequest.Raised += (s, e) => messages.Add((string)e.Context.Content);
+
+            Assert.True(await controller.IsTokenExpired());
+            Assert.Equal(new[] { "Your session with the enterprise server has expired. Please sign in again." }, messages);
+            Assert.False(await NewController().IsTokenExpired());
+        }
+
+        // With the server gone, connecting falls back to the workspace list cached by the last
+        // connection and reports the server as not connected.
+        [Fact]
+        public async Task Connecting_WhenTheServerIsGone_UsesTheCachedWorkspaces()
+        {
+            var server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json")));
+            server.Start(ServerFixture.FreePort());
+            var sdk = new ZentaBexSdk("alice-token", null, new LicenseService());
+            _fixture.Compose(sdk);
+            sdk.SiteUrl = server.BaseUrl;
+            NovusCertificateVM.Update(new Certificate(("Enterprise", null), ("DataServer", server.BaseUrl)));
+            var facade = new ZentaBexFacade { ZentaBexSdk = sdk };
+            await new ProjectController { ZentaBexFacade = facade, LicenseService = new LicenseService() }.InitializeZentaBexIntegration();
+            server.Dispose();
+
+            var controller = new ProjectController { ZentaBexFacade = facade, LicenseService = new LicenseService() };
+            await controller.InitializeZentaBexIntegration();
+
+            Assert.False(controller.EnterpriseServerConnected);
+            Assert.Equal(new[] { 1, 2 }, controller.Workspaces.Select(w => w.WorkspaceId));
+        }
+
         [Fact]
         public async Task CheckOut_ThenUndo_ChangesTheProjectOnTheServer()
         {
@@ -226,19 +266,25 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
                 Directory.CreateDirectory(_home);
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
 
+                Server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json")));
+                Server.Start(FreePort());
+
+                var sdk = new ZentaBexSdk("alice-token", null, new LicenseService());
+                Compose(sdk);
+                sdk.SiteUrl = Server.BaseUrl;
+                Facade = new ZentaBexFacade { ZentaBexSdk = sdk };
+            }
+
+            public static int FreePort()
+            {
                 var listener = new TcpListener(IPAddress.Loopback, 0);
                 listener.Start();
                 var port = ((IPEndPoint)listener.LocalEndpoint).Port;
                 listener.Stop();
-
-                Server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json")));
-                Server.Start(port);
-
-                var sdk = new ZentaBexSdk("alice-token", null, new LicenseService());
-                new CompositionContainer(_catalog).SatisfyImportsOnce(sdk);
-                sdk.SiteUrl = Server.BaseUrl;
-                Facade = new ZentaBexFacade { ZentaBexSdk = sdk };
+                return port;
             }
+
+            public void Compose(ZentaBexSdk sdk) => new CompositionContainer(_catalog).SatisfyImportsOnce(sdk);
 
             public ZentaBexServer.Server Server { get; }
 

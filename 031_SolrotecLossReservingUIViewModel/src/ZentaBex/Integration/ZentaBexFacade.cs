@@ -145,7 +145,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
                     _projectCache.SaveWorkspaces(workspaces);
                 return Tuple.Create(workspaces ?? Enumerable.Empty<global::ZentaBex.DesktopIntegration.Dtos.WorkspaceDto>(), true);
             }
-            catch (NotConnectedException)
+            catch (Exception e) when (e is NotConnectedException || e.InnerException is NotConnectedException)
             {
                 return Tuple.Create(_projectCache.LoadWorkspaces(), false);
             }
