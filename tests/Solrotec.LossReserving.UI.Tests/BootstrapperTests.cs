@@ -177,6 +177,39 @@ namespace Solrotec.LossReserving.UI.Tests
             Assert.True(behaviors.ContainsKey(AutoPopulateRegionBehavior.BehaviorKey));
         }
 
+        // With a DataServer licence entry the SDK logs to the file the program's config names:
+        // MEF builds it from the program's parts in a domain that reads Solrotec.LossReserving.UI.exe.config.
+        [Fact]
+        public void SdkIsCreatedWithADataServerLicence()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            var domain = AppDomain.CreateDomain("program", null, new AppDomainSetup
+            {
+                ApplicationBase = dir,
+                ConfigurationFile = Path.Combine(dir, "Solrotec.LossReserving.UI.exe.config")
+            });
+            try
+            {
+                domain.DoCallBack(CreateSdkWithDataServerLicence);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void CreateSdkWithDataServerLicence()
+        {
+            LicenseService.DataServerOverride = "http://127.0.0.1:1/api";
+            var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(ZentaBex.DesktopIntegration.WebApi.Sdk.Module).Assembly),
+                                               new AssemblyCatalog(typeof(Solrotec.Data.Net.Module).Assembly), new TypeCatalog(typeof(LicenseService)));
+            var sdk = new CompositionContainer(catalog).GetExportedValue<ZentaBex.DesktopIntegration.WebApi.Sdk.IZentaBexSdk>();
+
+            Assert.ThrowsAny<ArgumentException>(() => sdk.GetCurrentUser().GetAwaiter().GetResult());
+            using (var log = new StreamReader(new FileStream(Path.Combine(Utilities.ConfigurationDir, "ZentaBexSdk.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                Assert.Contains("GetCurrentUser", log.ReadToEnd());
+        }
+
         // SysCharts.dat gives a triangle its column-chart series, a table its comparison set (both
         // ways for a single comparison), and an LDF without a set of its own its factor's set.
         [Fact]
