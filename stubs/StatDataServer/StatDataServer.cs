@@ -3,6 +3,11 @@
 // serves only these routes:
 //   GET    api/SourceData                         list of data sources (absolute URLs)
 //   PUT    api/SourceData?name=&evalDate=         new data source from a multipart CSV + record definition
+//   GET    api/SourceData/{id}                    its record definition
+//   GET    api/SourceData/{id}/DataSet            its data set: evaluation date, base and development date ranges
+//   GET    api/SourceData/{id}/Segments           its one segment (the whole source), splits at .../Splits
+//   GET    api/SourceData/{id}/Splits             the class-field values its rows hold
+//   GET    api/SourceData/{id}/Limits             true: a query's limit caps each row's value
 //   POST   api/SourceData/{id}/Data?...           start a triangle query; the reply body is a poll URL
 //   GET    api/Jobs/{id}                          204 while running, then the SegmentListDataObject
 //   DELETE api/Jobs/{id}                          drop a query
@@ -95,6 +100,8 @@ namespace StatDataServer
 					await Reply(ctx, 200, Json(Describe(await Create(req))));
 				else if (path.Length == 4 && path[0] == "api" && path[1] == "SourceData" && path[3] == "Data" && req.HttpMethod == "POST")
 					await Reply(ctx, 200, StartQuery(Source(path[2]), req), "text/plain");
+				else if (path.Length >= 3 && path.Length <= 4 && path[0] == "api" && path[1] == "SourceData" && req.HttpMethod == "GET")
+					await Reply(ctx, 200, Json(Describe(Source(path[2]), path.Length == 3 ? "" : path[3])));
 				else if (path.Length == 3 && path[0] == "api" && path[1] == "Jobs" && _jobs.TryGetValue(path[2], out var job))
 				{
 					if (req.HttpMethod == "DELETE")
@@ -145,6 +152,30 @@ namespace StatDataServer
 			return new DataSourceRef { Name = s.Name, Owner = "", Ref = self, Data = self + "/Segments", Queries = self + "/Data", DataSets = self };
 		}
 
+		/// <summary>What the GET routes below a data source give, computed from its rows.</summary>
+		private object Describe(DataSource s, string part)
+		{
+			var self = new Uri(BaseUri, "api/SourceData/" + s.Id).ToString();
+			var def = s.Definition;
+			List<DateTime> Dates(string field) => s.Rows.Select(r => DateTime.Parse(r[Array.IndexOf(s.Header, field)], CultureInfo.InvariantCulture)).ToList();
+			switch (part)
+			{
+				case "": return def;
+				case "DataSet":
+					var bases = Dates(def.DateFields[0].Name);
+					var devs = Dates(def.DevelopmentDate.Name);
+					return new[] { new DataSetInfo { AsOf = s.EvalDate, Base = new Range<DateTime> { Start = bases.Min(), End = bases.Max() }, Dev = new Range<DateTime> { Start = devs.Min(), End = devs.Max() } } };
+				case "Segments": return new[] { new SegmentRef { Name = s.Name, Id = s.Id, DataRef = self + "/Data", SplitRef = self + "/Splits" } };
+				case "Splits":
+					var classes = def.ClassFields ?? new ClassField[0];
+					var records = s.Rows.Select(r => classes.Select(c => string.Join(",", c.FieldName.Select(f => r[Array.IndexOf(s.Header, f)]))).ToArray())
+						.Distinct(StringArrayComparer.Instance).ToList();
+					return new StringRecordSet { FieldNames = classes.Select(c => c.Name).ToArray(), Records = records, Filtered = new string[0] };
+				case "Limits": return true;
+				default: throw new ArgumentException("No route for GET " + self + "/" + part);
+			}
+		}
+
 		private async Task<DataSource> Create(HttpListenerRequest req)
 		{
 			var body = new StreamContent(req.InputStream);
@@ -159,6 +190,7 @@ namespace StatDataServer
 			{
 				Id = Interlocked.Increment(ref _lastId).ToString(CultureInfo.InvariantCulture),
 				Name = req.QueryString["name"],
+				EvalDate = DateTime.Parse(req.QueryString["evalDate"], CultureInfo.CurrentCulture),
 				Definition = def,
 				Header = lines[0].Split(','),
 				Rows = lines.Skip(1).Select(l => l.Split(',')).ToList()
@@ -181,6 +213,7 @@ namespace StatDataServer
 		private sealed class DataSource
 		{
 			public string Id, Name;
+			public DateTime EvalDate;
 			public RecordDefinition Definition;
 			public string[] Header;
 			public List<string[]> Rows;
@@ -190,6 +223,8 @@ namespace StatDataServer
 		/// Sums an incremental measure into a triangle per split: row i is the i-th base period from
 		/// the base date; column j holds development ages First + j * (development period) months,
 		/// counted from the start of the base period. Cells past the evaluation date stay empty.
+		/// With AllPrior (prior row Total) the first row also sums the rows before the first period,
+		/// each at its age counted from the first period's start (ages up to First in column 0).
 		/// </summary>
 		private sealed class TriangleQuery
 		{
@@ -197,6 +232,7 @@ namespace StatDataServer
 			private readonly DateTime _baseDate, _evalDate, _valuationDate;
 			private readonly int _baseLength, _baseCount, _devLength, _first;
 			private readonly double _limit;
+			private readonly bool _allPrior;
 			private readonly DataField _measure;
 			private readonly TriangleDataRequest _splits;
 
@@ -206,10 +242,11 @@ namespace StatDataServer
 				_splits = splits ?? new TriangleDataRequest();
 				var baseAxis = (q["baseAxis"] ?? "").Split(',');
 				var devAxis = (q["devAxis"] ?? "").Split(',');
-				if (baseAxis.Length != 3 || devAxis.Length != 3)
-					throw new ArgumentException("baseAxis and devAxis must be date,period,number (AllPrior is not served)");
-				if (!string.IsNullOrEmpty(_splits.PriorRow))
-					throw new ArgumentException("Prior rows are not served");
+				_allPrior = baseAxis.Length == 4 && baseAxis[3] == "AllPrior";
+				if (baseAxis.Length != (_allPrior ? 4 : 3) || devAxis.Length != 3)
+					throw new ArgumentException("baseAxis must be date,period,number[,AllPrior] and devAxis date,period,first");
+				if (_allPrior && !string.IsNullOrEmpty(_splits.PriorRow) && _splits.PriorRow != "Total")
+					throw new ArgumentException("Only the Total prior row is served");
 				_baseDate = DateTime.Parse(baseAxis[0], CultureInfo.InvariantCulture);
 				_baseLength = ((DatePeriodUnit)Enum.Parse(typeof(DatePeriodUnit), baseAxis[1])).GetLength();
 				_baseCount = int.Parse(baseAxis[2], CultureInfo.InvariantCulture);
@@ -217,7 +254,8 @@ namespace StatDataServer
 				_devLength = ((DatePeriodUnit)Enum.Parse(typeof(DatePeriodUnit), devAxis[1])).GetLength();
 				_first = int.Parse(devAxis[2], CultureInfo.InvariantCulture);
 				_valuationDate = q["valuationDate"] == null ? _evalDate : DateTime.ParseExact(q["valuationDate"], "yyyyMMdd", CultureInfo.InvariantCulture);
-				_limit = q["limit"] == null ? double.MaxValue : double.Parse(q["limit"], CultureInfo.InvariantCulture);
+				// A limit of 0 (what the program sends when it skips the limit prompt) caps nothing.
+				_limit = q["limit"] == null || q["limit"] == "0" ? double.MaxValue : double.Parse(q["limit"], CultureInfo.InvariantCulture);
 				_measure = source.Definition.DataFields?.FirstOrDefault(f => f.Name == q["measure"] || f.Target == q["measure"])
 					?? throw new ArgumentException("Unknown measure " + q["measure"]);
 				if (!_measure.Incremental)
@@ -239,8 +277,8 @@ namespace StatDataServer
 				{
 					var baseDate = DateTime.Parse(row[baseCol], CultureInfo.InvariantCulture);
 					var devDate = DateTime.Parse(row[devCol], CultureInfo.InvariantCulture);
-					var i = Months(_baseDate, baseDate) / _baseLength;
-					if (baseDate < _baseDate || i >= _baseCount || devDate > _valuationDate)
+					var i = baseDate < _baseDate ? (_allPrior ? 0 : -1) : Months(_baseDate, baseDate) / _baseLength;
+					if (i < 0 || i >= _baseCount || devDate > _valuationDate)
 						continue;
 					var age = Months(_baseDate.AddMonths(i * _baseLength), devDate) + 1;
 					var j = Math.Max(0, (age - _first + _devLength - 1) / _devLength);

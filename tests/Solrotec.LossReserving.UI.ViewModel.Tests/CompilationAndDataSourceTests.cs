@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Solrotec.Data.Interfaces;
+using Solrotec.Data.Net;
 using Solrotec.LossReserving.UI.ViewModel.VM;
 using Xunit;
 
@@ -76,6 +78,80 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             splits[1].IsSelected = true;
 
             Assert.Equal(requested, tree.GetSelected().Single().SelectedSplits.Records.Select(r => r[0]));
+        }
+
+        // The load StartLoadingTriangles builds, against stubs/StatDataServer: the data set the
+        // data manager lists, the descriptor, segment and limits it fetches, a split picked in the
+        // segment tree, and LoadTriangleData's request for an all-prior first year with the
+        // Total prior row and the limit the user gives.
+        [Fact]
+        public async Task Triangle_load_sums_the_years_before_the_first_into_its_prior_row()
+        {
+            var csv = Path.GetTempFileName();
+            File.WriteAllText(csv, "AccDate,EvalDate,State,Paid\n" +
+                "2008-05-01,2009-03-01,NY,7\n" +      // prior year, paid before 2010: first column
+                "2009-06-01,2010-08-01,NY,40\n" +     // prior year, 8 months into 2010: first column
+                "2009-02-01,2011-03-01,NY,3\n" +      // prior year, 15 months into 2010: second column
+                "2010-03-01,2010-06-01,NY,100\n" +    // 2010, age 6: first column, capped at 60
+                "2010-05-01,2011-02-01,NY,50\n" +     // 2010, age 14: second column
+                "2011-04-01,2011-09-01,NY,20\n" +
+                "2012-02-01,2012-11-01,NY,5\n" +
+                "2009-07-01,2010-02-01,CA,30\n" +     // not picked: remainder
+                "2009-01-01,2013-01-01,NY,999\n");    // after the evaluation date
+            using (var server = new StatDataServer.StatDataServer("tok"))
+            {
+                var source = new RemoteStatDataSourceManager(new ServerConnectionManager(), "tok", "KEY").Get(server.BaseUri.ToString());
+                Assert.True(await source.CreateAsync(csv, "Claims", new RecordDefinition
+                {
+                    DateFields = new[] { new PeriodField { Name = "AccDate", PeriodType = DatePeriodUnit.Year } },
+                    DevelopmentDate = new PeriodField { Name = "EvalDate", PeriodType = DatePeriodUnit.Month },
+                    ClassFields = new[] { new ClassField { Name = "State", FieldName = new[] { "State" } } },
+                    DataFields = new[] { new DataField { Name = "Paid", Incremental = true } }
+                }, new DateTime(2012, 12, 31), null));
+                File.Delete(csv);
+
+                var listed = (await source.FetchDataSourcesAsync()).Single();
+                var dataSet = (await source.FetchDataSets(listed.Ref)).Single();
+                Assert.Equal((new DateTime(2012, 12, 31), new DateTime(2008, 5, 1), new DateTime(2013, 1, 1)), (dataSet.AsOf, dataSet.Base.Start.Value, dataSet.Dev.End.Value));
+                var definition = await source.FetchDataDescriptorAsync(listed.Ref);
+                var profiles = await source.FetchSegmentsAsync(listed.Ref);
+                Assert.True(await source.HasLimit(listed.Ref));
+
+                var tree = new SegmentRefViewModel(false);
+                await tree.Load(definition.ClassFields, profiles);
+                await tree.Segments.Single().Splits.DoLazyAction();
+                var splits = tree.Segments.Single().Splits;
+                Assert.Equal(new[] { "NY", "CA" }, splits.Select(s => s.Item.Single()));
+                splits[0].IsSelected = true;
+                var segment = tree.GetSelected().Single();
+
+                var data = await source.FetchDataAsync(new DataRequest
+                {
+                    DataSourceRef = listed.Ref,
+                    ValuationDate = dataSet.AsOf,
+                    Shape = new ProjectConfig
+                    {
+                        HasAllPrior = true,
+                        BaseDate = new DateTime(2010, 1, 1),
+                        EvalDate = new DateTime(2012, 12, 31),
+                        Base = new BaseAxisConfig { PeriodType = DatePeriodUnit.Year, Number = 3 },
+                        Development = new DevAxisConfig { PeriodType = DatePeriodUnit.Year, First = 12 }
+                    },
+                    Measures = new[] { "Paid" },
+                    QueryRef = segment.QueryRef,
+                    Splits = segment.SelectedSplits,
+                    HasLimit = true,
+                    Limit = 60,
+                    PriorRow = Prirebex.Model.Interface.PriorRowAlgorithm.Total.ToString()
+                }, System.Threading.CancellationToken.None);
+
+                double?[][] Cells(SegmentDataObject s) => s.Measures.Single().Developments.Select(r => r.ToArray()).ToArray();
+                var ny = data.Segments.Single();
+                Assert.Equal("NY", ny.SplitKey.Single()[1]);
+                Assert.Equal(new[] { new double?[] { 107, 53, 0 }, new double?[] { 20, 0 }, new double?[] { 5 } }, Cells(ny));
+                Assert.Equal(185, Cells(ny).SelectMany(r => r).Sum());
+                Assert.Equal(new[] { new double?[] { 30, 0, 0 }, new double?[] { 0, 0 }, new double?[] { 0 } }, Cells(data.Remainder));
+            }
         }
 
         [Fact]
