@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -10,6 +11,7 @@ using Solrotec.LossReserving.UI.ViewModel.VM;
 using Solrotec.ReservePro.Service;
 using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
+using CommonServiceLocator;
 using Prism.Commands;
 using Prism.Regions;
 
@@ -59,6 +61,16 @@ namespace Solrotec.LossReserving.UI.ViewModel.Navigation
                 shellVM.IsPreviewPaneCollapsed = node == _dataNode;
             });
 
+            // A tree's collections open, and are made, edited and copied, in the collection windows
+            // of the composite manager. The system library's own nodes stay as shipped.
+            OpenCollectionCommand = new DelegateCommand<NavNodeElement>(
+                node => CompositeManager.LaunchCompositeView(node.Id, node.Name, node.ParentFolderNames), IsCollection);
+            EditCollectionCommand = new DelegateCommand<NavNodeElement>(
+                node => CompositeManager.LaunchCompositeEditor(node.Id, node, node.Name), node => IsCollection(node) && !node.IsSystemCollectionNode);
+            NewCollectionCommand = new DelegateCommand<NavNodeElement>(
+                node => CompositeManager.LaunchCompositeEditorNew("New Collection", TargetFolder(node)), node => TargetFolder(node) != null);
+            CopyCollectionCommand = new DelegateCommand<NavNodeElement>(CopyCollection, node => IsCollection(node) && TargetFolder(node) != null);
+
             // The Data root is built once here from the navigation service and is never refiltered
             // by licence.
             _dataNode = new NavNodeElement { Name = "Data" };
@@ -73,9 +85,42 @@ namespace Solrotec.LossReserving.UI.ViewModel.Navigation
         public ICommand SelectItemCommand { get; private set; }
         public ICommand SelectItemOnLoadCommand { get; private set; }
         public ICommand ResyncSelectedItem { get; private set; }
+        public ICommand OpenCollectionCommand { get; private set; }
+        public ICommand EditCollectionCommand { get; private set; }
+        public ICommand NewCollectionCommand { get; private set; }
+        public ICommand CopyCollectionCommand { get; private set; }
+
+        private static ICompositeManager CompositeManager => ServiceLocator.Current.GetInstance<ICompositeManager>();
+
+        private static bool IsCollection(NavNodeElement node) => node?.NodeType == NavNodeElement.ItemType.COLLECTION;
 
         /// <summary>
-        /// Setting the source rebuilds Items from its direct children, keeping only licensed ones;
+        /// The project folder a new or copied collection goes in: the folder selected, or the one
+        /// holding the collection selected; the top of the project's tree for the system library,
+        /// which is not saved with the project.
+        /// </summary>
+        private static NavNodeElement TargetFolder(NavNodeElement node)
+        {
+            if (node == null || node.IsSystemNode)
+                return (ObjectManager.Instance.FindObjectFromExportID(eDataObjectType.Navigation) as VM.Navigation)?.NavigationRoot;
+            return node.IsLeaf ? node.Parent : node;
+        }
+
+        /// <summary>
+        /// The copy, a collection of the project, is listed in the target folder; nothing is
+        /// listed when the collection is unknown (id 0).
+        /// </summary>
+        private static void CopyCollection(NavNodeElement node)
+        {
+            var name = "Copy of " + node.Name;
+            var id = CompositeManager.CopyCollection(name, node.Id);
+            if (id != 0)
+                TargetFolder(node).CreateCollection(id.ToString(CultureInfo.InvariantCulture), name);
+        }
+
+        /// <summary>
+        /// Setting the source rebuilds Items from its direct children, keeping only licensed ones,
+        /// and again whenever those children change (a collection made or copied at the top);
         /// null gives an empty list.
         /// </summary>
         public NavNodeElement SourceData
@@ -83,11 +128,20 @@ namespace Solrotec.LossReserving.UI.ViewModel.Navigation
             get => _sourceData;
             set
             {
+                if (_sourceData != null)
+                    _sourceData.Children.CollectionChanged -= OnSourceChildrenChanged;
                 _sourceData = value;
-                Items = _sourceData == null ?
-                    new List<NavNodeElement>() :
-                    _sourceData.Children.Where(IsLicensed).ToList();
+                if (_sourceData != null)
+                    _sourceData.Children.CollectionChanged += OnSourceChildrenChanged;
+                OnSourceChildrenChanged(null, null);
             }
+        }
+
+        private void OnSourceChildrenChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            Items = _sourceData == null ?
+                new List<NavNodeElement>() :
+                _sourceData.Children.Where(IsLicensed).ToList();
         }
 
         /// <summary>

@@ -8,7 +8,9 @@ namespace Solrotec.LossReserving.UI.Views
 {
     /// <summary>
     /// The system collection library (the view CollectionLibraryFactory makes): the folders and
-    /// collections of the system navigation, shown and navigated as the collections tree is.
+    /// collections of the system navigation, shown and navigated as the collections tree is. A
+    /// double-click opens a collection; its menu opens, edits and copies one or makes a new one
+    /// (copies and new ones go in the project's tree); nodes drag onto the print and export lists.
     /// </summary>
     public partial class CollectionLibrary : UserControl
     {

@@ -12,7 +12,8 @@ namespace Solrotec.LossReserving.UI.Views
     /// The collections tree of the main window (region MainNavigationFolderRegion): the folders
     /// and collections of the project's navigation. Selecting a node has the folder view model show
     /// its tables (TableListView) and its preview (CollectionPreviewBC). The controller's
-    /// collection-set loads refresh this same view model.
+    /// collection-set loads refresh this same view model. Double-click and the menu open, edit,
+    /// copy and make collections as the collection library does.
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.NonShared)]

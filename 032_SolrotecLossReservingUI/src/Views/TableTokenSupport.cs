@@ -6,6 +6,8 @@ using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel;
+using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
+using Solrotec.LossReserving.UI.Views.Printing.PrintingHelper;
 using Solrotec.ReservePro.Services;
 
 namespace Solrotec.LossReserving.UI.Views
@@ -15,16 +17,22 @@ namespace Solrotec.LossReserving.UI.Views
     /// model in the segment, as the collections and the composite manager ask (ISupportTokens):
     /// exhibits in ExhibitView, methods, assumptions and reports in MethodView, scalars in
     /// ScalarView, inputs in InputView (an adjustment with its diagonal and cutoff strip; an input
-    /// computed by a method in MethodView). Graphs and other tokens are left to other handlers.
+    /// computed by a method in MethodView). A graph id (a table's id plus 1000000000) shows 029's
+    /// graph of its table and a view reference its stochastic view, each made as their printing
+    /// makes it, so collection cells can hold them too.
     /// </summary>
     [Export(typeof(ISupportTokens))]
     public class TableTokenSupport : ISupportTokens
     {
         public bool CanAccept(object segment, Token token)
         {
+            if (token is ViewReference view)
+                return view.ViewType != null;
             var rpToken = token as RPToken;
-            if (rpToken == null || XEngine.IsIDForGraph(rpToken.Id))
+            if (rpToken == null)
                 return false;
+            if (XEngine.IsIDForGraph(rpToken.Id))
+                return true;
             switch (XEngine.GetDataObjectType(rpToken.Id))
             {
                 case DataObjectType.Triangle:
@@ -39,10 +47,16 @@ namespace Solrotec.LossReserving.UI.Views
             }
         }
 
-        public Task<Control> GetObjectForToken(object segment, Token token)
+        public async Task<Control> GetObjectForToken(object segment, Token token)
         {
             var seg = (Segment)segment;
+            if (token is ViewReference reference)
+                return (await new PrintStochasticToFileHelper().GetPrintableControl(seg, new PrintingPageStochasticItem(reference.Name,
+                    reference.ViewType, reference.Id, reference.DataPath, reference.Name, reference.Tag, reference.IsAggregation), null, 0)).Item1;
             int id = ((RPToken)token).Id;
+            if (XEngine.IsIDForGraph(id))
+                return new PrintDeterministicToFileHelper().GetPrintableGraphControl(seg,
+                    new PrintingPageDeterministicGraphItem(id, token.Name) { GraphType = ((RPToken)token).GraphType }, null);
             var displaySettings = seg.Owner.Settings.DisplaySettings;
             Control view = null;
             switch (XEngine.GetDataObjectType(id))
@@ -79,7 +93,7 @@ namespace Solrotec.LossReserving.UI.Views
                     }
                     break;
             }
-            return Task.FromResult(view);
+            return view;
         }
     }
 }

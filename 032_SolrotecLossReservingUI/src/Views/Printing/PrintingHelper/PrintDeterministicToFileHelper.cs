@@ -334,7 +334,7 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
             return control;
         }
 
-        private UserControl GetPrintableGraphControl(Segment segment, PrintingPageDeterministicGraphItem graphItem, IPrintToFileService printingToFileService)
+        internal UserControl GetPrintableGraphControl(Segment segment, PrintingPageDeterministicGraphItem graphItem, IPrintToFileService printingToFileService)
         {
             if (graphItem == null)
             {
