@@ -148,6 +148,39 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             Assert.Empty(viewModel.Items);
         }
 
+        [Fact]
+        public void TreeMenusOpenCollectionsEditOnlyTheProjectsOwnAndListNewOnesAtTheTop()
+        {
+            var viewModel = new FolderCollectionViewModel(new NoNavigation(), new Shell(), null, null);
+            var library = new NavNodeElement { Name = "Paid view", Id = 12, NodeType = ItemType.COLLECTION, IsSystemNode = true };
+            var project = new NavigationVM();
+            try
+            {
+                var folder = (NavNodeElement)project.NavigationRoot.CreateFolder(null, "Reserves");
+                var mine = (NavNodeElement)folder.CreateCollection("-3", "Mine");
+                var link = (NavNodeElement)folder.CreateSystemLink(12, "Paid view");
+
+                Assert.True(viewModel.OpenCollectionCommand.CanExecute(library));
+                Assert.False(viewModel.OpenCollectionCommand.CanExecute(folder));
+                Assert.Equal(new[] { true, false, false }, new[] { mine, link, library }.Select(viewModel.EditCollectionCommand.CanExecute));
+                Assert.True(viewModel.CopyCollectionCommand.CanExecute(library));
+                Assert.True(viewModel.NewCollectionCommand.CanExecute(library));
+
+                // A collection made or copied at the top of the shown tree joins its list.
+                viewModel.SourceData = project.NavigationRoot;
+                project.NavigationRoot.CreateCollection("-4", "Copy of Paid view");
+                Assert.Equal(new[] { "Reserves", "Copy of Paid view" }, viewModel.Items.Select(n => n.Name));
+            }
+            finally
+            {
+                ObjectManager.Instance.UnRegister(project);
+            }
+
+            // Without a project, nothing of the library can be copied or made.
+            Assert.False(viewModel.CopyCollectionCommand.CanExecute(library));
+            Assert.False(viewModel.NewCollectionCommand.CanExecute(library));
+        }
+
         private class NoNavigation : INavigationService
         {
             public event EventHandler TreeChanged { add { } remove { } }
