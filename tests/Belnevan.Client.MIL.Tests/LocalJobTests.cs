@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -9,6 +10,7 @@ using Belnevan.Client.Common.Interfaces;
 using Belnevan.Client.MIL.ServiceExecutionLayer;
 using Belnevan.Client.MIL.ServiceRequestLayer;
 using RVMService;
+using Solrotec.LossReserving.UI.ViewModel;
 using Xunit;
 
 namespace Belnevan.Client.MIL.Tests
@@ -118,6 +120,42 @@ namespace Belnevan.Client.MIL.Tests
                 var output = XElement.Parse(await compiled);
                 Assert.Equal("1", output.Element("StatusFlag").Value);
                 Assert.Equal("88,22,0.25,66,110,88", output.Element("AGG0001_ReservesStatsTotal").Value);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// A compilation as the table library runs it (031 CompilationCollection.Run: the input of
+        /// CompilationModel.SetElements as a "Compilation" request) comes back as the document
+        /// CompilationJob reads, the source of the callback's bag; the job then loads it into the
+        /// compilation's tables, which name WPF types and don't load under Mono.
+        /// </summary>
+        [Fact]
+        public async Task ACompilationComesBackAsTheDocumentItsJobReads()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "compilation-" + Guid.NewGuid())).FullName;
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "a.csv"), "1,10\n2,20\n3,30\n");
+                File.WriteAllText(Path.Combine(dir, "b.csv"), "4,40\n5,50\n6,60\n");
+                var compilation = new CompilationModel
+                {
+                    Name = "Total", CompilationType = CompilationType.Sum, Premiums = new[] { 100.0, 100.0 },
+                    CsvFiles = new[] { Path.Combine(dir, "a.csv"), CompilationModel.CreateCsvName(Path.Combine(dir, "b.csv"), "B") },
+                    CorrelationMatrix = new[,] { { 1.0, 0.0 }, { 0.0, 1.0 } },
+                };
+                var input = new XElement("xml");
+                compilation.SetElements(new ProjectSettings { nExpoPeriods = 2, Percentiles = new[] { 0.5 } }, 1, (name, value) => input.Add(new XElement(name, value)));
+
+                var log = await Run("Compilation", new XmlDataBag { Source = input.ToString() });
+
+                Assert.Equal(ModelStatusType.Completed, log.End());
+                var output = XElement.Parse(log.Results.Source);
+                Assert.Equal("1", output.Element("StatusFlag").Value);
+                Assert.Equal(new[] { 77, 22, 2 / 7.0, 55, 99, 77 }, output.Element("AGG0001_ReservesStatsTotal").Value.Split(',').Select(double.Parse));
             }
             finally
             {

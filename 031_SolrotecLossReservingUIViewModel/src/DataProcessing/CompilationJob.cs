@@ -48,7 +48,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
         /// </summary>
         protected override void SuccessfulCompletion(IDataBag results, ModelStatusType status, List<string> systemmessages)
         {
-            var xml = XElement.Parse(results.GetObject<string>("xml"));
+            var xml = XElement.Parse(results.Source);
             var flag = (string)xml.Element("StatusFlag");
             if (flag != null && flag.Trim() != "1")
             {
