@@ -12,7 +12,7 @@ namespace Belnevan.Client.BIL.BusinessLogic.Tests
     public class ReportingTests
     {
         [Fact]
-        public void ReportFillsTemplatesWithSnapshotsAndProjectValues()
+        public void ReportFillsTemplatesWithSnapshotsAndProjectValuesAndDropsThePlaceholdersLeft()
         {
             // Snapshots go where the program exports them; the report empties that folder.
             string images = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\ExportTestImages\\";
@@ -25,7 +25,7 @@ namespace Belnevan.Client.BIL.BusinessLogic.Tests
                 string paid = images + "PaidTri.png", incd = images + "IncdTri.png";
                 File.WriteAllText(paid, "png");
                 File.WriteAllText(incd, "png");
-                string projectTemplate = Template(work, "project.docx", "Report [ProjectName] as of [AsOfDate]\r", "PaidTri.png", "_Insert_Segments.png");
+                string projectTemplate = Template(work, "project.docx", "Report [ProjectName] as of [AsOfDate]\r", "PaidTri.png", "_Insert_Segments.png", "LinkRatios.png");
                 string segmentTemplate = Template(work, "segment.docx", "Segment [SegmentName]: [ProjectName]\r", "IncdTri.png");
 
                 var project = new Project();
@@ -47,6 +47,8 @@ namespace Belnevan.Client.BIL.BusinessLogic.Tests
                 var pictures = document.Elements("picture").Select(p => (string)p.Attribute("src")).ToList();
                 Assert.Contains(paid, pictures);
                 Assert.Contains(incd, pictures);
+                // No placeholder is left: the unfilled LinkRatios.png and the segments marker are gone.
+                Assert.Equal(2, pictures.Count);
                 Assert.Equal("wdFormatDocumentDefault", (string)document.Attribute("format"));
                 Assert.False(File.Exists(paid) || File.Exists(incd));
             }
