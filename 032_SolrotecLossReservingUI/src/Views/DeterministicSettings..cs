@@ -153,6 +153,8 @@ namespace Solrotec.LossReserving.UI.Views
 
       private void OkButton_Click(object sender, RoutedEventArgs e)
       {
+         // OK keeps the edits (statistics, interpolation, factor libraries); closing otherwise drops them.
+         (DataContext as DeterministicSettingsVM)?.CommitCommand.Execute(null);
          Close();
       }
 
