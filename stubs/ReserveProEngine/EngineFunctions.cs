@@ -65,6 +65,9 @@ internal unsafe partial class Module1
         return (CProject*)NativeHandle.Alloc(project);
     }
 
+    /// <summary>The user-defined objects of the library project that p lacks (a new segment's).</summary>
+    internal static void RPAddLibraryObjects(CProject* p, CProject* library) => P(p).AddUserObjectsOf(P(library));
+
     internal static void RPDeleteFile(CProject* p)
     {
         var project = P(p);

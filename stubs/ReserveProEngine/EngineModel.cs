@@ -1,11 +1,13 @@
 // Stand-in for the native ReservePro reserving engine that 037's C++/CLI glue calls (compiled
 // into 037, Solrotec.ReservePro). This file holds the engine's in-memory project: its shape,
 // its catalogue of tables (folders, inputs, scalars, exhibits, methods, reports) with their
-// definitions, and the values stored per layer. It keeps what it is given and computes only what
-// plainly follows from that (counts, blanks, shapes). Method results, exhibit statistics, formula
-// values, interpolation and tail fits are native engine work: asking for them fails with
-// EngineUnavailableException. A project is saved and loaded in the stand-in's own JSON format;
-// a native project file is refused with the same exception.
+// definitions, and the values stored per layer. It keeps what it is given; what plainly follows
+// from that (formulas of references, numbers and + - * /, age-to-age factors, simple and
+// volume-weighted averages, products of selected factors) is computed in EngineObjects.cs. Method
+// and summary-report values, other statistics, other formula functions, interpolation and tail
+// fits are native engine work: asking for them fails with EngineUnavailableException. A project
+// is saved and loaded in the stand-in's own JSON format; a native project file is refused with
+// the same exception.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -289,12 +291,14 @@ namespace ReserveProEngine
                 MonthsFirstDev = monthsFirstDev,
                 LastCalMonth = lastCalMonth,
             };
-            // The sections and the two data folders the navigation tree expects (034 renames
-            // "Input Triangles" and "Method Data"). The stand-in knows no system tables: every
-            // object comes from the project file or is added through the library operations.
+            // The sections and the data folders the navigation tree expects (034 renames
+            // "Input Triangles" and "Method Data"), with the container ids 010's FormulaNamespace
+            // reads. Every section that takes user objects has its "User Defined" folder from the
+            // start (040 and 031 read it unguarded). The stand-in knows no system tables beyond the
+            // fixed ones: every object comes from the project file or the library operations.
             var data = Folder(Sections.Data, "Data");
-            data.Children.Add(Folder(1010, "Input Triangles"));
-            data.Children.Add(Folder(1020, "Method Data"));
+            data.Children.Add(Folder(1001, "Input Triangles"));
+            data.Children.Add(Folder(1010, "Method Data"));
             s.Sections.Add(data);
             s.Sections.Add(Folder(Sections.Exhibits, "Exhibits"));
             s.Sections.Add(Folder(Sections.Methods, "Methods"));
@@ -302,6 +306,8 @@ namespace ReserveProEngine
             s.Sections.Add(Folder(Sections.Graphs, "Graphs"));
             s.Sections.Add(Folder(Sections.Ultimates, "Ultimates"));
             var project = new EngineProject(s);
+            foreach (var section in new[] { Sections.Data, Sections.Exhibits, Sections.Methods, Sections.Reports })
+                project.UserFolder(section);
             project.AddFixedTables();
             return project;
         }
@@ -316,8 +322,8 @@ namespace ReserveProEngine
         /// </summary>
         private void AddFixedTables()
         {
-            var triangles = SectionNode(Sections.Data).Children.First(c => c.Id == 1010);
-            var methodData = SectionNode(Sections.Data).Children.First(c => c.Id == 1020);
+            var triangles = SectionNode(Sections.Data).Children.First(c => c.Id == 1001);
+            var methodData = SectionNode(Sections.Data).Children.First(c => c.Id == 1010);
             foreach (var index in new[] { 801, 476, 477, 478, 125, 450, 451 })
                 methodData.Children.Add(Fixed(Sections.Data, index, ValueShape.ROW_VECTOR_VALUE, true));
             foreach (var index in new[] { 802, 145, 150 })
@@ -412,12 +418,13 @@ namespace ReserveProEngine
 
         /// <summary>
         /// User-defined objects (index above 500) live in a "User Defined" folder of their
-        /// section, made on first use.
+        /// section: 1005 for tables and scalars, 2000 for exhibits, 3000 for methods (the
+        /// containers 010's FormulaNamespace reads), 7099 for reports; made if missing.
         /// </summary>
         public EngineNode UserFolder(int section)
         {
             var sec = SectionNode(section == Sections.Scalars ? Sections.Data : section);
-            var id = sec.Id + 99;
+            var id = sec.Id == Sections.Data ? 1005 : sec.Id == Sections.Exhibits ? 2000 : sec.Id == Sections.Methods ? 3000 : sec.Id + 99;
             var folder = sec.Children.FirstOrDefault(c => c.Id == id);
             if (folder == null)
             {
@@ -438,6 +445,16 @@ namespace ReserveProEngine
             var folder = index > 500 ? UserFolder(section) : SectionNode(section == Sections.Scalars ? Sections.Data : section);
             folder.Children.Add(node);
             return node;
+        }
+
+        /// <summary>
+        /// The user-defined objects of the library project (the first segment's) that this project
+        /// lacks, added with their definitions (not their values), as a new segment gets them.
+        /// </summary>
+        public void AddUserObjectsOf(EngineProject library)
+        {
+            foreach (var node in library.Objects().Where(n => n.Id % 1000 > 500 && FindObject(n.Id) == null).ToList())
+                UserFolder(node.Section).Children.Add(JsonConvert.DeserializeObject<EngineNode>(JsonConvert.SerializeObject(node, JsonSettings), JsonSettings));
         }
 
         public bool Remove(EngineNode node)

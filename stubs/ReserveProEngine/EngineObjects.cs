@@ -247,7 +247,9 @@ namespace ReserveProEngine
 
     /// <summary>
     /// An exhibit: the age-to-age factors of its source (exhibits with SDFs) or the values of its
-    /// formula (ratio exhibits), with exclusions, statistics and selected factors.
+    /// formula (ratio exhibits), with exclusions, statistics and selected factors. It has one
+    /// column per development age, as its readers count; the last age-to-age column (to the tail)
+    /// has no factor in the triangle, only a selected one.
     /// </summary>
     internal sealed class ExhibitObject : EngineObject
     {
@@ -255,7 +257,7 @@ namespace ReserveProEngine
 
         public override int Rows => Project.State.NumExp;
 
-        public override int Cols => Development ? Math.Max(0, Project.State.NumDev - 1) : Project.State.NumDev;
+        public override int Cols => Project.State.NumDev;
 
         public override bool IsReadOnly => true;
 
@@ -268,6 +270,8 @@ namespace ReserveProEngine
                 throw new InvalidOperationException("Exhibit " + Node.Id + " has no formula.");
             if (!Development)
                 return FormulaEvaluator.Evaluate(this, r, c);
+            if (c + 1 >= Cols)
+                return double.NaN;
             var from = FormulaEvaluator.Evaluate(this, r, c);
             var to = FormulaEvaluator.Evaluate(this, r, c + 1);
             return double.IsNaN(from) || double.IsNaN(to) || from == 0 ? double.NaN : to / from;

@@ -37,7 +37,8 @@ namespace Solrotec.ReservePro.Services
 
         /// <summary>
         /// A new project of the given shape, registered with the engine and given the default
-        /// statistics. Null when a period length is not 1, 3, 6 or 12.
+        /// statistics and the user-defined objects of the table library (the first open project's).
+        /// Null when a period length is not 1, 3, 6 or 12.
         /// </summary>
         public static Project Create(ushort numexpprds, ushort expprdlength, ushort yrfirstexpprd, ushort intervalfirstexpprd, ushort numdevprds, ushort devprdlength, ushort nummonthsfirstdevprd, ushort lastcalprdmonth, bool firstExposureIsAllPrior)
         {
@@ -48,6 +49,10 @@ namespace Solrotec.ReservePro.Services
             }
             project.SetHasAllPrior(firstExposureIsAllPrior);
             Module1.ConfigureStatOptions(project);
+            if (m_projects.Count > 0)
+            {
+                Module1.RPAddLibraryObjects(project.m_hProject, Library.m_hProject);
+            }
             Register(project);
             return project;
         }
@@ -132,11 +137,13 @@ namespace Solrotec.ReservePro.Services
         }
 
         /// <summary>
-        /// Objects the user added: index (last three digits) above 500.
+        /// Objects the user added: index (last three digits) above 500, except the system tables
+        /// 801 to 804.
         /// </summary>
         public static bool IsUserDefined(int id)
         {
-            return id % 1000 > 500;
+            var index = id % 1000;
+            return index > 500 && (index < 801 || index > 804);
         }
 
         public static bool IsInput(int id) => FindSection(id) == 1000;
