@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Threading.Tasks;
 using Belnevan.Client.Common;
 using Moq;
 using Prirebex.Model.Interface;
+using Prirebex.Model.SegmentMath;
 using ReserveProEngine;
 using Solrotec.ReservePro.ObjectModel;
 using Solrotec.ReservePro.Services;
@@ -95,6 +97,111 @@ namespace Prirebex.Model.ReservePro.Tests
                 Assert.Equal(0, XEngine.DeleteObject(claims.Id, null));
                 Assert.Null(a.GetInput(claims.Id));
             }
+        }
+
+        private static readonly int[][] Paid = { new[] { 100, 150, 180, 190 }, new[] { 200, 280, 322 }, new[] { 120, 180 }, new[] { 150 } };
+
+        private static readonly StatOptions Averages = new StatOptions { Stats = new List<StatItem>
+        {
+            new StatItem { StatType = StatTypeEnum.Average, Weight = StatWeightEnum.None },
+            new StatItem { StatType = StatTypeEnum.Average, Weight = StatWeightEnum.Volume },
+        } };
+
+        /// <summary>A project model whose exhibits have simple (0) and volume-weighted (1) averages of all periods.</summary>
+        internal static Mock<IProjectModel> AveragesModel()
+        {
+            var model = Mock.Get(ProjectModel());
+            model.Setup(m => m.GetExhibitTypesStatistics(It.IsAny<ExhibitType>())).Returns(Averages);
+            return model;
+        }
+
+        /// <summary>The library's user triangle "Paid" and its development exhibit; returns the exhibit's id.</summary>
+        internal static int AddPaidDevelopment()
+        {
+            XEngine.SetStatOptions(Averages);
+            var paid = XEngine.AddNewInput(501, "Paid", "PD", ValueShape.Triangle, DisplayType.Fixed, 0, null, false);
+            return XEngine.AddNewExhibit(501, "Paid development", "PDD", DisplayType.Fixed, 3, true,
+                new[] { new FormulaToken("Paid", paid.Id, DataObjectCategory.Inputs) }, ExhibitType.Development).Id;
+        }
+
+        /// <summary>Four annual exposure periods ending 2016 to 2019 at four annual ages.</summary>
+        internal static SegmentModel Segment4x4(string tag, IProjectModel model)
+        {
+            var project = XEngine.Create(4, 12, 2016, 12, 4, 12, 12, 12, false);
+            project.Tag = tag;
+            return new SegmentModel(project, model);
+        }
+
+        private static void FillPaid(ISegmentModel segment)
+        {
+            var triangle = segment.GetInput(101000501).Cumulative;
+            for (int r = 0; r < Paid.Length; r++)
+                for (int c = 0; c < Paid[r].Length; c++)
+                    triangle.SetValue(r, c, Paid[r][c]);
+        }
+
+        private static readonly ExhibitDefaultSelections VolumeWeighted = new ExhibitDefaultSelections
+        {
+            Selected = new ExhibitReference(ExhibitBlockType.StatisticFactors, 1), Value = 1.0, Floor = 1.0, Ceiling = 2.0,
+        };
+
+        [Fact]
+        public async Task Default_selections_give_one_factor_per_development_age_through_the_engine()
+        {
+            using (var segment = Segment4x4("a", AveragesModel().Object))
+            {
+                var id = AddPaidDevelopment();
+                FillPaid(segment);
+                await segment.ApplyExhibitSelections(new[] { Tuple.Create(id, VolumeWeighted) });
+
+                // 2016's factors 150/100, 180/150, 190/180, none to the tail; simple averages of
+                // (1.5, 1.4, 1.5), (1.2, 1.15) and 190/180.
+                var exhibit = segment.GetExhibit(id);
+                var factors = Enumerable.Range(0, 4).Select(c => exhibit.GetValue(ExhibitBlockType.Triangle, 0, c).Value);
+                Assert.Equal(new[] { 1.5, 1.2, 190 / 180.0, double.NaN }, factors, new RoundedComparer());
+                var simple = Enumerable.Range(0, 4).Select(c => exhibit.GetValue(ExhibitBlockType.StatisticFactors, 0, c).Value);
+                Assert.Equal(new[] { 4.4 / 3, 1.175, 190 / 180.0, double.NaN }, simple, new RoundedComparer());
+                // Volume-weighted 610/420, 502/430, 190/180 are selected; the tail column has no
+                // average and defaults to 1.0.
+                Assert.Equal(4, exhibit.Selected.GetCount());
+                var selected = Enumerable.Range(0, 3).Select(c => exhibit.Selected.GetValue(c));
+                Assert.Equal(new[] { 610 / 420.0, 502 / 430.0, 190 / 180.0 }, selected, new RoundedComparer());
+                Assert.Equal(1.0, exhibit.Selected.GetDefault(3).Value);
+            }
+        }
+
+        [Fact]
+        public async Task A_calculated_segment_takes_an_exhibit_rule_over_every_development_age()
+        {
+            var a = Guid.NewGuid();
+            var model = AveragesModel();
+            using (var source = Segment4x4("a", model.Object))
+            {
+                var id = AddPaidDevelopment();
+                FillPaid(source);
+                await source.ApplyExhibitSelections(new[] { Tuple.Create(id, VolumeWeighted) });
+                source.GetExhibit(id).Selected.SetValue(3, 1.02);
+                model.Setup(m => m.GetSegment(a)).Returns(source);
+                model.Setup(m => m.GetCalculationEngine(It.IsAny<CalculatedSegmentDefinition>())).Returns((CalculatedSegmentDefinition d) => new SegmentCalculationEngine(model.Object, d));
+
+                // Created after the user tables, the calculated segment has them too.
+                using (var calculated = Segment4x4("c", model.Object))
+                {
+                    var definition = new CalculatedSegmentDefinition();
+                    definition.SetTableRule(new CatalogItemReference(id, "Paid development", "PDD", DataObjectType.Exhibit), new SourceSegmentReference { SegmentGuid = a, Operation = SegmentOperation.Add });
+                    calculated.CalculatedSegmentDefinition = definition;
+
+                    Assert.True(calculated.Calculate());
+                    var selected = Enumerable.Range(0, 4).Select(c => calculated.GetExhibit(id).Selected.GetValue(c));
+                    Assert.Equal(new[] { 610 / 420.0, 502 / 430.0, 190 / 180.0, 1.02 }, selected, new RoundedComparer());
+                }
+            }
+        }
+
+        private class RoundedComparer : IEqualityComparer<double>
+        {
+            public bool Equals(double x, double y) => double.IsNaN(x) ? double.IsNaN(y) : Math.Abs(x - y) < 1e-9;
+            public int GetHashCode(double obj) => 0;
         }
 
         [Fact]
