@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
 using Moq;
+using Prirebex.Model;
 using Prirebex.Model.Interface;
+using Prirebex.Model.ReservePro;
+using Solrotec.ReservePro.Services;
 using Xunit;
 
 namespace AriusDataServer.Tests
@@ -115,6 +120,41 @@ namespace AriusDataServer.Tests
             Assert.True(adapter.SetData("SDF", new object[] { 1.1, 1.2 }));
             factors.Verify(f => f.SetValue(0, 1.1), Times.Once());
             factors.Verify(f => f.SetValue(1, It.IsAny<double>()), Times.Never());
+        }
+
+        // An age-to-age exhibit of a 4x4 triangle as 002 models it over 037's engine (the stand-in):
+        // the server reads and writes one column per development age, the last (to the tail) with
+        // no triangle factor.
+        [Fact]
+        public void Exhibit_OverTheEngine_HasOneColumnPerDevelopmentAge()
+        {
+            var project = new Mock<IProjectModel>();
+            project.Setup(m => m.PropertyObservable).Returns(Observable.Never<string>());
+            project.Setup(m => m.ExposureType).Returns(ExposurePeriodType.All.First());
+            var engine = XEngine.Create(4, 12, 2016, 12, 4, 12, 12, 12, false);
+            engine.Tag = "server";
+            using (var segment = new SegmentModel(engine, project.Object))
+            {
+                var paid = XEngine.AddNewInput(501, "Paid", "PD", ValueShape.Triangle, DisplayType.Fixed, 0, null, false);
+                var id = XEngine.AddNewExhibit(501, "Paid development", "PDD", DisplayType.Fixed, 3, true,
+                    new[] { new FormulaToken("Paid", paid.Id, DataObjectCategory.Inputs) }, ExhibitType.AgeToAge).Id;
+                var triangle = segment.GetInput(paid.Id).Cumulative;
+                var rows = new[] { new[] { 100.0, 150, 180, 190 }, new[] { 200.0, 280, 322 }, new[] { 120.0, 180 }, new[] { 150.0 } };
+                for (int r = 0; r < rows.Length; r++)
+                    for (int c = 0; c < rows[r].Length; c++)
+                        triangle.SetValue(r, c, rows[r][c]);
+                var adapter = new ExhibitAdapter(segment.GetExhibit(id));
+
+                // 150/100, 180/150, 190/180 (2016); 280/200, 322/280 (2017); rounded to 4 places.
+                var data = (object[,])adapter.GetData(null);
+                Assert.Equal(new[] { 4, 4 }, new[] { data.GetLength(0), data.GetLength(1) });
+                Assert.Equal(new object[] { 1.5, 1.2, 1.0556, null }, Enumerable.Range(0, 4).Select(c => data[0, c] == null ? null : (object)Math.Round((double)data[0, c], 4)));
+                Assert.Equal(new object[] { 1.4, 1.15, null, null }, Enumerable.Range(0, 4).Select(c => data[1, c] == null ? null : (object)Math.Round((double)data[1, c], 4)));
+                Assert.True(adapter.SetData("SDF", new object[] { 1.45, 1.17, 1.06, 1.02 }));
+                // Products to the tail: 1.45*1.17*1.06*1.02, 1.17*1.06*1.02, 1.06*1.02, 1.02.
+                var cumulative = (object[,])adapter.GetData("Cumulative Selected");
+                Assert.Equal(new[] { 1.8342558, 1.265004, 1.0812, 1.02 }, Enumerable.Range(0, 4).Select(c => Math.Round((double)cumulative[0, c], 10)));
+            }
         }
     }
 }
