@@ -427,6 +427,10 @@ internal unsafe partial class Module1
         return node == null ? DataObjectStatus.Absent : NewObject(project, node, layer).Status;
     }
 
+    /// <summary>
+    /// A table without a formula gives an empty one: 040's copy and 031's table enumerator read it
+    /// unguarded. An empty formula given to a table is kept as none.
+    /// </summary>
     internal static TableDefinition RPGetDefinition(CProject* p, int id)
     {
         var node = P(p).FindObject(id);
@@ -439,7 +443,7 @@ internal unsafe partial class Module1
             Shape = node.Shape,
             DisplayType = node.DisplayType,
             DisplayDecimals = node.DisplayDecimals,
-            Formula = node.Formula?.ToList(),
+            Formula = node.Formula?.ToList() ?? new List<FormulaToken>(),
             IsResizable = node.IsResizable,
             HasSDF = node.HasSdf,
             ExhibitType = node.ExhibitType,
@@ -486,7 +490,7 @@ internal unsafe partial class Module1
         node.DisplayType = def.DisplayType;
         node.DisplayDecimals = def.DisplayDecimals;
         node.Decimals = decimals;
-        node.Formula = def.Formula?.ToList();
+        node.Formula = def.Formula != null && def.Formula.Count > 0 ? def.Formula.ToList() : null;
         node.IsResizable = def.IsResizable;
         node.HasSdf = def.HasSDF;
         node.ExhibitType = def.ExhibitType;
