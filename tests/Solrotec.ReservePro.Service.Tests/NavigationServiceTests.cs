@@ -76,7 +76,8 @@ namespace Solrotec.ReservePro.Service.Tests
         {
             var service = new NavigationService(new EventAggregator());
 
-            Assert.Equal("Inputs|Assumptions|Results", Names(service.GetNavigationTree("Data")));
+            // A new engine project has its data folders and the (empty) user-defined one.
+            Assert.Equal("Inputs|Assumptions|Results|User Defined", Names(service.GetNavigationTree("Data")));
         }
 
         [Fact]
