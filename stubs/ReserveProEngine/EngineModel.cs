@@ -33,7 +33,8 @@ namespace ReserveProEngine
     }
 
     /// <summary>
-    /// Section ids of the catalogue, as the callers name them (034 DomainService, 040 UDOCU).
+    /// Section ids of the catalogue, as the callers name them (034 DomainService, 040 UDOCU);
+    /// "Selecteds", which 031 reads only by name, has an id of the stand-in's own.
     /// </summary>
     internal static class Sections
     {
@@ -44,6 +45,7 @@ namespace ReserveProEngine
         public const int Reports = 7000;
         public const int Graphs = 8000;
         public const int Ultimates = 9000;
+        public const int Selecteds = 9900;
 
         /// <summary>
         /// First id of a new object in each section: the short index (last three digits) is added.
@@ -291,12 +293,13 @@ namespace ReserveProEngine
                 MonthsFirstDev = monthsFirstDev,
                 LastCalMonth = lastCalMonth,
             };
-            // The sections and the data folders the navigation tree expects (034 renames
-            // "Input Triangles" and "Method Data"), with the container ids 010's FormulaNamespace
-            // reads. Every section that takes user objects has its "User Defined" folder from the
-            // start (040 and 031 read it unguarded). The stand-in knows no system tables beyond the
-            // fixed ones: every object comes from the project file or the library operations.
-            var data = Folder(Sections.Data, "Data");
+            // The sections and folders by the names 031 reads (InputTableVM, StochasticTableMapper,
+            // ZentaBexFacade) and the ids 034, 040 and 010's FormulaNamespace read (034 renames
+            // "Input Triangles" and "Method Data"). Every section that takes user objects has its
+            // "User Defined" folder from the start (040 and 031 read it unguarded). The stand-in
+            // knows no system tables beyond the fixed ones: every object comes from the project
+            // file or the library operations.
+            var data = Folder(Sections.Data, "Triangles");
             data.Children.Add(Folder(1001, "Input Triangles"));
             data.Children.Add(Folder(1010, "Method Data"));
             s.Sections.Add(data);
@@ -304,7 +307,10 @@ namespace ReserveProEngine
             s.Sections.Add(Folder(Sections.Methods, "Methods"));
             s.Sections.Add(Folder(Sections.Reports, "Reports"));
             s.Sections.Add(Folder(Sections.Graphs, "Graphs"));
-            s.Sections.Add(Folder(Sections.Ultimates, "Ultimates"));
+            var ultimates = Folder(Sections.Ultimates, "Selected Ultimates");
+            ultimates.Children.Add(Folder(9010, "Current Ultimates"));
+            s.Sections.Add(ultimates);
+            s.Sections.Add(Folder(Sections.Selecteds, "Selecteds"));
             var project = new EngineProject(s);
             foreach (var section in new[] { Sections.Data, Sections.Exhibits, Sections.Methods, Sections.Reports })
                 project.UserFolder(section);
@@ -317,8 +323,9 @@ namespace ReserveProEngine
         /// <summary>
         /// The tables the glue and the model name by fixed id, so that a new project can carry a
         /// segment: the payment pattern and ratio rows (801, 802, 476, 477, 478, 125, 450, 451,
-        /// 145, 150), the triangle 16, the ultimates 23 to 27 and the inputs 33 to 37 linked to
-        /// them, the scale factor 803 and the five summary reports 3, 12, 21, 28 and 56.
+        /// 145, 150), the triangle 16, the ultimates 23 to 27 (in "Current Ultimates", where 031
+        /// reads them) and the inputs 33 to 37 linked to them, the scale factor 803 and the five
+        /// summary reports 3, 12, 21, 28 and 56.
         /// </summary>
         private void AddFixedTables()
         {
@@ -329,7 +336,9 @@ namespace ReserveProEngine
             foreach (var index in new[] { 802, 145, 150 })
                 methodData.Children.Add(Fixed(Sections.Data, index, ValueShape.ROW_VECTOR_VALUE, false));
             triangles.Children.Add(Fixed(Sections.Data, 16, ValueShape.MATRIX_VALUE, false));
-            foreach (var index in new[] { 23, 24, 25, 26, 27, 33, 34, 35, 36, 37 })
+            foreach (var index in new[] { 23, 24, 25, 26, 27 })
+                SectionNode(Sections.Ultimates).Children[0].Children.Add(Fixed(Sections.Data, index, ValueShape.COL_VECTOR_VALUE, false));
+            foreach (var index in new[] { 33, 34, 35, 36, 37 })
                 triangles.Children.Add(Fixed(Sections.Data, index, ValueShape.COL_VECTOR_VALUE, false));
             triangles.Children.Add(Fixed(Sections.Scalars, 803, ValueShape.SCALAR_VALUE, false));
             var reports = SectionNode(Sections.Reports);

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Solrotec.LossReserving.UI.ViewModel;
+using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.Templates;
 using Solrotec.ReservePro.Services;
 using Xunit;
@@ -81,6 +83,27 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
                 // The editor (UserInputDefinitionVM.LoadExisting, a WPF class) opens a table only
                 // when its definition carries the type its catalogue entry names.
                 Assert.All(new[] { node, exhibit }, table => Assert.Equal(table.DataObjectType, odm.GetTableDefinition(table.Id).TableType));
+            }
+        }
+
+        [Fact]
+        public void Stochastic_input_lists_of_a_new_project_read_the_catalogue_folders_by_name()
+        {
+            using (XEngine.Create(4, 12, 2016, 12, 4, 12, 12, 12, false))
+            {
+                var odm = new ObjectDefinitionManager();
+                odm.CreateNewArray(501, "Claims", "CLM", ValueShape.Cumulative_upper_triangular, DisplayType.None, 0, new List<FormulaToken>(), false);
+                // The mapper's list building (its public path needs the WPF ProjectViewModel):
+                // "Triangles" with "Input Triangles", "Method Data" and "User Defined", and
+                // "Selected Ultimates" with "Current Ultimates", as InputTableVM also reads them.
+                var mapper = new StochasticTableMapper(null);
+                typeof(StochasticTableMapper).GetMethod("PrepareAvalableTables", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mapper, new object[] { odm });
+
+                Assert.Equal(new int?[] { 501 }, mapper.AvailableTriangles.Select(t => t.Id));
+                var root = odm.GetCatalogRoot();
+                // ZentaBexFacade's sections, and the ultimates 23 to 27 where 031 takes them.
+                Assert.All(new[] { "Triangles", "Selected Ultimates", "Selecteds", "Exhibits", "Methods", "Reports" }, name => Assert.Single(root.Children, c => c.Name == name));
+                Assert.Equal(new[] { 23, 24, 25, 26, 27 }, root.Children.Single(c => c.Name == "Selected Ultimates")["Current Ultimates"].Children.Select(c => c.DisplayId));
             }
         }
 
