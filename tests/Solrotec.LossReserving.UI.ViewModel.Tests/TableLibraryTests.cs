@@ -89,7 +89,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
         [Fact]
         public void Stochastic_input_lists_of_a_new_project_read_the_catalogue_folders_by_name()
         {
-            using (XEngine.Create(4, 12, 2016, 12, 4, 12, 12, 12, false))
+            using (var project = XEngine.Create(4, 12, 2016, 12, 4, 12, 12, 12, false))
             {
                 var odm = new ObjectDefinitionManager();
                 odm.CreateNewArray(501, "Claims", "CLM", ValueShape.Cumulative_upper_triangular, DisplayType.None, 0, new List<FormulaToken>(), false);
@@ -99,7 +99,13 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
                 var mapper = new StochasticTableMapper(null);
                 typeof(StochasticTableMapper).GetMethod("PrepareAvalableTables", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mapper, new object[] { odm });
 
-                Assert.Equal(new int?[] { 501 }, mapper.AvailableTriangles.Select(t => t.Id));
+                // The mapper's defaults: the cumulative triangles 16, 11 and 19, the columns 7 and
+                // 41 among the inputs and the ultimates 24 and 26.
+                Assert.Equal(new int?[] { 16, 11, 19, 501 }.OrderBy(i => i), mapper.AvailableTriangles.Select(t => t.Id).OrderBy(i => i));
+                Assert.Subset(new HashSet<int?>(mapper.AvailableColumns.Select(t => t.Id)), new HashSet<int?> { 7, 41, 24, 26 });
+                // The incurred triangle keeps what is written to it.
+                project.SetCumulativeData(101000011, new TableArrayAdapter(new double[,] { { 100, 150, 170, 175 }, { 110, 160, 180, 0 }, { 120, 170, 0, 0 }, { 130, 0, 0, 0 } }));
+                Assert.Equal(150, project.GetCumulativeData(101000011)[0, 1]);
                 var root = odm.GetCatalogRoot();
                 // ZentaBexFacade's sections, and the ultimates 23 to 27 where 031 takes them.
                 Assert.All(new[] { "Triangles", "Selected Ultimates", "Selecteds", "Exhibits", "Methods", "Reports" }, name => Assert.Single(root.Children, c => c.Name == name));
