@@ -170,7 +170,7 @@ namespace Belnevan.Client.MIL.Tests
         [Fact]
         public async Task TheWorkerProgramStartsAndStopsAtThePipe()
         {
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Solrotec.LossReserving.ML.Worker.exe");
+            var exe = Path.Combine(Path.GetDirectoryName(typeof(LocalJobTests).Assembly.Location), "Solrotec.LossReserving.ML.Worker.exe");
             var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + Guid.NewGuid().ToString("N"))
             {
                 UseShellExecute = false,

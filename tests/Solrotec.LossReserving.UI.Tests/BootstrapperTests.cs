@@ -225,7 +225,7 @@ namespace Solrotec.LossReserving.UI.Tests
         [Fact]
         public void SdkIsCreatedWithADataServerLicence()
         {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            var dir = Path.GetDirectoryName(typeof(BootstrapperTests).Assembly.Location);
             var domain = AppDomain.CreateDomain("program", null, new AppDomainSetup
             {
                 ApplicationBase = dir,

@@ -81,7 +81,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
         [Fact]
         public async Task Connecting_WhenTheServerIsGone_UsesTheCachedWorkspaces()
         {
-            var server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json")));
+            var server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(Path.GetDirectoryName(typeof(EnterpriseAndLicenceTests).Assembly.Location), "seed.json")));
             server.Start(ServerFixture.FreePort());
             var sdk = new ZentaBexSdk("alice-token", null, new LicenseService());
             _fixture.Compose(sdk);
@@ -266,7 +266,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
                 Directory.CreateDirectory(_home);
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
 
-                Server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json")));
+                Server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(Path.GetDirectoryName(typeof(EnterpriseAndLicenceTests).Assembly.Location), "seed.json")));
                 Server.Start(FreePort());
 
                 var sdk = new ZentaBexSdk("alice-token", null, new LicenseService());

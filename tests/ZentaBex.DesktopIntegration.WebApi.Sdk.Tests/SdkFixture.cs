@@ -38,7 +38,7 @@ namespace ZentaBex.DesktopIntegration.WebApi.Sdk.Tests
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
-            Server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json")));
+            Server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(Path.GetDirectoryName(typeof(SdkFixture).Assembly.Location), "seed.json")));
             Server.Start(port);
             Sdk = NewSdk("alice-token", null);
         }

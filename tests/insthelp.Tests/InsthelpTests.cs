@@ -16,7 +16,7 @@ namespace insthelp.Tests
 	public sealed class InsthelpTests : IDisposable
 	{
 		private const string UninstallKey = "LocalMachine/software/microsoft/windows/currentversion/uninstall";
-		private static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "insthelp.exe");
+		private static readonly string Exe = Path.Combine(Path.GetDirectoryName(typeof(InsthelpTests).Assembly.Location), "insthelp.exe");
 		private readonly string _dir = Path.Combine(Path.GetTempPath(), "insthelp-" + Guid.NewGuid().ToString("N"));
 
 		public void Dispose() => Directory.Delete(_dir, true);
