@@ -29,6 +29,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
     [Collection("031a certificate")]
     public sealed class EnterpriseAndLicenceTests : IClassFixture<EnterpriseAndLicenceTests.ServerFixture>
     {
+        private static readonly string SeedPath = Path.Combine(Path.GetDirectoryName(typeof(EnterpriseAndLicenceTests).Assembly.Location), "seed.json");
+
         private readonly ServerFixture _fixture;
 
         public EnterpriseAndLicenceTests(ServerFixture fixture)
@@ -81,7 +83,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
         [Fact]
         public async Task Connecting_WhenTheServerIsGone_UsesTheCachedWorkspaces()
         {
-            var server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(Path.GetDirectoryName(typeof(EnterpriseAndLicenceTests).Assembly.Location), "seed.json")));
+            var server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(SeedPath));
             server.Start(ServerFixture.FreePort());
             var sdk = new ZentaBexSdk("alice-token", null, new LicenseService());
             _fixture.Compose(sdk);
@@ -266,7 +268,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
                 Directory.CreateDirectory(_home);
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
 
-                Server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(Path.GetDirectoryName(typeof(EnterpriseAndLicenceTests).Assembly.Location), "seed.json")));
+                Server = new ZentaBexServer.Server(ZentaBexServer.Store.Load(SeedPath));
                 Server.Start(FreePort());
 
                 var sdk = new ZentaBexSdk("alice-token", null, new LicenseService());
