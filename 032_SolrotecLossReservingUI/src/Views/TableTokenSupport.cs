@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using System.Windows.Controls;
@@ -5,6 +6,10 @@ using Belnevan.Client.Common;
 using Prirebex.Model;
 using Prirebex.Model.Interface;
 using Prirebex.ViewModel;
+using Prirebex.ViewModel.Interactions;
+using Prism.Interactivity.InteractionRequest;
+using Solrotec.LossReserving.CompositeManager;
+using Solrotec.LossReserving.UI.Graphs.Interfaces;
 using Solrotec.LossReserving.UI.ViewModel;
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 using Solrotec.LossReserving.UI.Views.Printing.PrintingHelper;
@@ -19,7 +24,8 @@ namespace Solrotec.LossReserving.UI.Views
     /// ScalarView, inputs in InputView (an adjustment with its diagonal and cutoff strip; an input
     /// computed by a method in MethodView). A graph id (a table's id plus 1000000000) shows 029's
     /// graph of its table and a view reference its stochastic view, each made as their printing
-    /// makes it, so collection cells can hold them too.
+    /// makes it, so collection cells can hold them too. A graph's toolbar Source opens its table in
+    /// its own window, as the table list does.
     /// </summary>
     [Export(typeof(ISupportTokens))]
     public class TableTokenSupport : ISupportTokens
@@ -55,8 +61,13 @@ namespace Solrotec.LossReserving.UI.Views
                     reference.ViewType, reference.Id, reference.DataPath, reference.Name, reference.Tag, reference.IsAggregation), null, 0)).Item1;
             int id = ((RPToken)token).Id;
             if (XEngine.IsIDForGraph(id))
-                return new PrintDeterministicToFileHelper().GetPrintableGraphControl(seg,
+            {
+                var graph = new PrintDeterministicToFileHelper().GetPrintableGraphControl(seg,
                     new PrintingPageDeterministicGraphItem(id, token.Name) { GraphType = ((RPToken)token).GraphType }, null);
+                if (graph != null)
+                    AnswerOpenSource(graph, seg);
+                return graph;
+            }
             var displaySettings = seg.Owner.Settings.DisplaySettings;
             Control view = null;
             switch (XEngine.GetDataObjectType(id))
@@ -94,6 +105,32 @@ namespace Solrotec.LossReserving.UI.Views
                     break;
             }
             return view;
+        }
+
+        /// <summary>
+        /// Answers the OpenSourceRequest of the graph's toolbar (its view model is replaced when
+        /// the table's rows change) by opening the table in the graph's segment.
+        /// </summary>
+        private static void AnswerOpenSource(Control graph, Segment seg)
+        {
+            IInteractionRequest request = null;
+            EventHandler<InteractionRequestedEventArgs> open = (sender, args) =>
+            {
+                var table = ((TableNotification)args.Context).TableRef;
+                if (table != null)
+                    OpenExternalWindowHelper.OpenExternal(new RPToken(table.Id, table.Name), seg);
+                args.Callback?.Invoke();
+            };
+            Action<object> attach = dataContext =>
+            {
+                if (request != null)
+                    request.Raised -= open;
+                request = (dataContext as IGraphControlVM)?.RootToolbar?.OpenSourceRequest;
+                if (request != null)
+                    request.Raised += open;
+            };
+            attach(graph.DataContext);
+            graph.DataContextChanged += (sender, args) => attach(args.NewValue);
         }
     }
 }

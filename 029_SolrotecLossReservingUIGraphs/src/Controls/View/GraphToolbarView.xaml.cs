@@ -7,7 +7,8 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.View
 {
 	/// <summary>
 	/// The toolbar of a graph. It shows the settings and style manager requests of its toolbar view
-	/// model as modal dialogs; the source table request is left to the window that holds the graph.
+	/// model as modal dialogs; the source table request is answered where graphs are opened
+	/// (032's TableTokenSupport opens the table).
 	/// </summary>
 	internal partial class GraphToolbarView : UserControl
 	{
