@@ -396,6 +396,22 @@ namespace Solrotec.LossReserving.UI
                 new DeterministicSettings { DataContext = new ViewModel.ReservePro.DeterministicSettingsVM(), Owner = this }.ShowDialog();
         }
 
+        /// <summary>
+        /// The dialog edits the open project's number and date display settings in place; Cancel
+        /// restores them.
+        /// </summary>
+        private void DisplaySettings_Click(object sender, RoutedEventArgs e)
+        {
+            if (Project == null)
+                return;
+            var settings = Project.Settings.DisplaySettings;
+            settings.BeginEdit();
+            if (new Views.Dialogs.DisplaySettings { DataContext = settings, Owner = this }.ShowDialog() == true)
+                settings.EndEdit();
+            else
+                settings.CancelEdit();
+        }
+
         private void TableLibraryButton_Click(object sender, RoutedEventArgs e) => ShowLibraryWindow<TableLibraryWindow>();
 
         private void CompilationLibraryButton_Click(object sender, RoutedEventArgs e) => ShowLibraryWindow<CompilationLibraryWindow>();

@@ -199,14 +199,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
         }
 
         /// <summary>
-        /// The path of input CSV file index; null for a compilation reference or an index that
-        /// names no input.
+        /// Input CSV file index as stored, with its short name ("ShortName: X;path"), which the
+        /// edit dialog splits; null for a compilation reference or an index that names no input.
         /// </summary>
         public string GetCSVFile(int index)
         {
             if (index < 0 || index >= _inputs.Count || CompilationModel.IsCompilationReferenceName(_inputs[index]))
                 return null;
-            return CompilationModel.StripShortName(_inputs[index]);
+            return _inputs[index];
         }
 
         public void SetCSVFile(int index, string path, string abbreviatedName)

@@ -70,6 +70,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             RefreshTrianglesCommand = new DelegateCommand(() => StartLoadingTriangles(ReportLoadResults), CanLoadTriangles);
             ShowDataTypesCommand = new DelegateCommand(() => SetTodSource(), CanLoadTriangles);
             ShowDimensionsCommand = new DelegateCommand(ShowDimensions, CanShowDimensions);
+            DefineCalculatedSegmentCommand = new DelegateCommand(DefineCalculatedSegment);
             UndoCheckOutProjectCommand = new DelegateCommand(async () => await UndoCheckOutProject(), CanUndoCheckOutProject);
             SaveAndCheckInProjectToDatabaseCommand = Commands.DelegateCommandExt.FromAsyncHandler<bool>(SaveAndCheckInProjectToDatabase, CanSaveAndCheckInProjectToDatabase);
             SaveInterimProjectCommand = Commands.DelegateCommandExt.FromAsyncHandler<bool>(SaveInterimProject, () => IsInterimProject);
@@ -358,6 +359,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public DelegateCommand RefreshTrianglesCommand { get; }
         public DelegateCommand ShowDataTypesCommand { get; }
         public DelegateCommand ShowDimensionsCommand { get; }
+        public DelegateCommand DefineCalculatedSegmentCommand { get; }
         public DelegateCommand UndoCheckOutProjectCommand { get; }
         public Commands.DelegateCommandExt SaveAndCheckInProjectToDatabaseCommand { get; }
         public Commands.DelegateCommandExt SaveInterimProjectCommand { get; }
@@ -423,6 +425,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public InteractionRequest<Confirmation> ContinueSavingProjectConfirmationRequest { get; } = new InteractionRequest<Confirmation>();
         public InteractionRequest<Confirmation> ContinueLoadingCollectionSetConfirmationRequest { get; } = new InteractionRequest<Confirmation>();
         public InteractionRequest<Confirmation> OpenSegmentsDimensionsWindowRequest { get; } = new InteractionRequest<Confirmation>();
+        public InteractionRequest<Confirmation> DefineCalculatedSegmentRequest { get; } = new InteractionRequest<Confirmation>();
         public InteractionRequest<Confirmation> SelectSegmentsRequest { get; } = new InteractionRequest<Confirmation>();
         public InteractionRequest<Confirmation> GetLimitAmountRequest { get; } = new InteractionRequest<Confirmation>();
         public InteractionRequest<Confirmation> SelectToDSourceForSegmentsRequest { get; } = new InteractionRequest<Confirmation>();

@@ -377,6 +377,31 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return HasSegments && (EnterpriseServerConnected || this._project.IsProjectCheckedOutForCurrentUser());
         }
 
+        /// <summary>
+        /// Makes the current segment a sum or difference of the other segments (or, unticked, an
+        /// ordinary segment again) and recalculates it.
+        /// </summary>
+        private void DefineCalculatedSegment()
+        {
+            var pvm = ProjectVM;
+            var segment = pvm?.CurrentLOB;
+            if (segment == null)
+                return;
+
+            var others = pvm.OrderedSegments.Where(s => s != segment).Cast<ISegmentDescriptor>().ToList();
+            var configuration = new CalculatedSegmentConfigurationViewModel(pvm.ObjectDefinitionManager, others, segment.CalculatedSegmentDefinition);
+            var confirmation = new Confirmation { Content = configuration, Title = $"Calculated Segment '{segment.Name}'" };
+
+            DefineCalculatedSegmentRequest.Raise(confirmation);
+
+            if (!confirmation.Confirmed)
+                return;
+
+            segment.CalculatedSegmentDefinition = configuration.GetDefinition();
+            if (pvm.RecalculateSegmentCommand.CanExecute(null))
+                pvm.RecalculateSegmentCommand.Execute(null);
+        }
+
         private void UpdateProjectDimensions()
         {
             ProjectViewModel pvm = ProjectVM;

@@ -42,7 +42,7 @@ using static Solrotec.LossReserving.UI.ViewModel.DataValidation;
 namespace Solrotec.LossReserving.UI.ViewModel
 {
     // RP 8 segments should be always have their UID set to Project.Tag StringGuid
-    public class Segment : ViewModel, ISegment, ISpecialSerializer, IDisposable, ISupportNode
+    public class Segment : ViewModel, ISegment, ISpecialSerializer, IDisposable, ISupportNode, ISegmentDescriptor
     {
         #region Declarations
 
@@ -348,6 +348,11 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Unique ID of segment in the project file.
         /// </summary>
         public string UID { get; set; }
+
+        /// <summary>
+        /// The segment as the calculated-segment dialog lists it: UID holds its Guid.
+        /// </summary>
+        Guid ISegmentDescriptor.Id => Guid.Parse(UID);
 
         public ISegmentModel Model { get => segmentModel; }
 

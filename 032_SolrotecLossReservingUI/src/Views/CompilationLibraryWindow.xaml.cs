@@ -13,8 +13,8 @@ namespace Solrotec.LossReserving.UI.Views
         #region Constructor
 
         /// <summary>
-        /// Reuses the table library window with only the third ribbon bar shown, and no project
-        /// information or search.
+        /// Reuses the table library window with only the third ribbon bar and the compilation list
+        /// shown, and no project information or search.
         /// </summary>
         public CompilationLibraryWindow()
         {
@@ -26,6 +26,10 @@ namespace Solrotec.LossReserving.UI.Views
             RibbonBar3.Visibility = Visibility.Visible;
             ProjectInformationBarPanel.Visibility = Visibility.Collapsed;
             RibbonBarSearch.Visibility = Visibility.Collapsed;
+            CompilationListBox.Visibility = Visibility.Visible;
+            // The window is hidden, not closed, so it lists the open project's compilations
+            // each time it is shown.
+            IsVisibleChanged += (s, e) => OnPropertyChanged(nameof(Compilations));
         }
 
         #endregion Constrctor

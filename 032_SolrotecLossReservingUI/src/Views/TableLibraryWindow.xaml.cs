@@ -135,11 +135,12 @@ namespace Solrotec.LossReserving.UI.Views
 
             NewObjectCommand = new global::Prism.Commands.DelegateCommand<object>(CreateNewUserDataObject);
             NewCompilationCommand = new DelegateCommand(CreateNewCompilation);
-            EditCompilationCommand = new global::Prism.Commands.DelegateCommand<CompilationModel>(EditCompilation);
+            // Edit, run and delete act on the compilation selected in CompilationListBox.
+            EditCompilationCommand = new global::Prism.Commands.DelegateCommand<CompilationModel>(EditCompilation, c => c != null);
             // The command returns at the first await, and the run continues while the UI stays
             // responsive.
-            RunCompilationCommand = new global::Prism.Commands.DelegateCommand<CompilationModel>(async _ => await RunCompilation(_));
-            DeleteCompilationCommand = new global::Prism.Commands.DelegateCommand<CompilationModel>(DeleteCompilation);
+            RunCompilationCommand = new global::Prism.Commands.DelegateCommand<CompilationModel>(async _ => await RunCompilation(_), c => c != null);
+            DeleteCompilationCommand = new global::Prism.Commands.DelegateCommand<CompilationModel>(DeleteCompilation, c => c != null);
             ReorderCompilationsCommand = new global::Prism.Commands.DelegateCommand<object>(ReorderCompilations);
             RunAllCompilationsCommand = new global::Prism.Commands.DelegateCommand<object>(async _ => await RunAllCompilations(_));
             ShowCompilationOptionsCommand = new DelegateCommand(ShowCompilationOptions);
@@ -166,6 +167,11 @@ namespace Solrotec.LossReserving.UI.Views
 
         public bool IsCompilationWindow { get; protected set; }
 
+        /// <summary>
+        /// The open project's compilations, listed in the Compilation Library.
+        /// </summary>
+        public CompilationCollection Compilations => ProjectViewModel?.Compilations;
+
         private void CreateNewCompilation()
         {
             var dialog = new Views.Dialogs.CreateEditCompilationDialog();
@@ -187,6 +193,8 @@ namespace Solrotec.LossReserving.UI.Views
             if (dialog.ShowDialog() == true)
             {
                 vm.CommitChanges();
+                // The list shows the compilation's name, which raises no change.
+                System.Windows.Data.CollectionViewSource.GetDefaultView(ProjectViewModel.Compilations).Refresh();
             }
         }
 
@@ -231,8 +239,8 @@ namespace Solrotec.LossReserving.UI.Views
             var dialog = new Views.Dialogs.CompilationOptionsDialog {DataContext = vm};
             if (dialog.ShowDialog() == true)
             {
-                // The options text must hold a whole number, because int.Parse throws on anything
-                // else. The value is stored only when the dialog returns true.
+                // OK is enabled only while the text is valid (a whole number from 0 to 255). The
+                // value is stored only when the dialog returns true.
                 this.ProjectViewModel.Compilations.NumExtrapolationPeriods = int.Parse(vm.NumExtrapolationPeriods);
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
@@ -23,6 +24,7 @@ namespace Solrotec.LossReserving.UI.Views.Dialogs
         {
             InitializeComponent();
             SetupGridsSelectionManagement();
+            SetupGridsData();
         }
 
         public string CompilationName => this.NameTextBox.Text;
@@ -52,6 +54,67 @@ namespace Solrotec.LossReserving.UI.Views.Dialogs
                     this.WeightsDataGrid.Model.Selections.Clear();
                     this.isSelectionsChanging = false;
                 }
+            };
+        }
+
+        private CompilationCreateEditVM Compilation => this.DataContext as CompilationCreateEditVM;
+
+        /// <summary>
+        /// The grids show the view model's arrays with their headers in row and column 0: the
+        /// weights (a row per exposure period; the premiums, then a column per input) and the
+        /// correlation matrix (a row and a column per input). An edited cell is written into the
+        /// array, which CommitChanges reads.
+        /// </summary>
+        private void SetupGridsData()
+        {
+            ShowArray(this.WeightsDataGrid, c => c.Weights, c => c.RowHeaders, c => c.WeightColumnHeaders);
+            ShowArray(this.CorrMatrixDataGrid, c => c.CorrelationMatrix, c => c.InputNames, c => c.InputNames);
+            this.DataContextChanged += (s, e) =>
+            {
+                if (e.OldValue is INotifyPropertyChanged old)
+                    old.PropertyChanged -= Compilation_PropertyChanged;
+                if (e.NewValue is INotifyPropertyChanged vm)
+                    vm.PropertyChanged += Compilation_PropertyChanged;
+                RefreshGrids();
+            };
+        }
+
+        private void Compilation_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(CompilationCreateEditVM.Weights) || e.PropertyName == nameof(CompilationCreateEditVM.CorrelationMatrix))
+                RefreshGrids();
+        }
+
+        private void RefreshGrids()
+        {
+            foreach (var (grid, values) in new[] { (this.WeightsDataGrid, this.Compilation?.Weights), (this.CorrMatrixDataGrid, this.Compilation?.CorrelationMatrix) })
+            {
+                grid.Model.RowCount = values == null ? 0 : values.GetLength(0) + 1;
+                grid.Model.ColumnCount = values == null ? 0 : values.GetLength(1) + 1;
+                grid.InvalidateCells();
+            }
+        }
+
+        private void ShowArray(UI.Controls.Grid.AriusGrid grid, Func<CompilationCreateEditVM, double[,]> values,
+            Func<CompilationCreateEditVM, string[]> rowHeaders, Func<CompilationCreateEditVM, string[]> columnHeaders)
+        {
+            grid.Model.QueryCellInfo += (s, e) =>
+            {
+                var compilation = this.Compilation;
+                int row = e.Cell.RowIndex - 1, column = e.Cell.ColumnIndex - 1;
+                if (compilation == null || row >= values(compilation).GetLength(0) || column >= values(compilation).GetLength(1))
+                    return;
+                if (row < 0)
+                    e.Style.CellValue = column < 0 ? string.Empty : columnHeaders(compilation)[column];
+                else
+                    e.Style.CellValue = column < 0 ? (object)rowHeaders(compilation)[row] : values(compilation)[row, column];
+            };
+            grid.Model.CommittedCellInfo += (s, e) =>
+            {
+                var compilation = this.Compilation;
+                int row = e.Cell.RowIndex - 1, column = e.Cell.ColumnIndex - 1;
+                if (compilation != null && row >= 0 && column >= 0 && double.TryParse(Convert.ToString(e.Style.CellValue), out double value))
+                    values(compilation)[row, column] = value;
             };
         }
 

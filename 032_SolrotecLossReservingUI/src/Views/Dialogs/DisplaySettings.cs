@@ -31,6 +31,14 @@ namespace Solrotec.LossReserving.UI.Views.Dialogs
             TabControlExt.DraggedItem = null;
         }
 
+        /// <summary>
+        /// A true result tells the caller to keep the edited settings; Cancel restores them.
+        /// </summary>
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
         private void CurrencySymbolComboBox_TextChanged(object sender, TextChangedEventArgs e)
         {
             TextBox value = e.OriginalSource as TextBox;
