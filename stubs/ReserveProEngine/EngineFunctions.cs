@@ -588,8 +588,9 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// The shape of a formula's result: that of its largest reference (a formula of numbers is a
-    /// single value).
+    /// The shape of a formula's result, in the shapes the Table Library compares: that of its
+    /// largest reference (a formula of numbers is a single value). A column is Column when the
+    /// caller asks for a row type (a Column table), else OneD.
     /// </summary>
     internal static ValueShape RPGetFormulaShape(CProject* p, IList<FormulaToken> formula, bool requestRow)
     {
@@ -605,12 +606,12 @@ internal unsafe partial class Module1
             cols = Math.Max(cols, project.Cols(node));
         }
         if (rows == 1 && cols == 1)
-            return ValueShape.SCALAR_VALUE;
+            return ValueShape.Scalar;
         if (rows == 1)
-            return ValueShape.ROW_VECTOR_VALUE;
+            return ValueShape.Row;
         if (cols == 1)
-            return ValueShape.COL_VECTOR_VALUE;
-        return ValueShape.MATRIX_VALUE;
+            return requestRow ? ValueShape.Column : ValueShape.OneD;
+        return ValueShape.TwoD;
     }
 
     /// <summary>

@@ -326,23 +326,24 @@ namespace ReserveProEngine
         /// 145, 150), the cumulative triangles 16, 11 and 19, the ultimates 23 to 27 (in "Current
         /// Ultimates", where 031 reads them), the input columns 7 and 41 and the inputs 33 to 37
         /// linked to the ultimates, the scale factor 803 and the five summary reports 3, 12, 21,
-        /// 28 and 56. Triangles and columns take the shapes 031's stochastic mapper offers.
+        /// 28 and 56. Triangles and columns take the shapes 031's stochastic mapper offers; 801,
+        /// 802 (Row) and 803 (Scalar) those a library exported with the user tables reads back.
         /// </summary>
         private void AddFixedTables()
         {
             var triangles = SectionNode(Sections.Data).Children.First(c => c.Id == 1001);
             var methodData = SectionNode(Sections.Data).Children.First(c => c.Id == 1010);
             foreach (var index in new[] { 801, 476, 477, 478, 125, 450, 451 })
-                methodData.Children.Add(Fixed(Sections.Data, index, ValueShape.ROW_VECTOR_VALUE, true));
+                methodData.Children.Add(Fixed(Sections.Data, index, index == 801 ? ValueShape.Row : ValueShape.ROW_VECTOR_VALUE, true));
             foreach (var index in new[] { 802, 145, 150 })
-                methodData.Children.Add(Fixed(Sections.Data, index, ValueShape.ROW_VECTOR_VALUE, false));
+                methodData.Children.Add(Fixed(Sections.Data, index, index == 802 ? ValueShape.Row : ValueShape.ROW_VECTOR_VALUE, false));
             foreach (var index in new[] { 16, 11, 19 })
                 triangles.Children.Add(Fixed(Sections.Data, index, ValueShape.Cumulative_upper_triangular, false));
             foreach (var index in new[] { 23, 24, 25, 26, 27 })
                 SectionNode(Sections.Ultimates).Children[0].Children.Add(Fixed(Sections.Data, index, ValueShape.Column, false));
             foreach (var index in new[] { 7, 41, 33, 34, 35, 36, 37 })
                 triangles.Children.Add(Fixed(Sections.Data, index, ValueShape.Column, false));
-            triangles.Children.Add(Fixed(Sections.Scalars, 803, ValueShape.SCALAR_VALUE, false));
+            triangles.Children.Add(Fixed(Sections.Scalars, 803, ValueShape.Scalar, false));
             var reports = SectionNode(Sections.Reports);
             foreach (var index in new[] { 3, 12, 21, 28, 56 })
             {
