@@ -54,7 +54,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     // The library name column is always rebuilt from the valuation date here and
                     // is ignored on import, which reads fields from index 1 onward.
                     var libraryname = "Selections at " + hf.Item3.ValuationDate.ToString("M/dd/yyyy");
-                    w.Write($"{libraryname},{hf.Item1},{hf.Item2},{hf.Item3.ValuationDate:M/dd/yyyy},{hf.Item3.Type},");
+                    w.Write($"{libraryname},{hf.Item1},{hf.Item2},{hf.Item3.ValuationDate:M/dd/yyyy},{HistoricalFactorsLibrary.SdfTypeOf(hf.Item3.Type)},");
                     WriteFactors(w, hf.Item3);
                     w.WriteLine();
                 }

@@ -35,9 +35,10 @@ namespace ReserveProEngine
 
         public bool HasFormula => Node.Formula != null && Node.Formula.Count > 0;
 
-        public virtual int Rows => Project.Rows(Node);
+        /// <summary>The project's extent; a resizable table (the payment pattern rows) the size it holds.</summary>
+        public virtual int Rows => Data.Resizable ? Data.Rows : Project.Rows(Node);
 
-        public virtual int Cols => Project.Cols(Node);
+        public virtual int Cols => Data.Resizable ? Data.Cols : Project.Cols(Node);
 
         public virtual IList<FormulaToken> Formula => Node.Formula;
 
