@@ -59,8 +59,9 @@ namespace Solrotec.LossReserving.UI.Views.Dialogs
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            // Only closes the window; DialogResult stays unset, so ShowDialog returns false or
-            // null.
+            // The mapping reaches the segments only here; DialogResult stays unset, so ShowDialog
+            // returns false or null.
+            (DataContext as ExternalFactorsSetsToSegmentMapperVM)?.CommitCommand.Execute(null);
             this.Close();
         }
     }

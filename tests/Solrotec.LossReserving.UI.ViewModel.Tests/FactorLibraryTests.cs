@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Prirebex.Model;
+using Prirebex.Model.Interface;
+using Prirebex.Model.ReservePro;
+using Solrotec.LossReserving.UI.ViewModel.Model;
+using Solrotec.LossReserving.UI.ViewModel.ReservePro;
+using Solrotec.ReservePro.Services;
+using Xunit;
+
+namespace Solrotec.LossReserving.UI.ViewModel.Tests
+{
+    /// <summary>
+    /// Historical and external factor libraries of a project with one segment over the engine
+    /// stand-in. ProjectViewModel's and Segment's constructors name WPF types, which Mono lacks, so
+    /// both are built bare with the members these jobs read; the segment's model is 002's own.
+    /// </summary>
+    [Collection("XEngine")]
+    public class FactorLibraryTests
+    {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        private static (ProjectViewModel, Segment, IExhibitModel) NewProject(Solrotec.ReservePro.ObjectModel.Project project)
+        {
+            var odm = new ObjectDefinitionManager();
+            var exhibit = odm.CreateNewExhibit(501, "Claims development", "CLD", DisplayType.None, -1, true, new List<FormulaToken>(), ExhibitType.Development);
+            var pvm = (ProjectViewModel)FormatterServices.GetUninitializedObject(typeof(ProjectViewModel));
+            typeof(ProjectViewModel).GetMethod("RecyclePropertyObservable", Private).Invoke(pvm, null);
+            typeof(ProjectViewModel).GetField("lazyOdm", Private).SetValue(pvm, new Lazy<ObjectDefinitionManager>(() => odm));
+            pvm.HistoricalFactorsLibraryDictionary = new Dictionary<HistoricalFactorScale, Dictionary<Tuple<DateTime, HistoricalFactorsType>, HistoricalFactorsLibrary>>();
+            var segment = (Segment)FormatterServices.GetUninitializedObject(typeof(Segment));
+            var model = new SegmentModel(project, pvm);
+            typeof(Segment).GetField("segmentModel", Private).SetValue(segment, model);
+            typeof(Segment).GetField("_externalFactorsSets", Private).SetValue(segment, new ObservableCollection<ExternalFactorsSet>());
+            segment.Name = "North";
+            typeof(ProjectViewModel).GetProperty("Segments").SetValue(pvm, new ObservableCollection<Segment> { segment });
+            return (pvm, segment, model.GetExhibit(exhibit.Id));
+        }
+
+        [Fact]
+        public void Historical_factors_export_is_read_back_by_the_import()
+        {
+            using (var project = XEngine.Create(5, 12, 2015, 12, 5, 12, 12, 12, false))
+            {
+                var (pvm, _, exhibit) = NewProject(project);
+                // HistoricalFactorsType's aliases make Type.ToString() "SelectedFactors" under Mono.
+                exhibit.InitializeHistory(new[] { new HistoricalFactor { Type = HistoricalFactorsType.Selected, ValuationDate = new DateTime(2019, 12, 31), NumberOfDevelopmentPeriods = 2, LengthOfDevelopmentPeriod = 12, FirstPeriod = 12, Factors = new double?[] { 1.5, 1.2 } } });
+                var file = Path.GetTempFileName();
+                var settings = new ProjectSettings(pvm, null);
+                try
+                {
+                    pvm.ExportFactorsWithData(file);
+                    // The import reads the exposure type from the registered project settings.
+                    ObjectManager.Instance.Register(settings, "");
+                    var read = Assert.Single(pvm.ParseHistoricalFactorFile(file)["North"]["Claims development"]);
+
+                    Assert.Equal((HistoricalFactorsType.Selected, new DateTime(2019, 12, 31), 12, 12), (read.Type, read.ValuationDate, read.LengthOfDevelopmentPeriod, read.FirstPeriod));
+                    Assert.Equal(new double?[] { 1.5, 1.2 }, read.Factors);
+                }
+                finally
+                {
+                    ObjectManager.Instance.UnRegister(settings);
+                    File.Delete(file);
+                }
+            }
+        }
+
+        [Fact]
+        public void Mapped_external_factor_sets_reach_the_segment_on_commit()
+        {
+            using (var project = XEngine.Create(5, 12, 2015, 12, 5, 12, 12, 12, false))
+            {
+                var (pvm, segment, _) = NewProject(project);
+                pvm.ID = Guid.NewGuid().ToString();
+                var library = new ExternalFactorsLibrary { Name = "Industry" };
+                library.ExternalFactorsSets.Add(new ExternalFactorsSet(library) { Name = "Paid", ExhibitName = "CLD" });
+                library.ExternalFactorsSets.Add(new ExternalFactorsSet(library) { Name = "Incurred", ExhibitName = "CLD" });
+                // The mapper finds the project as the window's view model does.
+                ObjectManager.Instance.Register(pvm, "");
+                try
+                {
+                    var mapper = new ExternalFactorsSetsToSegmentMapperVM(library);
+                    mapper.ExternalFactorsSetsFriendlyNames.Single(n => n.FriendlyName == "Industry - Paid").IsSelected = true;
+                    mapper.MapAllCommand.Execute(null);
+                    Assert.Empty(segment.ExternalFactorsSets);
+
+                    mapper.CommitCommand.Execute(null);
+                    Assert.Equal(new[] { "Industry - Paid" }, segment.ExternalFactorsSets.Select(s => s.FriendlyName));
+                }
+                finally
+                {
+                    ObjectManager.Instance.UnRegister(pvm);
+                }
+            }
+        }
+    }
+}
