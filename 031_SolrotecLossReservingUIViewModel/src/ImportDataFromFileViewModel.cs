@@ -135,7 +135,23 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
-        public DateTime? AsOfDate { get; set; }
+        DateTime? _asOfDate;
+        public DateTime? AsOfDate
+        {
+            get
+            {
+                return _asOfDate;
+            }
+            set
+            {
+                if (_asOfDate != value)
+                {
+                    _asOfDate = value;
+                    OnPropertyChanged(() => this.AsOfDate);
+                    ImportDataCommand.RaiseCanExecuteChanged();
+                }
+            }
+        }
 
         public ImportDataFromFileViewModel()
         {
@@ -215,8 +231,6 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     var okDevDate = DataColumns.Where(c => c.ColumnType == ColumnTypeEnum.DevelopmentDate).Count() == 1;
                     var okClassField = DataColumns.Where(c => c.ColumnType == ColumnTypeEnum.ClassField).Count() > 0;
                     var okDataField = DataColumns.Where(c => c.ColumnType == ColumnTypeEnum.DataField).Count() > 0;
-                    // AsOfDate raises no change notification, so setting it alone does not
-                    // re-enable the command; the next column change does.
                     var okAsOfDate = this.AsOfDate != null;
                     return okExpDate && okDevDate && okClassField && okDataField && okAsOfDate;
                 }

@@ -293,6 +293,84 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
+        /// <summary>
+        /// Map Measures: shows the selected source's measures with the tables they load into (as
+        /// last mapped for this project or source) and stores the confirmed mapping where
+        /// StartLoadingTriangles reads it.
+        /// </summary>
+        private async void MapMeasures()
+        {
+            if (DataSourceRef == null)
+            {
+                NotifyDataSourceNotAvailable(ProjectVM.DataSourceRef);
+                return;
+            }
+
+            try
+            {
+                var source = DataSourceRef;
+                DataField[] fields;
+                MapDataToTablesViewModel vm;
+                bool hasLimit;
+                using (await DialogService.StartSpinning())
+                {
+                    var ds = Edm.Current;
+                    var mapped = (ProjectVM.MeasureMap != null && ProjectVM.MeasureMap.Count > 0 ? ProjectVM.MeasureMap.ToArray()
+                        : DataConfigurationStore.HasConfig(source) ? DataConfigurationStore.Get(source).DataField : null) ?? new DataField[0];
+                    fields = ((await ds.FetchDataDescriptorAsync(source.Ref)).DataFields ?? new DataField[0])
+                        .Select(f => new DataField { Name = f.Name, Incremental = f.Incremental, Target = mapped.FirstOrDefault(m => m.Name == f.Name)?.Target })
+                        .ToArray();
+                    hasLimit = await ds.HasLimit(source.Ref);
+                    vm = NewMappingViewModel(fields, new InputTableVM { ProjectVM = ProjectVM }, hasLimit, ProjectVM.TreatMissingDataAsZero);
+                }
+
+                var result = await ConfigureDataMappingRequest.RaiseAsync(new ConfigureDataMapping { Title = "Map Measures", Content = vm, Mapping = fields, HasLimit = hasLimit });
+                if (!result.Confirmed)
+                {
+                    return;
+                }
+
+                var configured = (ConfiguredDataMapping)result.Content;
+                ProjectVM.MeasureMap = StoreMeasureMapping(source, fields, configured);
+                ProjectVM.TreatMissingDataAsZero = configured.TreatMissingDataAsZero;
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.Log(ex.ToString(), "MapMeasures");
+                ShowErrorNotification("Cannot map measures: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The mapping window's view model, reading and saving measure mappers through this
+        /// controller.
+        /// </summary>
+        public MapDataToTablesViewModel NewMappingViewModel(IEnumerable<DataField> fields, InputTableVM tables, bool hasLimit, bool treatMissingDataAsZero)
+        {
+            return new MapDataToTablesViewModel(fields, tables, hasLimit, treatMissingDataAsZero)
+            {
+                Controller = this,
+                GetMappingAsyncFunc = async (databaseId, mapperId) => GetMappingFromMapper(await GetMeasureMapperFromDb(databaseId, mapperId)),
+                GetMappingMeasureMapperOptionsAsyncFunc = async (databaseId, mapperId) => GetTreatMissingDataAsZeroFromMapper(await GetMeasureMapperFromDb(databaseId, mapperId))
+            };
+        }
+
+        /// <summary>
+        /// Stores a confirmed mapping as the source's data configuration: each measure's Target is
+        /// the name of the table it was mapped to (none when unmapped). Returns the fields stored.
+        /// </summary>
+        public DataField[] StoreMeasureMapping(DataSourceRef source, IEnumerable<DataField> fields, ConfiguredDataMapping mapping)
+        {
+            var stored = fields.Select(f => new DataField
+            {
+                Name = f.Name,
+                Incremental = f.Incremental,
+                Target = mapping.Mapping.TryGetValue(f.Name, out var table) ? table.Name : null
+            }).ToArray();
+            DataConfigurationStore.Set(source, new DataSetDescriptor { Name = source.Name, DataField = stored, TreatMissingDataAsZero = mapping.TreatMissingDataAsZero });
+            return stored;
+        }
+
         private void HandleCancelNotification(TaskCanceledException ex)
         {
             string message = "No data loaded: " + ex.Message;

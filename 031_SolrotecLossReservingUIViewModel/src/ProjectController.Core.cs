@@ -69,6 +69,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
             SaveExhibitOptionsToFileCommand = new DelegateCommand(async () => await SaveExhibitOptionsToFile(), CanSaveExhibitOptionsToFile);
             RefreshTrianglesCommand = new DelegateCommand(() => StartLoadingTriangles(ReportLoadResults), CanLoadTriangles);
             ShowDataTypesCommand = new DelegateCommand(() => SetTodSource(), CanLoadTriangles);
+            MapMeasuresCommand = new DelegateCommand(MapMeasures, CanLoadTriangles);
+            ImportDataFromFileCommand = new DelegateCommand(() => ImportDataFromFileRequest.Raise(new Notification { Title = "Import Data From File" }), () => Edm != null && Edm.IsConnected);
             ShowDimensionsCommand = new DelegateCommand(ShowDimensions, CanShowDimensions);
             UndoCheckOutProjectCommand = new DelegateCommand(async () => await UndoCheckOutProject(), CanUndoCheckOutProject);
             SaveAndCheckInProjectToDatabaseCommand = Commands.DelegateCommandExt.FromAsyncHandler<bool>(SaveAndCheckInProjectToDatabase, CanSaveAndCheckInProjectToDatabase);
@@ -357,6 +359,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public DelegateCommand RefreshTrianglesCommand { get; }
         public DelegateCommand ShowDataTypesCommand { get; }
+        public DelegateCommand MapMeasuresCommand { get; }
+        public DelegateCommand ImportDataFromFileCommand { get; }
         public DelegateCommand ShowDimensionsCommand { get; }
         public DelegateCommand UndoCheckOutProjectCommand { get; }
         public Commands.DelegateCommandExt SaveAndCheckInProjectToDatabaseCommand { get; }
@@ -377,7 +381,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// </summary>
         public void UpdateCommands()
         {
-            foreach (var command in new[] { _loadCollectionViewCommand, _saveCollectionViewCommand, RefreshTrianglesCommand, ShowDataTypesCommand, ShowDimensionsCommand, UndoCheckOutProjectCommand })
+            foreach (var command in new[] { _loadCollectionViewCommand, _saveCollectionViewCommand, RefreshTrianglesCommand, ShowDataTypesCommand, MapMeasuresCommand, ImportDataFromFileCommand, ShowDimensionsCommand, UndoCheckOutProjectCommand })
                 command.RaiseCanExecuteChanged();
 
             foreach (var command in new[] { SaveCollectionViewToDbCommand, LoadCollectionViewFromDbCommand, SaveExhibitOptionsToFileCommand })
@@ -397,6 +401,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             RefreshTrianglesCommand.RaiseCanExecuteChanged();
             ShowDataTypesCommand.RaiseCanExecuteChanged();
+            MapMeasuresCommand.RaiseCanExecuteChanged();
+            ImportDataFromFileCommand.RaiseCanExecuteChanged();
         }
 
         private bool CanLoadTriangles()
@@ -425,6 +431,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public InteractionRequest<Confirmation> OpenSegmentsDimensionsWindowRequest { get; } = new InteractionRequest<Confirmation>();
         public InteractionRequest<Confirmation> SelectSegmentsRequest { get; } = new InteractionRequest<Confirmation>();
         public InteractionRequest<Confirmation> GetLimitAmountRequest { get; } = new InteractionRequest<Confirmation>();
+        public InteractionRequest<Interactions.ConfigureDataMapping> ConfigureDataMappingRequest { get; } = new InteractionRequest<Interactions.ConfigureDataMapping>();
+        public InteractionRequest<Notification> ImportDataFromFileRequest { get; } = new InteractionRequest<Notification>();
         public InteractionRequest<Confirmation> SelectToDSourceForSegmentsRequest { get; } = new InteractionRequest<Confirmation>();
         public InteractionRequest<Confirmation> ShowEnterpriseTableConflictsRequest { get; } = new InteractionRequest<Confirmation>();
         public InteractionRequest<Confirmation> CloseEnterpriseProjectRequest { get; } = new InteractionRequest<Confirmation>();

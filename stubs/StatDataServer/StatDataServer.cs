@@ -3,6 +3,7 @@
 // serves only these routes:
 //   GET    api/SourceData                         list of data sources (absolute URLs)
 //   PUT    api/SourceData?name=&evalDate=         new data source from a multipart CSV + record definition
+//   POST   api/SourceData/{id}/UploadCsv?evalDate= the rows of a multipart CSV appended to that source
 //   GET    api/SourceData/{id}                    its record definition
 //   GET    api/SourceData/{id}/DataSet            its data set: evaluation date, base and development date ranges
 //   GET    api/SourceData/{id}/Segments           its one segment (the whole source), splits at .../Splits
@@ -11,7 +12,12 @@
 //   POST   api/SourceData/{id}/Data?...           start a triangle query; the reply body is a poll URL
 //   GET    api/Jobs/{id}                          204 while running, then the SegmentListDataObject
 //   DELETE api/Jobs/{id}                          drop a query
+//   GET    [api/]factdatabases/{id}               the enterprise server's answer for the fact database
+//                                                 that source {id} belongs to (the load's permission check)
 // Errors come back as {"message":"..."}. A server built with a token refuses other bearer tokens.
+// A server given an enterprise server (stubs/ZentaBexServer's URL) and the fact database its
+// sources belong to passes every other request on to it, with the caller's Authorization and
+// X-AE-USERKEY, so that one DataServer address serves both (the program asks both at that address).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -37,6 +43,8 @@ namespace StatDataServer
 		private readonly string _token;
 		private readonly ConcurrentDictionary<string, DataSource> _sources = new ConcurrentDictionary<string, DataSource>();
 		private readonly ConcurrentDictionary<string, Task<SegmentListDataObject>> _jobs = new ConcurrentDictionary<string, Task<SegmentListDataObject>>();
+		private readonly Uri _enterprise;
+		private readonly int _factDatabase;
 		private int _lastId;
 
 		public Uri BaseUri { get; }
@@ -44,9 +52,11 @@ namespace StatDataServer
 		/// <summary>Requests seen, as "METHOD path", for callers that check what was asked.</summary>
 		public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
 
-		public StatDataServer(string token = null, int port = 0)
+		public StatDataServer(string token = null, int port = 0, string enterprise = null, int factDatabase = 0)
 		{
 			_token = token;
+			_enterprise = enterprise == null ? null : new Uri(enterprise);
+			_factDatabase = factDatabase;
 			if (port == 0)
 			{
 				var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -62,7 +72,8 @@ namespace StatDataServer
 
 		public static void Main(string[] args)
 		{
-			using (var server = new StatDataServer(args.Length > 1 ? args[1] : null, args.Length > 0 ? int.Parse(args[0]) : 0))
+			using (var server = new StatDataServer(args.Length > 1 && args[1] != "-" ? args[1] : null, args.Length > 0 ? int.Parse(args[0]) : 0,
+				args.Length > 3 ? args[2] : null, args.Length > 3 ? int.Parse(args[3]) : 0))
 			{
 				Console.WriteLine("Statistics data server at " + server.BaseUri + " (Enter stops it)");
 				Console.ReadLine();
@@ -98,6 +109,8 @@ namespace StatDataServer
 					await Reply(ctx, 200, Json(_sources.Values.OrderBy(s => int.Parse(s.Id)).Select(Describe)));
 				else if (path.Length == 2 && path[0] == "api" && path[1] == "SourceData" && req.HttpMethod == "PUT")
 					await Reply(ctx, 200, Json(Describe(await Create(req))));
+				else if (path.Length == 4 && path[0] == "api" && path[1] == "SourceData" && path[3] == "UploadCsv" && req.HttpMethod == "POST")
+					await Reply(ctx, 200, Json(Describe(await Append(Source(path[2]), req))));
 				else if (path.Length == 4 && path[0] == "api" && path[1] == "SourceData" && path[3] == "Data" && req.HttpMethod == "POST")
 					await Reply(ctx, 200, StartQuery(Source(path[2]), req), "text/plain");
 				else if (path.Length >= 3 && path.Length <= 4 && path[0] == "api" && path[1] == "SourceData" && req.HttpMethod == "GET")
@@ -113,6 +126,13 @@ namespace StatDataServer
 					else
 						await Reply(ctx, 200, Json(job.Result));
 				}
+				else if (path.Length >= 2 && path[path.Length - 2] == "factdatabases" && req.HttpMethod == "GET" && _enterprise != null)
+				{
+					Source(path[path.Length - 1]);
+					await Forward(ctx, new Uri(_enterprise, string.Join("/", path.Take(path.Length - 1)) + "/" + _factDatabase));
+				}
+				else if (_enterprise != null)
+					await Forward(ctx, new Uri(_enterprise, req.Url.AbsolutePath));
 				else
 					await Reply(ctx, 404, Error("No route for " + req.HttpMethod + " " + req.Url.AbsolutePath));
 			}
@@ -133,6 +153,27 @@ namespace StatDataServer
 				await ctx.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
 			}
 			ctx.Response.Close();
+		}
+
+		/// <summary>Passes the request on to the enterprise server and its answer back.</summary>
+		private static async Task Forward(HttpListenerContext ctx, Uri target)
+		{
+			var req = ctx.Request;
+			var message = new HttpRequestMessage(new HttpMethod(req.HttpMethod), new Uri(target.GetLeftPart(UriPartial.Path) + req.Url.Query));
+			foreach (var header in new[] { "Authorization", "X-AE-USERKEY" })
+				if (req.Headers[header] != null)
+					message.Headers.TryAddWithoutValidation(header, req.Headers[header]);
+			if (req.HasEntityBody)
+			{
+				message.Content = new StreamContent(req.InputStream);
+				message.Content.Headers.TryAddWithoutValidation("Content-Type", req.ContentType);
+			}
+			using (var client = new HttpClient())
+			using (var answer = await client.SendAsync(message))
+			{
+				var body = answer.Content == null ? null : await answer.Content.ReadAsStringAsync();
+				await Reply(ctx, (int)answer.StatusCode, string.IsNullOrEmpty(body) ? null : body, answer.Content?.Headers.ContentType?.MediaType ?? "application/json");
+			}
 		}
 
 		private static string Json(object value) => JsonConvert.SerializeObject(value);
@@ -168,7 +209,8 @@ namespace StatDataServer
 				case "Segments": return new[] { new SegmentRef { Name = s.Name, Id = s.Id, DataRef = self + "/Data", SplitRef = self + "/Splits" } };
 				case "Splits":
 					var classes = def.ClassFields ?? new ClassField[0];
-					var records = s.Rows.Select(r => classes.Select(c => string.Join(",", c.FieldName.Select(f => r[Array.IndexOf(s.Header, f)]))).ToArray())
+					// A class field that names no columns (as the program's import builds it) is its own column.
+					var records = s.Rows.Select(r => classes.Select(c => string.Join(",", (c.FieldName ?? new[] { c.Name }).Select(f => r[Array.IndexOf(s.Header, f)]))).ToArray())
 						.Distinct(StringArrayComparer.Instance).ToList();
 					return new StringRecordSet { FieldNames = classes.Select(c => c.Name).ToArray(), Records = records, Filtered = new string[0] };
 				case "Limits": return true;
@@ -176,7 +218,8 @@ namespace StatDataServer
 			}
 		}
 
-		private async Task<DataSource> Create(HttpListenerRequest req)
+		/// <summary>The record definition and the CSV lines of a multipart upload.</summary>
+		private static async Task<Tuple<RecordDefinition, string[]>> ReadUpload(HttpListenerRequest req)
 		{
 			var body = new StreamContent(req.InputStream);
 			body.Headers.ContentType = MediaTypeHeaderValue.Parse(req.ContentType);
@@ -186,6 +229,24 @@ namespace StatDataServer
 
 			var def = await parts["recordDefinition"].ReadAsAsync<RecordDefinition>(new MediaTypeFormatter[] { new XmlMediaTypeFormatter(), new JsonMediaTypeFormatter() });
 			var lines = (await parts["csvFile"].ReadAsStringAsync()).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			return Tuple.Create(def, lines);
+		}
+
+		/// <summary>Appends the uploaded rows, their columns taken by the source's header names.</summary>
+		private static async Task<DataSource> Append(DataSource source, HttpListenerRequest req)
+		{
+			var lines = (await ReadUpload(req)).Item2;
+			var header = lines[0].Split(',');
+			var columns = source.Header.Select(h => Array.IndexOf(header, h) >= 0 ? Array.IndexOf(header, h) : throw new ArgumentException("The upload has no column " + h)).ToArray();
+			source.Rows.AddRange(lines.Skip(1).Select(l => l.Split(',')).Select(r => columns.Select(c => r[c]).ToArray()));
+			return source;
+		}
+
+		private async Task<DataSource> Create(HttpListenerRequest req)
+		{
+			var upload = await ReadUpload(req);
+			var def = upload.Item1;
+			var lines = upload.Item2;
 			var source = new DataSource
 			{
 				Id = Interlocked.Increment(ref _lastId).ToString(CultureInfo.InvariantCulture),

@@ -19,6 +19,12 @@ namespace Solrotec.LossReserving.UI.Views
         public SelectSegmentsControl()
         {
             InitializeComponent();
+            // Splits of a lazily loading segment are fetched when the grid first shows them.
+            SelectSegmentsGrid.ItemsSourceChanged += async (s, e) =>
+            {
+                if (SelectSegmentsGrid.ItemsSource is ISelectableItemContainer container && container.IsLazy)
+                    await container.DoLazyAction();
+            };
         }
 
         private void SelectAllButton_Click(object sender, RoutedEventArgs e)
@@ -32,13 +38,12 @@ namespace Solrotec.LossReserving.UI.Views
         }
 
         /// <summary>
-        /// Marks every segment of the dialog (a DataConnectionViewModel) to be loaded or not.
+        /// Ticks or unticks every split of the dialog's (a DataConnectionViewModel's) segment tree.
         /// </summary>
-        private void SetAllSelected(bool isSelected)
+        private async void SetAllSelected(bool isSelected)
         {
             if (DataContext is DataConnectionViewModel viewModel)
-                foreach (var segment in viewModel.Segments)
-                    segment.IsSelected = isSelected;
+                await viewModel.Queries.SelectAll(isSelected);
         }
     }
 }

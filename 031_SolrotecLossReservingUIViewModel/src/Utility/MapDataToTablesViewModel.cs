@@ -74,6 +74,10 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
             SaveToFileCommand = new DelegateCommand(SaveToFile);
             LoadFromFileCommand = new DelegateCommand(LoadFromFile);
             ClearMappingCommand = new DelegateCommand(ClearMapping);
+            SaveToDbCommand = new DelegateCommand(SaveToDb, () => Controller != null);
+            LoadFromDbCommand = new DelegateCommand(LoadFromDb, () => Controller != null);
+            SaveMapperToDbRequest = new InteractionRequest<Confirmation>();
+            LoadMapperFromDbRequest = new InteractionRequest<Confirmation>();
             PickFile = new InteractionRequest<Confirmation>();
             ErrorMessageRequest = new InteractionRequest<Notification>();
         }
@@ -81,6 +85,15 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
         public ICommand SaveToFileCommand { get; private set; }
         public ICommand LoadFromFileCommand { get; private set; }
         public ICommand ClearMappingCommand { get; private set; }
+        public ICommand SaveToDbCommand { get; private set; }
+        public ICommand LoadFromDbCommand { get; private set; }
+
+        /// <summary>
+        /// Raised with a MeasureMappersViewModel of the workspace's measure mappers: the name to
+        /// save the mapping under, or the mapper to load.
+        /// </summary>
+        public InteractionRequest<Confirmation> SaveMapperToDbRequest { get; private set; }
+        public InteractionRequest<Confirmation> LoadMapperFromDbRequest { get; private set; }
 
         public InteractionRequest<Confirmation> PickFile { get; set; }
 
@@ -457,6 +470,60 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
                     });
 
                 DataSource = new ObservableCollection<MapEntry>(source);
+            }
+        }
+
+        private async Task<MeasureMappersViewModel> GetMappersFromDb()
+        {
+            await Controller.InitializeZentaBexIntegration();
+            var mappers = await Controller.GetMeasureMappersFromDb(Controller.SelectedWorkspace.WorkspaceId);
+            return new MeasureMappersViewModel(mappers, CurrentMapperId, Controller);
+        }
+
+        /// <summary>
+        /// Saves the mapped measures (measure name to table id) as a new mapper, or over the
+        /// mapper of the chosen name.
+        /// </summary>
+        private async void SaveToDb()
+        {
+            try
+            {
+                var mappers = await GetMappersFromDb();
+                var request = new Confirmation { Title = "Save Measure Mapper", Content = mappers };
+                SaveMapperToDbRequest.Raise(request);
+                if (!request.Confirmed)
+                {
+                    return;
+                }
+
+                var mapping = DataSource.Where(e => e.Table?.CatalogItem != null).Select(e => new KeyValuePair<string, int>(e.MeasureName, e.Table.GetId())).ToList();
+                var id = await Controller.UpdateMeasureMapperInDb(mappers.CurrentDatabaseId, mappers.CurrentMapperId, mappers.CurrentMapperName, mappers.CurrentMapperDescription, mapping, TreatMissingDataAsZero);
+                if (mappers.CurrentMapperId == null)
+                    AddMapper(id, mappers.CurrentMapperName);
+                else
+                    UpdateMapper(id, mappers.CurrentMapperName);
+            }
+            catch (Exception ex)
+            {
+                ErrorNotify("Failed to Save Mapper to the database.", ex);
+            }
+        }
+
+        private async void LoadFromDb()
+        {
+            try
+            {
+                var mappers = await GetMappersFromDb();
+                var request = new Confirmation { Title = "Load Measure Mapper", Content = mappers };
+                LoadMapperFromDbRequest.Raise(request);
+                if (request.Confirmed && mappers.CurrentMapperId != null)
+                {
+                    await LoadMapping(mappers.CurrentDatabaseId, mappers.CurrentMapperId);
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorNotify("Failed to Load Mapper from the database.", ex);
             }
         }
 

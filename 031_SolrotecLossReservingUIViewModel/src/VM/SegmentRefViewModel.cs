@@ -115,6 +115,25 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
         }
 
         /// <summary>
+        /// Ticks or unticks every split of every segment below this node (Select All / Unselect
+        /// All); splits not fetched yet are fetched first when ticking.
+        /// </summary>
+        public async Task SelectAll(bool isSelected)
+        {
+            foreach (var node in Nodes().Where(n => n.Splits != null).ToList())
+            {
+                if (isSelected && node.Splits.IsLazy)
+                {
+                    await node.Splits.DoLazyAction();
+                }
+                foreach (var split in node.Splits)
+                {
+                    split.IsSelected = isSelected;
+                }
+            }
+        }
+
+        /// <summary>
         /// This node and every node below it.
         /// </summary>
         public IEnumerable<SegmentRefViewModel> Nodes()
