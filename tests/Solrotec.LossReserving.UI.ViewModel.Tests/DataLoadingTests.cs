@@ -9,7 +9,6 @@ using Belnevan.Client.Common;
 using Belnevan.Client.Common.Interfaces;
 using Solrotec.Data.Interfaces;
 using Solrotec.Data.Net;
-using Solrotec.LossReserving.UI;
 using Solrotec.LossReserving.UI.ViewModel.Interactions;
 using Solrotec.LossReserving.UI.ViewModel.Model;
 using Solrotec.LossReserving.UI.ViewModel.VM;
@@ -24,15 +23,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
     /// permission check over stubs/StatDataServer and stubs/ZentaBexServer, and the segment
     /// dialog's Select All.
     /// </summary>
-    public sealed class DataLoadingTests : IClassFixture<EnterpriseAndLicenceTests.ServerFixture>
+    public sealed class DataLoadingTests
     {
-        private readonly EnterpriseAndLicenceTests.ServerFixture _fixture;
-
-        public DataLoadingTests(EnterpriseAndLicenceTests.ServerFixture fixture)
-        {
-            _fixture = fixture;
-        }
-
         [Fact]
         public void A_confirmed_mapping_is_stored_as_the_sources_configuration()
         {
@@ -63,7 +55,10 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
         [Fact]
         public async Task Load_permission_of_a_StatDataServer_source_is_the_seeded_one_of_its_fact_database()
         {
-            using (var stat = new StatDataServer.StatDataServer("alice-token", 0, _fixture.Server.BaseUrl, 10))
+            var enterprise = new ZentaBexServer.Server(ZentaBexServer.Store.Load(Path.Combine(Path.GetDirectoryName(typeof(DataLoadingTests).Assembly.Location), "seed.json")));
+            enterprise.Start(EnterpriseAndLicenceTests.ServerFixture.FreePort());
+            using (enterprise)
+            using (var stat = new StatDataServer.StatDataServer("alice-token", 0, enterprise.BaseUrl, 10))
             {
                 var dataServer = stat.BaseUri + "api";
                 var csv = Path.GetTempFileName();
@@ -84,8 +79,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
                 typeof(ExternalDataManager).GetField("_selected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(edm, (await sources.FetchDataSourcesAsync()).Single());
                 Assert.EndsWith("/SourceData/1", edm.Selected.Ref);
 
-                var sdk = new ZentaBexSdk("alice-token", null, new LicenseService());
-                _fixture.Compose(sdk);
+                // No licence service: the SDK leaves the process-wide certificate alone.
+                var sdk = new ZentaBexSdk("alice-token", null, null) { ConnectionManager = new ServerConnectionManager() };
                 var controller = new ProjectController { ZentaBexFacade = new ZentaBexFacade { ZentaBexSdk = sdk }, Edm = edm };
 
                 Assert.True(await controller.IsAuthorizadToLoadDatafromTod());
