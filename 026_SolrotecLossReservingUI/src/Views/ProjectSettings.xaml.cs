@@ -65,6 +65,9 @@ namespace Solrotec.LossReserving.UI.Views
                 {
                     currentProjSettings.EndEdit();
                 }
+                // The segments' stochastic input tables follow the committed choices.
+                foreach (var segment in ServiceLocator.Current.GetInstance<Solrotec.LossReserving.UI.ViewModel.ProjectController>().ProjectVM.SegmentsList)
+                    segment.Data?.SetMapping(_projectSettings.StochasticTableMapper);
             }
             this.Close(); 
         }
