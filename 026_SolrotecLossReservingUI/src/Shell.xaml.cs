@@ -149,13 +149,13 @@ namespace Solrotec.LossReserving.UI
                 shell.MyRibbon.ShowBackStage();
                 if (e.NewValue == null)
                 {
-                    shell.MyRibbon.BackStage.SelectedIndex = 4;
+                    shell.MyRibbon.BackStage.SelectedIndex = shell.RibbonBackStage.Items.IndexOf(shell.RecentMenuItem);
                     shell.HomeTab.IsChecked = false;
                     shell.MyRibbon.ShowBackStage();
                 }
                 else
                 {
-                    shell.MyRibbon.BackStage.SelectedIndex = 9;
+                    shell.MyRibbon.BackStage.SelectedIndex = shell.RibbonBackStage.Items.IndexOf(shell.AboutMenuItem);
                     shell.HomeTab.IsChecked = true;
                     shell.MyRibbon.HideBackStage();
                 }
@@ -424,6 +424,50 @@ namespace Solrotec.LossReserving.UI
                 MyRibbon.HideBackStage();
                 ProjectController.OpenProject(Path.Combine(recent.ProjectPath, recent.ProjectName));
             }
+        }
+
+        private void OpenProjectButtonClick(object sender, RoutedEventArgs e)
+        {
+            var fileName = Utilities.GetQualifiedLoadFilename();
+            if (fileName.Length > 0)
+            {
+                MyRibbon.HideBackStage();
+                ProjectController.OpenProject(fileName);
+            }
+        }
+
+        private void SaveProjectButtonClick(object sender, RoutedEventArgs e)
+        {
+            // A project with no file of its own yet (an enterprise one) is saved as a new file.
+            SaveProjectTo(Project.CurrentProject?.FilePath ?? Utilities.GetQualifiedSaveFilename(Project.Settings.ProjectName));
+        }
+
+        private void SaveProjectAsButtonClick(object sender, RoutedEventArgs e)
+        {
+            SaveProjectTo(Utilities.GetQualifiedSaveFilename(Project.Settings.ProjectName));
+        }
+
+        private async void SaveProjectTo(string fileName)
+        {
+            if (fileName.Length == 0)
+                return;
+
+            MyRibbon.HideBackStage();
+            try
+            {
+                ProjectController.SaveProject(fileName);
+            }
+            catch (Exception exception)
+            {
+                // A read-only file (the demo projects) is refused by the save.
+                await ProjectController.RaiseErrorMessageAsync("The project could not be saved to '" + fileName + "': " + exception.Message);
+            }
+        }
+
+        private async void CloseProjectButtonClick(object sender, RoutedEventArgs e)
+        {
+            if (await ProjectController.CanCloseProject())
+                ProjectController.CloseProject();
         }
 
         private void MyRibbon_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e)

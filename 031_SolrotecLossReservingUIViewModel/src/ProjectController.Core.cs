@@ -299,8 +299,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         /// <summary>
         /// Asks whether the program may close. A checked-out enterprise project is offered the same
-        /// choices as on closing it (save locally, save and check in, don't save); any other open
-        /// project asks for confirmation, since unsaved changes are lost.
+        /// choices as on closing it (CanCloseProject); any other open project asks for
+        /// confirmation, since unsaved changes are lost.
         /// </summary>
         public async Task<bool> CanShutdown()
         {
@@ -309,14 +309,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 return true;
 
             if (projectViewModel.IsProjectCheckedOutForCurrentUser())
-            {
-                var closeViewModel = new CloseEnterpriseProjectViewModel(SaveAndCheckInProjectToDatabaseCommand, SaveInterimProjectCommand);
-                var closeConfirmation = await CloseEnterpriseProjectRequest.RaiseAsync(new Confirmation { Title = "Close Project", Content = closeViewModel });
-                if (!closeConfirmation.Confirmed)
-                    return false;
-
-                return await closeViewModel.Result.Execute<bool>();
-            }
+                return await CanCloseProject();
 
             var confirmation = await LossOfDataWarningRequest.RaiseAsync(new Confirmation
             {
@@ -324,6 +317,21 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 Content = "Any changes made since the project was last saved will be lost." + Environment.NewLine + "Do you wish to continue?"
             });
             return confirmation.Confirmed;
+        }
+
+        /// <summary>
+        /// Whether the open project may close. A checked-out enterprise project is offered save
+        /// locally, save and check in, or don't save; the choice's result decides (Cancel, or
+        /// closing the dialog, keeps the project open).
+        /// </summary>
+        public async Task<bool> CanCloseProject()
+        {
+            if (ProjectVM?.IsProjectCheckedOutForCurrentUser() != true)
+                return true;
+
+            var closeViewModel = new CloseEnterpriseProjectViewModel(SaveAndCheckInProjectToDatabaseCommand, SaveInterimProjectCommand);
+            await CloseEnterpriseProjectRequest.RaiseAsync(new Confirmation { Title = "Close Project", Content = closeViewModel });
+            return await closeViewModel.Result.Execute<bool>();
         }
 
         private void AddRecentProject(string filePath)

@@ -11,8 +11,9 @@ using Solrotec.LossReserving.UI.ViewModel;
 namespace Solrotec.LossReserving.UI.Controls
 {
     /// <summary>
-    /// A modal dialog showing a content control above OK and Cancel buttons. OK hands the work to
-    /// the data context: a DialogViewModel saves and closes the dialog through its SaveCommand; a
+    /// A modal dialog showing a content control above OK and Cancel buttons (and a
+    /// DialogViewModel's extension buttons where it has them). OK hands the work to the data
+    /// context: a DialogViewModel saves and closes the dialog through its SaveCommand; a
     /// TableDefinitionModel stores its definition and the dialog closes with true once it is
     /// stored; any other data context closes with true once every bound input is valid. Cancel
     /// goes through a DialogViewModel's CancelCommand (which asks before dropping changes), and
