@@ -37,8 +37,7 @@ public class PrintJobOptionsViewModel : BindableBase
 		// explicit save step.
 		_printJobOptions = controller.ProjectVM.PrintJobOptions;
 
-		// The setter ignores the value it is given, so this always resets the format to Text each
-		// time the view model is created.
+		// This always resets the format to Text each time the view model is created.
 		IsTextArrayData = true;
 
 		_segments = new SelectableItemsCollection<Segment>(ProjectController.ProjectVM.OrderedSegments);
@@ -115,8 +114,11 @@ public class PrintJobOptionsViewModel : BindableBase
 		get => PrintJobOptions.ArrayDataFormat == ArrayDataFormat.Text;
 		set
 		{
-			// Both array-format setters ignore the value they are given; binding false to one does
-			// not select the other.
+			// Only true selects a format: the radio button that a group clears sends false.
+			if (!value)
+			{
+				return;
+			}
 			PrintJobOptions.ArrayDataFormat = ArrayDataFormat.Text;
 			OnPropertyChanged(() => IsTextArrayData);
 			OnPropertyChanged(() => IsImageArrayData);
@@ -128,6 +130,10 @@ public class PrintJobOptionsViewModel : BindableBase
 		get => PrintJobOptions.ArrayDataFormat == ArrayDataFormat.Image;
 		set
 		{
+			if (!value)
+			{
+				return;
+			}
 			PrintJobOptions.ArrayDataFormat = ArrayDataFormat.Image;
 			OnPropertyChanged(() => IsTextArrayData);
 			OnPropertyChanged(() => IsImageArrayData);
@@ -139,19 +145,19 @@ public class PrintJobOptionsViewModel : BindableBase
 		// Medium quality also reports as Low here, so a Low radio button shows as checked for
 		// both.
 		get => PrintJobOptions.IsLowQuality || PrintJobOptions.IsMediumQuality;
-		set => ImageQuality = ImageQuality.Low;
+		set { if (value) ImageQuality = ImageQuality.Low; }
 	}
 
 	public bool IsMediumQuality
 	{
 		get => PrintJobOptions.IsMediumQuality;
-		set => ImageQuality = ImageQuality.Medium;
+		set { if (value) ImageQuality = ImageQuality.Medium; }
 	}
 
 	public bool IsHighQuality
 	{
 		get => ImageQuality == ImageQuality.High;
-		set => ImageQuality = ImageQuality.High;
+		set { if (value) ImageQuality = ImageQuality.High; }
 	}
 
 	public bool IsCustomQuality
@@ -159,6 +165,10 @@ public class PrintJobOptionsViewModel : BindableBase
 		get => ImageQuality == ImageQuality.Custom;
 		set
 		{
+			if (!value)
+			{
+				return;
+			}
 			ImageQuality = ImageQuality.Custom;
 			// Selecting Custom restores the last custom DPI instead of keeping the previous
 			// preset's value.
