@@ -6,23 +6,29 @@ using PdfSharp.Drawing;
 using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 using PdfSharp.WPFonts;
+using PageLabel = Solrotec.LossReserving.UI.ViewModel.Model.Printing.PageLabel;
+using PageScaling = Solrotec.LossReserving.UI.ViewModel.Model.Printing.PageScaling;
 
 namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
 {
     /// <summary>
     /// Lays the printed objects of a print job out on PDF pages: each page has a header and a
-    /// footer line (left, center and right texts) inside the margins, and up to ObjectsPerPage
-    /// objects stacked between them, each a title over its image, scaled down to fit its share of
-    /// the page (never up). Page size (a PdfSharp PageSize name), orientation and margins (inches)
-    /// apply to the pages closed after they are set.
+    /// footer (left, center and right texts, in the fonts and colours of HeaderLabels and
+    /// FooterLabels) inside the margins, and up to ObjectsPerPage objects stacked between them,
+    /// each a title (left, center and right labels in their own fonts and colours) over its image.
+    /// The image is scaled by Scaling: NumberOfObjectsPerPage scales it down to fit its share of
+    /// the page (never up), ManuallyScalePercent prints that percent of it, and the fit modes fill
+    /// the room (up or down; the image is already capped to the page, so none overflows). A label
+    /// without a font prints in Arial 9, without a colour in black; "\n" breaks its lines. Page
+    /// size (a PdfSharp PageSize name), orientation, margins (inches), scaling and labels apply to
+    /// the pages closed after they are set.
     /// </summary>
     public sealed class PdfPageComposer
     {
         private const double PointsPerInch = 72.0;
         private const double LabelHeight = 14.0;
-        private const double TitleHeight = 16.0;
 
-        private readonly List<Tuple<XImage, string>> _pending = new List<Tuple<XImage, string>>();
+        private readonly List<Tuple<XImage, PageLabel[]>> _pending = new List<Tuple<XImage, PageLabel[]>>();
 
         static PdfPageComposer()
         {
@@ -41,6 +47,8 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
             PageSize = "Letter";
             LeftMargin = TopMargin = RightMargin = BottomMargin = 0.5;
             ObjectsPerPage = 1;
+            Scaling = PageScaling.NumberOfObjectsPerPage;
+            ManuallyScalePercent = 100;
             NextPageNumber = 1;
         }
 
@@ -57,6 +65,15 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
         public double BottomMargin { get; set; }
 
         public int ObjectsPerPage { get; set; }
+
+        public PageScaling Scaling { get; set; }
+
+        public int ManuallyScalePercent { get; set; }
+
+        /// <summary>The left, center and right labels whose fonts and colours the header texts print in.</summary>
+        public IList<PageLabel> HeaderLabels { get; set; }
+
+        public IList<PageLabel> FooterLabels { get; set; }
 
         /// <summary>The number the next closed page gets; each closed page adds one.</summary>
         public int NextPageNumber { get; set; }
@@ -75,7 +92,16 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
         /// </summary>
         public bool AddObject(Stream image, string title)
         {
-            _pending.Add(Tuple.Create(XImage.FromStream(image), title ?? string.Empty));
+            return AddObject(image, new PageLabel(string.Empty, title), null, null);
+        }
+
+        /// <summary>
+        /// Queues an object under its title labels (their texts already filled in); true when the
+        /// page is full and should be closed.
+        /// </summary>
+        public bool AddObject(Stream image, PageLabel leftTitle, PageLabel centerTitle, PageLabel rightTitle)
+        {
+            _pending.Add(Tuple.Create(XImage.FromStream(image), new[] { leftTitle, centerTitle, rightTitle }));
             return _pending.Count >= Math.Max(1, ObjectsPerPage);
         }
 
@@ -94,30 +120,32 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
 
             using (var gfx = XGraphics.FromPdfPage(page))
             {
-                var font = new XFont("Arial", 9);
                 double left = LeftMargin * PointsPerInch;
                 double top = TopMargin * PointsPerInch;
                 double width = page.Width.Point - left - RightMargin * PointsPerInch;
                 double bottom = page.Height.Point - BottomMargin * PointsPerInch;
 
-                DrawLabels(gfx, font, header, left, top, width);
-                DrawLabels(gfx, font, footer, left, bottom - LabelHeight, width);
+                var headerLabels = WithTexts(HeaderLabels, header);
+                var footerLabels = WithTexts(FooterLabels, footer);
+                double headerHeight = Math.Max(LabelHeight, LabelsHeight(headerLabels));
+                double footerHeight = Math.Max(LabelHeight, LabelsHeight(footerLabels));
+                DrawLabels(gfx, headerLabels, left, top, width);
+                DrawLabels(gfx, footerLabels, left, bottom - footerHeight, width);
 
-                double areaTop = top + LabelHeight;
-                double slotHeight = (bottom - LabelHeight - areaTop) / _pending.Count;
-                var titleFont = new XFont("Arial", 10, XFontStyleEx.Bold);
+                double areaTop = top + headerHeight;
+                double slotHeight = (bottom - footerHeight - areaTop) / _pending.Count;
                 for (int i = 0; i < _pending.Count; i++)
                 {
                     double slotTop = areaTop + i * slotHeight;
                     var image = _pending[i].Item1;
-                    if (_pending[i].Item2.Length > 0)
-                    {
-                        gfx.DrawString(_pending[i].Item2, titleFont, XBrushes.Black,
-                            new XRect(left, slotTop, width, TitleHeight), XStringFormats.TopLeft);
-                    }
-                    double imageHeight = Math.Max(1.0, slotHeight - TitleHeight);
-                    double scale = Math.Min(1.0, Math.Min(width / image.PointWidth, imageHeight / image.PointHeight));
-                    gfx.DrawImage(image, left, slotTop + TitleHeight, image.PointWidth * scale, image.PointHeight * scale);
+                    double titleHeight = LabelsHeight(_pending[i].Item2);
+                    DrawLabels(gfx, _pending[i].Item2, left, slotTop, width);
+                    double imageHeight = Math.Max(1.0, slotHeight - titleHeight);
+                    double fit = Math.Min(width / image.PointWidth, imageHeight / image.PointHeight);
+                    double scale = Scaling == PageScaling.NumberOfObjectsPerPage ? Math.Min(1.0, fit)
+                        : Scaling == PageScaling.ManuallyScalePercent ? Math.Min(1.0, fit) * ManuallyScalePercent / 100.0
+                        : fit;
+                    gfx.DrawImage(image, left, slotTop + titleHeight, image.PointWidth * scale, image.PointHeight * scale);
                 }
             }
 
@@ -132,15 +160,55 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
             Document.Save(path);
         }
 
-        private static void DrawLabels(XGraphics gfx, XFont font, IList<string> labels, double left, double top, double width)
+        /// <summary>The texts in the fonts and colours of the labels at the same places.</summary>
+        private static PageLabel[] WithTexts(IList<PageLabel> styles, IList<string> texts)
         {
-            if (labels == null)
-                return;
+            var labels = new PageLabel[3];
+            for (int i = 0; texts != null && i < Math.Min(3, texts.Count); i++)
+            {
+                var style = styles != null && i < styles.Count ? styles[i] : null;
+                labels[i] = new PageLabel(string.Empty, texts[i]) { Font = style?.Font, Color = style?.Color ?? default(System.Drawing.Color) };
+            }
+            return labels;
+        }
+
+        private static XFont ToXFont(PageLabel label)
+        {
+            var font = label.Font;
+            return font == null ? new XFont("Arial", 9) : new XFont(font.Name, font.SizeInPoints, (XFontStyleEx)(int)font.Style);
+        }
+
+        private static string[] Lines(PageLabel label)
+        {
+            return string.IsNullOrEmpty(label?.Label) ? new string[0] : label.Label.Replace("\r\n", "\n").Split('\n');
+        }
+
+        /// <summary>The height of the tallest of the labels.</summary>
+        private static double LabelsHeight(IList<PageLabel> labels)
+        {
+            double height = 0;
+            foreach (var label in labels)
+            {
+                if (Lines(label).Length > 0)
+                    height = Math.Max(height, Lines(label).Length * ToXFont(label).GetHeight());
+            }
+            return height;
+        }
+
+        private static void DrawLabels(XGraphics gfx, IList<PageLabel> labels, double left, double top, double width)
+        {
             var formats = new[] { XStringFormats.TopLeft, XStringFormats.TopCenter, XStringFormats.TopRight };
             for (int i = 0; i < Math.Min(3, labels.Count); i++)
             {
-                if (!string.IsNullOrEmpty(labels[i]))
-                    gfx.DrawString(labels[i], font, XBrushes.Black, new XRect(left, top, width, LabelHeight), formats[i]);
+                var lines = Lines(labels[i]);
+                if (lines.Length == 0)
+                    continue;
+                var font = ToXFont(labels[i]);
+                var color = labels[i].Color;
+                var brush = color.IsEmpty ? XBrushes.Black : new XSolidBrush(XColor.FromArgb(color.A, color.R, color.G, color.B));
+                double lineHeight = font.GetHeight();
+                for (int line = 0; line < lines.Length; line++)
+                    gfx.DrawString(lines[line], font, brush, new XRect(left, top + line * lineHeight, width, lineHeight), formats[i]);
             }
         }
 

@@ -19,8 +19,10 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
     /// project and the segment in the chosen folder. The list is walked as PrintLevelService walks
     /// it: directives set the page setup, options, titles and numbering for the items after them;
     /// each table or graph is built by its print helper (one control per pass), rendered to an
-    /// image at the job's quality and laid out by PdfPageComposer, ObjectsPerPage to a page, with
-    /// the page header and footer labels filled in (VariableFieldsHelper).
+    /// image at the job's quality and laid out by PdfPageComposer under the current table title,
+    /// as the scaling sets, with the table title, page header and footer labels filled in
+    /// (VariableFieldsHelper) and printed in their fonts and colours. A page setup's labels take
+    /// the fonts and colours its page titles keep for them.
     /// </summary>
     public class PrintToPdfFileService : IPrintToFileService
     {
@@ -33,8 +35,9 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
         private PdfPageComposer _composer;
         private Segment _segment;
         private PrintingPrintOptionsItem _currentOptions = new PrintingPrintOptionsItem();
-        private PrintingPageHeaderItem _currentHeader;
-        private PrintingPageFooterItem _currentFooter;
+        private PageLabel[] _currentHeader;
+        private PageLabel[] _currentFooter;
+        private PageLabel[] _currentTitle;
         private IPrintingItemViewModel _firstItemOnPage;
         private string _lastTitle = string.Empty;
         private bool _cancelled;
@@ -158,13 +161,14 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                 ContentControl wrapped = helper.WrapPrintableControl(control);
                 var title = helper.GetTitle(_segment, item, wrapped);
                 var contentSize = new Size(_composer.ContentWidthInInches, _composer.ContentHeightInInches);
-                using (var image = _imageConverter.Convert(control, _jobOptions.ImageQuality,
-                    ImageQualityHelper.GetImageDpi(_jobOptions.ImageQuality), contentSize))
+                var dpi = _jobOptions.ImageQuality == ImageQuality.Custom ? _jobOptions.ImageDpi : ImageQualityHelper.GetImageDpi(_jobOptions.ImageQuality);
+                using (var image = _imageConverter.Convert(control, _jobOptions.ImageQuality, dpi, contentSize))
                 {
                     if (_composer.PendingObjectCount == 0)
                         _firstItemOnPage = itemViewModel;
                     _lastTitle = title ?? string.Empty;
-                    if (_composer.AddObject(image, title))
+                    var titles = FillLabels(GetFields(itemViewModel, _lastTitle), _currentTitle);
+                    if (_composer.AddObject(image, titles[0], titles[1], titles[2]))
                         ClosePage();
                 }
                 (control as IDisposePrint)?.Dispose();
@@ -175,29 +179,36 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
         {
             if (_composer == null || _composer.PendingObjectCount == 0)
                 return;
-            var fields = GetFields();
+            var fields = GetFields(_firstItemOnPage, _lastTitle);
+            _composer.HeaderLabels = _currentHeader;
+            _composer.FooterLabels = _currentFooter;
             _composer.ClosePage(
-                Labels(fields, _currentHeader?.LeftLabel, _currentHeader?.CenterLabel, _currentHeader?.RightLabel),
-                Labels(fields, _currentFooter?.LeftLabel, _currentFooter?.CenterLabel, _currentFooter?.RightLabel));
+                FillLabels(fields, _currentHeader).Select(l => l?.Label).ToArray(),
+                FillLabels(fields, _currentFooter).Select(l => l?.Label).ToArray());
             _firstItemOnPage = null;
         }
 
-        private static string[] Labels(Dictionary<string, string> fields, params string[] labels)
+        /// <summary>
+        /// Copies of the (left, center, right) labels, in their fonts and colours, with the fields
+        /// filled in; no labels give three nulls.
+        /// </summary>
+        public static PageLabel[] FillLabels(Dictionary<string, string> fields, IList<PageLabel> labels)
         {
-            return labels.Select(l => VariableFieldsHelper.ConvertLabel(fields, l)).ToArray();
+            return (labels ?? new PageLabel[3]).Select(l => l == null ? null
+                : new PageLabel(l) { Label = VariableFieldsHelper.ConvertLabel(fields, l.Label) }).ToArray();
         }
 
         /// <summary>
-        /// The values of the page label fields for the page being closed.
+        /// The values of the label fields for the given item (the first on the page being closed,
+        /// or the one being titled) and table name.
         /// </summary>
-        private Dictionary<string, string> GetFields()
+        private Dictionary<string, string> GetFields(IPrintingItemViewModel item, string tableName)
         {
             var project = _viewModel.ProjectController.ProjectVM;
             var settings = project.Settings;
             var filePath = project.ProjectSaveFilePath ?? string.Empty;
             var fileTime = File.Exists(filePath) ? File.GetLastWriteTime(filePath) : (DateTime?)null;
             var now = DateTime.Now;
-            var item = _firstItemOnPage;
             return new Dictionary<string, string>
             {
                 { VariableFieldsHelper.ValuationDate, settings == null ? string.Empty : settings.ValuationDate.ToShortDateString() },
@@ -214,7 +225,7 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                 { VariableFieldsHelper.FilePath, Path.GetDirectoryName(filePath) ?? string.Empty },
                 { VariableFieldsHelper.FileDate, fileTime?.ToShortDateString() ?? string.Empty },
                 { VariableFieldsHelper.FileTime, fileTime?.ToShortTimeString() ?? string.Empty },
-                { VariableFieldsHelper.TableName, _lastTitle },
+                { VariableFieldsHelper.TableName, tableName },
                 { VariableFieldsHelper.TableId, item?.ShortId ?? string.Empty },
                 { VariableFieldsHelper.Page, _composer.NextPageNumber.ToString() },
                 { VariableFieldsHelper.PrintLevel1, item?.PrintLevel1 ?? string.Empty },
@@ -235,15 +246,43 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                 _composer.PageSize = pageSetup.Size;
                 _composer.Landscape = pageSetup.Orientation == PageOrientation.Landscape;
                 SetMargin(pageSetup.Margin);
-                SetScaling(pageSetup.Scaling, pageSetup.NumberOfObjectsPerPage);
+                SetScaling(pageSetup.Scaling, pageSetup.NumberOfObjectsPerPage, pageSetup.ManuallyScalePercent);
             }
             if (setup.PrintOptionsItem != null)
                 _currentOptions = setup.PrintOptionsItem;
             if (setup.PageTitlesItem != null)
+                ApplyTitles(setup.PageTitlesItem);
+        }
+
+        /// <summary>
+        /// The page titles keep the fonts and colours of their labels themselves (Page Setup edits
+        /// those), so the labels are taken with them.
+        /// </summary>
+        private void ApplyTitles(PrintingPageTitlesItem t)
+        {
+            _currentHeader = new[]
             {
-                _currentHeader = setup.PageTitlesItem.PageHeader;
-                _currentFooter = setup.PageTitlesItem.PageFooter;
-            }
+                Styled(t.PageHeader.LeftPageHeader, t.LeftPageHeaderFont, t.LeftPageHeaderColor),
+                Styled(t.PageHeader.CenterPageHeader, t.CenterPageHeaderFont, t.CenterPageHeaderColor),
+                Styled(t.PageHeader.RightPageHeader, t.RightPageHeaderFont, t.RightPageHeaderColor)
+            };
+            _currentTitle = new[]
+            {
+                Styled(t.TableTitle.LeftTableTitle, t.LeftTableTitleFont, t.LeftTableTitleColor),
+                Styled(t.TableTitle.CenterTableTitle, t.CenterTableTitleFont, t.CenterTableTitleColor),
+                Styled(t.TableTitle.RightTableTitle, t.RightTableTitleFont, t.RightTableTitleColor)
+            };
+            _currentFooter = new[]
+            {
+                Styled(t.PageFooter.LeftPageFooter, t.LeftPageFooterFont, t.LeftPageFooterColor),
+                Styled(t.PageFooter.CenterPageFooter, t.CenterPageFooterFont, t.CenterPageFooterColor),
+                Styled(t.PageFooter.RightPageFooter, t.RightPageFooterFont, t.RightPageFooterColor)
+            };
+        }
+
+        private static PageLabel Styled(PageLabel label, System.Drawing.Font font, System.Drawing.Color color)
+        {
+            return new PageLabel(label) { Font = font, Color = color };
         }
 
         /// <summary>
@@ -262,7 +301,7 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                     _currentOptions = options;
                     break;
                 case PrintingPageScalingItem scaling:
-                    SetScaling(scaling.Scaling, scaling.NumberOfObjectsPerPage);
+                    SetScaling(scaling.Scaling, scaling.NumberOfObjectsPerPage, scaling.ManuallyScalePercent);
                     break;
                 case PrintingPageOrientationItem orientation:
                     _composer.Landscape = orientation.IsLandscape();
@@ -274,14 +313,16 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                     SetMargin(margin.Margin);
                     break;
                 case PrintingPageHeaderItem header:
-                    _currentHeader = header;
+                    _currentHeader = new[] { header.LeftPageHeader, header.CenterPageHeader, header.RightPageHeader };
+                    break;
+                case PrintingTableTitleItem title:
+                    _currentTitle = new[] { title.LeftTableTitle, title.CenterTableTitle, title.RightTableTitle };
                     break;
                 case PrintingPageFooterItem footer:
-                    _currentFooter = footer;
+                    _currentFooter = new[] { footer.LeftPageFooter, footer.CenterPageFooter, footer.RightPageFooter };
                     break;
                 case PrintingPageTitlesItem titles:
-                    _currentHeader = titles.PageHeader;
-                    _currentFooter = titles.PageFooter;
+                    ApplyTitles(titles);
                     break;
                 case PrintingNextPageNumberItem nextPage:
                     _composer.NextPageNumber = nextPage.NextPageNumber;
@@ -300,11 +341,14 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
         }
 
         /// <summary>
-        /// Any scaling other than a fixed number of objects puts one object on each page.
+        /// Any scaling other than a fixed number of objects puts one object on each page (as
+        /// PrintLevelService counts pages) and sizes it as the composer's Scaling says.
         /// </summary>
-        private void SetScaling(PageScaling scaling, int numberOfObjectsPerPage)
+        private void SetScaling(PageScaling scaling, int numberOfObjectsPerPage, int manuallyScalePercent)
         {
             _composer.ObjectsPerPage = scaling == PageScaling.NumberOfObjectsPerPage ? Math.Max(1, numberOfObjectsPerPage) : 1;
+            _composer.Scaling = scaling;
+            _composer.ManuallyScalePercent = manuallyScalePercent;
         }
     }
 }

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
+using Solrotec.LossReserving.UI.Views.Printing.PrintingHelper;
+using Xunit;
+
+namespace Solrotec.LossReserving.UI.Views.Tests
+{
+    /// <summary>
+    /// What the print-to-PDF job takes from the print list into the pages: the table title's
+    /// labels with their fields filled in (PrintToPdfFileService.FillLabels), each label's font and
+    /// colour, and the scaling mode (PdfPageComposer), read back from the page contents.
+    /// </summary>
+    public class PrintPageLabelsAndScalingTests
+    {
+        // A 4x2 grey PNG, as the job's image converter hands over.
+        private static MemoryStream Png() => new MemoryStream(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAQAAAACCAYAAAB/qH1jAAAAEUlEQVR4nGNoaGj4j4wZ0AUATbUT+Utx2uUAAAAASUVORK5CYII="));
+
+        private static string[] PageContents(PdfPageComposer composer)
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+            try
+            {
+                composer.Save(path);
+                var pdf = PdfReader.Open(path, PdfDocumentOpenMode.Import);
+                return pdf.Pages.Cast<PdfPage>()
+                    .Select(p => System.Text.Encoding.ASCII.GetString(p.Contents.CreateSingleContent().Stream.UnfilteredValue))
+                    .ToArray();
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void TableTitleDirective_PrintsItsFilledLabelsInTheirFontsAndColours()
+        {
+            var directive = new PrintingTableTitleItem(new PageLabel(),
+                new PageLabel("Center", "&[Table Name]\r\nas of &[Valuation Date]") { Font = new Font("Arial", 20f, FontStyle.Bold), Color = Color.Red },
+                new PageLabel());
+            var fields = new Dictionary<string, string>();
+            foreach (var name in typeof(VariableFieldsHelper).GetFields().Where(f => f.FieldType == typeof(string)))
+                fields[(string)name.GetValue(null)] = string.Empty;
+            fields[VariableFieldsHelper.TableName] = "Paid Triangle";
+            fields[VariableFieldsHelper.ValuationDate] = "12/31/2020";
+
+            var title = PrintToPdfFileService.FillLabels(fields,
+                new[] { directive.LeftTableTitle, directive.CenterTableTitle, directive.RightTableTitle });
+            var composer = new PdfPageComposer
+            {
+                HeaderLabels = new[] { new PageLabel("Left", string.Empty) { Font = new Font("Arial", 14f), Color = Color.Blue } }
+            };
+            composer.AddObject(Png(), title[0], title[1], title[2]);
+            composer.ClosePage(new[] { "Head" }, null);
+
+            var content = PageContents(composer)[0];
+            // The header text in its label's 14 pt blue, the title's two lines in 20 pt red.
+            Assert.Matches(@"0 0 1 rg\s+(/GS0 gs\s+)?/F\d 14 Tf\s+\S+ \S+ Td\s+\(Head\) Tj", content);
+            Assert.Matches(@"1 0 0 rg\s+/F\d 20 Tf\s+\S+ \S+ Td\s+\(Paid Triangle\) Tj\s+\S+ \S+ Td\s+\(as of 12/31/2020\) Tj", content);
+            // The directive itself keeps its fields for the next table.
+            Assert.Equal("&[Table Name]\r\nas of &[Valuation Date]", directive.CenterTableTitleLabel);
+        }
+
+        [Fact]
+        public void Scaling_ManualPercentScalesTheObjectAndFitFillsThePage()
+        {
+            var composer = new PdfPageComposer();
+            composer.AddObject(Png(), "one per page");
+            composer.ClosePage(null, null);
+            composer.Scaling = PageScaling.ManuallyScalePercent;
+            composer.ManuallyScalePercent = 50;
+            composer.AddObject(Png(), "half");
+            composer.ClosePage(null, null);
+            composer.Scaling = PageScaling.FitColumnsToPage;
+            composer.AddObject(Png(), "fit");
+            composer.ClosePage(null, null);
+
+            // The image's drawn width and height (points): the "w 0 0 h x y cm" before it.
+            var sizes = PageContents(composer)
+                .Select(c => Regex.Match(c, @"q (\S+) 0 0 (\S+) \S+ \S+ cm /I\d Do").Groups)
+                .Select(g => g[1].Value + "x" + g[2].Value)
+                .ToArray();
+            // 4x2 points at one per page (never scaled up), 50% of that, then Letter's 7.5 inches
+            // inside the half-inch margins (540 points) wide.
+            Assert.Equal(new[] { "4x2", "2x1", "540x270" }, sizes);
+        }
+    }
+}
