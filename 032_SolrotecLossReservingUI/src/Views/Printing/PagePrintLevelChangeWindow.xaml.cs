@@ -20,8 +20,8 @@ namespace Solrotec.LossReserving.UI.Views.Printing
         private List<PrintingLevelViewModel> _printLevelItems;
 
         /// <summary>
-        /// The grid edits PrintingLevels directly, so the items are changed even if the user
-        /// cancels.
+        /// The grid edits the view model's levels through PrintingLevelItems, whose current row the
+        /// delete command removes.
         /// </summary>
         public PagePrintLevelChangeWindow(PrintingPagePrintLevelChangeViewModel viewModel)
         {
