@@ -8,6 +8,7 @@ namespace Solrotec.LossReserving.UI.Views
     /// Interaction logic for TemplateImportPreviewControl.xaml
     /// </summary>
     [Export("BatchTableOperationErrors", typeof(UserControl))]
+    [Export("TemplateImportPreview", typeof(UserControl))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class TemplateImportPreviewControl
     {
