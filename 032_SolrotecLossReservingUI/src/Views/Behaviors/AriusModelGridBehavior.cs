@@ -406,6 +406,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
             AssociatedObject.Model.Options.EnterKeyBehaviour = EnterKeyBehaviour.CommitAndMove;
             AssociatedObject.Model.Options.ExcelLikeSelectionFrame = true;
             AssociatedObject.Model.EnableContextMenu = true;
+            AssociatedObject.Model.QueryContextMenuInfo += Model_QueryContextMenuInfo;
 
             // Customize amount that columns shrink/grow
             AssociatedObject.Model.Options.ColumnSizer = GridControlLengthUnitType.Pixel;
@@ -1457,6 +1458,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
             AssociatedObject.Model.QueryCellInfo -= Model_QueryCellInfo;
             AssociatedObject.Model.CommittedCellInfo -= Model_CommittedCellInfo;
             AssociatedObject.Model.SelectionChanged -= Model_SelectionChanged;
+            AssociatedObject.Model.QueryContextMenuInfo -= Model_QueryContextMenuInfo;
             AssociatedObject.CommandBindings.Clear();
         }
         #endregion
@@ -1743,6 +1745,34 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
 			return AssociatedObject.FindAncestor<Window>();
 		}
 		#endregion
+        #region Context Menu
+        /// <summary>
+        /// The right-click menu of a cell: the grid commands its view binds (Set/Remove as Default
+        /// and Copy Value to Manual Selected in the method view, Show Formula in every view) and
+        /// the cell note commands, each offered only where it can run on the selection. The
+        /// top-left header cell gets no menu.
+        /// </summary>
+        private void Model_QueryContextMenuInfo(object sender, GridQueryContextMenuInfoEventArgs e)
+        {
+            if (e.Cell.RowIndex < HeaderRowCount && e.Cell.ColumnIndex < HeaderColumnCount) return;
+
+            var menu = new ContextMenu();
+            foreach (var command in new[] { ViewCommands.SetAsDefault, ViewCommands.RemoveAsDefault, ViewCommands.CopyValueToManualSelected, ViewCommands.ShowFormula,
+                                            Solrotec.LossReserving.UI.ViewModel.Commands.TableCommands.EditCellNote, Solrotec.LossReserving.UI.ViewModel.Commands.TableCommands.DeleteCellNote })
+            {
+                if (command.CanExecute(null, AssociatedObject))
+                {
+                    menu.Items.Add(new MenuItem { Header = command.Text, Command = command, CommandTarget = AssociatedObject });
+                }
+            }
+            if (menu.Items.Count == 0) return;
+
+            e.Handled = true;
+            menu.Placement = System.Windows.Controls.Primitives.PlacementMode.Mouse;
+            menu.PlacementTarget = AssociatedObject;
+            menu.IsOpen = true;
+        }
+        #endregion
         #region Cell Note commands
 
         private void CanExecuteAddCelNote(object sender, CanExecuteRoutedEventArgs canExecuteRoutedEventArgs)
