@@ -575,8 +575,10 @@ namespace Solrotec.LossReserving.UI.Views
             {
                 case DataObjectType.ArrayDescription:
                 case DataObjectType.Formula:
-                    // ArrayDescription and Formula both live in the Data group. Any other type
-                    // leaves item null.
+                case DataObjectType.Triangle:
+                case DataObjectType.Projection:
+                    // Inputs (the editor's Triangle or Projection, ArrayDescription, Formula) live
+                    // in the Data group. Any other type leaves item null.
                     item = Navigator.myGroupBar.Items[0] as NavigationObjects;     //Data
                     break;
                 case DataObjectType.Exhibit:
@@ -1281,8 +1283,10 @@ namespace Solrotec.LossReserving.UI.Views
                 case DataObjectType.ArrayDescription:
                 case DataObjectType.Exhibit:
 
-                    // Exhibit, ColumnArray, ArrayDescription, ArraySchedule, Formula
-                    var vm = new UserInputDefinitionVM(DefinitionManager, objectType);
+                    // Exhibit, ColumnArray, ArrayDescription, ArraySchedule, Formula. A new input
+                    // starts as a Triangle, the input type the editor creates and turns into a
+                    // Projection by its shape.
+                    var vm = new UserInputDefinitionVM(DefinitionManager, objectType == DataObjectType.ArrayDescription ? DataObjectType.Triangle : objectType);
                     string type = objectType == DataObjectType.Exhibit ? "Exhibit" : "Input";
 
                     //box height is 56 of screen height
