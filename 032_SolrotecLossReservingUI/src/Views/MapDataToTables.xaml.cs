@@ -34,8 +34,9 @@ namespace Solrotec.LossReserving.UI.Views
 
             if (e.Property == DataContextProperty)
             {
-                // Column 1's choices follow the current view model; with none, it gets an empty
-                // list instead of null.
+                // Column 1 picks a table from a drop-down whose choices follow the current view
+                // model; with none, it gets an empty list instead of null.
+                datagrid1.VisibleColumns[1].ColumnStyle.CellType = "ComboBox";
                 datagrid1.VisibleColumns[1].ColumnStyle.ItemsSource = (System.Collections.IEnumerable)VM?.AvailableTables ?? new string[] { };
             }
         }
