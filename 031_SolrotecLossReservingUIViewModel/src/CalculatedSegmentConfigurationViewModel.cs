@@ -22,7 +22,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
     /// Dialog state for a calculated segment: per-segment add or subtract choices, the formula text
     /// built from them, and a calculation rule for each writable table.
     /// </summary>
-    public class CalculatedSegmentConfigurationViewModel : DialogViewModel
+    public class CalculatedSegmentConfigurationViewModel : DialogViewModel, INotifyPropertyChanged
     {
         #region Fields
 

@@ -30,6 +30,13 @@ namespace Solrotec.LossReserving.UI.Views
             // The window is hidden, not closed, so it lists the open project's compilations
             // each time it is shown.
             IsVisibleChanged += (s, e) => OnPropertyChanged(nameof(Compilations));
+            // Edit, Delete and Run are enabled for a selected compilation; a button asks its
+            // command again only when the command says so, not when its parameter changes.
+            CompilationListBox.SelectionChanged += (s, e) =>
+            {
+                foreach (var command in new[] { EditCompilationCommand, DeleteCompilationCommand, RunCompilationCommand })
+                    ((global::Prism.Commands.DelegateCommandBase)command).RaiseCanExecuteChanged();
+            };
         }
 
         #endregion Constrctor
