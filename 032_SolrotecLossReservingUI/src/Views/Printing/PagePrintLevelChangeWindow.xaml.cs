@@ -30,9 +30,6 @@ namespace Solrotec.LossReserving.UI.Views.Printing
 
             _printLevelItems = viewModel.PrintingLevels;
 
-
-            this.DataContext = viewModel;
-
             // Header text wraps instead of being trimmed, and row 0 is resized after the model
             // loads, so long column titles show in full.
             PrintLevelGrid.ModelLoaded += (s, e) =>
@@ -69,6 +66,10 @@ namespace Solrotec.LossReserving.UI.Views.Printing
                     if (collectionView != null)
                         collectionView.MoveCurrentTo(PrintLevelGrid.SelectedItem);
                 };
+
+            // Set after the handlers, so they see the bound level view (a level just added
+            // selects its row).
+            this.DataContext = viewModel;
         }
 
         /// <summary>

@@ -91,9 +91,6 @@ namespace Solrotec.LossReserving.UI.Views.Printing
             InsertFieldsButton3.IsEnabled = false;
             InsertFieldsButton5.IsEnabled = false;
 
-            // Set the DataContext for bindings to work
-            DataContext = viewModel;
-
             // Header styling is applied only once the grid model exists. Setting it on Model
             // before ModelLoaded would act on a model that has not been created yet.
             PrintLevelGrid.ModelLoaded += delegate
@@ -139,6 +136,10 @@ namespace Solrotec.LossReserving.UI.Views.Printing
                                                                   if (collectionView != null)
                                                                       collectionView.MoveCurrentTo(PrintLevelGrid.SelectedItem);
                                                               };
+
+            // Set the DataContext for bindings to work, after the grid handlers above, so the
+            // bound level view's current item (a level just added) selects its row.
+            DataContext = viewModel;
         }
 
         #endregion
