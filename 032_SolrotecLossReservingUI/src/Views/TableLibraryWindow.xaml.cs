@@ -596,6 +596,7 @@ namespace Solrotec.LossReserving.UI.Views
                     item = Navigator.myGroupBar.Items[2] as NavigationObjects;     //Methods
                     break;
                 case DataObjectType.ReportMethod:
+                case DataObjectType.Report:
                     item = Navigator.myGroupBar.Items[3] as NavigationObjects;     //Reports
                     break;
             }
@@ -718,7 +719,8 @@ namespace Solrotec.LossReserving.UI.Views
                 Belnevan.Client.Common.MessageBox.Show("Segment is not selected", "");
             }
 
-            if (objType == DataObjectType.Method || objType == DataObjectType.ReportMethod)
+            // A user report's list entry carries the catalogue's Report type.
+            if (objType == DataObjectType.Method || objType == DataObjectType.ReportMethod || objType == DataObjectType.Report)
             {
                 return OpenMethodEditor(id, objType, editMode);
             }
