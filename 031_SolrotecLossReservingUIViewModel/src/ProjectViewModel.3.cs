@@ -309,11 +309,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		public string ProjectSaveFilePath
 		{
 			get { return _ProjectSaveFilePath; }
-			// Setting the path, even to the same value, always recomputes the derived file parts.
+			// Setting the path, even to the same value, always recomputes the derived file parts
+			// and tells the project bar (a save under a new name changes it).
 			set
 			{
 				_ProjectSaveFilePath = value;
 				SetProjectFileParts();
+				RaisePropertyChanged();
 			}
 		}
 
