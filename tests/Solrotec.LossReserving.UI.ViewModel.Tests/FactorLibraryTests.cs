@@ -34,7 +34,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             typeof(ProjectViewModel).GetField("lazyOdm", Private).SetValue(pvm, new Lazy<ObjectDefinitionManager>(() => odm));
             pvm.HistoricalFactorsLibraryDictionary = new Dictionary<HistoricalFactorScale, Dictionary<Tuple<DateTime, HistoricalFactorsType>, HistoricalFactorsLibrary>>();
             var segment = (Segment)FormatterServices.GetUninitializedObject(typeof(Segment));
-            var model = new SegmentModel(project, pvm);
+            // The segment hands its sets to the exhibits as Segment.InitModels does.
+            var sets = Activator.CreateInstance(typeof(Segment).GetNestedType("ExternalFactorsLibraryAdapter", BindingFlags.NonPublic), Private | BindingFlags.Public, null, new object[] { segment }, null);
+            var model = new SegmentModel(project, pvm, (Prirebex.Model.Interface.ISeriesLibrary)sets);
             typeof(Segment).GetField("segmentModel", Private).SetValue(segment, model);
             typeof(Segment).GetField("_externalFactorsSets", Private).SetValue(segment, new ObservableCollection<ExternalFactorsSet>());
             segment.Name = "North";
@@ -71,15 +73,20 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
         }
 
         [Fact]
-        public void Mapped_external_factor_sets_reach_the_segment_on_commit()
+        public void Mapped_external_factor_sets_reach_the_segment_on_commit_and_its_exhibit()
         {
             using (var project = XEngine.Create(5, 12, 2015, 12, 5, 12, 12, 12, false))
             {
-                var (pvm, segment, _) = NewProject(project);
+                var (pvm, segment, exhibit) = NewProject(project);
                 pvm.ID = Guid.NewGuid().ToString();
+                // A set checks its ages against the registered project settings (annual, first age 12).
+                var settings = new ProjectSettings(pvm, null);
+                ObjectManager.Instance.Register(settings, "");
                 var library = new ExternalFactorsLibrary { Name = "Industry" };
-                library.ExternalFactorsSets.Add(new ExternalFactorsSet(library) { Name = "Paid", ExhibitName = "CLD" });
-                library.ExternalFactorsSets.Add(new ExternalFactorsSet(library) { Name = "Incurred", ExhibitName = "CLD" });
+                var paid = new ExternalFactorsSet(library) { Name = "Paid", ExhibitName = "Claims development", PeriodLength = "Year", FirstPeriod = 12 };
+                paid.ExternalFactors.ExternalFactorsValues.AddRange(new[] { 1.5, 1.2 });
+                library.ExternalFactorsSets.Add(paid);
+                library.ExternalFactorsSets.Add(new ExternalFactorsSet(library) { Name = "Incurred", ExhibitName = "Claims development" });
                 // The mapper finds the project as the window's view model does.
                 ObjectManager.Instance.Register(pvm, "");
                 try
@@ -91,10 +98,14 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
 
                     mapper.CommitCommand.Execute(null);
                     Assert.Equal(new[] { "Industry - Paid" }, segment.ExternalFactorsSets.Select(s => s.FriendlyName));
+                    // The exhibit shows the set on its own ages, as given.
+                    Assert.Equal("Industry - Paid", exhibit.GetTitle(ExhibitBlockType.ExternalFactors, 0));
+                    Assert.Equal(new[] { 1.5, 1.2 }, new[] { 0, 1 }.Select(i => exhibit.GetValue(ExhibitBlockType.ExternalFactors, 0, i).Value));
                 }
                 finally
                 {
                     ObjectManager.Instance.UnRegister(pvm);
+                    ObjectManager.Instance.UnRegister(settings);
                 }
             }
         }
