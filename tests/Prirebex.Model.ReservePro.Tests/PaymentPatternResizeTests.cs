@@ -16,7 +16,10 @@ namespace Prirebex.Model.ReservePro.Tests
                 // Five annual ages at a yearly increment and three extrapolated: 4 * 12 / 12 + 3 + 1.
                 segment.SetPaymentPatternStructure(3, AgeIncrementEnum.Year, true);
 
-                var table = segment.GetInput(801).Incremental;
+                var input = segment.GetInput(801);
+                var table = input.Incremental;
+                // The input view's columns follow the development axis, its cells the table.
+                Assert.Equal(8, input.DevelopmentAxis.Count);
                 Assert.Equal(8, table.GetCount(1));
                 table.SetValue(0, 7, 0.25);
                 Assert.Equal(0.25, table.GetValue(0, 7));
