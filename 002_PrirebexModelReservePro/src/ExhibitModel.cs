@@ -1160,6 +1160,8 @@ namespace Prirebex.Model.ReservePro
 
         internal void NotifyOptionsUpdated()
         {
+            // The segment's external factor sets may have been mapped anew (Deterministic Settings).
+            ClearCachedExternalFactors();
             _block.IfActiveThenDo<HistoricalFactorsBlock>(b => b.Update());
             _localSubject.OnNext(new TableUpdate(RpUpdateType.RpAnyChanged));
         }

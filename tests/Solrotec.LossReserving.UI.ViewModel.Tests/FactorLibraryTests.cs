@@ -91,6 +91,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
                 ObjectManager.Instance.Register(pvm, "");
                 try
                 {
+                    Assert.Equal(0, exhibit.GetBlockLength(ExhibitBlockType.ExternalFactors));
                     var mapper = new ExternalFactorsSetsToSegmentMapperVM(library);
                     mapper.ExternalFactorsSetsFriendlyNames.Single(n => n.FriendlyName == "Industry - Paid").IsSelected = true;
                     mapper.MapAllCommand.Execute(null);
@@ -98,7 +99,10 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
 
                     mapper.CommitCommand.Execute(null);
                     Assert.Equal(new[] { "Industry - Paid" }, segment.ExternalFactorsSets.Select(s => s.FriendlyName));
-                    // The exhibit shows the set on its own ages, as given.
+                    // Deterministic Settings' OK refreshes the open exhibit, which shows the set on
+                    // its own ages, as given.
+                    typeof(ProjectViewModel).GetProperty("StatisticsVisibilityDictionary").SetValue(pvm, new Dictionary<int, bool>());
+                    pvm.UpdateStatisticsVisibility(new Tuple<int, bool>[0]);
                     Assert.Equal("Industry - Paid", exhibit.GetTitle(ExhibitBlockType.ExternalFactors, 0));
                     Assert.Equal(new[] { 1.5, 1.2 }, new[] { 0, 1 }.Select(i => exhibit.GetValue(ExhibitBlockType.ExternalFactors, 0, i).Value));
                 }
