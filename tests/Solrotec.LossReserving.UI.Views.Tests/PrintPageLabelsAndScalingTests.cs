@@ -53,12 +53,9 @@ namespace Solrotec.LossReserving.UI.Views.Tests
 
             var title = PrintToPdfFileService.FillLabels(fields,
                 new[] { directive.LeftTableTitle, directive.CenterTableTitle, directive.RightTableTitle });
-            var composer = new PdfPageComposer
-            {
-                HeaderLabels = new[] { new PageLabel("Left", string.Empty) { Font = new Font("Arial", 14f), Color = Color.Blue } }
-            };
+            var composer = new PdfPageComposer();
             composer.AddObject(Png(), title[0], title[1], title[2]);
-            composer.ClosePage(new[] { "Head" }, null);
+            composer.ClosePage(new[] { new PageLabel("Left", "Head") { Font = new Font("Arial", 14f), Color = Color.Blue } }, null);
 
             var content = PageContents(composer)[0];
             // The header text in its label's 14 pt blue, the title's two lines in 20 pt red.

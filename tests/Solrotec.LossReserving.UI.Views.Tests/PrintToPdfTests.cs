@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
+using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 using Solrotec.LossReserving.UI.Views.Printing.PrintingHelper;
 using Xunit;
 
@@ -43,7 +44,7 @@ namespace Solrotec.LossReserving.UI.Views.Tests
         public void PrintJob_LaysObjectsOutPerPageWithThePageSetupOfTheirPage()
         {
             var composer = new PdfPageComposer { PageSize = "A4", Landscape = true, ObjectsPerPage = 2 };
-            var header = new[] { "left", "Page 1", "right" };
+            var header = Labels("left", "Page 1", "right");
 
             Assert.False(composer.AddObject(Png(), "Table 1"));
             Assert.True(composer.AddObject(Png(), "Table 2"));
@@ -51,7 +52,7 @@ namespace Solrotec.LossReserving.UI.Views.Tests
             composer.PageSize = "Letter";
             composer.Landscape = false;
             Assert.False(composer.AddObject(Png(), "Table 3"));
-            composer.ClosePage(null, new[] { null, "Page 2" });
+            composer.ClosePage(null, Labels(null, "Page 2"));
 
             var pdf = SaveAndRead(composer);
             Assert.Equal(2, pdf.PageCount);
@@ -69,7 +70,7 @@ namespace Solrotec.LossReserving.UI.Views.Tests
         public void ClosePage_WithNothingQueued_WritesNoPageAndKeepsTheNumber()
         {
             var composer = new PdfPageComposer { NextPageNumber = 5, PageSize = "NoSuchSize" };
-            composer.ClosePage(new[] { "x" }, null);
+            composer.ClosePage(Labels("x"), null);
             Assert.Equal(0, composer.PageCount);
             Assert.Equal(5, composer.NextPageNumber);
 
@@ -81,6 +82,8 @@ namespace Solrotec.LossReserving.UI.Views.Tests
             Assert.Equal(612, pdf.Pages[0].Width.Point, 0);
             Assert.Equal(6, composer.NextPageNumber);
         }
+
+        private static PageLabel[] Labels(params string[] texts) => texts.Select(t => new PageLabel(string.Empty, t)).ToArray();
 
         private static Dictionary<string, string> Fields()
         {

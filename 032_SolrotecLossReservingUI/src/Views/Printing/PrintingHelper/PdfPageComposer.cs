@@ -13,8 +13,7 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
 {
     /// <summary>
     /// Lays the printed objects of a print job out on PDF pages: each page has a header and a
-    /// footer (left, center and right texts, in the fonts and colours of HeaderLabels and
-    /// FooterLabels) inside the margins, and up to ObjectsPerPage objects stacked between them,
+    /// footer (left, center and right labels, in their own fonts and colours) inside the margins, and up to ObjectsPerPage objects stacked between them,
     /// each a title (left, center and right labels in their own fonts and colours) over its image.
     /// The image is scaled by Scaling: NumberOfObjectsPerPage scales it down to fit its share of
     /// the page (never up), ManuallyScalePercent prints that percent of it, and the fit modes fill
@@ -70,11 +69,6 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
 
         public int ManuallyScalePercent { get; set; }
 
-        /// <summary>The left, center and right labels whose fonts and colours the header texts print in.</summary>
-        public IList<PageLabel> HeaderLabels { get; set; }
-
-        public IList<PageLabel> FooterLabels { get; set; }
-
         /// <summary>The number the next closed page gets; each closed page adds one.</summary>
         public int NextPageNumber { get; set; }
 
@@ -106,10 +100,11 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
         }
 
         /// <summary>
-        /// Writes the queued objects on a new page with the given header and footer texts (left,
-        /// center, right; null or missing texts print nothing). Nothing queued: no page.
+        /// Writes the queued objects on a new page under the given header and footer labels (left,
+        /// center, right; their texts already filled in, each in its font and colour; null or
+        /// missing labels print nothing). Nothing queued: no page.
         /// </summary>
-        public void ClosePage(IList<string> header, IList<string> footer)
+        public void ClosePage(IList<PageLabel> header, IList<PageLabel> footer)
         {
             if (_pending.Count == 0)
                 return;
@@ -125,8 +120,8 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                 double width = page.Width.Point - left - RightMargin * PointsPerInch;
                 double bottom = page.Height.Point - BottomMargin * PointsPerInch;
 
-                var headerLabels = WithTexts(HeaderLabels, header);
-                var footerLabels = WithTexts(FooterLabels, footer);
+                var headerLabels = header ?? new PageLabel[0];
+                var footerLabels = footer ?? new PageLabel[0];
                 double headerHeight = Math.Max(LabelHeight, LabelsHeight(headerLabels));
                 double footerHeight = Math.Max(LabelHeight, LabelsHeight(footerLabels));
                 DrawLabels(gfx, headerLabels, left, top, width);
@@ -158,18 +153,6 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
         public void Save(string path)
         {
             Document.Save(path);
-        }
-
-        /// <summary>The texts in the fonts and colours of the labels at the same places.</summary>
-        private static PageLabel[] WithTexts(IList<PageLabel> styles, IList<string> texts)
-        {
-            var labels = new PageLabel[3];
-            for (int i = 0; texts != null && i < Math.Min(3, texts.Count); i++)
-            {
-                var style = styles != null && i < styles.Count ? styles[i] : null;
-                labels[i] = new PageLabel(string.Empty, texts[i]) { Font = style?.Font, Color = style?.Color ?? default(System.Drawing.Color) };
-            }
-            return labels;
         }
 
         private static XFont ToXFont(PageLabel label)

@@ -180,11 +180,7 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
             if (_composer == null || _composer.PendingObjectCount == 0)
                 return;
             var fields = GetFields(_firstItemOnPage, _lastTitle);
-            _composer.HeaderLabels = _currentHeader;
-            _composer.FooterLabels = _currentFooter;
-            _composer.ClosePage(
-                FillLabels(fields, _currentHeader).Select(l => l?.Label).ToArray(),
-                FillLabels(fields, _currentFooter).Select(l => l?.Label).ToArray());
+            _composer.ClosePage(FillLabels(fields, _currentHeader), FillLabels(fields, _currentFooter));
             _firstItemOnPage = null;
         }
 
