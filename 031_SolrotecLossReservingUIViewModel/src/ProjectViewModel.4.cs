@@ -463,6 +463,10 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 // set and it can be closed after the segment is added.
                 var currentTask = Global.TaskManager.CurrentTask;
                 NewSegment = CreateSegment(name, description, businessUnit, description2, xProject);
+                // A segment added to the project follows its stochastic input choices. (A file
+                // load creates its segments through CreateSegment2; LoadProject maps them once
+                // their data has been read back.)
+                NewSegment.Data?.SetMapping(Settings.StochasticTableMapper);
                 // The collection is changed through the task manager's Invoke, since it is bound
                 // to the UI view; the automation branch adds directly.
                 Global.TaskManager.Invoke(() =>
@@ -484,6 +488,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             else
             {
                 NewSegment = CreateSegment(name, description, businessUnit, description2, xProject);
+                NewSegment.Data?.SetMapping(Settings.StochasticTableMapper);
                 Segments.Add(NewSegment);
                 // Automation-created segments always use the default model selections, set after
                 // the segment joins the collection.

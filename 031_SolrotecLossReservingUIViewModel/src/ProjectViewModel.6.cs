@@ -345,6 +345,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 // Each segment's extrapolation period count is set back to its own current value,
                 // so the setter's side effects run after loading.
                 ls.SetNumberOfPeriodsForPaymentPatternExtrapolation(ls.NumberOfPeriodsForPaymentPatternExtrapolation);
+                // The segment's data has been read back, so its stochastic inputs now follow the
+                // saved table choices.
+                ls.Data?.SetMapping(pVM.Settings.StochasticTableMapper);
             }
 
             var structure = om.FindObjectFromExportID(eDataObjectType.Project_Structure) as Structure;
