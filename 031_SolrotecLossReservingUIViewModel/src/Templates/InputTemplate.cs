@@ -81,14 +81,15 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
 
         protected override bool IsMatchingCategory(DataObjectCategory category)
         {
-            return category == DataObjectCategory.Primary;
+            // "(ID)", the suffix RootNameSpace writes for a user table (FormulaNamespace's Loss).
+            return category == DataObjectCategory.Loss;
         }
 
         public override FormulaToken GetToken(DataObjectCategory category, CatalogItem mainTable)
         {
-            // Throws if the table exposes more than one formula token; returns null when it has
-            // none.
-            return mainTable.FormulaTokens.SingleOrDefault();
+            // Throws if the table exposes more than one formula token; the catalogue gives its
+            // items none, so a table without one is named by its id, as RootNameSpace names it.
+            return mainTable.FormulaTokens.SingleOrDefault() ?? new FormulaToken(mainTable.Name, mainTable.Id, DataObjectCategory.Loss);
         }
 
         public bool DisplayTotalsRow { get; set; }

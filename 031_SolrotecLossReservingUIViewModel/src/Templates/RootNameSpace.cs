@@ -35,23 +35,25 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
         {
             switch (deferredReference.Category)
             {
-                case DataObjectCategory.Primary:
+                // The categories are FormulaNamespace's, whose suffixes GetUniqueName writes and
+                // ParseName reads back; "(ULT)" reads back as ULAE.
+                case DataObjectCategory.Loss:
                     return GetInput(deferredReference.User);
-                case DataObjectCategory.Ultimate:
+                case DataObjectCategory.ULAE:
                     // A calculated ultimate wins over a selected ultimate of the same name.
                     return GetCalculatedUltimate(deferredReference.User) ?? GetSelectedUltimate(deferredReference.User);
-                case DataObjectCategory.Estimate:
+                case DataObjectCategory.Column:
                     // Columns only exist inside a method scope.
                     throw new ArgumentException("Root scope cannot resolve columns");
-                case DataObjectCategory.HistoricalUltimate:
+                case DataObjectCategory.PULAE:
                     return GetHistoricalUltimate(deferredReference.User);
-                case DataObjectCategory.InterpolatedFactors:
+                case DataObjectCategory.IClaim:
                     return GetInterpolatedFactors(deferredReference.User);
-                case DataObjectCategory.SelectedFactors:
+                case DataObjectCategory.Claim:
                     return GetSelectedFactors(deferredReference.User);
-                case DataObjectCategory.Method:
+                case DataObjectCategory.Premium:
                     return GetMethodData(deferredReference.User);
-                case DataObjectCategory.SelectedUltimate:
+                case DataObjectCategory.Ultimate:
                     return GetSelectedUltimate(deferredReference.User);
                 default:
                     // Uncategorized names are looked up among inputs, selected factors and
@@ -64,7 +66,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
         {
             IDictionary<DataObjectCategory, IEnumerable<CatalogItem>> cm = new Dictionary<DataObjectCategory, IEnumerable<CatalogItem>>();
             var fn = new FormulaNamespace(externals.GetCatalogRoot());
-            foreach (var cat in new[] { DataObjectCategory.Primary, DataObjectCategory.SelectedFactors, DataObjectCategory.InterpolatedFactors, DataObjectCategory.Ultimate, DataObjectCategory.SelectedUltimate, DataObjectCategory.HistoricalUltimate, DataObjectCategory.Method })
+            foreach (var cat in new[] { DataObjectCategory.Loss, DataObjectCategory.Claim, DataObjectCategory.IClaim, DataObjectCategory.ULAE, DataObjectCategory.Ultimate, DataObjectCategory.PULAE, DataObjectCategory.Premium })
             {
                 cm.Add(cat, fn.LoadDataObjects(cat).Select(t => t.Item1).ToArray());
             }
@@ -142,42 +144,42 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
         private FormulaToken GetUltimate(string user)
         {
             // Selected ultimate is tried first, then historical, then calculated.
-            return GetToken(user, DataObjectCategory.SelectedUltimate) ?? GetToken(user, DataObjectCategory.HistoricalUltimate) ?? GetToken(user, DataObjectCategory.Ultimate);
+            return GetToken(user, DataObjectCategory.Ultimate) ?? GetToken(user, DataObjectCategory.PULAE) ?? GetToken(user, DataObjectCategory.ULAE);
         }
 
         private FormulaToken GetMethodData(string user)
         {
-            return GetToken(user, DataObjectCategory.Method);
+            return GetToken(user, DataObjectCategory.Premium);
         }
 
         private FormulaToken GetSelectedFactors(string user)
         {
-            return GetToken(user, DataObjectCategory.SelectedFactors);
+            return GetToken(user, DataObjectCategory.Claim);
         }
 
         private FormulaToken GetInterpolatedFactors(string user)
         {
-            return GetToken(user, DataObjectCategory.InterpolatedFactors);
+            return GetToken(user, DataObjectCategory.IClaim);
         }
 
         private FormulaToken GetHistoricalUltimate(string user)
         {
-            return GetToken(user, DataObjectCategory.HistoricalUltimate);
+            return GetToken(user, DataObjectCategory.PULAE);
         }
 
         private FormulaToken GetSelectedUltimate(string user)
         {
-            return GetToken(user, DataObjectCategory.SelectedUltimate);
+            return GetToken(user, DataObjectCategory.Ultimate);
         }
 
         private FormulaToken GetCalculatedUltimate(string user)
         {
-            return GetToken(user, DataObjectCategory.Ultimate);
+            return GetToken(user, DataObjectCategory.ULAE);
         }
 
         private FormulaToken GetInput(string user)
         {
-            return GetToken(user, DataObjectCategory.Primary);
+            return GetToken(user, DataObjectCategory.Loss);
         }
     }
 
