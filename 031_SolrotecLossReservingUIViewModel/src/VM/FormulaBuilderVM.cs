@@ -273,7 +273,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             // still holds its default value and the setter sees a change.
             SelectedCategory = FunctionCategory.MostCommon;
 
-            _selectedArrayCategory = DataObjectCategory.Input;
+            _selectedArrayCategory = DataObjectCategory.Loss;
 
             // The default view is shared with any other user of the same static topLevel list, so
             // the filter set here applies to that view as well.
@@ -292,14 +292,15 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             CurrentColumnId = -1;
         }
 
+        // The groups are the categories LoadDataSources tags its items with (FormulaNamespace's).
         private static List<TopLevelDescriptor> topLevel = new List<TopLevelDescriptor>
                                                            {
-                                                               new TopLevelDescriptor(DataObjectCategory.Input, "Inputs", false),
-                                                               new TopLevelDescriptor(DataObjectCategory.Assumption, "Assumptions", false),
-                                                               new TopLevelDescriptor(DataObjectCategory.Result, "Results", false),
-                                                               new TopLevelDescriptor(DataObjectCategory.SelectedDevelopmentFactor, "Selected Development Factors", false),
-                                                               new TopLevelDescriptor(DataObjectCategory.InterpolatedDevelopmentFactor, "Interpolated Development Factors", false),
-                                                               new TopLevelDescriptor(DataObjectCategory.Report, "Calculated Ultimates", false),
+                                                               new TopLevelDescriptor(DataObjectCategory.Loss, "Inputs", false),
+                                                               new TopLevelDescriptor(DataObjectCategory.Premium, "Assumptions", false),
+                                                               new TopLevelDescriptor(DataObjectCategory.Ultimate, "Results", false),
+                                                               new TopLevelDescriptor(DataObjectCategory.Claim, "Selected Development Factors", false),
+                                                               new TopLevelDescriptor(DataObjectCategory.IClaim, "Interpolated Development Factors", false),
+                                                               new TopLevelDescriptor(DataObjectCategory.ULAE, "Calculated Ultimates", false),
                                                                new TopLevelDescriptor(DataObjectCategory.ReportColumn, "Columns", true)
                                                            };
 
@@ -432,7 +433,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             // its own category.
             if (item.Category == DataObjectCategory.Template)
             {
-                if (SelectedArrayCategory != DataObjectCategory.Result)
+                if (SelectedArrayCategory != DataObjectCategory.Ultimate)
                 {
                     return false;
                 }
@@ -445,7 +446,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
                 }
             }
 
-            if (item.Category == DataObjectCategory.SelectedDevelopmentFactor)
+            if (item.Category == DataObjectCategory.Claim)
             {
                 //  Exclude references to the SDF selected for this column
                 var existing = XEngine.FindExisting(item.Name, DataObjectType.ReportColumn);
