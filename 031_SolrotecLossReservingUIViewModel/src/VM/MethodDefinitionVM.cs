@@ -25,7 +25,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
         private FormulaBuilderVM _formulaBuilder;
         private int _selectedColumnIndex = -1;
 
-        public static readonly DependencyProperty MethodTypeProperty = DependencyProperty.Register("MethodType", typeof(MethodType), typeof(MethodDefinitionVM), new PropertyMetadata(MethodType.Undefined));
+        // A new method starts as Claims, the type a method template without one gets: a definition
+        // without a type (Undefined) is filed under the reports.
+        public static readonly DependencyProperty MethodTypeProperty = DependencyProperty.Register("MethodType", typeof(MethodType), typeof(MethodDefinitionVM), new PropertyMetadata(MethodType.Claims));
         public static readonly DependencyProperty BasisProperty = DependencyProperty.Register("Basis", typeof(ReportBasis), typeof(MethodDefinitionVM), new PropertyMetadata(ReportBasis.Exposure));
         public static readonly DependencyProperty CanChangeIdProperty = DependencyProperty.Register("CanChangeId", typeof(bool), typeof(MethodDefinitionVM), new PropertyMetadata(true));
 
