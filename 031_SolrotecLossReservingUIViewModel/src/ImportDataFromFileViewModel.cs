@@ -278,6 +278,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     {
                         await dataSource.ImportAsync(_filename, dataSrcRef.Ref, recdef, AsOfDate.Value, waitDlg as IProgress<string>);
                     };
+                    // Refreshed as the constructor does, so Map Measures and Refresh Triangles find
+                    // the source (or as-of date) just uploaded.
+                    await externalDataManager.Refresh();
                 }
 
                 ErrorHandler.Report("File uploaded successfully", null, ErrorHandler.ReportType.Silent, "Status");
