@@ -278,8 +278,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     {
                         await dataSource.ImportAsync(_filename, dataSrcRef.Ref, recdef, AsOfDate.Value, waitDlg as IProgress<string>);
                     };
-                    // Refreshed as the constructor does, so Map Measures and Refresh Triangles find
-                    // the source (or as-of date) just uploaded.
+                    // Refreshed as the constructor does, so the source just created (or its as-of
+                    // date just added) is listed; Map Measures and Refresh Triangles take the first
+                    // source listed, at its newest as-of date.
                     await externalDataManager.Refresh();
                 }
 

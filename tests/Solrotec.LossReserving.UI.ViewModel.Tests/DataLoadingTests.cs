@@ -118,15 +118,15 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             public bool HasConfig(DataSourceRef source) => _configs.ContainsKey(source.Ref);
         }
 
-        /// <summary>A licence whose DataServer entry is the given address.</summary>
-        private sealed class DataServerLicence : ILicenseService
+        /// <summary>A licence with the DataImport entry, whose DataServer is the given address.</summary>
+        internal sealed class DataServerLicence : ILicenseService
         {
             private readonly string _dataServer;
             public DataServerLicence(string dataServer) => _dataServer = dataServer;
             public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
             public bool IsDeterministicEnabled => false;
             public bool IsStochasticEnabled => false;
-            public bool IsLicensed(string licenseContext) => licenseContext == "DataServer";
+            public bool IsLicensed(string licenseContext) => licenseContext == "DataImport" || licenseContext == "DataServer";
             public string GetValue(string licenseContext) => licenseContext == "DataServer" ? _dataServer : null;
             public bool HasAnalysisServiceLicense() => false;
             public bool HasTodLicense() => true;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,7 +8,6 @@ using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
 using Belnevan.Client.Common;
-using Belnevan.Client.Common.Interfaces;
 using CommonServiceLocator;
 using Solrotec.Data.Interfaces;
 using Solrotec.Data.Net;
@@ -36,7 +34,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
                 var edm = (ExternalDataManager)FormatterServices.GetUninitializedObject(typeof(ExternalDataManager));
                 void Set(string field, object value) => typeof(ExternalDataManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(edm, value);
                 Set("dataSources", new ObservableCollection<DataSourceRef>());
-                Set("licenseServer", new DataImportLicence(stat.BaseUri + "api"));
+                Set("licenseServer", new DataLoadingTests.DataServerLicence(stat.BaseUri + "api"));
                 Set("<DataSourceSelector>k__BackingField", new ServiceSelector<IStatDataSourceManager>(new[] { new Lazy<IStatDataSourceManager>(() => new RemoteStatDataSourceManager(new ServerConnectionManager(), "alice-token", "KEY-ALICE")) }, "Remote"));
                 var services = new Dictionary<Type, object> { { typeof(ExternalDataManager), edm }, { typeof(IDialogService), new NoSpinner() }, { typeof(ProjectController), new ProjectController() } };
                 ServiceLocator.SetLocatorProvider(() => new Locator(services));
@@ -89,22 +87,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             public void RunWithSpinner(Action action) => throw new NotSupportedException();
             public void RunTaskWithSpinner(Func<Task> action) => throw new NotSupportedException();
             public T RunTaskWithSpinner<T>(Func<Task<T>> action) => throw new NotSupportedException();
-        }
-
-        /// <summary>A licence with the DataImport entry, whose DataServer is the given address.</summary>
-        private sealed class DataImportLicence : ILicenseService
-        {
-            private readonly string _dataServer;
-            public DataImportLicence(string dataServer) => _dataServer = dataServer;
-            public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
-            public bool IsDeterministicEnabled => false;
-            public bool IsStochasticEnabled => false;
-            public bool IsLicensed(string licenseContext) => licenseContext == "DataImport" || licenseContext == "DataServer";
-            public string GetValue(string licenseContext) => licenseContext == "DataServer" ? _dataServer : null;
-            public bool HasAnalysisServiceLicense() => false;
-            public bool HasTodLicense() => true;
-            public void UpdateCertificate(global::LicenseManager.IAriusCertificate certificate) { }
-            public void Refresh() { }
         }
     }
 }
