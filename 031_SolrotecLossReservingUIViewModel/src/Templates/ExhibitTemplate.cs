@@ -24,7 +24,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
 
         protected override bool IsMatchingCategory(DataObjectCategory category)
         {
-            return category == DataObjectCategory.DefinedExhibit || category == DataObjectCategory.UserExhibit;
+            // "(SDF)", the suffix RootNameSpace writes for a user exhibit (FormulaNamespace's Claim).
+            return category == DataObjectCategory.Claim;
         }
 
         /// <summary>
@@ -136,8 +137,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
 
         /// <summary>
         /// Picks the main table's token for the requested category, using DefinedExhibit when none
-        /// is given. The result is null when there is no match, and SingleOrDefault throws when
-        /// more than one token matches.
+        /// is given. SingleOrDefault throws when more than one token matches; the catalogue gives
+        /// its items none, so an exhibit without one is named by its id, as RootNameSpace names it.
         /// </summary>
         public override FormulaToken GetToken(DataObjectCategory category, CatalogItem mainTable)
         {
@@ -145,7 +146,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
             {
                 category = DataObjectCategory.DefinedExhibit;
             }
-            return mainTable.FormulaTokens.SingleOrDefault(t => t.Category == category);
+            return mainTable.FormulaTokens.SingleOrDefault(t => t.Category == category) ?? new FormulaToken(mainTable.Name, mainTable.Id, DataObjectCategory.Claim);
         }
 
         public bool UsesDevelopFunction()

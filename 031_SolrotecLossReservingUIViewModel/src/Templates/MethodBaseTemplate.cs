@@ -167,7 +167,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
 
         public override FormulaToken GetToken(DataObjectCategory category, CatalogItem mainTable)
         {
-            return mainTable.FormulaTokens.SingleOrDefault();
+            // The catalogue gives its items no token, so a method is named by its id, as
+            // RootNameSpace names it.
+            return mainTable.FormulaTokens.SingleOrDefault() ?? new FormulaToken(mainTable.Name, mainTable.Id, DataObjectCategory.ULAE);
         }
     }
 

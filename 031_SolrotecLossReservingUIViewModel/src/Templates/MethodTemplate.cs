@@ -17,7 +17,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
 
         protected override bool IsMatchingCategory(DataObjectCategory category)
         {
-            return category == DataObjectCategory.Ultimate;
+            // "(ULT)", the suffix RootNameSpace writes for a user method, reads back as ULAE.
+            return category == DataObjectCategory.ULAE;
         }
 
         /// <summary>
