@@ -71,11 +71,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration {
 
             // Segments are created after exhibits are configured and before statistics options are
             // read back and pushed to the engine.
+            // Each segment follows the saved stochastic input choices (read above) as
+            // InternalAddSegment adds it; its tables are written by id, not through the mapping.
             await projectViewModel.CreateSegments(projectDto, settings);
-            // With their tables read back, the segments' stochastic inputs follow the saved choices.
-            foreach (var segment in projectViewModel.Segments) {
-                segment.Data?.SetMapping(projectViewModel.Settings.StochasticTableMapper);
-            }
 
             // Initialize statistics options
             var statisticsOptions = projectViewModel.GetExhibitTypesStatistics(ExhibitType.All);
