@@ -1,11 +1,7 @@
-using System;
-using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using PdfSharp.Pdf;
-using PdfSharp.Pdf.IO;
 using Solrotec.LossReserving.UI.ViewModel.Model.Printing;
 using Solrotec.LossReserving.UI.Views.Printing.PrintingHelper;
 using Xunit;
@@ -19,24 +15,9 @@ namespace Solrotec.LossReserving.UI.Views.Tests
     /// </summary>
     public class PrintPageLabelsAndScalingTests
     {
-        // A 4x2 grey PNG, as the job's image converter hands over.
-        private static MemoryStream Png() => new MemoryStream(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAQAAAACCAYAAAB/qH1jAAAAEUlEQVR4nGNoaGj4j4wZ0AUATbUT+Utx2uUAAAAASUVORK5CYII="));
-
         private static string[] PageContents(PdfPageComposer composer)
         {
-            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
-            try
-            {
-                composer.Save(path);
-                var pdf = PdfReader.Open(path, PdfDocumentOpenMode.Import);
-                return pdf.Pages.Cast<PdfPage>()
-                    .Select(p => System.Text.Encoding.ASCII.GetString(p.Contents.CreateSingleContent().Stream.UnfilteredValue))
-                    .ToArray();
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            return PrintToPdfTests.SaveAndRead(composer).Pages.Cast<PdfPage>().Select(PrintToPdfTests.Content).ToArray();
         }
 
         [Fact]
@@ -45,16 +26,14 @@ namespace Solrotec.LossReserving.UI.Views.Tests
             var directive = new PrintingTableTitleItem(new PageLabel(),
                 new PageLabel("Center", "&[Table Name]\r\nas of &[Valuation Date]") { Font = new Font("Arial", 20f, FontStyle.Bold), Color = Color.Red },
                 new PageLabel());
-            var fields = new Dictionary<string, string>();
-            foreach (var name in typeof(VariableFieldsHelper).GetFields().Where(f => f.FieldType == typeof(string)))
-                fields[(string)name.GetValue(null)] = string.Empty;
+            var fields = PrintToPdfTests.Fields();
             fields[VariableFieldsHelper.TableName] = "Paid Triangle";
             fields[VariableFieldsHelper.ValuationDate] = "12/31/2020";
 
             var title = PrintToPdfFileService.FillLabels(fields,
                 new[] { directive.LeftTableTitle, directive.CenterTableTitle, directive.RightTableTitle });
             var composer = new PdfPageComposer();
-            composer.AddObject(Png(), title[0], title[1], title[2]);
+            composer.AddObject(PrintToPdfTests.Png(), title[0], title[1], title[2]);
             composer.ClosePage(new[] { new PageLabel("Left", "Head") { Font = new Font("Arial", 14f), Color = Color.Blue } }, null);
 
             var content = PageContents(composer)[0];
@@ -69,14 +48,14 @@ namespace Solrotec.LossReserving.UI.Views.Tests
         public void Scaling_ManualPercentScalesTheObjectAndFitFillsThePage()
         {
             var composer = new PdfPageComposer();
-            composer.AddObject(Png(), "one per page");
+            composer.AddObject(PrintToPdfTests.Png(), "one per page");
             composer.ClosePage(null, null);
             composer.Scaling = PageScaling.ManuallyScalePercent;
             composer.ManuallyScalePercent = 50;
-            composer.AddObject(Png(), "half");
+            composer.AddObject(PrintToPdfTests.Png(), "half");
             composer.ClosePage(null, null);
             composer.Scaling = PageScaling.FitColumnsToPage;
-            composer.AddObject(Png(), "fit");
+            composer.AddObject(PrintToPdfTests.Png(), "fit");
             composer.ClosePage(null, null);
 
             // The image's drawn width and height (points): the "w 0 0 h x y cm" before it.

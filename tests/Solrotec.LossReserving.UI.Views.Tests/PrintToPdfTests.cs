@@ -17,9 +17,9 @@ namespace Solrotec.LossReserving.UI.Views.Tests
     public class PrintToPdfTests
     {
         // A 4x2 grey PNG, as the job's image converter hands over.
-        private static MemoryStream Png() => new MemoryStream(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAQAAAACCAYAAAB/qH1jAAAAEUlEQVR4nGNoaGj4j4wZ0AUATbUT+Utx2uUAAAAASUVORK5CYII="));
+        internal static MemoryStream Png() => new MemoryStream(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAQAAAACCAYAAAB/qH1jAAAAEUlEQVR4nGNoaGj4j4wZ0AUATbUT+Utx2uUAAAAASUVORK5CYII="));
 
-        private static PdfDocument SaveAndRead(PdfPageComposer composer)
+        internal static PdfDocument SaveAndRead(PdfPageComposer composer)
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
             try
@@ -33,11 +33,13 @@ namespace Solrotec.LossReserving.UI.Views.Tests
             }
         }
 
+        /// <summary>A page's content stream, as text.</summary>
+        internal static string Content(PdfPage page) => System.Text.Encoding.ASCII.GetString(page.Contents.CreateSingleContent().Stream.UnfilteredValue);
+
         /// <summary>The images drawn on a page: the "Do" operators of its content.</summary>
         private static int ImageCount(PdfPage page)
         {
-            var content = System.Text.Encoding.ASCII.GetString(page.Contents.CreateSingleContent().Stream.UnfilteredValue);
-            return System.Text.RegularExpressions.Regex.Matches(content, @"\sDo\b").Count;
+            return System.Text.RegularExpressions.Regex.Matches(Content(page), @"\sDo\b").Count;
         }
 
         [Fact]
@@ -85,7 +87,7 @@ namespace Solrotec.LossReserving.UI.Views.Tests
 
         private static PageLabel[] Labels(params string[] texts) => texts.Select(t => new PageLabel(string.Empty, t)).ToArray();
 
-        private static Dictionary<string, string> Fields()
+        internal static Dictionary<string, string> Fields()
         {
             var names = new[]
             {
