@@ -172,8 +172,9 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
             double height = 0;
             foreach (var label in labels)
             {
-                if (Lines(label).Length > 0)
-                    height = Math.Max(height, Lines(label).Length * ToXFont(label).GetHeight());
+                int lines = Lines(label).Length;
+                if (lines > 0)
+                    height = Math.Max(height, lines * ToXFont(label).GetHeight());
             }
             return height;
         }
