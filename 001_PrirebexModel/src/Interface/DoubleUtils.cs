@@ -22,7 +22,7 @@ namespace Prirebex.Model.Interface {
 		}
 		public static DoubleValue NotBelow(this double val, double floor) {
 			return double.IsNaN(floor) || double.IsNaN(val) || !(val < floor)
-				? new DoubleValue(val, true)
+				? new DoubleValue(val, false)
 				: new DoubleValue(floor, true);
 		}
 		/// <summary>
