@@ -45,7 +45,7 @@ namespace Prirebex.Model.Interface {
             unchecked {
                 var hashCode = this.DisplayDecimals.GetHashCode();
                 hashCode = (hashCode*397) ^ (int) this.DisplayType;
-                hashCode = (hashCode*397) ^ (this.Formula != null ? this.Formula.GetHashCode() : 0);
+                hashCode = (hashCode*397) ^ (this.Formula != null ? this.Formula.Count : 0);
                 hashCode = (hashCode*397) ^ this.HasSDF.GetHashCode();
                 hashCode = (hashCode*397) ^ this.IsResizable.GetHashCode();
                 hashCode = (hashCode*397) ^ (this.Name != null ? this.Name.GetHashCode() : 0);
