@@ -96,14 +96,14 @@ namespace Prirebex.Model.ReservePro
 		public ISeriesModel Weights => _weights;
 		public void InsertPeriod(int pos)
 		{
-			_weights.InsertPeriod(0);
-			_weights.SetValue(0, (double)_weights.GetValue(1));
+			_weights.InsertPeriod(pos);
+			_weights.SetValue(pos, (double)_weights.GetValue(pos + 1));
 		}
 		public void AppendPeriod()
 		{
-			// Appending goes through the same top insertion, so the new row also copies its
-			// neighbour's weight.
-			InsertPeriod(0);
+			// The new last row copies its neighbour's weight.
+			var last = _weights.GetCurrentCount();
+			_weights.SetValue(last, (double)_weights.GetValue(last - 1));
 		}
 		
 		public void RemovePeriod(int pos)
@@ -305,7 +305,7 @@ namespace Prirebex.Model.ReservePro
 				{
 					if (pos < source.Weights.GetCurrentCount() - 1)
 					{
-						source.RemovePeriod(0);
+						source.RemovePeriod(pos);
 					}
 				}
 			}
