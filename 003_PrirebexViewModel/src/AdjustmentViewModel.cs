@@ -54,8 +54,8 @@ namespace Prirebex.ViewModel
         {
             get
             {
-                // The extra factors row is added only when the calendar view is off.
-                return base.RowCount + (ShowCalendar ? 0 : 1);
+                // The extra factors row is always added above the base rows.
+                return base.RowCount + 1;
             }
         }
 
@@ -99,8 +99,8 @@ namespace Prirebex.ViewModel
 
         public override void UpdateValue(int row, int column, double val)
         {
-            // This write test uses row 1 and a one-based column, while the getter puts factors at
-            // row 0 with a zero-based column.
+            // Grid indices include the header row and column, so the factors row is row 1 and
+            // grid column c holds factor c - 1.
             if (row == 1 && column > 0 && column <= this.ColumnCount)
             {
                 _target.Factors.SetValue(column - 1, val);
@@ -120,7 +120,7 @@ namespace Prirebex.ViewModel
 
             set
             {
-                if (SetProperty(ref _selectedDiagonal, value))
+                if (SetProperty(ref _selectedDiagonal, value) && value != null)
                 {
                     _target.Base = value.Value;
                 }
@@ -136,7 +136,7 @@ namespace Prirebex.ViewModel
 
             set
             {
-                if (SetProperty(ref _selectedCutoff, value))
+                if (SetProperty(ref _selectedCutoff, value) && value != null)
                 {
                     _target.CutOff = value.Value;
                 }
