@@ -1252,13 +1252,17 @@ namespace Prirebex.ViewModel
 		}
 
 		/// <summary>
-		/// Only selection-dependent commands are re-queried here. The smoothing and diagonal
-		/// commands are not.
+		/// Only selection-dependent commands are re-queried here, including the smoothing and
+		/// diagonal commands.
 		/// </summary>
 		public override void NotifySelectionChanged(IEnumerable<CellPosition> selection)
 		{
 			base.NotifySelectionChanged(selection);
 			_setDefaultCommand.RaiseCanExecuteChanged();
+			_highlightDiagonalsCommand.RaiseCanExecuteChanged();
+			_setSmoothingLinearCommand.RaiseCanExecuteChanged();
+			_setSmoothingExponentialCommand.RaiseCanExecuteChanged();
+			_clearSmoothingCommand.RaiseCanExecuteChanged();
 			_excludeElementsCommand.RaiseCanExecuteChanged();
 			_includeElementsCommand.RaiseCanExecuteChanged();
 			_setOverrideCommand.RaiseCanExecuteChanged();
