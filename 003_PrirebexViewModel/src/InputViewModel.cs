@@ -501,8 +501,8 @@ namespace Prirebex.ViewModel
 
 		public override bool CanDeleteCellNote(int row, int col)
 		{
-			// Unlike the other note methods, this one does not map calendar columns.
-			return input.HasCellNote(row - 1, col - 1);
+			// Uses the same shift and calendar mapping as the other note methods.
+			return HasCellNote(row, col);
 		}
 
 		public override CatalogItemReference GetCatalogRef()
@@ -606,7 +606,7 @@ namespace Prirebex.ViewModel
 			}
 
 			if (ShowCalendar)
-				return $"{FormatDate(input.ExposureAxis.GetPeriodEnd(row))}, {FormatDate(input.DevelopmentAxis.GetAbsoluteDate(input.ExposureAxis.GetStartDate(0), col))}";
+				return $"{FormatDate(input.ExposureAxis.GetPeriodEnd(row))}, {FormatDate(input.DevelopmentAxis.GetAbsoluteDate(input.ExposureAxis.GetStartDate(row), col))}";
 			else
 				return $"{FormatDate(input.ExposureAxis.GetPeriodEnd(row))}, {input.DevelopmentAxis.GetLabel(col)}";
 		}
