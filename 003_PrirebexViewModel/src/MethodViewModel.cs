@@ -442,7 +442,10 @@ namespace Prirebex.ViewModel
 		public void GetCellInfo(int row, int column, ref CellData cell)
 		{
 			if (row >= RowCount || column >= ColumnCount)
+			{
 				Disabled(ref cell);
+				return;
+			}
 
 			if (column == 0)
 				GetRowHeaderCell(row - 1, ref cell);
