@@ -52,7 +52,7 @@ namespace Prirebex.ViewModel
 					
 					// An empty region is raised as the change notice; listeners get no narrower
 					// range for a one-value table.
-					this.localSource.OnNext(new CellRegion());
+					this.localSource?.OnNext(new CellRegion());
 				})
 			);
 
@@ -62,7 +62,7 @@ namespace Prirebex.ViewModel
 				.Where(c => c == nameof(model.Segment.CalculatedSegmentDefinition))
 				.Subscribe(_ =>
 				{
-					this.localSource.OnNext(new CellRegion());
+					this.localSource?.OnNext(new CellRegion());
 				});
 		}
 
