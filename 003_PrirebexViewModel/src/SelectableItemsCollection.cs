@@ -63,17 +63,28 @@ namespace Prirebex.ViewModel
                     {
                         RemoveAt(index);
                     }
+                    SelectableItem_PropertyChanged(this, new PropertyChangedEventArgs("IsSelected"));
                     break;
-                // Replace and Move are ignored, so after such changes wrappers can point at stale
-                // items or positions.
+                // Replace and Move update the wrappers so they keep matching the source's items
+                // and positions.
                 case NotifyCollectionChangedAction.Replace:
+                    index = args.NewStartingIndex;
+                    foreach (T item in args.NewItems)
+                    {
+                        var replacement = new SelectableItem<T>(item);
+                        replacement.PropertyChanged += SelectableItem_PropertyChanged;
+                        SetItem(index++, replacement);
+                    }
+                    SelectableItem_PropertyChanged(this, new PropertyChangedEventArgs("IsSelected"));
                     break;
                 case NotifyCollectionChangedAction.Move:
+                    MoveItem(args.OldStartingIndex, args.NewStartingIndex);
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     // On Reset the whole wrapper list is rebuilt, so earlier selections are lost.
                     ClearItems();
                     Populate();
+                    SelectableItem_PropertyChanged(this, new PropertyChangedEventArgs("IsSelected"));
                     break;
                 default:
                     return;
