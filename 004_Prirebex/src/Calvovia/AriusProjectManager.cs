@@ -32,7 +32,7 @@ namespace Calvovia
         {
             AriusProjectProxy item = null;
             string s = (bstrFilename == null) ? null : new string(bstrFilename);
-            s = s.Trim();
+            s = (s == null) ? string.Empty : s.Trim();
             int length = s.Length;
             // Only paths longer than four characters that end in .APJ, in any case, are opened;
             // others return null. Keys compare case-sensitively, so the same path in another case
