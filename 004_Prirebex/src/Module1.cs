@@ -529,7 +529,7 @@ internal static partial class Module1
 
     internal static unsafe bool BstrLessThan(ComBstr* _this, ComBstr* bstrSrc)
     {
-        return VarBstrCmp((char*)*(int*)_this, (char*)*(int*)bstrSrc, 1024u, 0u) == 1;
+        return VarBstrCmp((char*)*(int*)_this, (char*)*(int*)bstrSrc, 1024u, 0u) == 0;
     }
 
     /// <summary>
@@ -869,7 +869,7 @@ internal static partial class Module1
     internal static bool AllFieldsPresent(string s, string m, string t, string p, string sh, string et)
     {
         bool result;
-        if (!string.IsNullOrEmpty(s) && !string.IsNullOrEmpty(m) && !string.IsNullOrEmpty(t) && !string.IsNullOrEmpty(sh) && !string.IsNullOrEmpty(et))
+        if (!string.IsNullOrEmpty(s) && !string.IsNullOrEmpty(m) && !string.IsNullOrEmpty(t) && !string.IsNullOrEmpty(p) && !string.IsNullOrEmpty(sh) && !string.IsNullOrEmpty(et))
         {
             result = true;
         }
