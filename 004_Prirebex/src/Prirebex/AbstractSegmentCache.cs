@@ -31,8 +31,8 @@ namespace Prirebex
                 return Segment.Null;
             }
             // Trim makes names that differ only by surrounding whitespace share one entry. A null
-            // pointer yields a null string, and Trim would then throw.
-            var objkey = Marshal.PtrToStringBSTR((IntPtr)((void*)input)).Trim();
+            // pointer is not converted and maps to the placeholder key.
+            var objkey = input == null ? null : Marshal.PtrToStringBSTR((IntPtr)((void*)input)).Trim();
 
             if (objkey == null)
                 key = Segment.Null;
@@ -55,7 +55,7 @@ namespace Prirebex
         {
             if (this.m_hMap != null)
             {
-                var objkey = Marshal.PtrToStringBSTR((IntPtr)((void*)input)).Trim();
+                var objkey = input == null ? null : Marshal.PtrToStringBSTR((IntPtr)((void*)input)).Trim();
 
                 object key;
 
