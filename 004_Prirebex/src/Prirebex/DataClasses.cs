@@ -386,6 +386,15 @@ namespace Prirebex
             return ret;
         }
         /// <summary>
+        /// Checks the index that GetAt and SetAt use: y always, and x too when y is 0.
+        /// </summary>
+        public override int LocationIsValid(int x, int y)
+        {
+            var ret = y >= 0 && y < m_value.Length && (y != 0 || (x >= 0 && x < m_value.Length));
+
+            return ret ? 1 : 0;
+        }
+        /// <summary>
         /// Only y indexes the array, so x is ignored on reads.
         /// </summary>
         public override object GetAt(int x, int y)
