@@ -45,8 +45,8 @@ namespace Prirebex
             }
 
             // Trim makes names that differ only by surrounding whitespace share one entry. A null
-            // pointer yields a null string, and Trim would then throw.
-            var objkey = Marshal.PtrToStringBSTR((IntPtr)((void*)input)).Trim();
+            // pointer yields a null key.
+            var objkey = input == null ? null : Marshal.PtrToStringBSTR((IntPtr)((void*)input)).Trim();
 
             if (objkey == null)
                 key = ProjectFile.Null;
@@ -70,7 +70,7 @@ namespace Prirebex
         {
             if (this.m_hMap != null)
             {
-                var objkey = Marshal.PtrToStringBSTR((IntPtr)((void*)input)).Trim();
+                var objkey = input == null ? null : Marshal.PtrToStringBSTR((IntPtr)((void*)input)).Trim();
 
                 object key;
 
@@ -354,7 +354,7 @@ namespace Prirebex
                 return TableCollection.Null;
             }
 
-            var objkey = Marshal.PtrToStringBSTR((IntPtr)((void*)input)).Trim();
+            var objkey = input == null ? null : Marshal.PtrToStringBSTR((IntPtr)((void*)input)).Trim();
 
             if (objkey == null)
                 key = TableCollection.Null;
