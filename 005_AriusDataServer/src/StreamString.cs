@@ -35,9 +35,16 @@ namespace AriusDataServer
                 if (value < 0)
                     return null;
                 var inBuffer = new byte[len];
-                // A single Read may return fewer than len bytes; only the bytes actually read are
-                // decoded.
-                var bytesRead = ioStream.Read(inBuffer, 0, len);
+                // A single Read may return fewer than len bytes, so reads repeat until the whole
+                // frame has arrived; end of stream mid-frame returns null.
+                var bytesRead = 0;
+                while (bytesRead < len)
+                {
+                    var n = ioStream.Read(inBuffer, bytesRead, len - bytesRead);
+                    if (n <= 0)
+                        return null;
+                    bytesRead += n;
+                }
                 return streamEncoding.GetString(inBuffer, 0, bytesRead);
             }
             catch
