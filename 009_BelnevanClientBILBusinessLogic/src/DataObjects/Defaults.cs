@@ -231,68 +231,73 @@ namespace Belnevan.Client.BIL.BusinessLogic.DataObjects
 
             try
             {
-                CheckMode ();
-
-                // Create LOB object
-                LocalDefaultLOBDictionary = new SynchronizedDictionary<string, SymbolEntry> ();
-
-                // Create Project object only if this is the first time loading
-                bool Create = false;
-                // Project globals are filled only on the first successful allocation, so later
-                // reloads keep the first project set while line-of-business entries are replaced
-                // each time.
-                if ( LocalDefaultGlobalsDictionary == null )
+                // The lock keeps a getter from reading or reloading the dictionaries while the
+                // background load fills them; the catch below reports after it is released.
+                lock ( this )
                 {
-                    LocalDefaultGlobalsDictionary = new SynchronizedDictionary<string, SymbolEntry> ();
-                    Create = true;
-                }
+                    CheckMode ();
 
-                var configFile = new Utilities ( ).ReadInitializationFile ( Utilities.GetRunDirectory ( true ) + "ConfigurationData\\ProjectDefaults.xml" );
-                if ( !string.IsNullOrEmpty ( configFile ) )
-                {
-                    var DataItems = from x in XDocument.Parse ( configFile ).Descendants ().AsEnumerable ()
-                                    where x.Name == "default"
-                                    select x;
-                    foreach ( var Item in DataItems.Cast<XElement> () )
+                    // Create LOB object
+                    LocalDefaultLOBDictionary = new SynchronizedDictionary<string, SymbolEntry> ();
+
+                    // Create Project object only if this is the first time loading
+                    bool Create = false;
+                    // Project globals are filled only on the first successful allocation, so later
+                    // reloads keep the first project set while line-of-business entries are replaced
+                    // each time.
+                    if ( LocalDefaultGlobalsDictionary == null )
                     {
-                        // Optionally remove defaults without requiring the code to do this 
-                        // This costs more but also makes sense because the file specifies that this is
-                        // possible.  MatlabFormatedValue is overwritten because it is entirely possible that
-                        // the existing MatlabFormattedValue doesn't reflect what the GUIFormattedValue value
-                        // should be (based on default values).
-                        var MatlabFormattedValue = RemoveDefaultValues ( Item.Attribute ( "remove_default_values" ).Value, EnsureASCIIOnly ( Item.Value ) );
-
-
-                        // The parent element name, lowercased, becomes the first SymbolEntry
-                        // argument. An element under <project> is sorted into the globals.
-                        MySymbolEntry = new SymbolEntry ( EnsureASCIIOnly ( Item.Parent.Name.ToString ().ToLower () ),
-                                        EnsureASCIIOnly ( Item.Attribute ( XName.Get ( "name" ) ).Value ),
-                                        MatlabFormattedValue );
-
-                        if ( string.Compare ( Item.Parent.Name.ToString (), "project", StringComparison.InvariantCultureIgnoreCase ) == 0 )
-                        {
-                            IsProjectGlobal = true;
-
-                            if ( Create == true )
-                            {
-                                LocalDefaultGlobalsDictionary.Add ( MySymbolEntry.TagID, MySymbolEntry );
-                            }
-                        }
-                        else
-                        {
-                            IsProjectGlobal = false;
-                            // Duplicate tag IDs throw from Add, which aborts the whole load.
-                            // Entries already added stay in the dictionaries.
-                            LocalDefaultLOBDictionary.Add ( MySymbolEntry.TagID, MySymbolEntry );
-                        }
+                        LocalDefaultGlobalsDictionary = new SynchronizedDictionary<string, SymbolEntry> ();
+                        Create = true;
                     }
 
+                    var configFile = new Utilities ( ).ReadInitializationFile ( Utilities.GetRunDirectory ( true ) + "ConfigurationData\\ProjectDefaults.xml" );
+                    if ( !string.IsNullOrEmpty ( configFile ) )
+                    {
+                        var DataItems = from x in XDocument.Parse ( configFile ).Descendants ().AsEnumerable ()
+                                        where x.Name == "default"
+                                        select x;
+                        foreach ( var Item in DataItems.Cast<XElement> () )
+                        {
+                            // Optionally remove defaults without requiring the code to do this 
+                            // This costs more but also makes sense because the file specifies that this is
+                            // possible.  MatlabFormatedValue is overwritten because it is entirely possible that
+                            // the existing MatlabFormattedValue doesn't reflect what the GUIFormattedValue value
+                            // should be (based on default values).
+                            var MatlabFormattedValue = RemoveDefaultValues ( (string) Item.Attribute ( "remove_default_values" ), EnsureASCIIOnly ( Item.Value ) );
+
+
+                            // The parent element name, lowercased, becomes the first SymbolEntry
+                            // argument. An element under <project> is sorted into the globals.
+                            MySymbolEntry = new SymbolEntry ( EnsureASCIIOnly ( Item.Parent.Name.ToString ().ToLower () ),
+                                            EnsureASCIIOnly ( Item.Attribute ( XName.Get ( "name" ) ).Value ),
+                                            MatlabFormattedValue );
+
+                            if ( string.Compare ( Item.Parent.Name.ToString (), "project", StringComparison.InvariantCultureIgnoreCase ) == 0 )
+                            {
+                                IsProjectGlobal = true;
+
+                                if ( Create == true )
+                                {
+                                    LocalDefaultGlobalsDictionary.Add ( MySymbolEntry.TagID, MySymbolEntry );
+                                }
+                            }
+                            else
+                            {
+                                IsProjectGlobal = false;
+                                // Duplicate tag IDs throw from Add, which aborts the whole load.
+                                // Entries already added stay in the dictionaries.
+                                LocalDefaultLOBDictionary.Add ( MySymbolEntry.TagID, MySymbolEntry );
+                            }
+                        }
+
+                        return true;
+                    }
+
+                    // A missing or empty file still counts as success, leaving the line-of-business
+                    // dictionary empty.
                     return true;
                 }
-
-                // A missing or empty file still counts as success, leaving the line-of-business
-                // dictionary empty.
-                return true;
             }
             catch ( Exception ex )
             {
@@ -310,8 +315,8 @@ namespace Belnevan.Client.BIL.BusinessLogic.DataObjects
         }
         public SynchronizedDictionary<string, SymbolEntry> GetGlobalDefaults ()
         {
-            // Each call reloads the file synchronously on the calling thread, and the background
-            // load may be running at the same time.
+            // Each call reloads the file synchronously on the calling thread, and waits for any
+            // background load that is already running.
             LoadAllDefaultsIntoCache ();
 
             if ( LocalDefaultGlobalsDictionary == null )
