@@ -14,8 +14,8 @@ namespace Belnevan.Client.BIL.BusinessLogic.DataObjects
         }
 
         /// <summary>
-        /// An empty or self-closing element yields an empty Value without reading past the content
-        /// and end tag. Only non-empty values consume both.
+        /// An empty or self-closing element yields an empty Value; the end tag of an empty element
+        /// is consumed. Non-empty values consume both the content and the end tag.
         /// </summary>
         public static string ReadSimpleItem ( this XmlReader reader, string ItemName )
         {
@@ -27,6 +27,10 @@ namespace Belnevan.Client.BIL.BusinessLogic.DataObjects
             {
                 reader.ReadContentAsString ();
                 reader.ReadEndElement ();                                
+            }
+            else if ( reader.NodeType == XmlNodeType.EndElement && reader.Name == ItemName )
+            {
+                reader.ReadEndElement ();
             }
 
             return Retval;
