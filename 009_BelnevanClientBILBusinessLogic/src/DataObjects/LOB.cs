@@ -23,16 +23,21 @@ namespace Belnevan.Client.BIL.BusinessLogic.DataObjects
         {
             get
             {
-                // This is dirty only when both the local flag and the symbol dictionary are dirty;
-                // either one alone reports clean.
-                if ( _IsDirty == true && SymbolData.IsDirty == true )
+                // This is dirty when either the local flag or the symbol dictionary is dirty.
+                if ( _IsDirty == true || SymbolData.IsDirty == true )
                 {
                     return true;
                 }
 
                 return false;
             }
-            set { _IsDirty = value; }
+            set
+            {
+                _IsDirty = value;
+                // Clearing also clears the symbol dictionary, which the getter reads as well.
+                if ( value == false )
+                    SymbolData.IsDirty = false;
+            }
         }
 
         public SynchronizedDictionary<string, SymbolEntry> SymbolData { get; set; }
