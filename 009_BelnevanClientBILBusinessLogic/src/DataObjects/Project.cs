@@ -55,8 +55,8 @@ namespace Belnevan.Client.BIL.BusinessLogic.DataObjects
             try
             {
                 object obj2 = "";
-                // The lookup always uses PROJECT_GLOBAL, whatever Location was passed in.
-                if (this.GetValueSync(DMI, VI, out obj2, ValueLocation.PROJECT_GLOBAL))
+                // The lookup uses the Location that was passed in.
+                if (this.GetValueSync(DMI, VI, out obj2, Location))
                 {
                     return obj2;
                 }
