@@ -357,7 +357,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
                 {
                     // GetUpperBound(0) counts elements for a 1D array but rows for a 2D one. The
                     // rank check below picks the matching indexer.
-                    int cols = Value.GetUpperBound(0) + 1; //upperbound + 1 gives cols
+                    int cols = Value.GetType().GetArrayRank() == 1 ? Value.GetUpperBound(0) + 1 : Value.GetUpperBound(1) + 1; //upperbound + 1 gives cols
                     object[,] mat = new object[1, cols];
 
                     for (int i = 0; i < cols; i++)
@@ -376,13 +376,13 @@ namespace Belnevan.Client.BIL.BusinessLogic
                 }
                 else if (NewShape == ValueShape.COL_ARRAY)
                 {
-                    int cols = Value.GetUpperBound(0) + 1; //upperbound + 1 gives cols
+                    int cols = Value.GetType().GetArrayRank() == 1 ? Value.GetUpperBound(0) + 1 : Value.GetUpperBound(1) + 1; //upperbound + 1 gives cols
                     object[,] mat = new object[cols, 1];
 
                     for (int i = 0; i < cols; i++)
                     {
-                        // The index uses one dimension only, so this assumes Value is a 1D array.
-                        mat[i, 0] = Value[i];
+                        // The array rank picks the matching indexer.
+                        mat[i, 0] = Value.GetType().GetArrayRank() == 1 ? Value[i] : Value[0, i];
                     }
                     
                     return mat;
