@@ -91,7 +91,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
             if (ObjectShapeHelper.IsRowArray(Value) == true && ObjectShapeHelper.IsImplementedAs2DMatrix(Value) == ObjectShapeHelper.ImplementedAs.SINGLE_DIM)
             {
                 // Already of the requested type
-                if (Value.Length > 0 && NewType == Value[0].GetType())
+                if (Value.Length > 0 && NewType == Value.GetType().GetElementType())
                     return Value;
 
                 // Target types outside these five leave newArray null and the loop below throws.
