@@ -10,9 +10,9 @@ namespace Belnevan.Client.BIL.BusinessLogic.UDF
         public DevLabelsToSuit(DataStructure DS, int len)
         {
             var xdev = DS.begdev;
-            var per = DS.lenexp;
+            var per = DS.lendev;
             var maxDev = (DS.numdev - (1 + len)) * per + xdev;    
-            // Clamped to 0, so a len that leaves no ages gives an empty array. Steps use lenexp.
+            // Clamped to 0, so a len that leaves no ages gives an empty array. Steps use lendev.
             var count = Math.Max(0, (maxDev - xdev) / per + 1);
             devs = new int[count];
             int j = xdev;
