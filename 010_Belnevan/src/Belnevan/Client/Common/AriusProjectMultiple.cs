@@ -365,17 +365,33 @@ namespace Belnevan.Client.Common
             var fileName = Canonicalize(name);
 
             // Saving under the current path, compared without regard to case, reuses the open
-            // handle. Otherwise the new file is created before the old handle is closed, so a
-            // failed create leaves the current project open.
-            if (!string.Equals(this.fs.Name, fileName, StringComparison.InvariantCultureIgnoreCase))
+            // handle when it can write. Otherwise the new file is created before the old handle is
+            // closed, so a failed create leaves the current project open; a read-only handle on the
+            // same file is closed first and reopened on failure, and the file is opened without
+            // truncation so InternalSave still empties it only once the package is built.
+            var samePath = string.Equals(this.fs.Name, fileName, StringComparison.InvariantCultureIgnoreCase);
+            if (!this.fs.CanWrite || !samePath)
             {
-                var fileStream = new FileStream(fileName, FileMode.Create,
-                    FileAccess.ReadWrite, FileShare.Read);
+                if (samePath)
+                    this.CloseCurrentStream();
+
+                FileStream fileStream;
+                try
+                {
+                    fileStream = new FileStream(fileName, samePath ? FileMode.OpenOrCreate : FileMode.Create,
+                        FileAccess.ReadWrite, FileShare.Read);
+                }
+                catch when (samePath)
+                {
+                    TryOpenReadOnly();
+                    throw;
+                }
 
                 this.CloseCurrentStream();
 
                 FilePath = fileName;
                 this.fs = fileStream;
+                _isWritable = true;
             }
 
             this.InternalSave(streams);
@@ -400,7 +416,7 @@ namespace Belnevan.Client.Common
                     // this handle is held.
                     fs = File.Open(name, mode, fileAccess, FileShare.Read);
                 }
-                return true;
+                return fileAccess != FileAccess.Read;
             }
             // File can be locked by another user or somewhere on the network.
             catch (UnauthorizedAccessException)
