@@ -72,7 +72,7 @@ namespace Belnevan.Client.Common
                 var hashCode = Id;
                 hashCode = (hashCode*397) ^ (Name != null ? Name.GetHashCode() : 0);
                 hashCode = (hashCode*397) ^ (Header != null ? Header.GetHashCode() : 0);
-                hashCode = (hashCode*397) ^ (Formula != null ? Formula.GetHashCode() : 0);
+                hashCode = (hashCode*397) ^ (Formula != null ? Formula.Count : 0);
                 hashCode = (hashCode*397) ^ Hidden.GetHashCode();
                 hashCode = (hashCode*397) ^ IsReadOnly.GetHashCode();
                 hashCode = (hashCode*397) ^ (int) TotalingType;
