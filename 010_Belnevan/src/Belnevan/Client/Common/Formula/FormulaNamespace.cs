@@ -147,6 +147,19 @@ namespace Belnevan.Client.Common.Formula
 					   from item in this.LoadDataObjects(cat)
 					   select Tuple.Create(cat, item.Item1, item.Item2)
 						 ).ToDictionary(i => i.Item2.Id);
+
+			foreach (var v in idIndex.Values)
+			{
+				var uniqueName = String.Format("{0} ({1})", v.Item2.Name, GetSuffix(v.Item1));
+				mainIndex[uniqueName] = new DataObjectRef
+				{
+					Id = v.Item2.Id,
+					Name = v.Item2.Name,
+					UniqueName = uniqueName,
+					HasData = v.Item3 == DataObjectStatus.OK,
+					Category = v.Item1
+				};
+			}
 		}
 		/// <summary>
 		/// Returns null for an unknown id rather than throwing.
@@ -161,8 +174,7 @@ namespace Belnevan.Client.Common.Formula
 		}
 
 		/// <summary>
-		/// Reads mainIndex, which Initialize leaves empty, so this returns nothing unless the index
-		/// is filled elsewhere.
+		/// Reads mainIndex, which Initialize fills from the catalog once at construction.
 		/// </summary>
 		public IEnumerable<IFormulaDataItem> GetDataItems(DataObjectCategory objectCategory)
 		{
