@@ -37,16 +37,25 @@ namespace Belnevan.Client.Common.Interaction
             // releases the lock and lets the queued handler enter.
             lock (_synch)
             {
+                bool done = false;
                 _dispatcher.BeginInvoke(new Action(() =>
                 {
                     lock (_synch)
                     {
-                        Raise(notification);
-                        Monitor.PulseAll(_synch);
+                        try
+                        {
+                            Raise(notification);
+                        }
+                        finally
+                        {
+                            done = true;
+                            Monitor.PulseAll(_synch);
+                        }
                     }
                 }));
 
-                Monitor.Wait(_synch);
+                while (!done)
+                    Monitor.Wait(_synch);
             }
         }
 
