@@ -78,14 +78,15 @@ namespace Belnevan.Client.Common
             this._UTCOffset = this.GetAppSetting("UtcOffset", TimeZoneInfo.Local.BaseUtcOffset.ToString());
 
             // An offset such as "05:30:00" is cut to its hour with leading zeros trimmed, giving
-            // "5". A minus sign is a separator here, so "-05:00:00" also gives "5". A zero offset
+            // "5". A leading minus sign is kept, so "-05:00:00" gives "-5". A zero offset
             // gives an empty string.
             if(this._UTCOffset.Contains<char>(':'))
                     {
                         var prefix = _UTCOffset.Split(new char[] { ':', '-' }, StringSplitOptions.RemoveEmptyEntries);
                         if(prefix.Length > 0)
                         {
-                                this._UTCOffset = prefix[0].TrimStart(new char[] { '0' });
+                                var hour = prefix[0].TrimStart(new char[] { '0' });
+                                this._UTCOffset = (this._UTCOffset.StartsWith("-") && hour.Length > 0 ? "-" : "") + hour;
                         }
                     }
             this._MaxRangeFactor = this.GetAppSetting("MaxRangeFactor", "2");
