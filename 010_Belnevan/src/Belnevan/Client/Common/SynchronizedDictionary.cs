@@ -108,7 +108,11 @@ namespace Belnevan.Client.Common
 
         public bool ContainsKey(TKey key)
         {
-            return InternalDictionary.ContainsKey(key);
+            // The lock statement ensures that only one thread will execute at a time.
+            lock (this.syncRoot)
+            {
+                return InternalDictionary.ContainsKey(key);
+            }
         }
 
         public ICollection<TKey> Keys
@@ -118,9 +122,9 @@ namespace Belnevan.Client.Common
                 // The lock statement ensures that only one thread will execute at a time.
                 lock (this.syncRoot)
                 {
-                    // Returns the dictionary's own key collection, so it reflects later changes
-                    // after the lock is released.
-                    return InternalDictionary.Keys;
+                    // Returns a copy of the keys taken under the lock, so later changes do not
+                    // affect it.
+                    return new List<TKey>(InternalDictionary.Keys);
                 }
             }
         }
@@ -153,7 +157,7 @@ namespace Belnevan.Client.Common
                 // The lock statement ensures that only one thread will execute at a time.
                 lock (this.syncRoot)
                 {
-                    return InternalDictionary.Values;
+                    return new List<TValue>(InternalDictionary.Values);
                 }
             }
         }
@@ -162,7 +166,11 @@ namespace Belnevan.Client.Common
         {
             get
             {
-                return InternalDictionary[key];
+                // The lock statement ensures that only one thread will execute at a time.
+                lock (this.syncRoot)
+                {
+                    return InternalDictionary[key];
+                }
             }
             set
             {
@@ -199,7 +207,11 @@ namespace Belnevan.Client.Common
 
         public bool Contains(KeyValuePair<TKey, TValue> item)
         {
-            return ((ICollection<KeyValuePair<TKey, TValue>>)InternalDictionary).Contains(item);
+            // The lock statement ensures that only one thread will execute at a time.
+            lock (this.syncRoot)
+            {
+                return ((ICollection<KeyValuePair<TKey, TValue>>)InternalDictionary).Contains(item);
+            }
         }
 
         public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
@@ -238,7 +250,11 @@ namespace Belnevan.Client.Common
 
         public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
         {
-            return ((IEnumerable<KeyValuePair<TKey, TValue>>)InternalDictionary).GetEnumerator();
+            // The lock statement ensures that only one thread will execute at a time.
+            lock (this.syncRoot)
+            {
+                return new List<KeyValuePair<TKey, TValue>>((IEnumerable<KeyValuePair<TKey, TValue>>)InternalDictionary).GetEnumerator();
+            }
         }
 
         #endregion
