@@ -45,7 +45,10 @@ namespace Belnevan.Client.Common
 
         public bool Contains(TValue Value)
         {
-            return InternalList.Contains(Value);
+            lock (this.syncRoot)
+            {
+                return InternalList.Contains(Value);
+            }
         }
 
         public void Clear()
@@ -69,7 +72,10 @@ namespace Belnevan.Client.Common
 
         public int IndexOf(TValue item)
         {
-            return InternalList.IndexOf(item);
+            lock (this.syncRoot)
+            {
+                return InternalList.IndexOf(item);
+            }
         }
 
 
@@ -77,11 +83,17 @@ namespace Belnevan.Client.Common
         {
             get
             {
-                return InternalList[index];
+                lock (this.syncRoot)
+                {
+                    return InternalList[index];
+                }
             }
             set
             {
-                InternalList[index] = value;
+                lock (this.syncRoot)
+                {
+                    InternalList[index] = value;
+                }
             }
         }
         public void CopyTo(TValue[] array, int arrayIndex)
@@ -105,7 +117,10 @@ namespace Belnevan.Client.Common
 
         public IEnumerator<TValue> GetEnumerator()
         {
-            return InternalList.GetEnumerator();
+            lock (this.syncRoot)
+            {
+                return new List<TValue>(InternalList).GetEnumerator();
+            }
         }
 
         #endregion
