@@ -322,8 +322,8 @@ namespace Belnevan.Client.Common
         }
 
         /// <summary>
-        /// LOBIndex counts segments in enumeration order from 1, so the n-th non-project entry gets
-        /// the prefix for n regardless of its own key.
+        /// LOBIndex counts segments in enumeration order from 1; each rule uses the prefix found on
+        /// the segment's own keys, falling back to the prefix for n only when none is found.
         /// </summary>
         private void ApplyImportBusinessRules(Dictionary<string, Dictionary<string, string>> ParentContainer)
         {
@@ -349,9 +349,17 @@ namespace Belnevan.Client.Common
 
         }
 
+        private string GetSegmentPrefix(Dictionary<string, string> Segment, int Index)
+        {
+            foreach (var Key in Segment.Keys)
+                if (Key.IndexOf('_') > 0)
+                    return Key.Substring(0, Key.IndexOf('_') + 1);
+            return Utilities.CreateLOBPrefix(Index);
+        }
+
         private void ApplyPaidLimitHistorical(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, int Index)
         {
-            string LOBPrefix = Utilities.CreateLOBPrefix(Index);
+            string LOBPrefix = GetSegmentPrefix(Segment, Index);
             // Normalizes the flag to exactly "Yes" or "No" according to N_FromBool. A missing key
             // is added as "No".
             var Value = Segment.TryGetValueDefault(LOBPrefix + "Method_PaidCL_EnableLimitIncHistorical", "No").N_FromBool() ? "Yes" : "No";
@@ -360,28 +368,28 @@ namespace Belnevan.Client.Common
 
         private void ApplyIncurredLimitHistorical(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, int Index)
         {
-            string LOBPrefix = Utilities.CreateLOBPrefix(Index);
+            string LOBPrefix = GetSegmentPrefix(Segment, Index);
             var Value = Segment.TryGetValueDefault(LOBPrefix + "Method_IncdCL_EnableLimitIncHistorical", "No").N_FromBool() ? "Yes" : "No";
             Segment.AddOrUpdate(LOBPrefix + "Method_IncdCL_EnableLimitIncHistorical", Value);
         }
 
         private void ApplyPaidLimitFuture(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, int Index)
         {
-            string LOBPrefix = Utilities.CreateLOBPrefix(Index);
+            string LOBPrefix = GetSegmentPrefix(Segment, Index);
             var Value = Segment.TryGetValueDefault(LOBPrefix + "Method_PaidCL_EnableLimitIncFuture", "No").N_FromBool() ? "Yes" : "No";
             Segment.AddOrUpdate(LOBPrefix + "Method_PaidCL_EnableLimitIncFuture", Value);
         }
 
         private void ApplyIncurredLimitFuture(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, int Index)
         {
-            string LOBPrefix = Utilities.CreateLOBPrefix(Index);
+            string LOBPrefix = GetSegmentPrefix(Segment, Index);
             var Value = Segment.TryGetValueDefault(LOBPrefix + "Method_IncdCL_EnableLimitIncFuture", "No").N_FromBool() ? "Yes" : "No";
             Segment.AddOrUpdate(LOBPrefix + "Method_IncdCL_EnableLimitIncFuture", Value);
         }
 
         private void ApplyBFFutureIncrementals(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, int Index)
         {
-            string LOBPrefix = Utilities.CreateLOBPrefix(Index);
+            string LOBPrefix = GetSegmentPrefix(Segment, Index);
             // Copies the paid BF model into the incurred key, overwriting any incurred value.
             // Defaults to "Deterministic" when absent.
             var Value = Segment.TryGetValueDefault(LOBPrefix + "Method_PaidBF_BfModel", "Deterministic");
