@@ -83,10 +83,12 @@ namespace SyvaLio
             }
             if (OnlyContains != null)
             {
+                Boolean matched = false;
                 foreach (double check in OnlyContains)
                 {
-                    returnValue &= obj == check;
+                    matched |= obj == check;
                 }
+                returnValue &= matched;
 
             }
             return returnValue;
