@@ -406,9 +406,8 @@ namespace SyvaLio
             if (Source.Length > NewSize)
             {
                 retArray = NovusShapeConversions.N_NewVector<T>(NewSize, (dynamic)FillValue);
-                // The destination index equals the new length, so any nonzero copy here runs past
-                // the end and throws.
-                Array.Copy(Source, 0, retArray, retArray.Length, retArray.Length);
+                // Shrinking keeps the leading values: [1,2,3] resized to 2 gives [1,2].
+                Array.Copy(Source, 0, retArray, 0, retArray.Length);
             }
             else
             {
