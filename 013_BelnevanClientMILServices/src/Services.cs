@@ -10,6 +10,7 @@ using RVMService;
 using SyvaLio;
 using Belnevan.Client.Common;
 using System.Threading.Tasks;
+using System.Globalization;
 
 namespace Belnevan.Client.MIL.Services
 {
@@ -593,7 +594,7 @@ namespace Belnevan.Client.MIL.Services
         }
 
         /// <summary>
-        /// Writes the plot data and fit results. Scalars are written with their plain ToString
+        /// Writes the plot data and fit results. Scalars are written with their invariant ToString
         /// text, and arrays use ',' and ';' separators.
         /// </summary>
         private void ServiceOutputsToXML(string filename)
@@ -640,13 +641,13 @@ namespace Belnevan.Client.MIL.Services
                 getArrayData(NormPlotData.LineY, ref sb);
                 sb.Append("</NormPlotData_LineY>");
                 sb.Append("<NormPlotData_PValue>");
-                sb.Append(NormPlotData.PValue.ToString());
+                sb.Append(NormPlotData.PValue.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</NormPlotData_PValue>");
                 sb.Append("<NormPlotData_RSqr>");
-                sb.Append(NormPlotData.RSqr.ToString());
+                sb.Append(NormPlotData.RSqr.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</NormPlotData_RSqr>");
                 sb.Append("<NormPlotData_N>");
-                sb.Append(NormPlotData.N.ToString());
+                sb.Append(NormPlotData.N.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</NormPlotData_N>");
                 sb.Append("<BoxPlotData_OutlierList>");
                 getMultiDimArrayData(BoxPlotData.OutlierList, ref sb);
@@ -688,21 +689,21 @@ namespace Belnevan.Client.MIL.Services
                 getArrayData(Results.StDevA2ADataO, ref sb);
                 sb.Append("</Results_StDevA2ADataO>");
                 sb.Append("<Results_Aic>");
-                sb.Append(Results.Aic.ToString());
+                sb.Append(Results.Aic.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Results_Aic>");
                 sb.Append("<Results_Bic>");
-                sb.Append(Results.Bic.ToString());
+                sb.Append(Results.Bic.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Results_Bic>");
                 sb.Append("<Results_Mu>");
-                sb.Append(Results.Mu.ToString());
+                sb.Append(Results.Mu.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Results_Mu>");
                 sb.Append("<Results_Sigma>");
-                sb.Append(Results.Sigma.ToString());
+                sb.Append(Results.Sigma.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Results_Sigma>");
                 // The tag here is Results_DOF, while the input dumps use Parameters_DoF. Each
                 // reader matches its own writer, so the spellings must stay as they are.
                 sb.Append("<Results_DOF>");
-                sb.Append(Results.DoF.ToString());
+                sb.Append(Results.DoF.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Results_DOF>");
                 sb.Append("<Results_ExtrapCumMean>");
                 getArrayData(Results.ExtrapCumMean, ref sb);
@@ -711,16 +712,16 @@ namespace Belnevan.Client.MIL.Services
                 getArrayData(Results.ExtrapExtMean, ref sb);
                 sb.Append("</Results_ExtrapExtMean>");
                 sb.Append("<Results_ModelAic>");
-                sb.Append(Results.ModelAic.ToString());
+                sb.Append(Results.ModelAic.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Results_ModelAic>");
                 sb.Append("<Results_ModelBic>");
-                sb.Append(Results.ModelBic.ToString());
+                sb.Append(Results.ModelBic.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Results_ModelBic>");
                 sb.Append("<Results_N>");
-                sb.Append(Results.N.ToString());
+                sb.Append(Results.N.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Results_N>");
                 sb.Append("<Results_ScaleParameter>");
-                sb.Append(Results.ScaleParameter.ToString());
+                sb.Append(Results.ScaleParameter.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Results_ScaleParameter>");
                 sb.Append("</xml>");
                 wr.Write(sb.ToString());
@@ -846,22 +847,22 @@ namespace Belnevan.Client.MIL.Services
                 sb.Append(Data.ExposureType.ToString());
                 sb.Append("</Data_ExposureType>");
                 sb.Append("<Data_FirstExposurePeriodEndMonth>");
-                sb.Append(Data.FirstExposurePeriodEndMonth.ToString());
+                sb.Append(Data.FirstExposurePeriodEndMonth.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_FirstExposurePeriodEndMonth>");
                 sb.Append("<Data_FirstExposurePeriodYear>");
-                sb.Append(Data.FirstExposurePeriodYear.ToString());
+                sb.Append(Data.FirstExposurePeriodYear.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_FirstExposurePeriodYear>");
                 sb.Append("<Data_LenDevlPeriods>");
-                sb.Append(Data.LenDevlPeriods.ToString());
+                sb.Append(Data.LenDevlPeriods.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_LenDevlPeriods>");
                 sb.Append("<Data_LenExpoPeriods>");
-                sb.Append(Data.LenExpoPeriods.ToString());
+                sb.Append(Data.LenExpoPeriods.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_LenExpoPeriods>");
                 sb.Append("<Data_LenInitDevlPeriod>");
-                sb.Append(Data.LenInitDevlPeriod.ToString());
+                sb.Append(Data.LenInitDevlPeriod.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_LenInitDevlPeriod>");
                 sb.Append("<Data_LenLastCalPeriod>");
-                sb.Append(Data.LenLastCalPeriod.ToString());
+                sb.Append(Data.LenLastCalPeriod.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_LenLastCalPeriod>");
                 sb.Append("<Data_SegmentName>");
                 // SegmentName and LobName are written with ToString, so a null value throws. The
@@ -905,25 +906,25 @@ namespace Belnevan.Client.MIL.Services
                 getMultiDimArrayData(Parameters.Residuals, ref sb);
                 sb.Append("</Parameters_Residuals>");
                 sb.Append("<Parameters_Aic>");
-                sb.Append(Parameters.Aic.ToString());
+                sb.Append(Parameters.Aic.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_Aic>");
                 sb.Append("<Parameters_Bic>");
-                sb.Append(Parameters.Bic.ToString());
+                sb.Append(Parameters.Bic.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_Bic>");
                 sb.Append("<Parameters_DoF>");
-                sb.Append(Parameters.DoF.ToString());
+                sb.Append(Parameters.DoF.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_DoF>");
                 sb.Append("<Parameters_Mu>");
-                sb.Append(Parameters.Mu.ToString());
+                sb.Append(Parameters.Mu.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_Mu>");
                 sb.Append("<Parameters_N>");
-                sb.Append(Parameters.N.ToString());
+                sb.Append(Parameters.N.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_N>");
                 sb.Append("<Parameters_ScaleParameter>");
-                sb.Append(Parameters.ScaleParameter.ToString());
+                sb.Append(Parameters.ScaleParameter.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_ScaleParameter>");
                 sb.Append("<Parameters_Sigma>");
-                sb.Append(Parameters.Sigma.ToString());
+                sb.Append(Parameters.Sigma.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_Sigma>");
                 sb.Append("<Parameters_ExtrapCumMean>");
                 getArrayData(Parameters.ExtrapCumMean, ref sb);
@@ -932,10 +933,10 @@ namespace Belnevan.Client.MIL.Services
                 getArrayData(Parameters.ExtrapExtMean, ref sb);
                 sb.Append("</Parameters_ExtrapExtMean>");
                 sb.Append("<Parameters_ModelAic>");
-                sb.Append(Parameters.ModelAic.ToString());
+                sb.Append(Parameters.ModelAic.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_ModelAic>");
                 sb.Append("<Parameters_ModelBic>");
-                sb.Append(Parameters.ModelBic.ToString());
+                sb.Append(Parameters.ModelBic.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_ModelBic>");
                 sb.Append("<parameterization_Analysis>");
                 sb.Append(parameterization.Analysis.ToString());
@@ -944,10 +945,10 @@ namespace Belnevan.Client.MIL.Services
                 sb.Append(parameterization.ChainLatestN.ToString());
                 sb.Append("</parameterization_ChainLatestN>");
                 sb.Append("<parameterization_DecayFactor>");
-                sb.Append(parameterization.DecayFactor.ToString());
+                sb.Append(parameterization.DecayFactor.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</parameterization_DecayFactor>");
                 sb.Append("<parameterization_ExtrapNYears>");
-                sb.Append(parameterization.ExtrapNYears.ToString());
+                sb.Append(parameterization.ExtrapNYears.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</parameterization_ExtrapNYears>");
                 sb.Append("<parameterization_InformationMatrix>");
                 sb.Append(parameterization.InformationMatrix.ToString());
@@ -959,13 +960,13 @@ namespace Belnevan.Client.MIL.Services
                 sb.Append(parameterization.ResZero.ToString());
                 sb.Append("</parameterization_ResZero>");
                 sb.Append("<parameterization_TFMax>");
-                sb.Append(parameterization.TFMax.ToString());
+                sb.Append(parameterization.TFMax.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</parameterization_TFMax>");
                 sb.Append("<parameterization_TFMean>");
-                sb.Append(parameterization.TFMean.ToString());
+                sb.Append(parameterization.TFMean.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</parameterization_TFMean>");
                 sb.Append("<parameterization_TFMin>");
-                sb.Append(parameterization.TFMin.ToString());
+                sb.Append(parameterization.TFMin.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</parameterization_TFMin>");
                 sb.Append("<parameterization_HeteroGrps>");
                 getMultiDimArrayData(parameterization.HeteroGrps, ref sb);
@@ -988,7 +989,7 @@ namespace Belnevan.Client.MIL.Services
                 sb.Append(parameterization.TFDist.ToString());
                 sb.Append("</parameterization_TFDist>");
                 sb.Append("<parameterization_TFStDev>");
-                sb.Append(parameterization.TFStDev.ToString());
+                sb.Append(parameterization.TFStDev.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</parameterization_TFStDev>");
                 sb.Append("</xml>");
                 wr.Write(sb.ToString());
@@ -1138,22 +1139,22 @@ namespace Belnevan.Client.MIL.Services
                 sb.Append(Data.ExposureType.ToString());
                 sb.Append("</Data_ExposureType>");
                 sb.Append("<Data_FirstExposurePeriodEndMonth>");
-                sb.Append(Data.FirstExposurePeriodEndMonth.ToString());
+                sb.Append(Data.FirstExposurePeriodEndMonth.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_FirstExposurePeriodEndMonth>");
                 sb.Append("<Data_FirstExposurePeriodYear>");
-                sb.Append(Data.FirstExposurePeriodYear.ToString());
+                sb.Append(Data.FirstExposurePeriodYear.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_FirstExposurePeriodYear>");
                 sb.Append("<Data_LenDevlPeriods>");
-                sb.Append(Data.LenDevlPeriods.ToString());
+                sb.Append(Data.LenDevlPeriods.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_LenDevlPeriods>");
                 sb.Append("<Data_LenExpoPeriods>");
-                sb.Append(Data.LenExpoPeriods.ToString());
+                sb.Append(Data.LenExpoPeriods.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_LenExpoPeriods>");
                 sb.Append("<Data_LenInitDevlPeriod>");
-                sb.Append(Data.LenInitDevlPeriod.ToString());
+                sb.Append(Data.LenInitDevlPeriod.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_LenInitDevlPeriod>");
                 sb.Append("<Data_LenLastCalPeriod>");
-                sb.Append(Data.LenLastCalPeriod.ToString());
+                sb.Append(Data.LenLastCalPeriod.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Data_LenLastCalPeriod>");
                 sb.Append("<Data_SegmentName>");
                 sb.Append(Data.SegmentName.ToString());
@@ -1195,25 +1196,25 @@ namespace Belnevan.Client.MIL.Services
                 getMultiDimArrayData(Parameters.Residuals, ref sb);
                 sb.Append("</Parameters_Residuals>");
                 sb.Append("<Parameters_Aic>");
-                sb.Append(Parameters.Aic.ToString());
+                sb.Append(Parameters.Aic.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_Aic>");
                 sb.Append("<Parameters_Bic>");
-                sb.Append(Parameters.Bic.ToString());
+                sb.Append(Parameters.Bic.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_Bic>");
                 sb.Append("<Parameters_DoF>");
-                sb.Append(Parameters.DoF.ToString());
+                sb.Append(Parameters.DoF.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_DoF>");
                 sb.Append("<Parameters_Mu>");
-                sb.Append(Parameters.Mu.ToString());
+                sb.Append(Parameters.Mu.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_Mu>");
                 sb.Append("<Parameters_N>");
-                sb.Append(Parameters.N.ToString());
+                sb.Append(Parameters.N.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_N>");
                 sb.Append("<Parameters_ScaleParameter>");
-                sb.Append(Parameters.ScaleParameter.ToString());
+                sb.Append(Parameters.ScaleParameter.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_ScaleParameter>");
                 sb.Append("<Parameters_Sigma>");
-                sb.Append(Parameters.Sigma.ToString());
+                sb.Append(Parameters.Sigma.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</Parameters_Sigma>");
                 sb.Append("<Parameters_ExtrapCumMean>");
                 getArrayData(Parameters.ExtrapCumMean, ref sb);
@@ -1228,10 +1229,10 @@ namespace Belnevan.Client.MIL.Services
                 sb.Append(ParametersSimulation.ChainLatestN.ToString());
                 sb.Append("</ParametersSimulation_ChainLatestN>");
                 sb.Append("<ParametersSimulation_DecayFactor>");
-                sb.Append(ParametersSimulation.DecayFactor.ToString());
+                sb.Append(ParametersSimulation.DecayFactor.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</ParametersSimulation_DecayFactor>");
                 sb.Append("<ParametersSimulation_ExtrapNYears>");
-                sb.Append(ParametersSimulation.ExtrapNYears.ToString());
+                sb.Append(ParametersSimulation.ExtrapNYears.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</ParametersSimulation_ExtrapNYears>");
                 sb.Append("<ParametersSimulation_InformationMatrix>");
                 sb.Append(ParametersSimulation.InformationMatrix.ToString());
@@ -1243,13 +1244,13 @@ namespace Belnevan.Client.MIL.Services
                 sb.Append(ParametersSimulation.ResZero.ToString());
                 sb.Append("</ParametersSimulation_ResZero>");
                 sb.Append("<ParametersSimulation_TFMax>");
-                sb.Append(ParametersSimulation.TFMax.ToString());
+                sb.Append(ParametersSimulation.TFMax.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</ParametersSimulation_TFMax>");
                 sb.Append("<ParametersSimulation_TFMean>");
-                sb.Append(ParametersSimulation.TFMean.ToString());
+                sb.Append(ParametersSimulation.TFMean.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</ParametersSimulation_TFMean>");
                 sb.Append("<ParametersSimulation_TFMin>");
-                sb.Append(ParametersSimulation.TFMin.ToString());
+                sb.Append(ParametersSimulation.TFMin.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</ParametersSimulation_TFMin>");
                 sb.Append("<ParametersSimulation_HeteroGrps>");
                 getMultiDimArrayData(ParametersSimulation.HeteroGrps, ref sb);
@@ -1270,7 +1271,7 @@ namespace Belnevan.Client.MIL.Services
                 sb.Append(ParametersSimulation.TFDist.ToString());
                 sb.Append("</ParametersSimulation_TFDist>");
                 sb.Append("<ParametersSimulation_TFStDev>");
-                sb.Append(ParametersSimulation.TFStDev.ToString());
+                sb.Append(ParametersSimulation.TFStDev.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</ParametersSimulation_TFStDev>");
                 sb.Append("<SimOptions_Foutput>");
                 getArrayData(SimOptions.Foutput, ref sb);
@@ -1291,7 +1292,7 @@ namespace Belnevan.Client.MIL.Services
                 sb.Append(SimOptions.nSimulations.ToString());
                 sb.Append("</SimOptions_nSimulations>");
                 sb.Append("<SimOptions_DiscountRate>");
-                sb.Append(SimOptions.DiscountRate.ToString());
+                sb.Append(SimOptions.DiscountRate.ToString(CultureInfo.InvariantCulture));
                 sb.Append("</SimOptions_DiscountRate>");
                 sb.Append("<SimOptions_EnableDiscountRate>");
                 sb.Append(SimOptions.EnableDiscountRate.ToString());
@@ -1411,8 +1412,8 @@ namespace Belnevan.Client.MIL.Services
                 // IndexOutOfRange, and the longer part of a longer row is not written.
                 for (int j = 0; j < data[0].Length; j++)
                 {
-                    if (j == data[0].Length - 1) sb.Append(data[i][j].ToString());
-                    else sb.Append(data[i][j].ToString() + ",");
+                    if (j == data[0].Length - 1) sb.Append(data[i][j].ToString(CultureInfo.InvariantCulture));
+                    else sb.Append(data[i][j].ToString(CultureInfo.InvariantCulture) + ",");
                 }
                 // No ';' follows the last row. An empty outer array writes nothing at all.
                 if (i != (data.Length - 1)) sb.Append(";");
@@ -1444,8 +1445,8 @@ namespace Belnevan.Client.MIL.Services
         {
             for (int i = 0; i < data.Length; i++)
             {
-                if (i == data.Length - 1) sb.Append(data[i].ToString());
-                else sb.Append(data[i].ToString() + ",");
+                if (i == data.Length - 1) sb.Append(data[i].ToString(CultureInfo.InvariantCulture));
+                else sb.Append(data[i].ToString(CultureInfo.InvariantCulture) + ",");
             }
         }
 
