@@ -35,14 +35,14 @@ namespace Solrotec.Data.Interfaces
 			// case-insensitively.
 			var map = new Mapper(this.FieldNames, other.FieldNames);
 			// Deduplicates by element values rather than array reference.
-			var records = new System.Collections.Generic.HashSet<string[]>(this.Records, StringArrayComparer.Instance);
-			foreach (var r in other.Records)
+			var records = new System.Collections.Generic.HashSet<string[]>(this.Records ?? Enumerable.Empty<string[]>(), StringArrayComparer.Instance);
+			foreach (var r in other.Records ?? Enumerable.Empty<string[]>())
 			{
 				records.Add(map.Map(r));
 			}
-			// HashSet throws on null input, so both Filtered arrays must be non-null.
-			var filtered = new System.Collections.Generic.HashSet<string>(this.Filtered);
-			filtered.UnionWith(other.Filtered);
+			// HashSet throws on null input, so a null Filtered array is treated as empty.
+			var filtered = new System.Collections.Generic.HashSet<string>(this.Filtered ?? new string[0]);
+			filtered.UnionWith(other.Filtered ?? new string[0]);
 			return new StringRecordSet()
 			{
 				FieldNames = this.FieldNames,
