@@ -49,7 +49,10 @@ namespace Solrotec.Data.Net
 			// The expiry already has ten minutes subtracted, so refresh happens before the server
 			// would reject the token.
 			if (DateTime.UtcNow > _tokenExpiration)
+			{
 				_accessToken = GetAccessToken();
+				_tokenExpiration = null;
+			}
 
 			return await _accessToken;
 		}
