@@ -36,22 +36,23 @@ namespace Solrotec.Data.Net
             {
                // if there is a service at 'resourceUri', we can get the azure authority
                AuthenticationParameters ap = await AuthenticationParameters.CreateFromResourceUrlAsync( resourceUri );
-               // assign class member so that future calls to this method are authenticated against the token
-               this.authParams = ap;
 
                // service platforms achived a certain age; they may not have Azure authorization, so we will look in the tokenCache
                // for a specific instance of a recent login
-               authParams.Authority = LookupSpecificFromCache( this.authParams.Authority, this.authParams.Resource );
+               ap.Authority = LookupSpecificFromCache( ap.Authority, ap.Resource );
 
                // If the Azure authority authenticates us; we will instance a class member AuthenticationContext.
                // otherwise, we will assume ADFS authentication
-               if ( this.IsAdfsAuthority( this.authParams.Authority ) )
+               if ( this.IsAdfsAuthority( ap.Authority ) )
                {
-                  SetAdfsAuthority( this.authParams.Authority );
+                  SetAdfsAuthority( ap.Authority );
                   this.useBaseImplementation = true;
                }
                else
-                  this.authCtx = new AuthenticationContext( this.authParams.Authority, tokenCache );
+                  this.authCtx = new AuthenticationContext( ap.Authority, tokenCache );
+
+               // assign class member so that future calls to this method are authenticated against the token
+               this.authParams = ap;
             } );
 
          // On the federation path the token is requested for the discovered resource, not for the
