@@ -281,6 +281,7 @@ namespace Solrotec.Data.Net {
       response.Content.CopyToAsync(ms).Wait();
       ms.Seek(0, SeekOrigin.Begin);
       var f = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+      f.Binder = new DataSetBinder();
       var dataSet = (DataSet)f.Deserialize(ms);
       return dataSet.Tables[0];
     }
@@ -296,6 +297,7 @@ namespace Solrotec.Data.Net {
       response.Content.CopyToAsync(ms).Wait();
       ms.Seek(0, SeekOrigin.Begin);
       var f = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+      f.Binder = new DataSetBinder();
       var dataSet = (DataSet)f.Deserialize(ms);
       return dataSet.Tables[0];
     }
@@ -304,6 +306,24 @@ namespace Solrotec.Data.Net {
       if (formatter == null)
         formatter = new XmlMediaTypeFormatter();
       return new ObjectContent<T>(cobj, formatter);
+    }
+
+    private sealed class DataSetBinder : System.Runtime.Serialization.SerializationBinder {
+      public override Type BindToType(string assemblyName, string typeName) {
+        var type = Type.GetType(typeName + ", " + assemblyName, true);
+        var element = type;
+        while (element.IsArray)
+          element = element.GetElementType();
+        if (element.Assembly == typeof(DataSet).Assembly
+            || element == typeof(string)
+            || element == typeof(Version)
+            || (element.IsValueType && element.Assembly == typeof(object).Assembly)
+            || element == typeof(System.Collections.ArrayList)
+            || element == typeof(System.Collections.BitArray)
+            || element == typeof(System.Collections.Hashtable))
+          return type;
+        throw new System.Runtime.Serialization.SerializationException("Unexpected type in data: " + typeName);
+      }
     }
 
 
