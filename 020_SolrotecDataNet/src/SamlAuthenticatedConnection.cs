@@ -29,7 +29,7 @@ namespace Solrotec.Data.Net
 
 			try
 			{
-				var ret = LoadCachedToken();
+				var ret = forceChangeUser ? null : LoadCachedToken();
 				if (ret == null)
 				{
 					var sw = new SamlWebHandler();
