@@ -8,7 +8,7 @@ namespace Solrotec.LossReserving.Services
     {
         public void RunTaskWithSpinner(Func<Task> action)
         {
-            action();
+            action().Wait();
         }
 
         public T RunTaskWithSpinner<T>(Func<Task<T>> action)
