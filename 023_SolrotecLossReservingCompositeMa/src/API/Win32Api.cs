@@ -143,9 +143,9 @@ namespace Solrotec.LossReserving.CompositeManager.API {
         var hdwp = BeginDeferWindowPos(Affected.Count);
 
         foreach (var w in Affected) {
-          // Flags are zero, so position, size and z-order are all applied; insert-after of zero
+          // Only the show/hide flag is set, so position, size and z-order are all applied; insert-after of zero
           // means the top of the z-order.
-          DeferWindowPos(hdwp, new WindowInteropHelper(w).Handle, IntPtr.Zero, (int)w.Left, (int)w.Top, (int)w.Width, (int)w.Height, 0);
+          DeferWindowPos(hdwp, new WindowInteropHelper(w).Handle, IntPtr.Zero, (int)w.Left, (int)w.Top, (int)w.Width, (int)w.Height, MakeVisible ? 0x0040u : 0x0080u);
         }
         EndDeferWindowPos(hdwp);
         return true;
