@@ -11,7 +11,7 @@ namespace Solrotec.LossReserving.CompositeManager
     /// <summary>
     /// Exposes user and system composites as one merged list, rebuilt lazily after each change.
     /// </summary>
-    public class CompositeVM
+    public class CompositeVM : INotifyPropertyChanged
     {
         private List<Composite> _allComposites;
 
