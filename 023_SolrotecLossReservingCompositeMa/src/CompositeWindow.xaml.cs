@@ -182,7 +182,7 @@ namespace Solrotec.LossReserving.CompositeManager
                 case NotifyCollectionChangedAction.Remove:
                     foreach (CompositeElement element in e.OldItems)
                     {
-                        GetCellAt(element.Row, element.Column).ClearView(true);
+                        GetCellAt(element.Row, element.Column)?.ClearView(true);
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
@@ -192,7 +192,9 @@ namespace Solrotec.LossReserving.CompositeManager
                     foreach (var element in (IEnumerable<CompositeElement>)sender)
                     {
                         await UpdateCell(element, string.Empty);
-                        occupied[element.Row, element.Column] = true;
+                        if (element.Row >= 0 && element.Row < occupied.GetLength(0)
+                            && element.Column >= 0 && element.Column < occupied.GetLength(1))
+                            occupied[element.Row, element.Column] = true;
                     }
                     for (int row = 0; row < _numRows; row++)
                     {
