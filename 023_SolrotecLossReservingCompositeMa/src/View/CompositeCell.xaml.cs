@@ -144,8 +144,12 @@ namespace Solrotec.LossReserving.CompositeManager.View
                 return;
             }
 
+            var previous = StripDecorators(ContentHolder);
+            // Content replaced before it loaded never raises Loaded, so its pending wait ends here.
+            if (previous != null && !previous.IsLoaded)
+                EndWaitCursor(previous);
             // The previous view model is released before being replaced.
-            DisposeContent(StripDecorators(ContentHolder));
+            DisposeContent(previous);
 
 
       BeginWaitCursor(content);
