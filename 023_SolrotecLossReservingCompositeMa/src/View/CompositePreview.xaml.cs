@@ -123,7 +123,7 @@ namespace Solrotec.LossReserving.CompositeManager.View {
           return;
         case NotifyCollectionChangedAction.Remove:
           foreach (CompositeElement c in e.OldItems)
-            GetCellAt(c.Row, c.Column).ClearView(true);
+            GetCellAt(c.Row, c.Column)?.ClearView(true);
           return;
         case NotifyCollectionChangedAction.Reset:
           // Marks filled positions so every cell left without a component is cleared.
@@ -131,7 +131,8 @@ namespace Solrotec.LossReserving.CompositeManager.View {
           foreach (CompositeElement ce in (IEnumerable<CompositeElement>)sender)
           {
             await UpdateCell(ce, string.Empty).ConfigureAwait(true);
-            filled[ce.Row, ce.Column] = true;
+            if (GetCellAt(ce.Row, ce.Column) != null)
+              filled[ce.Row, ce.Column] = true;
           }
           for (int row = 0; row < _numRows; row++)
             for (int col = 0; col < _numCols; col++)
