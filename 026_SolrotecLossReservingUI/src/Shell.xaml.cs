@@ -514,8 +514,8 @@ namespace Solrotec.LossReserving.UI
 
                 var compositesUsedInProject = new List<Composite>();
                 BuildListOfComposites(compositesUsedInProject, Project.ProjectNavNodes.NavigationRoot,
-                    userComposites == null ? new List<Composite>() : userComposites.AllComposites,
-                    systemComposites.AllComposites);
+                    systemComposites.AllComposites,
+                    userComposites == null ? new List<Composite>() : userComposites.AllComposites);
 
                 // Re-index composites with negative ids to positive ids following the current maximum
                 int maxPositiveId = compositesUsedInProject.Select(c => c.CompositeID).Concat(new[] { 0 }).Max() + 1;
