@@ -26,7 +26,11 @@ namespace Solrotec.LossReserving.UI.Views
                 
                 //Since Export_.... regions aren't removed when moving from one project to the next or from one loss rev object to the next, remove the region and re-create it before navigating to make sure it isn't containing old object's data.
                 if (regionManager.Regions.ContainsRegionWithName("Export_SegmentOrAggregationOptions"))
+                {
                     regionManager.Regions.Remove("Export_SegmentOrAggregationOptions");
+                    LeftRegionContentControl.ClearValue(RegionManager.RegionNameProperty);
+                    LeftRegionContentControl.Content = null;
+                }
 
                 //Set the name on the control
                 RegionManager.SetRegionName(LeftRegionContentControl, "Export_SegmentOrAggregationOptions");
