@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Threading;
+using System.Threading;
 using System.ComponentModel;
 
 namespace Solrotec.LossReserving.UI.Common
@@ -25,9 +26,17 @@ namespace Solrotec.LossReserving.UI.Common
             if(handler == null)
                 return;
 
-            // Raised asynchronously on the calling thread's dispatcher, not on the UI thread
-            // unless called from it, so the arguments must stay valid until it runs.
-            Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() => {
+            // Raised asynchronously on the calling thread's dispatcher when it has one (otherwise
+            // synchronously), not on the UI thread unless called from it, so the arguments must
+            // stay valid until it runs.
+            var dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
+            if(dispatcher == null)
+            {
+                handler(sender, e);
+                return;
+            }
+
+            dispatcher.BeginInvoke(new Action(() => {
                 handler(sender, e);
             }));
         }
