@@ -67,19 +67,19 @@ namespace Solrotec.LossReserving.UI.Common
 
             if (memberExpr != null)
             {
-                // Walks down a chain like () => a.b.c to the captured closure constant, so the
-                // member is set on that constant, not on the object that owns the member.
-                ConstantExpression constExpr = GetConstantExpression(memberExpr);
+                // Evaluates the owner of the member in a chain like () => a.b.c, so the
+                // member is set on the object that owns it.
+                object owner = GetOwner(memberExpr);
                 
                 MemberInfo member = expr.GetMember();
 
                 if (member is PropertyInfo)
                 {
-                    ((PropertyInfo)member).SetValue(constExpr.Value, value, null);
+                    ((PropertyInfo)member).SetValue(owner, value, null);
                 }
                 else if (member is FieldInfo)
                 {
-                    ((FieldInfo)member).SetValue(constExpr.Value, value);
+                    ((FieldInfo)member).SetValue(owner, value);
                 }
             }
         }
@@ -102,17 +102,17 @@ namespace Solrotec.LossReserving.UI.Common
 
             if (memberExpr != null)
             {
-                ConstantExpression constExpr = GetConstantExpression(memberExpr);
+                object owner = GetOwner(memberExpr);
 
                 MemberInfo member = expr.GetMember();
 
                 if (member is PropertyInfo)
                 {
-                    value = ((PropertyInfo)member).GetValue(constExpr.Value, null);
+                    value = ((PropertyInfo)member).GetValue(owner, null);
                 }
                 else if (member is FieldInfo)
                 {
-                    value = ((FieldInfo)member).GetValue(constExpr.Value);
+                    value = ((FieldInfo)member).GetValue(owner);
                 }
             }
 
@@ -144,6 +144,17 @@ namespace Solrotec.LossReserving.UI.Common
             }
 
             return value;
+        }
+
+        // Evaluates the object that owns the member; null for a static member. A captured
+        // object is read as it is; only a longer chain is compiled.
+        private static object GetOwner(MemberExpression expr)
+        {
+            if (expr.Expression is ConstantExpression constExpr)
+                return constExpr.Value;
+            return expr.Expression == null
+                ? null
+                : Expression.Lambda(expr.Expression).Compile().DynamicInvoke();
         }
 
         /// <summary>
