@@ -87,7 +87,18 @@ namespace Solrotec.LossReserving.UI.Common
             // additions join that pass, and a duplicate add is ignored by the set.
             if (_dirtyLaundry.Count == 0)
             {
-                Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
+                // The pass is queued on the UI dispatcher, as a worker thread's own dispatcher
+                // never runs; until the shell has composed it, on the calling thread's.
+                Dispatcher uiDispatcher = null;
+                try
+                {
+                    uiDispatcher = ServiceLocator.Current.GetInstance<Dispatcher>("UIDispatcher");
+                }
+                catch (ActivationException)
+                {
+                }
+
+                (uiDispatcher ?? Dispatcher.CurrentDispatcher).BeginInvoke(new Action(() =>
                 {
                     
                     // grab a reference to the dispatcher
