@@ -236,7 +236,7 @@ namespace Solrotec.LossReserving.UI.Common
                         if (color != System.Windows.Media.Colors.Transparent)
                             return BrushCache.Get(color);
                     }
-                    return part.ReadOnlyBackground ?? part.Background;
+                    return (ReadOnly ? part.ReadOnlyBackground : null) ?? part.Background;
                 }
             }
 
