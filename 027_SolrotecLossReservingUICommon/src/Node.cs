@@ -179,7 +179,7 @@ namespace Solrotec.LossReserving.UI.Common
                 {
                     n.NotifyPropertyChanged("Title");
                     n.NotifyPropertyChanged("FullPath");
-                    NotifyPropertyChanged("DataTitle");
+                    n.NotifyPropertyChanged("DataTitle");
                 };
             updatenode(this);
             // The descendants are materialised first, so the lazy walk is finished before any
@@ -635,7 +635,7 @@ namespace Solrotec.LossReserving.UI.Common
         {
             Node node = new Node { _parent = parent };
             node.CloneParent = CloneParent ?? this;
-            node.Title = Title;
+            node.Title = Dispatcher.Retrieve(() => Title);
             node.NodeId = NodeId;
             node.DisplayInBreadCrumbs = DisplayInBreadCrumbs;
             // DataSource and TabChildren are dependency properties, which throw when read off
