@@ -53,6 +53,11 @@ namespace Solrotec.LossReserving.UI.Common
 			// The adapter is reused across recomputations, so cells already handed out stay valid
 			// and are only invalidated.
 			ArrayAdapterForArray arrayAdapterForArray = null;
+			EventHandler<ArrayValueChangedEventArgs> adapterChangedHandler = (sender, e) =>
+					{
+						_propInput.UpdateSource(e);
+						RaiseArrayChanged(e);
+					};
 			_propAdapter = new PropertyObject<ArrayAdapter>(
 				(context => {
 					var input2 = _propInput.Get(context);
@@ -91,13 +96,9 @@ namespace Solrotec.LossReserving.UI.Common
 						// Any value that is not an array is shown as a 1x1 array.
 						newAdapter = new ArrayAdapterForScalar(_propInput);
 					}
-					// A handler is added on every recomputation. When the same adapter is reused,
-					// handlers pile up and the source gets updated more than once per edit.
-					newAdapter.ArrayChanged += (sender, e) =>
-							{
-								_propInput.UpdateSource(e);
-								RaiseArrayChanged(e);
-							};
+					// The handler is removed before being added, so a reused adapter holds it only once.
+					newAdapter.ArrayChanged -= adapterChangedHandler;
+					newAdapter.ArrayChanged += adapterChangedHandler;
 					return newAdapter;
 				})
 			);
