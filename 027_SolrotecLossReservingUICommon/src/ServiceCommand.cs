@@ -35,7 +35,11 @@ namespace Solrotec.LossReserving.UI.Common
             return _canExecuteMethod(LazyService.Value);
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
         
         public void Execute(object parameter)
         {
