@@ -20,7 +20,9 @@ namespace Solrotec.LossReserving.UI.Common
                     Global.TaskManager.BeginInvoke(new Action(
                         () =>
                         {
-                            PropertyChanged(this, new PropertyChangedEventArgs(""));
+                            PropertyChangedEventHandler handler = PropertyChanged;
+                            if (handler != null)
+                                handler(this, new PropertyChangedEventArgs(""));
                         }));
                 }
             }
