@@ -32,13 +32,14 @@ namespace Solrotec.LossReserving.UI.Common
         }
         public void GoToState(string stateName)
         {
+            var data = GetData();
             CurrentState = stateName;
             // Single throws when no set, or more than one set, carries this StateName.
             var pointset = Items.Where(ps => ps.StateName == stateName).Single();
             _points = from row in pointset select new RowPoint(pointset.XCol, pointset.YCol, row);
 
             // GetData runs first so the collection exists even if nothing has been shown yet.
-            SetData(GetData(), _points);
+            SetData(data, _points);
         }
 
         /// <summary>
