@@ -116,6 +116,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
 
         private void ItemsAdded(ObservableCollection<IChartSeriesBaseVM> chartSeriesBaseVms, IList list)
         {
+            if (ChartBase == null) return;
             foreach (var baseVm in list.OfType<IChartSeriesBaseVM<Data.Interfaces.IDataAdapter>>())
             {
                 // One watcher per added series. When its adapter's IsEnabled changes, the palette
@@ -131,6 +132,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
 
         private void ItemsRemoved(ObservableCollection<IChartSeriesBaseVM> chartSeriesBaseVms, IList list)
         {
+            if (ChartBase == null) return;
             foreach (var baseVM in list.OfType<IChartSeriesBaseVM<Data.Interfaces.IDataAdapter>>())
             {
                 // SingleOrDefault throws if two watchers share the same owner, so a series must
