@@ -35,10 +35,9 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
         
         public NotifyCollection(IEnumerable<T> range)
         {
-            // Items added here are not subscribed to, because the handler is attached after
-            // AddRange. Their property changes will not be reported.
-            this.AddRange(range);
+            // The handler is attached before AddRange, so the initial items are subscribed to.
             CollectionChanged += NotifyCollectionCollectionChanged;
+            this.AddRange(range);
         }
         
         /// <summary>
@@ -101,12 +100,25 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
             OnCollectionChanged(arg);
         }
 
+        protected override void ClearItems()
+        {
+            foreach (var item in this)
+            {
+                if (item == null) continue;
+
+                item.PropertyChanged -= ItemPropertyChanged;
+            }
+
+            base.ClearItems();
+        }
+
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             // Events raised during a bulk update, including the collection's own add and remove
             // events, are held back. Listeners get one Reset at the end.
             if (_bulkUpdates.Count > 0)
             {
+                NotifyCollectionCollectionChanged(this, e);
                 _lastUpdate = e;
                 return;
             }
