@@ -168,7 +168,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
         var newValue = _getter(_self);
         // The far subscription's Owner is the closure's newValue, so later events report the
         // object that was current when they were bound.
-        _cached = newValue.WhenPropertyChanged(_subproperty, _ =>
+        _cached = newValue == null ? null : newValue.WhenPropertyChanged(_subproperty, _ =>
         {
           _farHandler(newValue, new System.ComponentModel.PropertyChangedEventArgs(_subproperty));
         });
