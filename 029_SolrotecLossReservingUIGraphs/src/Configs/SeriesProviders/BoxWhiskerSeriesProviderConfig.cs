@@ -170,10 +170,10 @@ namespace Solrotec.LossReserving.UI.Graphs.Configs.SeriesProviders
             if (adapter == null)
                 return;
 
-            // The key selector returns true, not a row number, for the single outliers series.
+            // The key selector returns 0 to match the "0" reference written for the single outliers series.
             var entry = LookupEntry(adapter, config?.SelectedSeries,
                                         kind,
-                                        a => true,
+                                        a => 0,
                                         out int order, out bool isVisible);
 
             SetupCommonAdapterSettings(adapter, entry);
