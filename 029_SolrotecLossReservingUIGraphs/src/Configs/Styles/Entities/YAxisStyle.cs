@@ -52,9 +52,9 @@ namespace Solrotec.LossReserving.UI.Graphs.Configs.Styles.Entities
             Min = style.Min;
             Max = style.Max;
             Format = style.Format;
-            // Unlike the other members, this assigns the source's FontStyle instance, so both
-            // styles share one font afterwards.
-            FontStyle = style.FontStyle;
+            // The font is copied value by value, like the other members, so the two styles do
+            // not share one font afterwards.
+            FontStyle.CopyFrom(style.FontStyle);
         }
     }
 }
