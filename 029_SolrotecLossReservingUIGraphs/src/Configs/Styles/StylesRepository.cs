@@ -149,8 +149,10 @@ namespace Solrotec.LossReserving.UI.Graphs.Configs.Styles
         private void OnSelectedStyleChanged()
         {
             DisposeByOwner(_selectedMark);
-            // Throws unless exactly one adapter carries the configuration's selected Id.
-            SelectedStyle = Styles.Single(x => x.Entry.Id == _configuration.SelectedStyle.Id);
+            // Throws unless exactly one adapter carries the configuration's selected Id, or the
+            // current selection's Id when the configuration has none.
+            var selectedId = _configuration.SelectedStyle?.Id ?? SelectedStyle.Entry.Id;
+            SelectedStyle = Styles.Single(x => x.Entry.Id == selectedId);
             SubscribeForSelectedStyleEntryChanged();
         }
 
@@ -178,6 +180,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Configs.Styles
                 if (fallBack == null)
                 {
                     fallBack = new StyleConfigModelAdapter(new StyleConfigModel {ChartBackground = string.Empty, Name = "Default"});
+                    Styles.Add(fallBack);
                 }
                 SelectedStyle = fallBack;
                 SelectedStyle.Entry.CopyFrom(SelectedStyle.Entry, false);
