@@ -219,7 +219,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ChartBase.ViewModel
         {
             // With no selected tables only the model's list is used; otherwise selected tables are
             // merged in by RPID so the current target always appears in the list.
-            if (Model.ComparisonTables?.Count == 0)
+            if ((Model.ComparisonTables?.Count ?? 0) == 0)
             {
                 return Model.GetComparableTables();
             }
@@ -244,6 +244,10 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ChartBase.ViewModel
             {
                 working = UpdateItemIfNeeded(newRef, working);
             }
+            while (_comparableTables.Count > working)
+            {
+                _comparableTables.RemoveAt(_comparableTables.Count - 1);
+            }
         }
 
         /// <summary>
@@ -267,7 +271,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ChartBase.ViewModel
             if (current.TargetRef.RPID < newRef.RPID)
             {
                 _comparableTables.RemoveAt(idx);
-                return idx;
+                return UpdateItemIfNeeded(newRef, idx);
             }
             // A higher existing RPID means newRef is new and goes in front of it.
             _comparableTables.Insert(idx, new ComparisonTableItem(newRef));
