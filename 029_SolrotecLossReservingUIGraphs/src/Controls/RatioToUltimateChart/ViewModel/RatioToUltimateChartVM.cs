@@ -266,16 +266,16 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.RatioToUltimateChart.ViewMod
             IExhibitDataModelAdapter cmpAdapter = cmpModel.GetRatioToUltimateModelAdapter();
             // Setting ZeroFirst on the comparison adapter alone makes it start at zero, so it
             // lines up with the source series.
-            cmpAdapter.ZeroFirst = true;
+            if (cmpAdapter != null) cmpAdapter.ZeroFirst = true;
 
             RatioToUltimateChartSeriesVM<IDataAdapter> cmpSeriesVm = new RatioToUltimateChartSeriesVM<IDataAdapter>(this, cmpAdapter)
             {
-                RemoveComparisonCommand = new DelegateCommand(() => RemoveComparison(cmpAdapter.SourceModel.CatalogRef))
+                RemoveComparisonCommand = new DelegateCommand(() => RemoveComparison(cmpModel.SourceModel.CatalogRef))
             };
             // The comparison series is paired with the source series whose view-model it matches.
             // If none matches, a placeholder series with no view-model and an explanatory label is
             // used.
-            var compareSeries = SourceChartSeries.OfType<IHasVM>().FirstOrDefault(a => cmpSeriesVm.Matches(a.ViewModel));
+            var compareSeries = SourceChartSeries.OfType<IHasVM>().FirstOrDefault(a => cmpAdapter != null && cmpSeriesVm.Matches(a.ViewModel));
             // The source series view-model is reused in a new line series, because a series
             // element can sit in only one collection.
             AriusLineSeries sourceSeries = compareSeries != null
