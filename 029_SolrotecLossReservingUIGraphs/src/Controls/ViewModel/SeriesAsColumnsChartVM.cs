@@ -169,9 +169,9 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
 
                     if (aseries.EnableSeriesDragging)
                     {
-                        // The new value is the base plus the drag offset. For example, base 1.20
-                        // and offset 0.05 store 1.25 at row 0 of the current column.
-                        aseries.DragEnd += (sender, args) => (adapter as ITDataAdapter<IExhibitModel, double>).SetValue(0, CurrentColumn, args.BaseYValue + args.NewYValue);
+                        // The new value is the dragged position. For example, base 1.20 dragged
+                        // to 1.25 stores 1.25 at row 0 of the current column.
+                        aseries.DragEnd += (sender, args) => (adapter as ITDataAdapter<IExhibitModel, double>).SetValue(0, CurrentColumn, args.NewYValue);
                     }
 
                     columnSeries.Add(aseries);
