@@ -49,6 +49,10 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
                     {
                         // Shows the paired row at CurrentRow; if no comparison rows exist yet, the
                         // source rows stay on screen.
+                        if (ComparisonRows.Count > 0 && CurrentRow >= ComparisonRows.Count)
+                        {
+                            CurrentRow = ComparisonRows.Count - 1;
+                        }
                         ShowComparisonRow(CurrentRow);
                     }
                     else
@@ -82,7 +86,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
         public NotifyCollection<ChartSeriesCollection> ComparisonRows { get => _comparisonRows; set => SetProperty(ref _comparisonRows, value); }
 
         //returns sources of visible charts
-        private IEnumerable<IChartSeriesBaseVM> CurrentSeries => (IsCompareMode ? ComparisonRows[CurrentRow] : RowChartSeries)
+        private IEnumerable<IChartSeriesBaseVM> CurrentSeries => (IsCompareMode && CurrentRow >= 0 && CurrentRow < ComparisonRows.Count ? ComparisonRows[CurrentRow] : RowChartSeries)
             .OfType<IHasVM>()
             .Select(a => a.ViewModel)
             .OfType<IChartSeriesBaseVM>()
@@ -250,7 +254,14 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
         private void NumChartRecentRowsUpdated()
         {
             UpdateCurrentRow();
-            ShowComparisonRow(CurrentRow);
+            if (ComparisonRows.Count > 0 && CurrentRow >= ComparisonRows.Count)
+            {
+                CurrentRow = ComparisonRows.Count - 1;
+            }
+            if (IsCompareMode)
+            {
+                ShowComparisonRow(CurrentRow);
+            }
 
             UpdateCommands();
         }
@@ -361,7 +372,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
                 // the row name, and the short name is preferred when it is not empty.
                 string sourceName = IsCompareMode ? sourceAdapter.SourceModel.CatalogRef.Name : sourceAdapter.Name;
                 string sourceShortName = IsCompareMode ? sourceAdapter.SourceModel.CatalogRef.ShortName : sourceAdapter.Name;
-                ChartSeries series = (IsCompareMode ? ComparisonRows[CurrentRow] : RowChartSeries)
+                ChartSeries series = (IsCompareMode && CurrentRow >= 0 && CurrentRow < ComparisonRows.Count ? ComparisonRows[CurrentRow] : RowChartSeries)
                     .OfType<IHasVM>()
                     .FirstOrDefault(x => x.ViewModel == vm) as ChartSeries;
                 if (series != null)
