@@ -132,7 +132,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
                 else if (values.Length != 0)
                 {
                     // The exhibit has the same value or one of the values
-                    item = new BoxWhiskerItem(i, values.Max(), values.Min(), values.Max(), values.Min(), values.Median());
+                    item = new BoxWhiskerItem(i, values.Max(), values.Min(), values.Min(), values.Max(), values.Median());
                 }
                 else
                 {
