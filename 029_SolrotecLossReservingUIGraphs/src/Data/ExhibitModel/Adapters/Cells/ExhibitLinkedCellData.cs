@@ -136,7 +136,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Cells
 		private void ValueInCellChanged()
 		{
 			var v = ReadValue();
-			if (!_value.HasValue || Math.Abs(_value.Value - v) > double.Epsilon)
+			if (!_value.HasValue || double.IsNaN(_value.Value) != double.IsNaN(v) || Math.Abs(_value.Value - v) > double.Epsilon)
 			{
 				_value = v;
 				OnPropertyChanged(() => Value);
