@@ -177,11 +177,10 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
                 OnPropertyChanged(() => AllCellsSelected);
                 return;
             }
-            // BeginUpdate is called even when Selected is null, but EndUpdate is reached only
-            // inside the non-null branch.
-            SourceModel.BeginUpdate();
+            // BeginUpdate and EndUpdate are both called only inside the non-null branch.
             if (SourceModel.Selected != null)
             {
+                SourceModel.BeginUpdate();
                 try
                 {
                     // The current override is captured before the reference is changed, so it can
@@ -236,7 +235,8 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
         {
             // Writes are made only when the value actually differs, which avoids redundant source
             // updates.
-            if (Math.Abs(GetValue(row, col) - value) > double.Epsilon)
+            var current = GetValue(row, col);
+            if (double.IsNaN(current) != double.IsNaN(value) || Math.Abs(current - value) > double.Epsilon)
                 SourceModel.SetValue(_exhibitBlockType.Value, row, col, value);
         }
 
@@ -247,7 +247,10 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
 
         public override bool Equals(object obj)
         {
-            return (obj as ExhibitDataModelAdapter)?._rowIndex == _rowIndex;
+            var other = obj as ExhibitDataModelAdapter;
+            return other != null && other.GetType() == GetType() && other._rowIndex == _rowIndex
+                && other._exhibitBlockType == _exhibitBlockType && other._mappedToColumn == _mappedToColumn
+                && object.Equals(other.SeriesProvider, SeriesProvider);
         }
 
         protected override bool SatisfiesNumChartRecentRows()
