@@ -163,10 +163,13 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
 
         private void CheckCoords(int row, int column)
         {
+            int exposureLength = SourceModel.ExposureAxis.Count;
             int developmentLength = SourceModel.DevelopmentAxis.Count;
-            if (row < 0 || row >= developmentLength)
+            int rowLength = MappedToColumn.HasValue ? developmentLength : exposureLength;
+            int columnLength = MappedToColumn.HasValue ? exposureLength : developmentLength;
+            if (row < 0 || row >= rowLength)
                 throw new ArgumentOutOfRangeException(nameof(row));
-            if (column < 0 || column >= developmentLength)
+            if (column < 0 || column >= columnLength)
                 throw new ArgumentOutOfRangeException(nameof(column));
         }
 
