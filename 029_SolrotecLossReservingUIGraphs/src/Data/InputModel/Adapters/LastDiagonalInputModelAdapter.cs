@@ -81,14 +81,14 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.InputModel.Adapters
 			
 			// A single existing row is charted across its columns. A single existing column is
 			// charted down its rows. Anything else falls through to the diagonal.
-			if (existingRows.First())
+			if (existingRows.FirstOrDefault())
 			{
 				if (existingRows.Skip(1).All(exists => !exists))
 				{
 					return GetCellsDataForHorizontal(developmentCount);
 				}
 			}
-			if (existingCols.First())
+			if (existingCols.FirstOrDefault())
 			{
 				if (existingCols.Skip(1).All(exists => !exists))
 				{
