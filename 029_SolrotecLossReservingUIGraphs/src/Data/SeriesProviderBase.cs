@@ -55,7 +55,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data
 				OnPropertyChanged(nameof(NumberFormat));
 			});
 
-			Anchors.Add(Classes.Disposable.Create(() => LabelsSource.Clear()));
+			Anchors.Add(Classes.Disposable.Create(() => LabelsSource?.Clear()));
 			Anchors.Add(DisplaySettings.WhenPropertyChanged(x => x.IsRed, x => { OnPropertyChanged(nameof(IsRed)); AskNumberFormatChanged(); }));
 			Anchors.Add(DisplaySettings.WhenPropertyChanged(x => x.DateFormat, x => RefillLabelsFromSource()));
 
@@ -226,7 +226,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data
 					labelSouceCollection.AddRange(seriesData.ToList());
 					var notifyCollections = map.Values.Select(x => x.Adapter).Distinct().ToList();
 					notifyCollections.ForEach(x => x.Values.CollectionChanged += ValuesOnCollectionChanged);
-					Anchors.Add(Classes.Disposable.Create(()=> notifyCollections.ForEach(x => x.Values.CollectionChanged -= ValuesOnCollectionChanged), _syncLabels));
+					_labelsSubscriptions.Add(Classes.Disposable.Create(()=> notifyCollections.ForEach(x => x.Values.CollectionChanged -= ValuesOnCollectionChanged), _syncLabels));
 				}
 			}
 			return labelSouceCollection;
