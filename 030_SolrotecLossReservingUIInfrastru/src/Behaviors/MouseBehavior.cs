@@ -30,6 +30,7 @@ namespace Solrotec.LossReserving.UI.Infrastructure.Behaviors
             var element = (FrameworkElement)d;
             if (e.NewValue != null)
             {
+                element.MouseEnter -= OnMouseEnter;
                 element.MouseEnter += OnMouseEnter;
             }
             else
@@ -89,6 +90,7 @@ namespace Solrotec.LossReserving.UI.Infrastructure.Behaviors
             var element = (FrameworkElement)d;
             if (e.NewValue != null)
             {
+                element.MouseLeave -= OnMouseLeave;
                 element.MouseLeave += OnMouseLeave;
             }
             else
@@ -143,6 +145,7 @@ namespace Solrotec.LossReserving.UI.Infrastructure.Behaviors
             var element = (FrameworkElement)d;
             if (e.NewValue != null)
             {
+                element.MouseLeftButtonDown -= OnMouseLeftButtonDown;
                 element.MouseLeftButtonDown += OnMouseLeftButtonDown;
             }
             else
