@@ -90,10 +90,10 @@ namespace Solrotec.LossReserving.UI.Infrastructure
             if (doubleValue != null && double.IsNaN(doubleValue.Value))
                 return string.Empty;
 
-            // For string targets the value must be a double at this point. Otherwise
-            // doubleValue.Value throws, because this line is outside any try.
+            // For string targets a value that is not a double at this point shows as an empty
+            // box.
             return (targetType == null || targetType == typeof(string))
-                ? doubleValue.Value.ToString(format, CultureInfo.CurrentCulture)
+                ? (doubleValue?.ToString(format, CultureInfo.CurrentCulture) ?? string.Empty)
                 : converter.ConvertTo(null, culture, doubleValue ?? value, targetType ?? typeof(string));
         }
 
@@ -475,10 +475,9 @@ namespace Solrotec.LossReserving.UI.Infrastructure
         {
             try
             {
-                // A non-bool value throws InvalidCastException here and shows the element. This
-                // includes null, which throws NullReferenceException on unboxing instead and is
-                // not caught.
-                if (!(bool)value)
+                // A non-bool value throws InvalidCastException here and shows the element. A null
+                // value also shows the element.
+                if (value == null || !(bool)value)
                     return Visibility.Visible;
 
                 var result = Visibility.Hidden;
