@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls.DataVisualization.Charting;
@@ -23,6 +24,18 @@ namespace Solrotec.LossReserving.UI.Infrastructure
             typeof(object),
             typeof(GraphManager),
             new PropertyMetadata(OnStandardAxisChanged));
+
+        private static readonly DependencyProperty SymmetricHandlerProperty = DependencyProperty.RegisterAttached(
+            "SymmetricHandler",
+            typeof(PropertyChangedEventHandler),
+            typeof(GraphManager),
+            new PropertyMetadata(null));
+
+        private static readonly DependencyProperty StandardHandlerProperty = DependencyProperty.RegisterAttached(
+            "StandardHandler",
+            typeof(PropertyChangedEventHandler),
+            typeof(GraphManager),
+            new PropertyMetadata(null));
 
         /// <summary>
         /// Margin in plot-area units kept beyond the highest and lowest points so their markers are
@@ -74,6 +87,12 @@ namespace Solrotec.LossReserving.UI.Infrastructure
         {
             // Throws unless the property is attached to a LinearAxis.
             LinearAxis axis = (LinearAxis)d;
+            DependencyProperty handlerProperty = e.Property == SymmetricAxisProperty ? SymmetricHandlerProperty : StandardHandlerProperty;
+            if (e.OldValue is GraphData oldGd && d.GetValue(handlerProperty) is PropertyChangedEventHandler oldHandler)
+            {
+                oldGd.PropertyChanged -= oldHandler;
+                d.ClearValue(handlerProperty);
+            }
             if (e.NewValue is GraphData gd)
             {
                 Action dataChange = delegate ()
@@ -121,13 +140,15 @@ namespace Solrotec.LossReserving.UI.Infrastructure
                     dataChange();
                 });
 
-                gd.PropertyChanged += (c, p) =>
+                PropertyChangedEventHandler handler = (c, p) =>
                 {
                     d.Dispatcher.BeginInvoke(delegate
                     {
                         dataChange();
                     });
                 };
+                gd.PropertyChanged += handler;
+                d.SetValue(handlerProperty, handler);
             }
         }
     }
