@@ -424,7 +424,7 @@ namespace Solrotec.LossReserving.UI.Infrastructure
                 {
                     primaryContentNode = primaryNode;
                 }
-                else if (primaryNode.TabChildren.Count > 1)
+                else if (primaryNode.TabChildren.Count > 0)
                 {
                     primaryContentNode = primaryNode.TabChildren.FirstOrDefault(childNode => childNode.IsDefault);
                 }
