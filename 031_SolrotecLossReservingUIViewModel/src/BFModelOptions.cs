@@ -43,10 +43,11 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 _PaidBF_ExposureBase = value;
                 OnPropertyChanged(() => PaidBF_ExposureBase);
-                // Marks the paid BF input object stale so it is rebuilt against the new base. This
-                // assumes the lookup finds that object; a null result would throw here.
+                // Marks the paid and incurred BF input objects stale so they are rebuilt against the new base. This
+                // assumes the lookup finds the paid object; a null result would throw here.
                 var objectSummary = ObjectManager.FindObjectFromExportID(SegmentOwnerID, eDataObjectType.ODP_Bootstrap_Model_Options_Bornhuetter_Ferguson_Paid);
                 objectSummary.Invalidate();
+                ObjectManager.FindObjectFromExportID(SegmentOwnerID, eDataObjectType.ODP_Bootstrap_Model_Options_Bornhuetter_Ferguson_Incd)?.Invalidate();
 
             }
         }
