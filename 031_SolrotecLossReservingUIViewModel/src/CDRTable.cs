@@ -59,10 +59,9 @@ namespace Solrotec.LossReserving.UI.ViewModel {
         public double[] DataPartTotal_2 { get { return ArrayExtension.GetSubRow(this.DataPartTotal, 2); } }
 
         /// <summary>
-        /// The upper bound 14 is fixed and assumes the 15-column total vector set in
-        /// SetToDefaultValues.
+        /// Index 3 to the last total, like DataPart3; null while DataPartTotal is null.
         /// </summary>
-        public double[] DataPartTotal_3 { get { return ArrayExtension.GetSubRow(this.DataPartTotal, 3, 14); } }
+        public double[] DataPartTotal_3 { get { return this.DataPartTotal == null ? null : ArrayExtension.GetSubRow(this.DataPartTotal, 3, this.DataPartTotal.GetUpperBound(0)); } }
 
         private string _lossType = string.Empty;
         private string _lossTypeTotal = string.Empty;
@@ -138,7 +137,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
 
             // When the first exposure period includes all prior years, its label is replaced with
             // "Prior".
-            if (this.RowHdrPart.GetLength(0) > 0 && this.ProjectSettings.IsFirstExpPerIncAllPrior) {
+            if (this.RowHdrPart.GetLength(0) > 0 && this.ProjectSettings != null && this.ProjectSettings.IsFirstExpPerIncAllPrior) {
                 this.RowHdrPart[0] = "Prior";
             }
 
