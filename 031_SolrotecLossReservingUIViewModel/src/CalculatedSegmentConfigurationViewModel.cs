@@ -446,15 +446,17 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         private IEnumerable<SegmentTableMathItemConfigurationViewModel> LoadTables(IObjectDefinitionManager definitionManager)
         {
-            // Each data object is mapped to its parent table, so one table can show up more than
-            // once when it owns several data objects.
+            // Each data object is mapped to its parent table, and a table that owns several data
+            // objects is listed once per category.
             var fns = new FormulaNamespace(definitionManager.GetCatalogRoot());
 
             Func<DataObjectCategory, IEnumerable<CatalogItem>> catalogSource = category => 
                     fns.LoadDataObjects(category)
                        .Select(a => a.Item1)
                        .Select(definitionManager.GetParentTable)
-                       .Where(a => IsWritable(definitionManager, a));
+                       .Where(a => IsWritable(definitionManager, a))
+                       .GroupBy(a => a.Id)
+                       .Select(g => g.First());
 
             return LoadCategory(catalogSource, DataObjectCategory.Inputs)
                    .Concat(LoadCategory(catalogSource, DataObjectCategory.Results))
