@@ -62,7 +62,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 // The totals row is split the same way as the matrix. With 15 values the third
                 // slice, indices 3–14, gives 12 values.
                 DataPartTotal_2 = _dataPartTotal.GetSubRow(2, -1);
-                DataPartTotal_3 = _dataPartTotal.GetSubRow(3, 14);
+                DataPartTotal_3 = _dataPartTotal?.GetSubRow(3, _dataPartTotal.GetUpperBound(0));
             }
         }
         public double[] DataPartTotal_1 { get; private set; }
