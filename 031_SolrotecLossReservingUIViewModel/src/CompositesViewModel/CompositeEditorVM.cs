@@ -55,6 +55,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.CompositesViewModel
                 throw new ArgumentNullException("owner");
 
             _saveCommand = new DelegateCommand(SaveChanges, CanSaveChanges);
+            _components.CollectionChanged += (s, e) => _saveCommand.RaiseCanExecuteChanged();
 
             _owner = owner;
             // StoreComposite must run before CopyData so the weak listener is attached to the same
@@ -112,8 +113,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.CompositesViewModel
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    // On reset the source is copied again; CopyData does not clear a non-empty
-                    // working list first, so existing items remain.
+                    // On reset the working list is cleared and the source is copied again.
+                    _components.Clear();
                     CopyData(_data);
                     break;
             }
