@@ -153,6 +153,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
           // The error is set but the notification still fires, so the view re-reads the getter,
           // which clamps the value to at least 2.
           if (value < 2) LastDataError = "When 'Enable Extrapolation' is checked the 'Number Extrapolation Periods' value must be greater than 1";
+          else LastDataError = null;
           OnPropertyChanged(() => this.ExtrapNYears);
           return;
         }
@@ -253,10 +254,10 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
         {
-         // Every type other than paid, including Mack, reads from the "Incd_" prefix, so Mack
-         // values written as Paid_ are not read back.
+         // Every type other than incurred, including Mack, reads from the "Paid_" prefix, matching
+         // AddToMatlabInput.
          string VarPrefix = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + 
-            (GetObjectExportID() == eDataObjectType.Paid_TailFactorOptions ? "Paid_" : "Incd_");
+            (GetObjectExportID() == eDataObjectType.Incd_TailFactorOptions ? "Incd_" : "Paid_");
 
          string kvpEntry = $"{VarPrefix}EnableTFDist";
          string kvpValue = string.Empty;
