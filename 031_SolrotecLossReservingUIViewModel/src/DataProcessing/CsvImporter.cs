@@ -140,6 +140,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
             i_segName = -1;
             i_dev = -1;
             i_expo = -1;
+            _dimensionFields.Clear();
+            _dataFields.Clear();
 
             for (int i = 0; i < record.FieldCount; ++i)
             {
@@ -233,12 +235,16 @@ namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
             }
 
             // Inexact matches give the complement of the next larger boundary; stepping back one
-            // picks the period that holds the date. A date equal to the first boundary gives -1
-            // and is rejected.
+            // picks the period that holds the date. A date equal to the first boundary is the
+            // first period's start and picks period 0.
             var rowIdx = Array.BinarySearch(_exposureDates, exposure.Value);
             if (rowIdx < 0)
             {
                 rowIdx = ~rowIdx;
+            }
+            else if (rowIdx == 0)
+            {
+                rowIdx = 1;
             }
             --rowIdx;
 
