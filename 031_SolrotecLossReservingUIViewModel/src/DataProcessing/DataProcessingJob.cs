@@ -397,9 +397,12 @@ namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
             }
             catch (Exception ex)
             {
-                // An exception here can leave completionSource unresolved, and Execute then waits
-                // for good.
+                // An exception while handling a terminal status ends the job as failed, so Execute
+                // does not wait for good.
                 ErrorHandler.Report("Error", ex);
+                if (status == ModelStatusType.Failed || status == ModelStatusType.Aborting ||
+                    status == ModelStatusType.Aborted || status == ModelStatusType.Completed)
+                    completionSource.TrySetResult(ModelStatusType.Failed);
             }
         }
 
