@@ -241,8 +241,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
         Analysis.LossRatioTable.DataPart = Exhibits.LossRatioStats.N_FromJaggedMatrix();
         Analysis.LossRatioTable.DataPartTotal = Exhibits.LossRatioStatsTotal;
         Analysis.RunOff.DataPart = Exhibits.RunoffStats.N_FromJaggedMatrix();
-        // The run-off total is taken from the loss ratio totals.
-        Analysis.RunOff.DataPartTotal = Exhibits.LossRatioStatsTotal;
+        // The run-off total is taken from the run-off totals.
+        Analysis.RunOff.DataPartTotal = Exhibits.RunoffStatsTotal;
         Analysis.UnpaidTable.DataPartPerc = Exhibits.UnpaidPercentiles.N_FromJaggedMatrix();
         Analysis.UnpaidTable.DataPartTVar = Exhibits.TVaR.N_FromJaggedMatrix();
         Analysis.UnpaidTable.DataPart = Exhibits.ReservesStats.N_FromJaggedMatrix();
