@@ -24,7 +24,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
 
         internal void Apply(Segment segment)
         {
-            foreach (var t in tables)
+            foreach (var t in tables.Where(x => x != null))
             {
                 t.Apply(segment.Model);
                 if (t.Locked)
