@@ -136,8 +136,10 @@ namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
                     return;
 
                 var i_exponential = exposure.Value;
-                // A missing development index becomes -1 and is passed on to SetValue as is.
-                var i_development = dev ?? -1;
+                // A record with no development index is ignored.
+                if (!dev.HasValue)
+                    return;
+                var i_development = dev.Value;
                 var value = base.GetDouble(r);
                 _values.Add(new System.Tuple<int, int, double?>(i_exponential, i_development, value));
             }
