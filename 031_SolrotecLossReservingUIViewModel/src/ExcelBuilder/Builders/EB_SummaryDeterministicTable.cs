@@ -109,13 +109,11 @@ namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder.Builders
         /// </summary>
         private void SetDataCellFormats()
         {
-            SummaryDeterministicTable tbl = _novusObject as SummaryDeterministicTable;
-
             // Initialize all to N0
-            string[,] cellFormat = (string[,])Array.CreateInstance(typeof(string), tbl.DataPart.GetLength(0), tbl.DataPart.GetLength(1));
-            for (int i = 0; i < tbl.DataPart.GetLength(0); i++)
+            string[,] cellFormat = (string[,])Array.CreateInstance(typeof(string), Data.GetLength(0), Data.GetLength(1));
+            for (int i = 0; i < Data.GetLength(0); i++)
             {
-                for (int j = 0; j < tbl.DataPart.GetLength(1); j++)
+                for (int j = 0; j < Data.GetLength(1); j++)
                 {
                     cellFormat[i, j] = "N0";
                 }
