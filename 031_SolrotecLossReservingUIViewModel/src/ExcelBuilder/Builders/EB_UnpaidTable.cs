@@ -214,12 +214,15 @@ namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder.Builders
 
         private void SetTotalDataCellFormats()
         {
-            // Three format rows are built; the totals use "N0", "P" and "N0" to match the three
-            // total groups.
+            // Three format rows are built; the first, which the totals row reads, uses "N0", "P"
+            // and "N0" across the three total groups.
+            UnpaidTable tbl = this._novusObject as UnpaidTable;
+            int p1 = tbl.DataPartTotal_1.GetLength(0);
+            int p2 = p1 + tbl.DataPartTotal_2.GetLength(0);
             string[,] frmt = (string[,])Array.CreateInstance(typeof(string), 3, Data.GetLength(1));
             for (int i = 0; i < frmt.GetLength(1); i++)
             {
-                frmt[0, i] = "N0";
+                frmt[0, i] = (i >= p1 && i < p2) ? "P" : "N0";
             }
             for (int i = 0; i < frmt.GetLength(1); i++)
             {
