@@ -11,6 +11,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export
         {
             DisplayName = displayName;
             ViewId = viewId;
+            ViewMode = viewMode;
         }
 
         public string DisplayName { get; set; }
