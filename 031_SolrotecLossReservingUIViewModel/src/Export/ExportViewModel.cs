@@ -113,7 +113,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export
 
         public virtual bool RenderToExcel()
         {
-            RenderToExcel();
+            RenderToExcel(eDataObjectType.ReservePro_InputVM);
             return true;
         }
 
