@@ -215,10 +215,10 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export.ReservePro
         public override bool[,] GetSelected()
         {
 
-            bool[,] retVal = new bool[this.ExhibitViewModel.RowCount, this.ExhibitViewModel.ColumnCount];
-            for (int row = 1; row <= this.ExhibitViewModel.RowCount; row++)
+            bool[,] retVal = new bool[this.ExhibitViewModel.RowCount - 1, this.ExhibitViewModel.ColumnCount - 1];
+            for (int row = 1; row < this.ExhibitViewModel.RowCount; row++)
             {
-                for (int col = 1; col <= this.ExhibitViewModel.ColumnCount; col++)
+                for (int col = 1; col < this.ExhibitViewModel.ColumnCount; col++)
                 {
                     CellData pCellData = new CellData();
                     this.ExhibitViewModel.GetCellInfo(row, col, ref pCellData);
