@@ -409,7 +409,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
           switch (TableType)
           {
             case TableExtension.eMethodTableTypes.HayneMLE_BQ:
-              if (DataPart3 == null)
+              if (DataPart3 == null || DataPart4 == null)
               {
                 _meanDataPart3 = null;
                 _stdDevDataPart3 = null;
@@ -423,15 +423,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 .Concat(Enumerable.Repeat(double.NaN, ThetaLabels1.Length - 5)).
                 ToArray();
               // Only 3 std devs follow the column block here, so 3 is subtracted instead of 5 to
-              // reach the same length. This branch reads DataPart4 with only DataPart3 checked for
-              // null.
+              // reach the same length. Both vectors are checked for null above.
               _stdDevDataPart3 = DataPart4
                 .Skip(ThetaLabels1.Length)
                 .Concat(Enumerable.Repeat(double.NaN, ThetaLabels1.Length - 3)).
                 ToArray();
               break;
             case TableExtension.eMethodTableTypes.HayneMLE_CL:
-              if (DataPart3 == null)
+              if (DataPart3 == null || DataPart4 == null)
               {
                 _meanDataPart3 = null;
                 _stdDevDataPart3 = null;
