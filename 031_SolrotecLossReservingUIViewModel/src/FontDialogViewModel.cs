@@ -311,7 +311,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
                             return;
 
                     // If entered text can parse to a double
-                    if (!double.TryParse(_enteredFontSize, out parsedFontSize))
+                    if (!double.TryParse(_enteredFontSize, NumberStyles.Float | NumberStyles.AllowThousands,
+                            CultureInfo.InvariantCulture, out parsedFontSize))
                         return;
 
                     // If it's negative, make it positive
