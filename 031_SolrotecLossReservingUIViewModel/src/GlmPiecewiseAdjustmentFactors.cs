@@ -299,6 +299,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         // The array from the line above is replaced at once by this projection.
                         tempAdjustmentDevPeriods = devPeriods.ToList().Select(x => new NumberNotifier(x, "N")).ToArray();
                         AdjustmentDevPeriods = tempAdjustmentDevPeriods;
+                        _numberOfAdjustmentNodes = tempAdjustmentDevPeriods.Length;
                     }
 
                     double[] adjPoints = new double[] { };
@@ -344,7 +345,10 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             _periodsOfTailExtrapolation = periodsOfTailExtrapolation;
             var preNumberOfAdjustmentNodes = _numberOfAdjustmentNodes;
-            _numberOfAdjustmentNodes = numberOfAdjustmentNodes;
+            if (enabledPiecewiseAdjustmentFactorsTable)
+            {
+                _numberOfAdjustmentNodes = numberOfAdjustmentNodes;
+            }
             var ct = numberOfAdjustmentNodes <= MinimumNumberOfAdustmentNodes ? 0 : numberOfAdjustmentNodes - 2;
 
             foreach (var fn in _allAdjustmentDevPeriods)
