@@ -157,7 +157,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 RowHdrPart = ObjectManager.ProjectStructure.LiveCalculations.ExpDateTotProcessor(GetDataFormat());
                 // When the first exposure period includes all prior years, its label is replaced
                 // with "Prior". Only this label is changed; the data row is not.
-                if (RowHdrPart.GetLength(0) > 0 && ProjectSettings.IsFirstExpPerIncAllPrior)
+                if (RowHdrPart.GetLength(0) > 0 && ProjectSettings?.IsFirstExpPerIncAllPrior == true)
                     RowHdrPart[0] = "Prior";
                 Resync(() => RowHdrPart);
                 var projectSettings = ProjectSettings;
