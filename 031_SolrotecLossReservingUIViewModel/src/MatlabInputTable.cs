@@ -122,7 +122,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                                 // Any non-first row that would land on row 0 is skipped, so the
                                 // all-prior row is never overwritten by a shifted row.
-                                if (!(isFirstRowOfStructure && (i + rowOffset) == 0))
+                                if (!(isFirstRowOfStructure && i != 0 && (i + rowOffset) == 0))
                                 {
                                     // Only cells inside the old input area are carried over. Rows
                                     // shifted outside the new bounds, including negative rows, are
