@@ -102,7 +102,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model
                 // Prefix match, ignoring case: a new value that is a prefix of the current server
                 // counts as the same server and skips the reload, unless a data source is
                 // explicitly requested.
-                if (CurrentServerId?.StartsWith(newServer, StringComparison.OrdinalIgnoreCase) == true)
+                if (newServer.Length == 0 ? string.IsNullOrWhiteSpace(dataServerId) : CurrentServerId?.StartsWith(newServer, StringComparison.OrdinalIgnoreCase) == true)
                     return false; //avoid reload if updated with same server
             }
 
@@ -264,7 +264,11 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model
         private async Task<bool> UpdateDataSourceSelection(string dsRef, DateTime? requestedDate = null)
         {
             if (Selected != null && string.Equals(Selected.Ref, dsRef, StringComparison.OrdinalIgnoreCase))
+            {
+                if (requestedDate != null)
+                    SelectedAsOfDate = requestedDate;
                 return false;
+            }
             await DataSourceUpdated(dataSources.FirstOrDefault(ds => string.Equals(ds.Ref, dsRef, StringComparison.OrdinalIgnoreCase)),
                                    requestedDate);
             return true;
