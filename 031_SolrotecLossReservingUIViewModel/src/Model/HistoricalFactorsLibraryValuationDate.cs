@@ -72,9 +72,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model
 
 		public int? Day
 		{
-			// Last day of the month, e.g. 29 for month 2 of 2024; a month outside 1 to 12 makes
-			// DaysInMonth throw.
-			get { return Month.HasValue && Year.HasValue ? DateTime.DaysInMonth(Year.Value, Month.Value) : (int?)null; }
+			// Last day of the month, e.g. 29 for month 2 of 2024; null like ValuationDate for a month
+			// outside 1 to 12.
+			get { return ValuationDate?.Day; }
 		}
 
 		public int? Month
@@ -107,7 +107,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model
 		{
 			get
 			{
-				if (!Year.HasValue || !Month.HasValue)
+				if (!Year.HasValue || !Month.HasValue || Month.Value < 1 || Month.Value > 12 || Year.Value < 1 || Year.Value > 9999)
 					return null;
 				var day = DateTime.DaysInMonth(Year.Value, Month.Value);
 				// The valuation date is always the month end, e.g. 6 and 2023 give 30 June 2023.
