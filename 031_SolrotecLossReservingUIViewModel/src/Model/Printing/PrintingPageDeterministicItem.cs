@@ -156,7 +156,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
             if (!IsInputTriangle())
                 return false;
 
-            return RPID == EffectiveInterestRateTableRpid;
+            return RPID != EffectiveInterestRateTableRpid;
         }
     }
 }
