@@ -108,9 +108,13 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
             s.Serialize(() => _name, "PrintingPageStochasticItem_Name");
             s.Serialize(() => _tag, "PrintingPageStochasticItem_Tag");
             s.Serialize(() => _isAggregation, "PrintingPageStochasticItem_IsAggregation");
-            // _isGraph is not saved; only _isTable is restored here, so after loading, _isGraph
-            // keeps its default of false.
+            // _isGraph is not saved; only _isTable is restored here, and _isGraph is derived from it
+            // after loading.
             s.Serialize(() => _isTable, "PrintingPageStochasticItem_IsTable");
+            if (isLoading)
+            {
+                _isGraph = !_isTable;
+            }
             // Read-only fields are captured inside the lambda; whether the serializer can write
             // them back on load depends on Serializer.
             s.Serialize(() => _dataType1, "PrintingPageStochasticItem_DataType1");
