@@ -106,16 +106,16 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
         }
 
         /// <summary>
-        /// The label is read from the second child element. With fewer than two children the item
-        /// gets an empty centred label with no font.
+        /// The label is read from the only child element, or from the second when there are several.
+        /// With no children the item gets an empty centred label with no font.
         /// </summary>
         public static PrintingTableDataItem FromXml(XElement xe)
         {
             var item = new PrintingTableDataItem();
 
-            // ToXml writes only one child, so an element it produced has no child at position 1
-            // and loads as the empty fallback.
-            var centerData = xe.Elements().ElementAtOrDefault(1);
+            // ToXml writes only one child; elements with several children keep the label at position 1.
+            var children = xe.Elements().ToList();
+            var centerData = children.Count == 1 ? children[0] : children.ElementAtOrDefault(1);
             if (centerData != null)
             {
                 item.CenterTableData = PageLabel.FromXml(centerData);
