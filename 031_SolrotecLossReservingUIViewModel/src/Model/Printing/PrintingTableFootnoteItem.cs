@@ -106,17 +106,17 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
         }
 
         /// <summary>
-        /// The label is read from the second child element, not the first. An element with one
-        /// child or none falls back to an empty centred label, which has no font.
+        /// The label is read from the only child element, or else from the second. An element with
+        /// no child falls back to an empty centred label, which has no font.
         /// </summary>
         public static PrintingTableFootnoteItem FromXml(XElement xe)
         {
             var item = new PrintingTableFootnoteItem();
 
             // Position 1 is the centre slot in a left-centre-right layout. ToXml writes only one
-            // child, so an element it produced has no child at position 1 and loads as the empty
-            // fallback.
-            var centerData = xe.Elements().ElementAtOrDefault(1);
+            // child, so an element it produced holds its label at position 0.
+            var children = xe.Elements().ToList();
+            var centerData = children.Count == 1 ? children[0] : children.ElementAtOrDefault(1);
             if (centerData != null)
             {
                 item.CenterTableFootnote = PageLabel.FromXml(centerData);
