@@ -16,8 +16,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model
 {
 	/// <summary>
 	/// Maps each stochastic input to a project table; the candidate lists are built lazily on first
-	/// read of AvailableTriangles or AvailableColumns and rebuilt after RerfeshAvailableTables
-	/// clears the flag.
+	/// read of AvailableTriangles or AvailableColumns and rebuilt by RerfeshAvailableTables.
 	/// </summary>
 	public class StochasticTableMapper : BindableBase, ISpecialSerializer
 	{
@@ -142,8 +141,11 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model
 			ReportedClaims.Table = null;
 			UltimateClaims.Table = null;
 
-			// The next read of either list property rebuilds the lists and rematches the entries.
-			_initialized = false;
+			// Rebuild the lists and rematch the entries now, then tell bindings the lists changed.
+			Init();
+			_initialized = true;
+			OnPropertyChanged(() => AvailableTriangles);
+			OnPropertyChanged(() => AvailableColumns);
 		}
 
 		private void ResetToDefaults()
