@@ -123,15 +123,14 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model
 
 					// these will be part of "Diagnostic options" and will incorporate the format 1 values instead of 0
 					paidIncdModelOptions.First().Add(new XElement("SimpleProperty", EnableExpoAdj, new XAttribute("Name", "EnableExpoAdjP")));
-					// Incurred settings take fixed defaults while paid ones keep the format 0
-					// values.
-					paidIncdModelOptions.First().Add(new XElement("SimpleProperty", "false", new XAttribute("Name", "EnableExpoAdjI")));
+					// Incurred settings keep the same format 0 values as paid ones.
+					paidIncdModelOptions.First().Add(new XElement("SimpleProperty", EnableExpoAdj, new XAttribute("Name", "EnableExpoAdjI")));
 
 					paidIncdModelOptions.First().Add(new XElement("SimpleProperty", ChainLatestN, new XAttribute("Name", "ChainLatestNP")));
-					paidIncdModelOptions.First().Add(new XElement("SimpleProperty", "99", new XAttribute("Name", "ChainLatestNI")));
+					paidIncdModelOptions.First().Add(new XElement("SimpleProperty", ChainLatestN, new XAttribute("Name", "ChainLatestNI")));
 
 					paidIncdModelOptions.First().Add(new XElement("SimpleProperty", EnableResZero, new XAttribute("Name", "EnableResZeroP")));
-					paidIncdModelOptions.First().Add(new XElement("SimpleProperty", "false", new XAttribute("Name", "EnableResZeroI")));
+					paidIncdModelOptions.First().Add(new XElement("SimpleProperty", EnableResZero, new XAttribute("Name", "EnableResZeroI")));
 
 				}
 				return true;
