@@ -176,8 +176,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <returns></returns>
         public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
         {
-            // Saving to a project calls the load path, so it writes nothing into KVPInfo.
-            return LoadFromMatlabResults(KVPInfo, SegmentIndex);
+            // Saving to a project writes the stored weights into KVPInfo.
+            var KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "MethodWeights";
+            if (_dataPart != null)
+            {
+                KVPInfo.AddOrUpdate(KVPKey, SyvaLio.NovusMatlabFormatConversions.NN_ToMatrixString(new[] { _dataPart }));
+            }
+            return base.AddToProjectKVPs(KVPInfo, SegmentIndex);
         }
 
         /// <summary>
