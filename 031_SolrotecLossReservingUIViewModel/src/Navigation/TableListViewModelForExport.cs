@@ -684,7 +684,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Navigation
 
         public int MoveDown(int selectedIndex)
         {
-            if (selectedIndex < AllItems.Count - 1)
+            if (selectedIndex >= 0 && selectedIndex < AllItems.Count - 1)
             {
                 AllItems[selectedIndex].IsSelected = false;
                 AllItems.Move(selectedIndex, selectedIndex + 1);
