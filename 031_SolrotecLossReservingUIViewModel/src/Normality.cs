@@ -1163,10 +1163,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
       /// </summary>
       public void ResetValues()
       {
-        // The first line end defaults to two zeros, a zero-filled array of length 2, while the
-        // second line end below defaults to two NaN values. The two ends therefore do not share a
-        // default, and code that treats NaN as "unset" will see the first end as set.
-        NormDataAfterLineEnd1 = new double[2];
+        // Both line ends default to two NaN values, so code that treats NaN as "unset" sees
+        // neither end as set.
+        NormDataAfterLineEnd1 = new [] { double.NaN, double.NaN };
         NormDataAfterLineEnd2 = new [] { double.NaN, double.NaN };
         // The X and Y vectors start with the NaN filler and a length of 0. Until results are
         // loaded they hold no points.
@@ -1177,7 +1176,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         NormDataAfterN = 0;
         NormDataAfterPValue = double.NaN;
         NormDataAfterRSqr = double.NaN;
-        NormDataPriorLineEnd1 = new double[2];
+        NormDataPriorLineEnd1 = new [] { double.NaN, double.NaN };
         NormDataPriorLineEnd2 = new [] { double.NaN, double.NaN };
         NormDataPriorLineX = NovusTypeConversions.VectorSetToDefaultValues(double.NaN, 0);
         NormDataPriorLineY = NovusTypeConversions.VectorSetToDefaultValues(double.NaN, 0);
