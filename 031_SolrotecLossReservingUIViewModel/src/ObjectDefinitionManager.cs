@@ -311,20 +311,20 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <summary>
         /// The engine has no Scalar or Node input shape. The requested shape is recorded as an
         /// override, and the engine gets Column for Scalar or RowRange for Node. Here the override
-        /// is keyed by the full id, not id modulo 1000.
+        /// is keyed by id modulo 1000.
         /// </summary>
         public CatalogItem CreateNewArray(int id, string name, string shortName, ValueShape shape, DisplayType dispType, short decimals, IList<FormulaToken> formula, bool isResizable, Boolean fdaDisplayTotals = false)
         {
             if (shape == ValueShape.Scalar)
             {
                 // Remember that it is not a proper array in the model, to be corrected in GetTableDefinitions
-                _extendedShapes[id] = ValueShape.Scalar;
+                _extendedShapes[id % 1000] = ValueShape.Scalar;
                 shape = ValueShape.Column;
             }
             else if (shape == ValueShape.Node)
             {
                 // Remember that it is not a proper array in the model, to be corrected in GetTableDefinitions
-                _extendedShapes[id] = ValueShape.Node;
+                _extendedShapes[id % 1000] = ValueShape.Node;
                 // Display totals are recorded only for Node tables; for other shapes the flag
                 // argument is ignored.
                 if (fdaDisplayTotals)
