@@ -1036,9 +1036,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         int i = 0;
                         foreach (var id in IDList)
                         {
-                            // Titles has to be at least as long as IDList, because they are paired
-                            // by position.
-                            string title = Titles[i];
+                            // Titles are paired with IDList by position; a missing title means no title.
+                            string title = (Titles != null && i < Titles.Count) ? Titles[i] : string.Empty;
                             item = FindObjectFromUID(string.Empty, id, title);
                             if (item != null) item.RenderToExcel();
                             i++;
@@ -1923,6 +1922,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             //Setup to hold off calculations till we are done loading...
             HoldRecalculation = true;
+            try
+            {
 
             List<Task> tasks = new List<Task>();
             foreach (Belnevan.Client.Common.IStreamProvider<MemoryStream> part in streams.Where(
@@ -1944,8 +1945,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
             // The XML is read into the view model supplied by the caller.
             fileImpl.ReadAll(xmlStream.GetStream(), projectVM);
 
-            //End he hold off period, it is time to start calculating again
-            HoldRecalculation = false;
+            }
+            finally
+            {
+                //End he hold off period, it is time to start calculating again
+                HoldRecalculation = false;
+            }
 
             //I don't know why this is needed...but it is...refresh all the labels across the project
             RefreshLabels();
