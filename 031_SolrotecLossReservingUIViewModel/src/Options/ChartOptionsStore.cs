@@ -104,11 +104,12 @@ namespace Solrotec.LossReserving.UI.ViewModel.Options
       public JToken ToJson()
       {
          var result = new JArray();
+         var serializer = JsonSerializer.CreateDefault(new JsonSerializerSettings {ContractResolver = new ChartContractResolver()});
          foreach (var entry in _entries)
          {
             var jo = new JObject();
             jo.Add(new JProperty("tables", entry.Tables));
-            jo.Add(new JProperty("options", JObject.FromObject(entry.Options)));
+            jo.Add(new JProperty("options", JObject.FromObject(entry.Options, serializer)));
             result.Add(jo);
          }
 
