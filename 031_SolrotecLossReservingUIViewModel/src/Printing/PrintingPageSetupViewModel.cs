@@ -1716,8 +1716,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
           _leftAsString = value;
 
           double left;
-          // double.TryParse with no culture argument parses using the current culture.
-          if (double.TryParse(_leftAsString, out left) == false)
+          // The current culture is tried first, then invariant culture, without group separators.
+          if ((double.TryParse(_leftAsString, NumberStyles.Float, CultureInfo.CurrentCulture, out left) || double.TryParse(_leftAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out left)) == false)
           {
             if (_errors.ContainsKey("LeftAsString") == false)
             {
@@ -1759,7 +1759,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
         {
           _topAsString = value;
           double top;
-          if (double.TryParse(_topAsString, out top) == false)
+          if ((double.TryParse(_topAsString, NumberStyles.Float, CultureInfo.CurrentCulture, out top) || double.TryParse(_topAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out top)) == false)
           {
             if (_errors.ContainsKey("TopAsString") == false)
             {
@@ -1799,7 +1799,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
           _rightAsString = value;
 
           double right;
-          if (double.TryParse(_rightAsString, out right) == false)
+          if ((double.TryParse(_rightAsString, NumberStyles.Float, CultureInfo.CurrentCulture, out right) || double.TryParse(_rightAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out right)) == false)
           {
             if (_errors.ContainsKey("RightAsString") == false)
             {
@@ -1840,7 +1840,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
           _bottomAsString = value;
 
           double bottom;
-          if (double.TryParse(_bottomAsString, out bottom) == false)
+          if ((double.TryParse(_bottomAsString, NumberStyles.Float, CultureInfo.CurrentCulture, out bottom) || double.TryParse(_bottomAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out bottom)) == false)
           {
             if (_errors.ContainsKey("BottomAsString") == false)
             {
