@@ -104,7 +104,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
             }
         }
 
-        public FontFamily CenterTableDataFontFamily => new FontFamily(_centerTableDataFont.Name);
+        public FontFamily CenterTableDataFontFamily => _centerTableDataFont == null ? null : new FontFamily(_centerTableDataFont.Name);
 
         /// <summary>
         /// A null font gives size 0 rather than an exception.
