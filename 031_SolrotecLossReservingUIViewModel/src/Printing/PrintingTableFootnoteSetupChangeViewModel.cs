@@ -102,7 +102,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
             }
         }
 
-        public FontFamily CenterTableFootnoteFontFamily => new FontFamily(_centerTableFootnoteFont.Name);
+        public FontFamily CenterTableFootnoteFontFamily => _centerTableFootnoteFont == null
+            ? System.Windows.SystemFonts.MessageFontFamily
+            : new FontFamily(_centerTableFootnoteFont.Name);
 
         /// <summary>
         /// A null font gives size 0 rather than an exception.
