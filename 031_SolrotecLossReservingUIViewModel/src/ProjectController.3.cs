@@ -385,6 +385,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 return;
             }
 
+            try
+            {
             IStatDataSource ds;
             SelectToDSourceForSegmentsVM vm;
 
@@ -437,6 +439,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                 RefreshTrianglesCommand.RaiseCanExecuteChanged();
                 ShowDataTypesCommand.RaiseCanExecuteChanged();
+            }
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.Log(ex.ToString(), "SetTodSource");
+                ShowErrorNotification("Cannot link data source: " + ex.Message);
             }
         }
 
