@@ -298,12 +298,16 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                         return deleted;
                     }, false);
+                    if (!hasWorkspaceLCUpdated)
+                    {
+                        wasInterimProjectDeleted = true;
+                    }
                 }
                 catch (Exception exception)
                 {
-                    // Despite its name, this flag is set when the delete threw. It triggers the
-                    // notification below and a false return even though the project was checked
-                    // in.
+                    // Despite its name, this flag is set when the delete threw or returned false.
+                    // It triggers the notification below and a false return even though the
+                    // project was checked in.
                     wasInterimProjectDeleted = true;
                     task4.Status = "Project saved and checked in database but failed to delete interim project";
                     Belnevan.Client.Common.ErrorHandler.Log("Project saved and checked in database but failed to delete interim project", exception, "SaveAndCheckInProjectToDatabase");
