@@ -258,12 +258,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     return deleted;
 
                 }, false);
+
+                task.Close(result ? "Interim project deleted" : "Failed to delete interim project");
             }
             catch (Exception exc)
             {
                 result = false;
 
-                task.Status = "Project check out undone but failed to delete interim project";
+                task.Close("Project check out undone but failed to delete interim project");
 
                 ErrorHandler.Log(
                     "Project check out undone but failed to delete interim project",
