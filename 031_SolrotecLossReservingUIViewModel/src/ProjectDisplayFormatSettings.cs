@@ -55,7 +55,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public ProjectDisplayFormatSettings(ProjectViewModel viewModel)
         {
             //default settings
-            _numberFormatInfo = NumberFormatInfo.CurrentInfo.Clone() as NumberFormatInfo;
+            _numberFormatInfo = new CultureInfo(CultureInfo.CurrentCulture.Name).NumberFormat.Clone() as NumberFormatInfo;
 
             // defaults from global culture settings!
             _defaultNumberGroupSeparator = _numberFormatInfo.NumberGroupSeparator;
