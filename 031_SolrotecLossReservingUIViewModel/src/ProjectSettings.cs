@@ -1523,6 +1523,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
       // A shallow copy is used, so reference members are cloned by hand. This keeps CancelEdit
       // from restoring objects that were changed during the edit.
       PreviousState = MemberwiseClone() as ProjectSettings;
+      PreviousState._Percentiles = _Percentiles?.Clone() as double[];
       PreviousState.TermDiscountVM = TermDiscountVM.GetClone();
       PreviousState.DefaultModelSelections = DefaultModelSelections.GetClone();
       PreviousState.StochasticTableMapperSerialized = this.StochasticTableMapper.Serialized;
@@ -1688,6 +1689,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
       key = Utilities.CreateLOBPrefix(SegmentIndex) + "RunLocal";
       // A missing key defaults to running locally.
       _RunLocal = !KVPInfo.ContainsKey(key) || Convert.ToBoolean(KVPInfo[key]);
+      string runLocationKey = Utilities.CreateLOBPrefix(SegmentIndex) + "RunLocation";
+      if (KVPInfo.ContainsKey(runLocationKey))
+        _RunLocal = KVPInfo[runLocationKey] != "Server";
       key = Utilities.CreateLOBPrefix(SegmentIndex) + "EnableDiscountRate";
       _EnDiscRate = KVPInfo.ContainsKey(key) ? KVPInfo[key] : string.Empty;
       key = Utilities.CreateLOBPrefix(SegmentIndex) + "ResidCorrMethod";
@@ -1910,10 +1914,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
       }
 
       serializer.Serialize(() => _LenLastCalPeriod, "LenLastDevPeriod");
-      // Only an empty template name is written when saving. A file that did name a template is
-      // read when loading.
-      if (string.IsNullOrWhiteSpace(projectTemplate))
-        serializer.Serialize(() => projectTemplate, "ProjectTemplateFileName");
+      // The template name is written whenever one is set, empty included, and read back when
+      // loading. A null name writes nothing.
+      serializer.Serialize(() => projectTemplate, "ProjectTemplateFileName");
     }
 
     protected override void UpdateLabelProcessor(LabelProcessor proc)
@@ -2042,7 +2045,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
     {
       // DA#576604 - enable user to edit the aggregations
       MyViewModel.Locked = false;
+      // The old lengths are recorded for every change type; Calc_New_Based_On_Old uses both.
       this.oldLenLastCalPeriod = this.LenLastCalPeriod;
+      this.oldLenDevPeriods = (int)this._LenDevPeriods;
       switch (type)
       {
         case StructureChangeType.AppendNewEval:
@@ -2062,9 +2067,6 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         case StructureChangeType.CompressCols:
           this.AfterStructureChangeRule = this.IsLastDiagonalPartialPer ? AfterStructureChangeRule.Keep_LCP_The_Same : AfterStructureChangeRule.NoChange;
-          // Only column compression records the old development length. Calc_New_Based_On_Old uses
-          // this field, so for row changes it keeps whatever it held before.
-          this.oldLenDevPeriods = (int)this._LenDevPeriods;
           break;
 
         default:
