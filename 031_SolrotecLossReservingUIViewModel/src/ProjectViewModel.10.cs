@@ -38,10 +38,10 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     .ThenByDescending((l) => l.Item3.FirstPeriod)
                     .ThenBy((l) => l.Item1)
                     .ThenBy((l) => l.Item2).ToList();
-                // Max throws on an empty sequence, so exporting with no historical factors fails
-                // here with the file already created. The header gets numbered columns up to the
-                // longest factor count.
-                var maxPeriodNumber = historicalFactorsWithData.Max((r) => r.Item3.NumberOfDevelopmentPeriods);
+                // With no historical factors the count defaults to zero, so only the fixed header
+                // columns are written. The header gets numbered columns up to the longest factor
+                // count.
+                var maxPeriodNumber = historicalFactorsWithData.Select((r) => r.Item3.NumberOfDevelopmentPeriods).DefaultIfEmpty(0).Max();
 
                 // The header has 8 fixed columns followed by period numbers, matching the 8 fixed
                 // fields that ParseHistoricalFactorFile expects and its "Library Name" header
