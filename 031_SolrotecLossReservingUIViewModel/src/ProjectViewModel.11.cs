@@ -201,13 +201,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
             foreach (int exhibitId in udoLossExhibits)
             {
                 RecordExhibitType(ExhibitType.Loss, exhibitId);
-                SetRpidToStatisticsVisibilityDictionary(exhibitId, true);
+                SetRpidToStatisticsVisibilityDictionary(exhibitId % 1000, true);
             }
 
             foreach (int exhibitId in udoRatioExhibits)
             {
                 RecordExhibitType(ExhibitType.Ratio, exhibitId);
-                SetRpidToStatisticsVisibilityDictionary(exhibitId, false);
+                SetRpidToStatisticsVisibilityDictionary(exhibitId % 1000, false);
             }
         }
 
