@@ -147,7 +147,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     m.SetValue(data.Value);
                 }
 
-                if (d.CellNotes != null)
+                if (d.CellNotes != null && d.CellNotes.Any())
                 {
                     var note = d.CellNotes[0];
                     m.InsertOrUpdateCellNote(note.Row, note.Column, note.Note);
