@@ -575,12 +575,16 @@ namespace Solrotec.LossReserving.UI.ViewModel
             // The copy starts from the source's engine binary under a new UID (a fresh GUID when
             // none is given); the segment data is then copied through a serialized stream.
             var newSegment = AddSegment(copyName, source.Description, source.BusinessUnit, source.Description2, (newGuid ?? Guid.NewGuid()).ToString(), true, rawBinary);
+            if (newSegment == null)
+            {
+                return null;
+            }
 
             //serialize data
             using (var segmentStream = SaveSegmentFile(source))
             {
-                // AddSegment returns null on an empty or duplicate name, which would reach
-                // LoadSegmentFile as a null segment.
+                // AddSegment returns null on an empty or duplicate name; that case returns
+                // before LoadSegmentFile is reached.
                 LoadSegmentFile(newSegment, segmentStream);
             }
 
