@@ -401,7 +401,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             ObjectManager.ReCalculate(ObjectManager.BehaviorScope.PROJECT_LEVEL_ONLY, "");
 
             // Deleting the last segment moves the selection to the new last one. If no segments
-            // remain, index becomes -1 and the indexer throws.
+            // remain, the selection is cleared.
             if (OrderedSegments.Count > index)
             {
                 CurrentLOB = OrderedSegments[index];
@@ -409,7 +409,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             else
             {
                 index = OrderedSegments.Count - 1;
-                CurrentLOB = OrderedSegments[index];
+                CurrentLOB = index >= 0 ? OrderedSegments[index] : null;
             }
         }
 
