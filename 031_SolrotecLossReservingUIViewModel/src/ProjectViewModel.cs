@@ -266,7 +266,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         }
 
 
-                        var chartOptionsSerializer = (JToken)segmentSettingsJson["ChartOptions"];
+                        var chartOptionsSerializer = segmentSettingsJson.TryGetValue("ChartOptions", out object chartOptions) ? (JToken)chartOptions : null;
                         if (chartOptionsSerializer != null)
                         {
                             newSegment.ChartOptionsSerializer = chartOptionsSerializer;
@@ -338,7 +338,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         //we no longer need this data
                         segmentDto.Tables = null;
 
-                        var segmentLockedTables = (JToken)segmentSettingsJson["LockedTables"];
+                        var segmentLockedTables = segmentSettingsJson.TryGetValue("LockedTables", out object lockedTables) ? (JToken)lockedTables : null;
                         if (segmentLockedTables != null)
                         {
                             newSegment.LockedTables = segmentLockedTables.ToObject<HashSet<int>>();
@@ -375,10 +375,11 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     }
                     catch (Exception ex)
                     {
-                        // Any failure while rebuilding one segment is swallowed here, so the loop
+                        // Any failure while rebuilding one segment is logged here, so the loop
                         // goes on with the next segment and a bad segment leaves only whatever the
                         // cloner had already added for it.
                         string message = ex.Message;
+                        ErrorHandler.Log("Error loading segment data from Enterprise server", ex, nameof(CreateSegments));
                     }
                 }
             }
