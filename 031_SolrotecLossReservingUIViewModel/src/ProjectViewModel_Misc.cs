@@ -134,9 +134,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             // Remove Stat Visibility settings if it no longer exists in the project
             var exhibits = GetExhibits();
-            // Drops visibility entries whose key matches no current exhibit Rpid. The dictionary
-            // is rebuilt before the loop below adds entries from the dto.
-            this.StatisticsVisibilityDictionary = this.StatisticsVisibilityDictionary.Where(kv => exhibits.Any(ex => ex.Rpid == kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value);
+            // Drops visibility entries whose key matches no current exhibit's type code. The
+            // dictionary is rebuilt before the loop below adds entries from the dto.
+            this.StatisticsVisibilityDictionary = this.StatisticsVisibilityDictionary.Where(kv => exhibits.Any(ex => ex.Rpid % 1000 == kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value);
             foreach (var exhibit in exhibits)
             {
                 // The dictionary is keyed by the exhibit type code, the last three digits of the
@@ -396,7 +396,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                 // Only ultimate and ultimate-LDF exhibit templates start as visible in statistics.
                 var showInStats = item.ExhibitType == ExhibitType.ULT || item.ExhibitType == ExhibitType.ULDF;
-                SetRpidToStatisticsVisibilityDictionary(item.LocalId, showInStats);
+                SetRpidToStatisticsVisibilityDictionary(item.LocalId % 1000, showInStats);
             }
 
             // Runs after every template has recorded its exhibit type.
