@@ -258,7 +258,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
                         {
                             int index = this.InterpolationSelections.IndexOf(this.SelectedInterpolationItem);
                             // The last item cannot move down.
-                            if (index < this.InterpolationSelections.Count - 1)
+                            if (index >= 0 && index < this.InterpolationSelections.Count - 1)
                             {
                                 InterpolationSelection item = this.InterpolationSelections[index];
                                 this.InterpolationSelections.RemoveAt(index);
