@@ -173,9 +173,11 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
             // this library, so the tree opens showing the committed state.
             InitializeSegmentMappers(this.Segments);
 
-            // This throws if the project has no segments, because it indexes the first mapper
-            // without checking the count.
-            this.SegmentMappers[0].IsSelected = true;
+            // The first mapper starts out selected when the project has any segments.
+            if (this.SegmentMappers.Count > 0)
+            {
+                this.SegmentMappers[0].IsSelected = true;
+            }
 
             // The commands are built without a CanExecute delegate, so each handler has to check
             // its own preconditions.
@@ -439,9 +441,12 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
                 segmentMapper.ExternalFactorsSetsMappers.Clear();
                 segmentMapper.IsExpanded = false;
             }
-            // This throws if there are no segments. It moves the selection back to the first
-            // segment after everything has been cleared.
-            this.SegmentMappers[0].IsSelected = true;
+            // The selection moves back to the first segment, if any, after everything has been
+            // cleared.
+            if (this.SegmentMappers.Count > 0)
+            {
+                this.SegmentMappers[0].IsSelected = true;
+            }
         }
 
         private void InitializeSegmentMappers(ObservableCollection<Segment> segments)
