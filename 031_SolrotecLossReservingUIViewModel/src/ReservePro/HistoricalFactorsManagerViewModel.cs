@@ -34,14 +34,14 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
         private readonly List<HistoricalFactorsLibrary> _deletedHistoricalFactorsLibrary;
         public InteractionRequest<Confirmation> FileOpenRequest { get; private set; }
         /// <summary>
-        /// Parsed import rows accumulated across every import in this session, keyed by source name
-        /// and then factor usage name. Null until the first import.
+        /// Parsed import rows accumulated across every import since the last commit, keyed by
+        /// source name and then factor usage name. Null until the first import.
         /// </summary>
         private Dictionary<string, Dictionary<string, List<HistoricalFactor>>> _importedHistoricalFactors;
         /// <summary>
         /// Working copy of the project's libraries with all imports merged in. It is cloned from
-        /// the project on the first import so the project's own dictionary is not altered before
-        /// commit.
+        /// the project on the first import after each commit so the project's own dictionary is
+        /// not altered before commit.
         /// </summary>
         private Dictionary<HistoricalFactorScale, Dictionary<Tuple<DateTime, HistoricalFactorsType>, HistoricalFactorsLibrary>> _importedHistoricalFactorsLib;
 
@@ -135,8 +135,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
 
         /// <summary>
         /// Pushes pending imports, deletes and grid edits to the project and then sends prior
-        /// factors to the engine. Any exception from either step is swallowed, so a failure here
-        /// gives the user no message.
+        /// factors to the engine. Any exception from either step is reported to the user.
         /// </summary>
         public virtual void CommitChanges()
         {
@@ -145,8 +144,13 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
                 UpdateProjectViewModel();
                 ProjectViewModel.SendPriorSdfToXEngine();
             }
-            catch(Exception )
+            catch(Exception exception)
             {
+                DisplayDeletingErrorMessage.Raise(new Notification
+                {
+                    Content = exception.Message,
+                    Title = "Committing Historical Factors Error"
+                });
             }
         }
 
@@ -169,6 +173,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
             // including any display edits made there.
             ProjectViewModel.HistoricalFactorsLibraryDictionary =
                 ProjectViewModel.LoadHistoricalFactorsLibrariesFromList(_historicalFactorsLibraries.ToList());
+            _importedHistoricalFactors = null;
+            _importedHistoricalFactorsLib = null;
         }
 
         /// <summary>
@@ -358,9 +364,17 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
                     // Built from all imports so far, not just this file. The merge below is
                     // therefore repeated over the whole accumulated set.
                     var newLib = _projectViewModel.BuildHistoricalFactorLibrary(_importedHistoricalFactors);
-                    // For matching scale, date and type keys, the entry already in the working
-                    // copy is kept and the imported one is ignored.
-                    _importedHistoricalFactorsLib = MergeLibs(_importedHistoricalFactorsLib, newLib);
+                    // For matching scale, date and type keys, the imported entry replaces the
+                    // one already in the working copy.
+                    _importedHistoricalFactorsLib = MergeLibs(newLib, _importedHistoricalFactorsLib);
+                    // A deleted library that this file brings back is no longer deleted; the
+                    // others stay out of the working copy.
+                    var fileLibs = _projectViewModel.BuildHistoricalFactorLibrary(factors).Values.SelectMany(s => s.Values).ToList();
+                    _deletedHistoricalFactorsLibrary.RemoveAll(d => fileLibs.Any(l => l.Name == d.Name && l.Type == d.Type && l.ValuationDate == d.ValuationDate));
+                    foreach (var deleted in _deletedHistoricalFactorsLibrary)
+                    {
+                        RemoveFromImportedLib(deleted);
+                    }
 
 
                     var libList = GetFlatHistoricalFactorsLibrary(_importedHistoricalFactorsLib);
@@ -396,6 +410,19 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
             }
         }
 
+
+        private void RemoveFromImportedLib(HistoricalFactorsLibrary hfl)
+        {
+            foreach (var scaleLibs in _importedHistoricalFactorsLib.Values)
+            {
+                var keys = scaleLibs.Where(kv => kv.Value.Name == hfl.Name && kv.Value.Type == hfl.Type
+                    && kv.Value.ValuationDate == hfl.ValuationDate).Select(kv => kv.Key).ToList();
+                foreach (var key in keys)
+                {
+                    scaleLibs.Remove(key);
+                }
+            }
+        }
 
         protected IEnumerable<HistoricalFactorsLibrary> GetFlatHistoricalFactorsLibrary(Dictionary<HistoricalFactorScale, Dictionary<Tuple<DateTime, HistoricalFactorsType>, HistoricalFactorsLibrary>> hfl)
         {
