@@ -359,6 +359,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 IncdMeanResidAfterHeteroCalr = new double[0, IncdMeanResidAfterHeteroCalr.GetLength(1)];
             }
 
+            UpdateDateArrays();
+
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
