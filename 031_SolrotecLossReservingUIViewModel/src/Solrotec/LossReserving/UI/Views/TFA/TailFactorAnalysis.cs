@@ -229,6 +229,8 @@ namespace Solrotec.LossReserving.UI.Views.TFA
 			// used instead.
 			bool all_same = true;
 			double temp = 0;
+			double firstY = 0;
+			int firstIndex = -1;
 			for (int i = 0; i < _aCount; i++)
 			{
 				if (GetExclude(i))
@@ -238,7 +240,12 @@ namespace Solrotec.LossReserving.UI.Views.TFA
 					continue;
 
 				double y = GetY(i);
-				if (temp != y)
+				if (firstIndex < 0)
+				{
+					firstIndex = i;
+					firstY = y;
+				}
+				else if (firstY != y)
 					all_same = false;
 
 				data.Add(GetX(i));
@@ -246,7 +253,7 @@ namespace Solrotec.LossReserving.UI.Views.TFA
 			}
 
 			if (data.Count > 0)
-				temp = GetY(0);
+				temp = GetValue(false, firstIndex);
 
 			if (all_same)
 			{
@@ -322,7 +329,7 @@ namespace Solrotec.LossReserving.UI.Views.TFA
 			List<double> points = new List<double>();
 
 			// because of the cumulative approach we populate fits for maxage+1 entries
-			for (int i = 0; i <= _aCount; i++)
+			for (int i = 0; i <= _aCount && i < Data.Rows.Count; i++)
 			{
 				DataRow row = Data.Rows[i];
 				if (i == _aCount)
