@@ -42,13 +42,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
         }
 
         /// <summary>
-        /// Unlike the other layout setters, this one does not call UpdateLabelProcessor, so
-        /// changing it alone leaves the labels unrefreshed.
+        /// Like the other layout setters, this one calls UpdateLabelProcessor, so
+        /// changing it alone refreshes the labels.
         /// </summary>
         public int LenExpPeriod
         {
             get => _LiveCalculations.NLExp;
-            set => _LiveCalculations.NLExp = value;
+            set { _LiveCalculations.NLExp = value; UpdateLabelProcessor(); }
         }
 
         public int InitialDev
