@@ -285,6 +285,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
             else if (e.PropertyName == "EnableTFDist")
             {
                 OnPropertyChanged(() => ColData2);
+                OnPropertyChanged(() => ColData2Enabled);
+                AdjustPeriods();
             }
             else if (e.PropertyName == "ExtrapNYears")
             {
