@@ -34,11 +34,12 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
                 try
                 {
                     Formula = ParseExpression(expression);
+                    StoreError(null);
                 }
                 catch (Exception e)
                 {
                     // On a parse failure, Formula keeps its previous value and FormulaError is
-                    // set. A later successful parse does not clear FormulaError.
+                    // set. A later successful parse clears FormulaError.
                     StoreError(e.Message);
                 }
             }
