@@ -109,14 +109,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
         }
 
         /// <summary>
-        /// Total row split in the same way, but it stops at a fixed index 14, which matches the 15
-        /// columns set as the default.
+        /// Total row split in the same way, running from index 3 to the last entry of the total row.
         /// </summary>
         public double[] DataPartTotal_3
         {
             get
             {
-                return this.DataPartTotal.GetSubRow(3, 14);
+                return this.DataPartTotal?.GetSubRow(3, this.DataPartTotal.Length - 1);
             }
         }
 
@@ -265,7 +264,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             // When the first exposure period includes all prior periods, the first label is
             // replaced with "Prior". This changes the array returned by the live calculations,
             // because no copy is made.
-            if (this.RowHdrPart != null && this.RowHdrPart.GetLength(0) > 0 && this.ProjectSettings.IsFirstExpPerIncAllPrior)
+            if (this.RowHdrPart != null && this.RowHdrPart.GetLength(0) > 0 && this.ProjectSettings != null && this.ProjectSettings.IsFirstExpPerIncAllPrior)
             {
                 this.RowHdrPart[0] = "Prior";
             }
@@ -359,6 +358,10 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public override void RemoveServiceProvidedData(bool includeAssumptions = true)
         {
             SetToDefaultValues();
+            if (this.DataPartTotal != null)
+            {
+                this.DataPartTotal = Enumerable.Repeat(double.NaN, this.DataPartTotal.Length).ToArray();
+            }
         }
 
         /// <summary>
@@ -382,6 +385,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <returns></returns>
         public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
         {
+            // Saving writes the data under the "Method" key even without a segment owner, where
+            // LoadFromMatlabResults looks for the "_" key, so the saved key is read here first.
+            string kvpKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "UltimateStats");
+            if (SegmentOwner == null && KVPInfo.ContainsKey(kvpKey))
+            {
+                this.DataPart = CalsavexMatlabFormatConversions.DoubleMatrixFromString(KVPInfo[kvpKey]);
+            }
+
             return this.LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }
 
