@@ -517,12 +517,22 @@ namespace Solrotec.LossReserving.UI.ViewModel
         }
 
         /// <summary>
-        /// Project loads go through the engine-result parser. The aggregate vectors are therefore
-        /// read back under the prefix keys built in LoadFromMatlabResults.
+        /// Project loads go through the engine-result parser. The aggregate vectors are then
+        /// read back under the Method_LOBAggr_ keys that AddToProjectKVPs writes.
         /// </summary>
         public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
         {
-            return LoadFromMatlabResults(KVPInfo, SegmentIndex);
+            var result = LoadFromMatlabResults(KVPInfo, SegmentIndex);
+            var key = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_LOBAggr_HistFreq";
+            if (KVPInfo.ContainsKey(key))
+                Method_LOBAggr_HistFreq = KVPInfo[key].N_FromRowVectorString<Double>();
+            key = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_LOBAggr_HistX";
+            if (KVPInfo.ContainsKey(key))
+                Method_LOBAggr_HistX = KVPInfo[key].N_FromRowVectorString<Double>();
+            key = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_LOBAggr_KernDensity";
+            if (KVPInfo.ContainsKey(key))
+                Method_LOBAggr_KernDensity = KVPInfo[key].N_FromRowVectorString<Double>();
+            return result;
         }
 
         public string CompositeTitle { get; set; }
