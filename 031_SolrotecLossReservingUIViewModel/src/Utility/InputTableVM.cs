@@ -15,7 +15,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
     {
         #region Fields
 
-        private List<TableRef> _list;
+        private List<TableRef> _list = new List<TableRef>();
 
         #endregion
 
@@ -34,8 +34,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
         /// </summary>
         protected override void Initialize()
         {
-            // Without a project the list stays unassigned, so enumerating this view model would
-            // fail until a project is set.
+            // Without a project the list stays empty, so enumerating this view model yields
+            // nothing until a project is set.
             ProjectViewModel project = ProjectVM;
             if (project == null)
                 return;
