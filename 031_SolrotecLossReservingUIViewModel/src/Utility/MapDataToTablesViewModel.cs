@@ -39,8 +39,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
                 // Starting from "0" passes the range check, so IsOk starts true and Limit stays 0.
                 LimitAsString = "0";
             }
-            // Null when no tables are given; LoadMapping then reads this lookup, which will fail
-            // for any loaded mapper.
+            // Null when no tables are given; LoadMapping then leaves every loaded measure
+            // unmapped.
             _idToTableRef = availableTables?.ToDictionary(t => t.GetId());
             // Table names are matched without regard to case, so a target of "paid" finds the
             // table "Paid". Two names that differ only in case throw here.
@@ -68,7 +68,17 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
             MapperCollection.Add(new KeyValuePair<int, string>(0, string.Empty));
 
             _loadMapping = new DelegateCommand<Tuple<int, int?>>(
-                async t => await LoadMapping(t.Item1, t.Item2));
+                async t =>
+                {
+                    try
+                    {
+                        await LoadMapping(t.Item1, t.Item2);
+                    }
+                    catch (Exception ex)
+                    {
+                        ErrorNotify("Failed to load mapping.", ex);
+                    }
+                });
 
             _treatMissingDataAsZero = treatMissingDataAsZero;
             SaveToFileCommand = new DelegateCommand(SaveToFile);
@@ -317,6 +327,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
                     // Measures that are absent from the result, or whose id has no known table,
                     // get an empty TableRef and not null; Incremental goes back to false.
                     if (!dict.ContainsKey(m.MeasureName)
+                        || _idToTableRef == null
                         || !_idToTableRef.TryGetValue(dict[m.MeasureName], out tbl))
                     {
                         tbl = new TableRef(null);
