@@ -56,6 +56,19 @@ namespace Belnevan.Client.Common.Tests
         }
 
         [Fact]
+        public void Import_rules_use_each_segments_own_prefix()
+        {
+            var result = new XMLLoader().ParseInput("<XML>" +
+                "<LOB0002_Method_PaidCL_EnableLimitIncHistorical>1</LOB0002_Method_PaidCL_EnableLimitIncHistorical>" +
+                "<LOB0001_SheetName>Auto</LOB0001_SheetName></XML>", "", "FromFile");
+
+            var home = result["lob0002"];
+            Assert.Equal("Yes", home["LOB0002_Method_PaidCL_EnableLimitIncHistorical"]);
+            Assert.False(home.ContainsKey("LOB0001_Method_PaidCL_EnableLimitIncHistorical"));
+            Assert.Equal("No", result["lob0001"]["LOB0001_Method_PaidCL_EnableLimitIncHistorical"]);
+        }
+
+        [Fact]
         public void The_file_name_names_a_project_without_a_name()
         {
             var result = new XMLLoader().ParseInput("<XML><LOB1_SheetName>A</LOB1_SheetName></XML>", "", "FromFile", false);
