@@ -191,7 +191,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 RowHdrPart = myStructure.LiveCalculations.ExpDateTotProcessor(GetDataFormat());
                 // When the first exposure period includes all prior periods, its label is
                 // replaced. The length check keeps an empty label set from throwing.
-                if(RowHdrPart.GetLength(0) > 0 && this.ProjectSettings.IsFirstExpPerIncAllPrior)
+                if(RowHdrPart.GetLength(0) > 0 && this.ProjectSettings != null && this.ProjectSettings.IsFirstExpPerIncAllPrior)
                 {
                     RowHdrPart[0] = "Prior";
                 }
