@@ -218,7 +218,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 				// When the first exposure period covers all prior periods, its row header is
 				// replaced with "Prior". The length check keeps an empty header list from
 				// throwing.
-				if (RowHdrPart.GetLength(0) > 0 && this.ProjectSettings.IsFirstExpPerIncAllPrior)
+				if (RowHdrPart.GetLength(0) > 0 && this.ProjectSettings != null && this.ProjectSettings.IsFirstExpPerIncAllPrior)
 				{
 					RowHdrPart[0] = "Prior";
 				}
