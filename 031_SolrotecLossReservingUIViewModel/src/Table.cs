@@ -748,7 +748,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 // When the first exposure period includes all prior periods, its label is "Prior"
                 // instead of a date.
-                if (i == 0 && this.ProjectSettings.IsFirstExpPerIncAllPrior)
+                if (i == 0 && this.ProjectSettings != null && this.ProjectSettings.IsFirstExpPerIncAllPrior)
                 {
                     labels[i] = "Prior";
                 }
