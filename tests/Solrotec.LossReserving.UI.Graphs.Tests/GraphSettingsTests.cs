@@ -13,6 +13,8 @@ using Solrotec.LossReserving.UI.Graphs;
 using Solrotec.LossReserving.UI.Graphs.Configs;
 using Solrotec.LossReserving.UI.Graphs.Configs.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data;
+using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel;
+using Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters;
 using Solrotec.LossReserving.UI.Graphs.Data.Interfaces;
 using Solrotec.LossReserving.UI.Graphs.Data.MethodModel;
 using Solrotec.LossReserving.UI.ViewModel.Interfaces;
@@ -58,6 +60,31 @@ class MethodGraph
         new GraphSeriesEntry { ChartType = chartType, Reference = new GraphSeriesRef { Kind = "Column", Reference = column } };
 
     public string[] Saved => Selection.Select(e => e.Reference.Reference + ":" + e.ChartType).ToArray();
+}
+
+/// <summary>
+/// A box-whisker graph that has only its outliers series, and a chart configuration that keeps
+/// the selection it is given.
+/// </summary>
+class BoxWhiskerGraph
+{
+    public readonly Mock<IBoxWhiskerModelSeriesProvider> Provider = new Mock<IBoxWhiskerModelSeriesProvider>();
+    public readonly Mock<IChartConfiguration> Configuration = new Mock<IChartConfiguration>();
+    public IReadOnlyList<GraphSeriesEntry> Selection;
+    public readonly OutliersDataModelAdapter Outliers;
+
+    public BoxWhiskerGraph(IReadOnlyList<GraphSeriesEntry> selection = null)
+    {
+        Selection = selection;
+        Provider.SetupGet(p => p.SourceModelBase).Returns(Mock.Of<IExhibitModel>());
+        Provider.SetupGet(p => p.DisplaySettings).Returns(Mock.Of<IDisplaySettings>());
+        Provider.SetupGet(p => p.DataChanged).Returns(new Subject<TableUpdate>());
+        Outliers = new OutliersDataModelAdapter(Provider.Object);
+        Provider.Setup(p => p.GetOutliersSeries()).Returns(Outliers);
+        Configuration.SetupGet(c => c.SelectedSeries).Returns(() => Selection);
+        Configuration.Setup(c => c.UpdateSelectedSeries(It.IsAny<IEnumerable<GraphSeriesEntry>>()))
+            .Callback((IEnumerable<GraphSeriesEntry> s) => Selection = s?.ToList());
+    }
 }
 
 public class GraphSettingsTests
@@ -132,6 +159,26 @@ public class GraphSettingsTests
         // A column the selection doesn't name is hidden, ordered before the named ones.
         Assert.False(graph.Adapters[0].IsVisible);
         Assert.Equal(-1, graph.Adapters[0].Order);
+    }
+
+    [Fact]
+    public void BoxWhiskerOutliersSettingsAreFoundAgainAfterSaving()
+    {
+        var service = StartModule();
+        var saved = new BoxWhiskerGraph();
+        service.RegisterDataSeriesProviderInstance(saved.Provider.Object, saved.Configuration.Object);
+        saved.Outliers.IsEnabled = false;
+        saved.Outliers.Order = 3;
+        using (var settings = service.GetSettingsProvider(saved.Provider.Object))
+            settings.SaveSettings(false);
+
+        var reopened = new BoxWhiskerGraph(saved.Selection);
+        service.RegisterDataSeriesProviderInstance(reopened.Provider.Object, reopened.Configuration.Object);
+        using (var settings = service.GetSettingsProvider(reopened.Provider.Object))
+            settings.LoadSettings(false);
+
+        Assert.False(reopened.Outliers.IsEnabled);
+        Assert.Equal(0, reopened.Outliers.Order);
     }
 
     [Fact]

@@ -43,4 +43,16 @@ public class GraphStyleTests
         Assert.Equal(2, style.YAxisMinValue);
         Assert.True(style.LegendPosBottom);
     }
+
+    [Fact]
+    public void ACopiedStyleHasAYAxisFontOfItsOwn()
+    {
+        var source = Style(5, "Print");
+        var copy = Style(7, "Screen");
+        copy.Entry.CopyFrom(source.Entry, true);
+
+        copy.Entry.YAxisStyle.FontStyle.Size = 20;
+
+        Assert.Equal(12, source.Entry.YAxisStyle.FontStyle.Size);
+    }
 }
