@@ -129,8 +129,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public void ResetValues()
         {
             // normality graph
-            NormDataAfterLineEnd1 = new double[2];
-            // LineEnd2 defaults to NaN but LineEnd1 defaults to zeros. Both hold two points.
+            NormDataAfterLineEnd1 = new[] { double.NaN, double.NaN };
+            // Both line ends default to two NaN values, the "absent" marker.
             NormDataAfterLineEnd2 = new[] { double.NaN, double.NaN };
             NormDataAfterLineX = NovusTypeConversions.VectorSetToDefaultValues<double>(double.NaN, 0);
             NormDataAfterLineY = NovusTypeConversions.VectorSetToDefaultValues<double>(double.NaN, 0);
@@ -138,7 +138,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             NormDataAfterPValue = double.NaN;
             NormDataAfterRSqr = double.NaN;
 
-            NormDataPriorLineEnd1 = new double[2];
+            NormDataPriorLineEnd1 = new[] { double.NaN, double.NaN };
             NormDataPriorLineEnd2 = new[] { double.NaN, double.NaN };
             NormDataPriorLineX = NovusTypeConversions.VectorSetToDefaultValues<double>(double.NaN, 0);
             NormDataPriorLineY = NovusTypeConversions.VectorSetToDefaultValues<double>(double.NaN, 0);
