@@ -152,7 +152,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             // Marks the table dirty so the next ReCalculate relabels rows and columns with the new
             // set of segment names.
             NeedsCalculating = true;
-            DataPart = DataPart.N_ReDim(NumberSegments, NumberSegments, double.NaN, rowOffset);
+            DataPart = DataPart.N_ReDim(NumberSegments, NumberSegments, double.NaN, 0);
             OnPropertyChanged(@"DataPart");
 
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
