@@ -63,7 +63,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public override bool Resize(int NumberExposures, int NumberDevelopmentPeriods, int NumberSegments, int rowOffset)
         {
             NeedsCalculating = true;
-            DataPart = DataPart.N_ReDim(NumberSegments, NumberSegments, double.NaN, rowOffset);
+            DataPart = DataPart.N_ReDim(NumberSegments, NumberSegments, double.NaN, 0);
             OnPropertyChanged(@"DataPart");
 
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
