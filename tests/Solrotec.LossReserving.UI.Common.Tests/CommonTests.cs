@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
 using Solrotec.LossReserving.UI.Common;
 using Xunit;
 
@@ -84,5 +86,28 @@ public class CommonTests
         source.Raise();
 
         Assert.Equal(new[] { "first", "second", "second" }, calls);
+    }
+
+    class Holder { public Holder Inner; public int Number; }
+
+    [Fact]
+    public void ExpressionHelper_gets_and_sets_a_member_at_the_end_of_a_chain()
+    {
+        var holder = new Holder { Inner = new Holder { Number = 3 } };
+        Expression<Func<int>> expr = () => holder.Inner.Number;
+
+        Assert.Equal(3, expr.GetValue());
+        expr.SetValue(5);
+        Assert.Equal(5, holder.Inner.Number);
+    }
+
+    [Fact]
+    public void FireEvent_from_a_thread_without_a_dispatcher_reaches_the_handler()
+    {
+        string raised = null;
+        PropertyChangedEventHandler handler = (s, e) => raised = e.PropertyName;
+        Task.Run(() => handler.FireEvent(this, "Value")).Wait();
+
+        Assert.Equal("Value", raised);
     }
 }
