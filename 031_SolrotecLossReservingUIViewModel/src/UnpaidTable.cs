@@ -83,17 +83,16 @@ namespace Solrotec.LossReserving.UI.ViewModel {
         public double[] DataPartTotal_2 { get { return ArrayExtension.GetSubRow(this.DataPartTotal, 2); } }
 
         /// <summary>
-        /// The upper bound 14 is fixed and assumes the 15-column layout. A wider total vector is
-        /// cut off at column 14.
+        /// Index 3 through the last entry; the length follows the configured percentiles.
         /// </summary>
-        public double[] DataPartTotal_3 { get { return ArrayExtension.GetSubRow(this.DataPartTotal, 3, 14); } }
+        public double[] DataPartTotal_3 { get { return this.DataPartTotal == null ? null : ArrayExtension.GetSubRow(this.DataPartTotal, 3, this.DataPartTotal.Length - 1); } }
 
         public double[,] DataPartPerc_1 { get { return ArrayExtension.GetSubMatrix(this.DataPartPerc, 0, 1); } }
 
         public double[,] DataPartPerc_2 { get { return ArrayExtension.GetSubMatrix(this.DataPartPerc, 2); } }
 
         public double[,] DataPartPerc_3 {
-            get { return ArrayExtension.GetSubMatrix(this.DataPartPerc, 3, 14); }
+            get { return this.DataPartPerc == null ? null : ArrayExtension.GetSubMatrix(this.DataPartPerc, 3, this.DataPartPerc.GetUpperBound(1)); }
         }
 
         public UnpaidTable() { }
