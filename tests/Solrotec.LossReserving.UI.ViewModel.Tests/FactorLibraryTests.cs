@@ -73,6 +73,48 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
         }
 
         [Fact]
+        public void Historical_factors_export_of_a_project_with_none_writes_the_header_only()
+        {
+            using (var project = XEngine.Create(5, 12, 2015, 12, 5, 12, 12, 12, false))
+            {
+                var (pvm, _, _) = NewProject(project);
+                var file = Path.GetTempFileName();
+                try
+                {
+                    pvm.ExportFactorsWithData(file);
+
+                    Assert.Equal(new[] { "Library Name, Segment, Exhibit Name, Valuation Date, SDF Type,Number Periods,Period Length,First Period," }, File.ReadAllLines(file));
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+
+        [Fact]
+        public void External_factors_mapper_opens_for_a_project_with_no_segments()
+        {
+            using (var project = XEngine.Create(5, 12, 2015, 12, 5, 12, 12, 12, false))
+            {
+                var (pvm, _, _) = NewProject(project);
+                pvm.ID = Guid.NewGuid().ToString();
+                typeof(ProjectViewModel).GetProperty("Segments").SetValue(pvm, new ObservableCollection<Segment>());
+                ObjectManager.Instance.Register(pvm, "");
+                try
+                {
+                    var mapper = new ExternalFactorsSetsToSegmentMapperVM(new ExternalFactorsLibrary { Name = "Industry" });
+
+                    Assert.Empty(mapper.SegmentMappers);
+                }
+                finally
+                {
+                    ObjectManager.Instance.UnRegister(pvm);
+                }
+            }
+        }
+
+        [Fact]
         public void Mapped_external_factor_sets_reach_the_segment_on_commit_and_its_exhibit()
         {
             using (var project = XEngine.Create(5, 12, 2015, 12, 5, 12, 12, 12, false))
