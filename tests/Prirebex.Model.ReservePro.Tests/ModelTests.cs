@@ -197,5 +197,28 @@ namespace Prirebex.Model.ReservePro.Tests
             exhibit.Selected.SetReference(0, new ExhibitReference(ExhibitBlockType.TailFactorCurve, (int)TFACurveType.Weibull));
             Assert.Null(exhibit.Selected.GetReference(0));
         }
+
+        // A comparison column keeps one weight per exposure period; a period inserted or
+        // appended to the project shape gets its neighbour's weight at its own position.
+        [Fact]
+        public void Comparison_weights_stay_with_their_periods_when_a_period_is_inserted_or_appended()
+        {
+            var count = 4;
+            var cumulative = new Mock<IDataTable>();
+            cumulative.Setup(t => t.GetCount(0)).Returns(() => count);
+            var method = new Mock<IInputModel>();
+            method.Setup(m => m.CatalogRef).Returns(new CatalogItemReference(101000023, "U", "U", DataObjectType.Input));
+            method.Setup(m => m.Updated).Returns(Observable.Never<TableUpdate>());
+            method.Setup(m => m.Cumulative).Returns(cumulative.Object);
+            var source = new ComparisonSource(method.Object, null, new[] { 1.0, 2, 3, 4 }, null, 0);
+            Assert.Equal(4, source.Weights.GetCurrentCount());
+
+            count = 5;
+            source.InsertPeriod(2);
+            count = 6;
+            source.AppendPeriod();
+
+            Assert.Equal(new[] { 1.0, 2, 3, 3, 4, 4 }, Enumerable.Range(0, 6).Select(i => (double)source.Weights.GetValue(i)));
+        }
     }
 }
