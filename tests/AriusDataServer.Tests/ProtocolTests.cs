@@ -44,6 +44,25 @@ namespace AriusDataServer.Tests
             Assert.Throws<NotSupportedException>(() => new DataWriter(new MemoryStream()).Write(DateTime.Now));
         }
 
+        // A pipe may hand over a frame in pieces; it is read whole, and the next frame follows it.
+        [Fact]
+        public void Frames_ArrivingInPiecesAreReadWhole()
+        {
+            var sent = new MemoryStream();
+            new StreamString(sent).WriteString("load_project \"Région €.apj\"");
+            new StreamString(sent).WriteString("end");
+            var frames = new StreamString(new TrickleStream(sent.ToArray()));
+            Assert.Equal("load_project \"Région €.apj\"", frames.ReadString());
+            Assert.Equal("end", frames.ReadString());
+        }
+
+        private class TrickleStream : MemoryStream
+        {
+            public TrickleStream(byte[] bytes) : base(bytes) { }
+
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 3));
+        }
+
         // Requests in the form 004's client sends them (" o" for an object that follows, " n" for a
         // null, a quoted path in load_project), read and run by CommandResult without a project:
         // each command takes exactly its own arguments off the pipe, so the next one reads cleanly.
