@@ -26,5 +26,17 @@ namespace Prirebex.Tests
         {
             Assert.Same(DataObject.Null, DataObject.Create("true", new StochasticMetaData("T | P", "Vector", "Boolean")));
         }
+
+        // A vector's element is (i, 0) or (0, i); a location past its end is refused.
+        [Fact]
+        public void LocationIsValid_RefusesAnIndexPastTheEndOfAVector()
+        {
+            var dobj = DataObject.Create("1,2", new StochasticMetaData("T | P", "Column", "Double"));
+
+            Assert.Equal(1, dobj.LocationIsValid(1, 0));
+            Assert.Equal(1, dobj.LocationIsValid(0, 1));
+            Assert.Equal(0, dobj.LocationIsValid(2, 0));
+            Assert.Equal(0, dobj.LocationIsValid(0, 2));
+        }
     }
 }
