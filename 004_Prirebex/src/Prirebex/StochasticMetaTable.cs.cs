@@ -18,7 +18,7 @@ namespace Prirebex
         /// <summary>
         /// Builds the first table from the metadata file: a header line, then one tab-separated
         /// line per table part with SystemName, ModelName, TableName, PartName, ShapeName and
-        /// ElementType. A line missing any field but PartName is skipped.
+        /// ElementType. A line missing any field is skipped.
         /// </summary>
         public static StochasticMetaTable Load(string path)
         {
