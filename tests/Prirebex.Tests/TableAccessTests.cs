@@ -74,6 +74,18 @@ namespace Prirebex.Tests
             Assert.Equal(4.0, tables.GetObject(Bstr("Paid"), Bstr("Cumulative")).GetAt(1, 1));
         }
 
+        // A native caller may pass a null BSTR for an empty name: it finds the Null entries.
+        [Fact]
+        public unsafe void NullName_GivesTheNullEntries()
+        {
+            var finder = new ProjectFinder();
+            Assert.Same(ProjectFile.Null, finder.GetProjectFile(null));
+            finder.FlushProjectFile(null);
+            var file = finder.GetProjectFile(Bstr(WriteProject()));
+            Assert.Same(Segment.Null, file.GetSegment(null));
+            Assert.Same(TableCollection.Null, file.GetSegment(Bstr("Seg A")).GetTables(null));
+        }
+
         // Each entry is "data object type/property name/value".
         [Theory]
         [InlineData(0, 7, new[] { "ReservePro_Exhibit/OverrideRow/7" }, "ReservePro_Exhibit/OverrideRow/8")]
