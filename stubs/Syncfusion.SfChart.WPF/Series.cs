@@ -281,7 +281,7 @@ namespace Syncfusion.UI.Xaml.Charts
     }
 
     /// <summary>
-    /// The arguments of the end of a drag: the value the point had and the offset it was moved by.
+    /// The arguments of the end of a drag: the value the point had and the value it was dragged to.
     /// </summary>
     public class ChartDragEndEventArgs : EventArgs
     {
