@@ -68,6 +68,25 @@ namespace Belnevan.Client.Common.Tests
         }
 
         [Fact]
+        public void An_imported_project_is_read_only_until_saved_as_the_same_file()
+        {
+            var path = Path.Combine(_dir, "imported.apj");
+            using (var project = AriusProject.OpenOrCreate(path, false))
+                project.Save(new[] { Part("Novus.xml", AriusProject.AriusMimeType, "first") });
+
+            using (var project = (AriusProject)AriusProject.Import(path, false))
+            {
+                Assert.True(project.IsReadOnly);
+                project.SaveAs(path, new[] { Part("Novus.xml", AriusProject.AriusMimeType, "second") });
+                Assert.False(project.IsReadOnly);
+                project.Save(new[] { Part("Novus.xml", AriusProject.AriusMimeType, "third") });
+            }
+
+            using (var saved = AriusProject.Open(path, false))
+                Assert.Equal("third", Text(saved.LoadStreams().GetProjectStream()));
+        }
+
+        [Fact]
         public void A_package_from_a_newer_version_is_refused()
         {
             var path = Path.Combine(_dir, "newer.apj");
