@@ -223,7 +223,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
 
             // When the first exposure period includes all prior years, its label is replaced with
             // "Prior".
-            if (this.RowHdrPart.GetLength(0) > 0 && this.ProjectSettings.IsFirstExpPerIncAllPrior) {
+            if (this.RowHdrPart.GetLength(0) > 0 && this.ProjectSettings != null && this.ProjectSettings.IsFirstExpPerIncAllPrior) {
                 this.RowHdrPart[0] = "Prior";
             }
 
