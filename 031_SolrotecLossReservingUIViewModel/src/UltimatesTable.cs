@@ -360,7 +360,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             SetToDefaultValues();
             if (this.DataPartTotal != null)
             {
-                this.DataPartTotal = Enumerable.Repeat(double.NaN, this.DataPartTotal.Length).ToArray();
+                this.DataPartTotal = NovusTypeConversions.VectorSetToDefaultValues<double>(double.NaN, this.DataPartTotal.Length);
             }
         }
 
