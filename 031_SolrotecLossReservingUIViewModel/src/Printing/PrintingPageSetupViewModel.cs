@@ -1703,6 +1703,16 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
       }
     }
 
+    /// <summary>
+    /// Parses a margin in the current culture first, then in the invariant culture, without
+    /// group separators.
+    /// </summary>
+    private static bool TryParseMargin(string text, out double value)
+    {
+      return double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value)
+        || double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+    }
+
     public string LeftAsString
     {
       get
@@ -1716,8 +1726,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
           _leftAsString = value;
 
           double left;
-          // The current culture is tried first, then invariant culture, without group separators.
-          if ((double.TryParse(_leftAsString, NumberStyles.Float, CultureInfo.CurrentCulture, out left) || double.TryParse(_leftAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out left)) == false)
+          if (TryParseMargin(_leftAsString, out left) == false)
           {
             if (_errors.ContainsKey("LeftAsString") == false)
             {
@@ -1759,7 +1768,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
         {
           _topAsString = value;
           double top;
-          if ((double.TryParse(_topAsString, NumberStyles.Float, CultureInfo.CurrentCulture, out top) || double.TryParse(_topAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out top)) == false)
+          if (TryParseMargin(_topAsString, out top) == false)
           {
             if (_errors.ContainsKey("TopAsString") == false)
             {
@@ -1799,7 +1808,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
           _rightAsString = value;
 
           double right;
-          if ((double.TryParse(_rightAsString, NumberStyles.Float, CultureInfo.CurrentCulture, out right) || double.TryParse(_rightAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out right)) == false)
+          if (TryParseMargin(_rightAsString, out right) == false)
           {
             if (_errors.ContainsKey("RightAsString") == false)
             {
@@ -1840,7 +1849,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Printing
           _bottomAsString = value;
 
           double bottom;
-          if ((double.TryParse(_bottomAsString, NumberStyles.Float, CultureInfo.CurrentCulture, out bottom) || double.TryParse(_bottomAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out bottom)) == false)
+          if (TryParseMargin(_bottomAsString, out bottom) == false)
           {
             if (_errors.ContainsKey("BottomAsString") == false)
             {
