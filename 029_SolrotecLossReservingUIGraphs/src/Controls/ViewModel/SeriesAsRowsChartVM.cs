@@ -85,8 +85,11 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
         private NotifyCollection<ChartSeriesCollection> _comparisonRows;
         public NotifyCollection<ChartSeriesCollection> ComparisonRows { get => _comparisonRows; set => SetProperty(ref _comparisonRows, value); }
 
+        // The comparison row at CurrentRow in compare mode, when there is one; the source rows otherwise.
+        private ChartSeriesCollection ShownRowSeries => IsCompareMode && CurrentRow >= 0 && CurrentRow < ComparisonRows.Count ? ComparisonRows[CurrentRow] : RowChartSeries;
+
         //returns sources of visible charts
-        private IEnumerable<IChartSeriesBaseVM> CurrentSeries => (IsCompareMode && CurrentRow >= 0 && CurrentRow < ComparisonRows.Count ? ComparisonRows[CurrentRow] : RowChartSeries)
+        private IEnumerable<IChartSeriesBaseVM> CurrentSeries => ShownRowSeries
             .OfType<IHasVM>()
             .Select(a => a.ViewModel)
             .OfType<IChartSeriesBaseVM>()
@@ -254,10 +257,6 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
         private void NumChartRecentRowsUpdated()
         {
             UpdateCurrentRow();
-            if (ComparisonRows.Count > 0 && CurrentRow >= ComparisonRows.Count)
-            {
-                CurrentRow = ComparisonRows.Count - 1;
-            }
             if (IsCompareMode)
             {
                 ShowComparisonRow(CurrentRow);
@@ -267,13 +266,17 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
         }
 
         /// <summary>
-        /// Only raises a negative row to zero; the upper bound is not checked here.
+        /// Raises a negative row to zero and lowers a row past the comparison rows to the last one.
         /// </summary>
         private void UpdateCurrentRow()
         {
             if (CurrentRow < 0)
             {
                 CurrentRow = 0;
+            }
+            if (ComparisonRows.Count > 0 && CurrentRow >= ComparisonRows.Count)
+            {
+                CurrentRow = ComparisonRows.Count - 1;
             }
         }
 
@@ -372,7 +375,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
                 // the row name, and the short name is preferred when it is not empty.
                 string sourceName = IsCompareMode ? sourceAdapter.SourceModel.CatalogRef.Name : sourceAdapter.Name;
                 string sourceShortName = IsCompareMode ? sourceAdapter.SourceModel.CatalogRef.ShortName : sourceAdapter.Name;
-                ChartSeries series = (IsCompareMode && CurrentRow >= 0 && CurrentRow < ComparisonRows.Count ? ComparisonRows[CurrentRow] : RowChartSeries)
+                ChartSeries series = ShownRowSeries
                     .OfType<IHasVM>()
                     .FirstOrDefault(x => x.ViewModel == vm) as ChartSeries;
                 if (series != null)
