@@ -370,7 +370,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
                     // A deleted library that this file brings back is no longer deleted; the
                     // others stay out of the working copy.
                     var fileLibs = _projectViewModel.BuildHistoricalFactorLibrary(factors).Values.SelectMany(s => s.Values).ToList();
-                    _deletedHistoricalFactorsLibrary.RemoveAll(d => fileLibs.Any(l => l.Name == d.Name && l.Type == d.Type && l.ValuationDate == d.ValuationDate));
+                    _deletedHistoricalFactorsLibrary.RemoveAll(d => fileLibs.Any(l => IsSameLibrary(l, d)));
                     foreach (var deleted in _deletedHistoricalFactorsLibrary)
                     {
                         RemoveFromImportedLib(deleted);
@@ -411,12 +411,17 @@ namespace Solrotec.LossReserving.UI.ViewModel.ReservePro
         }
 
 
+        // A library is matched by its name, type and valuation date.
+        private static bool IsSameLibrary(HistoricalFactorsLibrary a, HistoricalFactorsLibrary b)
+        {
+            return a.Name == b.Name && a.Type == b.Type && a.ValuationDate == b.ValuationDate;
+        }
+
         private void RemoveFromImportedLib(HistoricalFactorsLibrary hfl)
         {
             foreach (var scaleLibs in _importedHistoricalFactorsLib.Values)
             {
-                var keys = scaleLibs.Where(kv => kv.Value.Name == hfl.Name && kv.Value.Type == hfl.Type
-                    && kv.Value.ValuationDate == hfl.ValuationDate).Select(kv => kv.Key).ToList();
+                var keys = scaleLibs.Where(kv => IsSameLibrary(kv.Value, hfl)).Select(kv => kv.Key).ToList();
                 foreach (var key in keys)
                 {
                     scaleLibs.Remove(key);
