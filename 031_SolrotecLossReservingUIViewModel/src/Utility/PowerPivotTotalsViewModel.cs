@@ -130,7 +130,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
                 Data = result;
 
                 DataLoaded?.Invoke(this, new EventArgs());
-            }, TaskScheduler.FromCurrentSynchronizationContext());
+            }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
 
 
             // Dimensions are built off the UI thread and only assigned on the UI scheduler so the
@@ -338,6 +338,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
                     return;
 
                 _isSchemaChanging = true;
+                try
+                {
                 _vm.RaiseSchemaChangingEvent();
 
                 // Needs both the base table and the dimensions before it can build filters; this
@@ -362,8 +364,11 @@ namespace Solrotec.LossReserving.UI.ViewModel.Utility
                 await _vm.FetchTotalsTableAsync(filterFields, cnames);
 
                 base.OnPivotSchemaChanged(e);
-
+                }
+                finally
+                {
                 _isSchemaChanging = false;
+                }
             }
 
             private bool _isSchemaChanging;
