@@ -257,16 +257,15 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
 
         #region Save Flags
         /// <summary>
-        /// Checked in order and short-circuited: if the primary needs an index, only that index is
-        /// checked; otherwise, if the backup needs one, only that is checked; only when neither
-        /// needs an index do the limits errors decide.
+        /// The primary index is checked if the primary needs one, the backup index is checked if
+        /// the backup needs one, and the limits must have no errors in every case.
         /// </summary>
         protected override bool CanSave(Window arg) =>
-            GetSelection(SelectedReferenceIndex)?.Reference is ExhibitReference selected && RequiresIndex(selected)
-                ? int.TryParse(_blockIndexString, out var index) && index > 0
-                : GetSelection(SecondaryReferenceIndex)?.Reference is ExhibitReference backup && RequiresIndex(backup)
-                    ? int.TryParse(_secondaryBlockIndexString, out var backupIndex) && backupIndex > 0
-                    : !_limits.HasErrors;
+            (!(GetSelection(SelectedReferenceIndex)?.Reference is ExhibitReference selected && RequiresIndex(selected))
+                || int.TryParse(_blockIndexString, out var index) && index > 0)
+            && (!(GetSelection(SecondaryReferenceIndex)?.Reference is ExhibitReference backup && RequiresIndex(backup))
+                || int.TryParse(_secondaryBlockIndexString, out var backupIndex) && backupIndex > 0)
+            && !_limits.HasErrors;
 
         #endregion
 
