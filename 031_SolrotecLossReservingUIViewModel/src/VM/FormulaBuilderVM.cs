@@ -1264,11 +1264,14 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             {
                 SetValue(IsValidProperty, AllowEmpty);
                 Formula = null;
+                if (AllowEmpty)
+                {
+                    return;
+                }
             }
 
-            // The lexer and parser run even for a blank expression, so an empty formula that
-            // AllowEmpty permits can still end up invalid if the parser reports errors on empty
-            // input; the validity set just above is overwritten further down.
+            // A blank expression that AllowEmpty permits returns above with its validity; a
+            // forbidden one goes on to the parser, whose error becomes the hint.
             var lexer = new ReserveProLexer(new ANTLRStringStream(expression));
             var tokens = new CommonTokenStream(lexer);
             var parser = new ReserveProParser(tokens);
