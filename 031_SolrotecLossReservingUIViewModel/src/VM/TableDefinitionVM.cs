@@ -332,16 +332,18 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
                 try
                 {
                     // GetNextIndex returns the requested Id itself only when that Id is free, so
-                    // any other result means it is taken. This error sets no isValid = false, so
-                    // IsValid can stay true while an Id error is shown.
+                    // any other result means it is taken. This error sets isValid = false, so
+                    // IsValid is false while an Id error is shown.
                     if (_definitionManager.GetNextIndex(ObjectType, Id) != Id)
                     {
                         this["Id"] = "ID already in use.";
+                        isValid = false;
                     }
                 }
                 catch (Exception ex)
                 {
                     this["Id"] = ex.Message;
+                    isValid = false;
                 }
             }
 
