@@ -149,9 +149,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
                 if (minValue > cm.Data.MinValue)
                     minValue = cm.Data.MinValue;
             }
-            // The period count follows the dialog's cutoff rounded to the nearest whole number,
-            // for example 19.6 becomes 20, rather than the row counts gathered above.
-            NumPeriods = (int)(Cutoff + 0.5);
+            // The period count is the largest row count gathered above.
+            NumPeriods = numPer;
             MaxValue = maxValue;
             MinValue = minValue;
         }
