@@ -99,7 +99,20 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
         {
             // FileMode.Create truncates an existing file; the writer disposes the file stream with
             // it.
-            using (var sr = new System.IO.StreamWriter(System.IO.File.Open(fileName, System.IO.FileMode.Create)))
+            System.IO.FileStream stream;
+            try
+            {
+                stream = System.IO.File.Open(fileName, System.IO.FileMode.Create);
+            }
+            catch (System.Exception ex) when (ex is System.IO.IOException || ex is System.UnauthorizedAccessException)
+            {
+                // Reported as the other file saves do: logged, then shown in the shell's error dialog.
+                Belnevan.Client.Common.ErrorHandler.Log("Failed to save the report to file.", ex, nameof(SaveToFile));
+                CommonServiceLocator.ServiceLocator.Current.GetInstance<ProjectController>().ReportErrorRequest.Raise(
+                    new Notification { Content = "Could not save report to " + fileName + ": " + ex.Message, Title = "Error" });
+                return;
+            }
+            using (var sr = new System.IO.StreamWriter(stream))
             {
                 await sr.WriteLineAsync("Table Type,ID,Name,Severity,Message");
                 // Iterates the view, so the report follows the on-screen sort order.
