@@ -869,8 +869,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
 
             var dParam = (string)parameter;
             var settings = ServiceLocator.Current.GetInstance<ProjectController>().Settings;
-            // Unlike the other converters, this one does not check Settings or DisplaySettings for
-            // null before use.
+            // Uses the project's number format when it exists, otherwise the current culture.
+            if (settings == null || settings.DisplaySettings == null)
+                return result.ToString("N0");
             return result.ToString("N0", settings.DisplaySettings.NumberFormatInfo);
         }
 
