@@ -261,10 +261,14 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
             try
             {
                 var list = new List<WorkspaceDto>();
-                // Path.ChangeExtension replaces the last dotted segment of the site folder name.
-                // For example "srv.example.com" becomes "srv.example.ws.json", while "host_8080"
-                // becomes "host_8080.ws.json".
-                var json = File.ReadAllText(Path.ChangeExtension(GetBaseFolder(), ".ws.json"));
+                // The cache file name is the full site folder name plus ".ws.json".
+                // For example "srv.example.com" becomes "srv.example.com.ws.json", while "host_8080"
+                // becomes "host_8080.ws.json". A list saved under the older name, which dropped the
+                // last dotted segment ("srv.example.ws.json"), is read until it is saved again.
+                var fileName = GetWorkspacesCacheName();
+                if (!File.Exists(fileName))
+                    fileName = Path.ChangeExtension(GetBaseFolder(), ".ws.json");
+                var json = File.ReadAllText(fileName);
                 list = JsonConvert.DeserializeObject<List<WorkspaceDto>>(json);
                 return list;
             }
@@ -280,7 +284,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
             // Ensures the parent EnterpriseCache folder exists before the sibling .ws.json file is
             // created.
             Directory.CreateDirectory(baseFolder);
-            using (var sw = new StreamWriter(new FileStream(Path.ChangeExtension(baseFolder, ".ws.json"), FileMode.Create,
+            using (var sw = new StreamWriter(new FileStream(GetWorkspacesCacheName(), FileMode.Create,
                 FileAccess.Write, FileShare.None)))
             {
                 JsonSerializer.Create(new JsonSerializerSettings
