@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using Solrotec.LossReserving.UI.Common;
@@ -215,17 +216,15 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
             public override void StartSerializeObject(ISpecialSerializer obj, string name = "")
             {
                 if (_bag == null) return;
-                // When the named child is absent, _bag becomes null and nothing is pushed. Member
-                // reads inside the nested object are then indexed on a null bag.
-                _bag = _bag[name];
-                if (_bag == null) return;
+                // When the named child is absent, an empty bag stands in for it, so member reads
+                // inside the nested object find nothing and keep their current values.
+                _bag = _bag[name] ?? new JObject();
                 _bagStack.Push(_bag);
             }
 
             public override JObject EndSerializeObject(string name = "")
             {
-                // This pops on every call, even when StartSerializeObject pushed nothing because
-                // the child was missing, so the stack can fall out of step with the nesting.
+                // This pops on every call, matching the push made by StartSerializeObject.
                 _bagStack.Pop();
                 if (_bagStack.Count > 0)
                     _bag = _bagStack.Peek();
@@ -240,8 +239,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
                 T target = ExpressionHelper.GetValue(expr);
 
                 // Nested objects are only filled in when the target already holds an instance. A
-                // null member is never created from the JSON.
-                if (target == null) return true;
+                // null nested member is never created from the JSON.
+                if (target == null && typeof(ISpecialSerializer).IsAssignableFrom(typeof(T))) return true;
 
                 string name = string.IsNullOrEmpty(abbrTag) ? ExpressionHelper.GetMember(expr).Name : abbrTag;
 
@@ -376,7 +375,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
                             o = double.NaN;
                             break;
                     }
-                    if (o == null && double.TryParse(value, out double d))
+                    if (o == null && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d))
                     {
                         o = d;
                     }
