@@ -31,6 +31,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration
             data = lengths.Select((int l) => new double[l]).ToArray();
             model.CopyTo(data, true);
             this.Data = data;
+            HasData = true;
         }
 
         private int[] GetRowLengths(Prirebex.Model.Interface.IInputModel model)
