@@ -143,6 +143,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels
                 }
 
                 FirePropertyChanged(nameof(ExistingListsSource));
+                UpdateSaveStatus();
             }
         }
 
@@ -280,7 +281,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ZentaBex.Integration.ViewModels
         {
             // Whitespace-only or empty names are refused here, because the space check in the
             // setter records no error for an empty string.
-            if (string.IsNullOrWhiteSpace(ExportListName))
+            if (string.IsNullOrWhiteSpace(ExportListName) || SelectedWorkspace == null)
             {
                 return false;
             }
