@@ -975,7 +975,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
 					UpdateInputCell(point, inputCell, val, undoState);
 				}
 				var boolCell = value as IBooleanCell;
-				if (boolCell != null)
+				if (boolCell != null && !boolCell.IsReadOnly)
 				{
 					UpdateBooleanCell(point, boolCell, ConvertToBool(sv), undoState);
 				}
