@@ -1241,7 +1241,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
             // Each data column is measured at MaxDataColumnWidth, and then every data column is
             // given one shared width: the widest preferred cell width found in any of them. With
             // HeaderColumnCount 1 and 6 columns, columns 1 to 5 get the same width.
-            var maxCol = Math.Min(gridModel.ColumnCount - HeaderColumnCount, gridModel.ColumnCount - 1);
+            var maxCol = gridModel.ColumnCount - 1;
             for (var j = HeaderColumnCount; j < gridModel.ColumnCount; ++j)
             {
                 var width = gridModel.ColumnWidths[j];
