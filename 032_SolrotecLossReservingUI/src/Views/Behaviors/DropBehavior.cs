@@ -26,7 +26,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
 
         /// <summary>
         /// Drop is hooked only when a non-null command is set on a FrameworkElement. The handler is
-        /// removed when the element unloads.
+        /// removed when the element unloads and hooked again when it loads.
         /// </summary>
         private static void DropCommandPropertyChangedCallBack(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -36,6 +36,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
             element.Drop += OnDropHandler;
 
             element.Unloaded += (sender, eventargs) => element.Drop -= OnDropHandler; ;
+            element.Loaded += (sender, eventargs) => { element.Drop -= OnDropHandler; element.Drop += OnDropHandler; };
         }
 
         private static void OnDropHandler(object sender, DragEventArgs args)
@@ -45,7 +46,9 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
 
             // Passes the raw IDataObject without checking CanExecute. Marking the event handled
             // stops the drop from bubbling to ancestors.
-            GetDropCommand(element).Execute(args.Data);
+            ICommand command = GetDropCommand(element);
+            if (command == null) return;
+            command.Execute(args.Data);
             args.Handled = true;
         }
 
