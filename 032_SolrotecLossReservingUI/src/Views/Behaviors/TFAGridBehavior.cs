@@ -64,7 +64,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
         #region View Coordination
         /// <summary>
         /// On a null context the stored view model is unsubscribed and cleared. A non-null context
-        /// subscribes the new one, but any earlier subscription is left attached.
+        /// unsubscribes any earlier view model and subscribes the new one.
         /// </summary>
         private void AssociatedObject_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -74,6 +74,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
                 ViewModel2 = null;
                 return;
             }
+            if (ViewModel2 != null) ViewModel2.SelectionChangeEvent -= ViewModel_SelectionChangeEvent;
             ViewModel2 = e.NewValue as ExhibitViewModel;
             // Subscribes through ViewModel, which reads DataContext, so it reaches the same object
             // that was just stored in ViewModel2.
@@ -253,13 +254,10 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
 
             var item = new MenuItem { Header = "Default" };
             menuItem = new MenuItem { Header = "Set as Default", Command = ExhibitCommands.AddCellReference };
-            // Click runs in addition to the bound routed command, so one click can execute
-            // SetDefaultCommand or ClearDefaultCommand twice.
-            menuItem.Click += (s, _) => AddRemoveCellReferences(true);
+            // The bound routed command runs SetDefaultCommand or ClearDefaultCommand once per click.
 
             item.Items.Add(menuItem);
             menuItem = new MenuItem { Header = "Remove as Default", Command = ExhibitCommands.RemoveCellReference };
-            menuItem.Click += (s, _) => AddRemoveCellReferences(false);
             item.Items.Add(menuItem);
             menu.Items.Add(item);
 
