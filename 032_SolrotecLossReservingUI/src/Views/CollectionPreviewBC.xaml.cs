@@ -86,8 +86,8 @@ namespace Solrotec.LossReserving.UI.Views
         }
 
         /// <summary>
-        /// Not awaited by callers, so a slower earlier load can finish after a later one and set
-        /// its panel last.
+        /// Not awaited by callers, so a slower earlier load can finish after a later one; its
+        /// panel is then disposed, not shown, when its node is no longer the current one.
         /// </summary>
         private async Task LoadPreview(NavNodeElement node)
         {
@@ -97,6 +97,11 @@ namespace Solrotec.LossReserving.UI.Views
             if (_projectController?.ProjectVM != null && !_projectController.ProjectVM.Settings.HideCollectionPreviewPane && node != null)
             {
                 panel = await CompositeManager.CompositeManager.Instance.GetCompositeControl(node.Id, node.Name);
+                if (!ReferenceEquals(node, _currentNode))
+                {
+                    DisposeHelper.DisposeAndClear(ref panel);
+                    return;
+                }
             }
 
             ViewContent = panel;  //This is where we are setting the summary table. 
