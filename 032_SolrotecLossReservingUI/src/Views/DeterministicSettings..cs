@@ -117,8 +117,6 @@ namespace Solrotec.LossReserving.UI.Views
                {
                   HistoricalFactorsGrid.SelectedItem = view.CurrentItem;
                   var enabled = (HistoricalFactorsGrid.SelectedItem != null);
-                  RefreshExternalFactorsButton.IsEnabled = enabled;
-                  EditExternalFactorsButton.IsEnabled = enabled;
                   ViewHistoricalFactorsLibraryButton.IsEnabled = enabled;
                   DeleteHistoricalFactorsLibraryButton.IsEnabled = enabled;
                };
