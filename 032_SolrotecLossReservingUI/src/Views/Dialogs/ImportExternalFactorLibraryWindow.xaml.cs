@@ -56,7 +56,7 @@ namespace Solrotec.LossReserving.UI.Views.Dialogs
                     // or CSV.
                     string[] includedExtensions = { ".xls", ".xlsx", ".xlsm", ".csv" };
                     string extension = Path.GetExtension(openFile);
-                    if (!includedExtensions.Contains(extension))
+                    if (!includedExtensions.Contains(extension, StringComparer.OrdinalIgnoreCase))
                     {
                         MessageBox.Show("The file selected is not in a supported format.  The file must be Excel or CSV.", "Arius", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
                     }
