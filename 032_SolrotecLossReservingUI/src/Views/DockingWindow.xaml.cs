@@ -298,6 +298,12 @@ namespace Solrotec.LossReserving.UI.Views
 
         protected override void OnClosing(CancelEventArgs e)
         {
+            base.OnClosing(e);
+            if (e.Cancel)
+            {
+                return;
+            }
+
             // Content and the title binding are released when the window starts closing, so the
             // window no longer holds the hosted view or its title source.
             Content = null;
