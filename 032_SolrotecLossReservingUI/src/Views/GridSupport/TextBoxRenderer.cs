@@ -98,8 +98,8 @@ namespace Solrotec.LossReserving.UI.Views.GridSupport
             if (CurrentCellUIElement != null)
             {
                 GridRenderStyleInfo style = this.CurrentStyle;
-                // Without a manager the raw CellValue is used, and a null CellValue throws here.
-                string txt = CellManager != null ? CellManager.GetValueForEditing(style) : (style.CellValue).ToString();
+                // Without a manager the raw CellValue is used; a null CellValue gives empty text.
+                string txt = CellManager != null ? CellManager.GetValueForEditing(style) : Convert.ToString(style.CellValue);
                 CurrentCellUIElement.TextBox.Text = txt;
                 CurrentCellUIElement.TextBox.Background = style.Background;
                 CurrentCellUIElement.TextBox.IsReadOnly = CellManager != null && CellManager.GetActualReadonly(style);
@@ -125,8 +125,8 @@ namespace Solrotec.LossReserving.UI.Views.GridSupport
         protected override void OnWireUIElement(PopupTextBox uiElement)
         {
             base.OnWireUIElement(uiElement);
-            // Hooked on the PopupTextBox here, but OnUnwireUIElement unhooks from its inner
-            // TextBox.
+            // Hooked on the PopupTextBox here, and OnUnwireUIElement unhooks from the same
+            // PopupTextBox.
             uiElement.TextChanged += TextBox_TextChanged;
 
             if (CellManager != null)
@@ -142,7 +142,7 @@ namespace Solrotec.LossReserving.UI.Views.GridSupport
         protected override void OnUnwireUIElement(PopupTextBox uiElement)
         {
             base.OnUnwireUIElement(uiElement);
-            uiElement.TextBox.TextChanged -= TextBox_TextChanged;
+            uiElement.TextChanged -= TextBox_TextChanged;
             //Since we dont dispose this object, this is required to release the dependent object
             if (CellManager != null)
             {
@@ -346,8 +346,8 @@ namespace Solrotec.LossReserving.UI.Views.GridSupport
                     return true;
                 case Key.Back:
                 case Key.Delete:
-                    // Back or Delete outside edit mode starts editing. The Delete/Back check at
-                    // the top has already sent these to the text box while editing.
+                    // Reached only while editing: the Delete/Back check at the top passes these on
+                    // outside edit mode, where the grid behaviour's KeyDown clears the selection.
                     CurrentCell.BeginEdit(true);
                     return false;
                 case Key.Return:
