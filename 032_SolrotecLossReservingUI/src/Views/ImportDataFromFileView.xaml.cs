@@ -119,10 +119,11 @@ namespace Solrotec.LossReserving.UI.Views
                     if (!Keyboard.IsKeyDown(Key.LeftCtrl)  && !Keyboard.IsKeyDown(Key.RightCtrl))
                         ColumnsListBox.UnselectAll();
                     // Grid column index i is taken as list item index i, so the list must hold one
-                    // item per column in the same order; an ungenerated container throws here.
+                    // item per column in the same order; the item is selected whether or not its
+                    // container is generated.
                     for (int i = e.Range.Left; i <= e.Range.Right; i++)
                     {
-                        ((ListViewItem)ColumnsListBox.ItemContainerGenerator.ContainerFromIndex(i)).IsSelected = true;
+                        ColumnsListBox.SelectedItems.Add(ColumnsListBox.Items[i]);
                     }
                 }
             }
