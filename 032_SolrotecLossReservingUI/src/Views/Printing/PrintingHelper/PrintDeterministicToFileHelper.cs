@@ -351,6 +351,11 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
             // should be an input with a measure, or a method... 
             CatalogItem catalogItem = segment.LookupTable(graphItem.RPID, DataObjectType.Undefined);
 
+            if (catalogItem == null)
+            {
+                return null;
+            }
+
             switch (catalogItem.DataObjectType)
             {
                 case DataObjectType.Input:
