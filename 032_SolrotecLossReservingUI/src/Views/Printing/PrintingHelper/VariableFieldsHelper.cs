@@ -240,8 +240,8 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
 
         /// <summary>
         /// Resolves every "&amp;[ReferTo ... name]" token whose key exists in the dictionary.
-        /// Tokens with unknown keys stay in the text unchanged. A label with no closing "]" ends
-        /// the scan.
+        /// Tokens with unknown keys, and tokens whose value leads back to the same token, stay in
+        /// the text unchanged. A label with no closing "]" ends the scan.
         /// </summary>
         private static string ReplaceReferTo(string footnote, string referToLabel, Dictionary<string, string> fieldMapperDictionary)
         {
@@ -262,7 +262,8 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                 // becomes "ReferTo Exhibit Exhibit.e.2".
                 var subText = footnote.Substring(itterativeEndIndex, itterativeEndBracketIndex - itterativeEndIndex);
                 var convertValue = referToLabel.Replace("&[", "") + subText;
-                if (fieldMapperDictionary.ContainsKey(convertValue))
+                if (fieldMapperDictionary.ContainsKey(convertValue) &&
+                    !RefersBack(convertValue, fieldMapperDictionary[convertValue], referToLabel, fieldMapperDictionary, new HashSet<string>()))
                 {
                     var value = fieldMapperDictionary[convertValue];
                     var currentExhibitText = "&[" + convertValue + "]";
@@ -273,13 +274,35 @@ namespace Solrotec.LossReserving.UI.Views.Printing.PrintingHelper
                 }
                 else
                 {
-                    // Searching again from the bracket skips an unknown token, so it is not
-                    // retried and the loop cannot run forever.
+                    // Searching again from the bracket skips an unknown or self-referring token, so
+                    // it is not retried and the loop cannot run forever.
                     itterativeTextIndex = footnote.IndexOf(referToLabel, itterativeEndBracketIndex, System.StringComparison.Ordinal);
                 }
             }
 
             return footnote;
+        }
+
+        /// <summary>
+        /// True when the text, or the value of a token of this kind in it (and so on), holds the
+        /// key's own token, so that expanding the key would never end.
+        /// </summary>
+        private static bool RefersBack(string key, string text, string referToLabel, Dictionary<string, string> fieldMapperDictionary, HashSet<string> visited)
+        {
+            var index = text.IndexOf(referToLabel, System.StringComparison.Ordinal);
+            while (index != -1)
+            {
+                var endBracketIndex = text.IndexOf("]", index + referToLabel.Length, System.StringComparison.Ordinal);
+                if (endBracketIndex == -1)
+                    break;
+                var name = referToLabel.Replace("&[", "") + text.Substring(index + referToLabel.Length, endBracketIndex - index - referToLabel.Length);
+                if (name == key || (fieldMapperDictionary.TryGetValue(name, out var value) && visited.Add(name) &&
+                                    RefersBack(key, value, referToLabel, fieldMapperDictionary, visited)))
+                    return true;
+                index = text.IndexOf(referToLabel, endBracketIndex, System.StringComparison.Ordinal);
+            }
+
+            return false;
         }
     }
 }
