@@ -121,9 +121,8 @@ namespace Solrotec.LossReserving.UI.Views.Printing
         private void SetDataTableFontButton_Click(object sender, RoutedEventArgs e)
         {
             Font font = _centerTableDataFont;
-            // The data dialog always opens in black with the colour option off (false), yet an
-            // accepted dialog still overwrites the stored data colour with whatever colour it
-            // returns.
+            // The data dialog always opens in black with the colour option off (false); an
+            // accepted dialog keeps the stored data colour.
             var color = Color.Black;
 
             var fontDialogViewModel = new FontDialogViewModel(font, color, false);
@@ -131,7 +130,7 @@ namespace Solrotec.LossReserving.UI.Views.Printing
             var dialog = fontDialog.ShowDialog();
             if (dialog.HasValue && dialog.GetValueOrDefault())
             {
-                color = fontDialogViewModel.Color;
+                color = _centerTableDataColor;
                 font = fontDialogViewModel.Font;
                 _centerTableDataFont = font;
                 _centerTableDataColor = color;
