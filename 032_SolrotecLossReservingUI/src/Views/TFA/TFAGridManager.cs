@@ -51,7 +51,7 @@ namespace Solrotec.LossReserving.UI.Views.TFA
         {
             // EndEdit commits the clicked checkbox value to the bound DataRow first. AcceptChanges
             // then marks that row unchanged.
-            if (Grid.Columns[e.ColumnIndex].Name == "ExcludeColumn")
+            if (e.RowIndex >= 0 && Grid.Columns[e.ColumnIndex].Name == "ExcludeColumn")
             {
                 Grid.EndEdit();
                 ((System.Data.DataRowView)Grid.Rows[e.RowIndex].DataBoundItem).Row.AcceptChanges();
