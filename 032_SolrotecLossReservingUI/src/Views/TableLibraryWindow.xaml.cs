@@ -613,7 +613,8 @@ namespace Solrotec.LossReserving.UI.Views
                 Navigator.myGroupBar.SelectedHeader = item;
                 SelectedNavNode = item;
 
-                item.IsSelected = true;
+                if (item != null)
+                    item.IsSelected = true;
             }
 
             if (item == null)
@@ -717,6 +718,7 @@ namespace Solrotec.LossReserving.UI.Views
             if (DefinitionManager == null)
             {
                 Belnevan.Client.Common.MessageBox.Show("Segment is not selected", "");
+                return null;
             }
 
             // A user report's list entry carries the catalogue's Report type.
@@ -728,8 +730,8 @@ namespace Solrotec.LossReserving.UI.Views
             // Exhibit, ColumnArray, ArrayDescription, ArraySchedule, Formula
             ExhibitType exhibitType = ExhibitType.None;
             bool isResizable = false;
-            // With no definition manager, or no definition for this id, the editor opens with
-            // ExhibitType.None and as not resizable.
+            // With no definition for this id, the editor opens with ExhibitType.None and as not
+            // resizable.
             if( DefinitionManager != null )
             {
                 var tdef = DefinitionManager.GetTableDefinition(id);
@@ -1121,6 +1123,7 @@ namespace Solrotec.LossReserving.UI.Views
             catch (DependencyException error)
             {
                 var message = error.Message;
+                MessageBox.Show(message, "Arius", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
 
             SelectUserDefinedTreeItem(objectType);
