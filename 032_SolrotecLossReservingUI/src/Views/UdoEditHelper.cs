@@ -37,9 +37,11 @@ namespace Solrotec.LossReserving.UI.Views
         /// </summary>
         public bool? OpenEditor(int id, DataObjectType objType, UdoEditMode editMode = UdoEditMode.Edit)
         {
-            // The message does not stop the call: execution continues with a null manager.
             if (DefinitionManager == null)
+            {
                 MessageBox.Show("Segment is not selected", "");
+                return false;
+            }
             if (objType == DataObjectType.MethodDefinition || objType == DataObjectType.FunctionMethodDefinition)
             {
                 return OpenMethodEditor(id, objType, editMode);
@@ -47,8 +49,8 @@ namespace Solrotec.LossReserving.UI.Views
 
             ExhibitType exhType = default(ExhibitType);
             bool containsXmlCoord = false;
-            // Without a manager or a table definition, the defaults stay in place: not resizable
-            // and the default exhibit type.
+            // Without a table definition, the defaults stay in place: not resizable and the
+            // default exhibit type.
             if (DefinitionManager != null)
             {
                 var def = DefinitionManager.GetTableDefinition(id);
