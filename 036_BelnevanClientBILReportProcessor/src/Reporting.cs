@@ -162,6 +162,7 @@ namespace Belnevan.Client.BIL.ReportProcessor
 				// Word is closed before the image folder is emptied, because the document may
 				// still hold the snapshot files open.
 				WA.CloseWordIntance();
+				WA = null;
 
 				//Delete Image and Index
 				DirectoryInfo di = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + ImagesDirectory);
@@ -193,6 +194,16 @@ namespace Belnevan.Client.BIL.ReportProcessor
 			catch (Exception)
 			{
 				retVal = false;
+				if (WA != null)
+				{
+					try
+					{
+						WA.CloseWordIntance();
+					}
+					catch (Exception)
+					{
+					}
+				}
 			}
 
 			// Items are cleared on every path, including failure, so the next report starts empty.
