@@ -542,7 +542,7 @@ namespace Belnevan.Client.BIL.ReportProcessor
                 // Remove ShowObjectLabel
                 {
                     foreach (Microsoft.Office.Interop.Word.InlineShape s
-                        in myDocument.InlineShapes.Cast<Microsoft.Office.Interop.Word.InlineShape>().Where(s => s.Type == Microsoft.Office.Interop.Word.WdInlineShapeType.wdInlineShapePicture))
+                        in myDocument.InlineShapes.Cast<Microsoft.Office.Interop.Word.InlineShape>().Where(s => s.Type == Microsoft.Office.Interop.Word.WdInlineShapeType.wdInlineShapePicture).ToList())
                     {
                         foreach (var pIds in placeholderIds)
                         {
