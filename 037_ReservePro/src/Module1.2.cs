@@ -573,7 +573,7 @@ internal partial class Module1
     internal static unsafe CBinaryData* GetBinaryDataPointer(std.BinaryDataHolder* self) => *(CBinaryData**)self;
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsBinaryDataNull(std.BinaryDataHolder* _Left, void* nullValue) => *(long*)_Left != 0;
+    internal static unsafe bool IsBinaryDataNull(std.BinaryDataHolder* _Left, void* nullValue) => *(long*)_Left == 0;
 
     internal static unsafe std.BinaryDataHolder* ForwardBinaryDataRef(std.BinaryDataHolder* _Arg) => _Arg;
 
