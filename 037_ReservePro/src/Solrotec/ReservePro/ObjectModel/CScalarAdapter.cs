@@ -74,7 +74,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 {
                     throw new InvalidOperationException();
                 }
-                return this.GetProject().GetCatalogEntry(this.GetId(), DataObjectType.Scalar).CatalogRef;
+                return this.GetProject().GetCatalogEntry(this.GetId(), DataObjectType.Scalar)?.CatalogRef;
             }
         }
 
