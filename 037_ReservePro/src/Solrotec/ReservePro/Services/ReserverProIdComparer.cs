@@ -30,9 +30,9 @@ namespace Solrotec.ReservePro.Services
         public virtual Int32 GetHashCode(Int32 x)
         {
             // The result of this call is discarded; the hash below is built from the invariant id
-            // of the original x.
+            // of the reduced x, in the same order as Equals.
             this.ReduceToBase(x);
-            x = this.ReduceToBase(this.GetInvariantId(x));
+            x = this.GetInvariantId(this.ReduceToBase(x));
             return x.GetHashCode();
         }
     }
