@@ -105,6 +105,11 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
 
             var response = await client.GetAsync(uri);
             var xml = response.Content.ReadAsStringAsync().Result;
+
+            if (!response.IsSuccessStatusCode)
+            {
+                throw new Exception(xml);
+            }
             return xml;
         }
 
