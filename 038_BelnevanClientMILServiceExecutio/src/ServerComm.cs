@@ -22,7 +22,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
 
 		public bool ThreadActive { get; set; }
 		/// <summary>
-		/// Requires the shared remote connection and job data; the job is reset to READY so
+		/// Requires the instance's remote connection and job data; the job is reset to READY so
 		/// ExecuteService will accept it.
 		/// </summary>
 		public ServerComm(ServiceEventData SED) : this()
@@ -44,9 +44,9 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
 		}
 
 		/// <summary>
-		/// One connection shared by all instances; each new ServerComm replaces it.
+		/// One connection per instance, so a running job keeps its own logged-in connection.
 		/// </summary>
-		private static MercuryComm RemoteServices = null;
+		private MercuryComm RemoteServices = null;
 		public enum ServerLoginState
 		{
 			NO_COMMUNICATION,
