@@ -163,9 +163,9 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
                     if (svrtemp != string.Empty && sitetemp != string.Empty)
                     {
                         ComboBoxItem item = new ComboBoxItem(sitetemp, svrtemp);
-                        // FindString is a case-insensitive prefix match. A site already added from
-                        // RVMSite wins, and so does any item whose name begins with this one.
-                        if (SiteCombobox.FindString(sitetemp) == -1)
+                        // FindStringExact is a case-insensitive whole-name match. A site already added
+                        // from RVMSite wins, and so does any earlier item with the same name.
+                        if (SiteCombobox.FindStringExact(sitetemp) == -1)
                         {
                             SiteCombobox.Items.Add(item);
                         }                        
