@@ -240,6 +240,9 @@ namespace Belnevan.Client.MIL.ServiceRequestLayer
         {
             Symbol = null;
 
+            // A tag without an internal_id has no key to look up, so it counts as not found.
+            if (TagName == null) { return false; }
+
             // A null segment dictionary falls through to the project-level lookup.
             if( SegmentData != null && SegmentData.TryGetValue(TagName,out Symbol) ) { return true; } // short-circuit, object was cloned from segLevel
 
