@@ -111,6 +111,8 @@ namespace UDOCU
         }
         private void StoreExtendedAriusProjectData(XDocument sourceNovusXml)
         {
+            _extendedShapes = new Dictionary<int, int>();
+            _fdaDisplayTotals = new Dictionary<int, bool>();
             var root = sourceNovusXml.Root;
             var props = root.Descendants("JsonProperty").Select(xe => new { shape = xe.FirstAttribute.Value, value = xe.Value });
             var extShapes = (from x in props
@@ -256,9 +258,11 @@ namespace UDOCU
                 lblFile.Text = _selectedFile;
                 lblFile.Visibility = Visibility.Visible;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 _selectedFile = string.Empty;
+                grdUDOs.ItemsSource = null;
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -452,11 +456,30 @@ namespace UDOCU
 
                             ProjectManager pm = new ProjectManager();
                             var targetFile = _selectedDirectory + @"\" + tgtAPJ;
-                            var projList = pm.OpenProjectAndReturnProjectList(targetFile);
-                            var tgtXml = pm.OpenProjectAndReturnNovusXml(targetFile);
+                            List<Solrotec.ReservePro.ObjectModel.Project> projList = null;
+                            XDocument tgtXml = null;
+                            try
+                            {
+                                projList = pm.OpenProjectAndReturnProjectList(targetFile);
+                                tgtXml = pm.OpenProjectAndReturnNovusXml(targetFile);
+                            }
+                            catch (Exception)
+                            {
+                                // A target that cannot be opened is logged below and skipped.
+                            }
                             if (projList == null || tgtXml == null)
                             {
-                                return;
+                                newRow[_NEW_ID] = _FAILED;
+                                newRow[_RESULTS] = _FAILED_COLON + "Unable to open target file";
+                                _dt.Rows.InsertAt(newRow, 0);
+                                if (projList != null)
+                                {
+                                    foreach (Solrotec.ReservePro.ObjectModel.Project p in projList)
+                                    {
+                                        p.Dispose();
+                                    }
+                                }
+                                continue;
                             }
                             int nextId = 0;
                             ABIFormulaNamespace sourceProject = new ABFormulaNamespace(_catalogRoot);
