@@ -148,10 +148,8 @@ namespace Solrotec.LossReserving.UI.Views
                 // selected list items, not just the change.
                 datagrid1.Model.Selections.Clear();
 
-                ItemContainerGenerator gen = ColumnsListBox.ItemContainerGenerator;
                 IEnumerable<int> indexes = ColumnsListBox.SelectedItems.Cast<Object>()
-                                                    .Select(o => gen.ContainerFromItem(o))
-                                                    .Select((c => gen.IndexFromContainer(c)));
+                                                    .Select(o => ColumnsListBox.Items.IndexOf(o));
 
                 foreach (int index in indexes)
                     datagrid1.Model.Selections.SelectRange(GridRangeInfo.Col(index), true);
