@@ -259,7 +259,7 @@ namespace Belnevan.Client.BIL.ReportProcessor
 
                 // Pictures are collected through LINQ before any are deleted and replaced inside
                 // processPlaceholders.
-                foreach (Microsoft.Office.Interop.Word.InlineShape s in myDocument.InlineShapes.Cast<Microsoft.Office.Interop.Word.InlineShape>().Where(s => s.Type == Microsoft.Office.Interop.Word.WdInlineShapeType.wdInlineShapePicture))
+                foreach (Microsoft.Office.Interop.Word.InlineShape s in myDocument.InlineShapes.Cast<Microsoft.Office.Interop.Word.InlineShape>().Where(s => s.Type == Microsoft.Office.Interop.Word.WdInlineShapeType.wdInlineShapePicture).ToList())
                 {
                     processPlaceholders(s, reportItems, myDocument, segmentName);
                 }
