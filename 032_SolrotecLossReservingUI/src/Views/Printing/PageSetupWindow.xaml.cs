@@ -479,14 +479,15 @@ namespace Solrotec.LossReserving.UI.Views.Printing
         {
             System.Drawing.Font font = _centerTableDataFont;
             // Data font colour always starts as black, whatever colour is cached, and the false
-            // flag passed to the dialog differs from the other font buttons.
+            // flag passed to the dialog differs from the other font buttons; an accepted dialog
+            // keeps the stored data colour.
             System.Drawing.Color color = System.Drawing.Color.Black;
 
             var viewModel = new FontDialogViewModel(font, color, false);
             var result = new FontDialog(viewModel) { Owner = this }.ShowDialog();
             if (result.HasValue && result.Value)
             {
-                color = viewModel.Color;
+                color = _centerTableDataColor;
                 font = viewModel.Font;
 
                 _centerTableDataFont = font;
