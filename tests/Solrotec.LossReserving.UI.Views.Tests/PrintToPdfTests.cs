@@ -121,5 +121,21 @@ namespace Solrotec.LossReserving.UI.Views.Tests
             Assert.Equal("&[ReferTo Data open", VariableFieldsHelper.ConvertLabel(fields, "&[ReferTo Data open"));
             Assert.Null(VariableFieldsHelper.ConvertLabel(fields, null));
         }
+
+        [Fact]
+        public void PageLabel_AReferenceLeadingBackToItselfIsLeftAsWritten()
+        {
+            var fields = Fields();
+            fields["ReferTo Exhibit Ex.1"] = "Paid &[ReferTo Exhibit Ex.2]";
+            fields["ReferTo Exhibit Ex.2"] = "LDF";
+            fields["ReferTo Method M.1"] = "see &[ReferTo Method M.2]";
+            fields["ReferTo Method M.2"] = "and &[ReferTo Method M.1]";
+
+            // A reference inside a reference's value is filled in too.
+            Assert.Equal("Paid LDF", VariableFieldsHelper.ConvertLabel(fields, "&[ReferTo Exhibit Ex.1]"));
+            var label = System.Threading.Tasks.Task.Run(() => VariableFieldsHelper.ConvertLabel(fields, "&[ReferTo Method M.1] / Paid LDF"));
+            Assert.True(label.Wait(TimeSpan.FromSeconds(10)), "the label never finished");
+            Assert.Equal("&[ReferTo Method M.1] / Paid LDF", label.Result);
+        }
     }
 }
