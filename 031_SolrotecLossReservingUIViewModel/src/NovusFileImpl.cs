@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
@@ -859,7 +860,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         case "NaN": retVal = double.NaN; break;
                     }
                     // For example, "2.5" becomes 2.5, while "abc" stays null.
-                    if (retVal == null && double.TryParse(value, out double d))
+                    if (retVal == null && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d))
                     {
                         retVal = d;
                     }
