@@ -100,6 +100,46 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             Assert.Equal(new[] { 1, 2 }, controller.Workspaces.Select(w => w.WorkspaceId));
         }
 
+        // Two sites whose host names differ only after the last dot (here 127.0.0.1 on two ports)
+        // keep their own cached workspace lists.
+        [Fact]
+        public async Task Connecting_WhenTheServerIsGone_UsesTheWorkspacesCachedForThatServer()
+        {
+            var first = new ZentaBexServer.Server(ZentaBexServer.Store.Load(SeedPath));
+            first.Start(ServerFixture.FreePort());
+            var secondStore = ZentaBexServer.Store.Load(SeedPath);
+            secondStore.Workspaces.RemoveAll(w => w.WorkspaceId == 1);
+            var second = new ZentaBexServer.Server(secondStore);
+            second.Start(ServerFixture.FreePort());
+
+            ZentaBexFacade Facade(ZentaBexServer.Server server)
+            {
+                var sdk = new ZentaBexSdk("alice-token", null, new LicenseService());
+                _fixture.Compose(sdk);
+                sdk.SiteUrl = server.BaseUrl;
+                return new ZentaBexFacade { ZentaBexSdk = sdk };
+            }
+
+            async Task<ProjectController> Connect(ZentaBexFacade facade)
+            {
+                NovusCertificateVM.Update(new Certificate(("Enterprise", null), ("DataServer", facade.ZentaBexSdk.SiteUrl)));
+                var controller = new ProjectController { ZentaBexFacade = facade, LicenseService = new LicenseService() };
+                await controller.InitializeZentaBexIntegration();
+                return controller;
+            }
+
+            var firstFacade = Facade(first);
+            await Connect(firstFacade);
+            Assert.Equal(new[] { 2 }, (await Connect(Facade(second))).Workspaces.Select(w => w.WorkspaceId));
+            first.Dispose();
+            second.Dispose();
+
+            var offline = await Connect(firstFacade);
+
+            Assert.False(offline.EnterpriseServerConnected);
+            Assert.Equal(new[] { 1, 2 }, offline.Workspaces.Select(w => w.WorkspaceId));
+        }
+
         [Fact]
         public async Task CheckOut_ThenUndo_ChangesTheProjectOnTheServer()
         {
