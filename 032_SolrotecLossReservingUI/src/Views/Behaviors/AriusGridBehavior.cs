@@ -425,7 +425,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
 				}
 				else
 				{ 
-					m.ColumnWidths.SetRange(HeaderColumnCount, m.ColumnCount - HeaderColumnCount, max);
+					m.ColumnWidths.SetRange(HeaderColumnCount, m.ColumnCount - 1, max);
 				}
 				AssociatedObject.InvalidateMeasure();
 			}
@@ -1089,7 +1089,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
 		private void SizeDataColumns(GridModel gridModel)
 		{
 			double maxColumnWidth = 0;
-			int last = Math.Min(gridModel.ColumnCount - HeaderColumnCount, gridModel.ColumnCount - 1);
+			int last = gridModel.ColumnCount - 1;
 			gridModel.ColumnWidths.SetRange(HeaderColumnCount, last, MaxDataColumnWidth);
 			for (int col = HeaderColumnCount; col < gridModel.ColumnCount; col++)
 			{
