@@ -779,8 +779,8 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
     private async Task SizeDataColumns(GridModel gridModel, CancellationToken token)
     {
       double totalWidth = 0;
-      // The last data column index, limited so it never passes ColumnCount - 1.
-      int columnMax = Math.Min(gridModel.ColumnCount - HeaderColumnCount, gridModel.ColumnCount - 1);
+      // The last data column index.
+      int columnMax = gridModel.ColumnCount - 1;
       for (int c = HeaderColumnCount; c < gridModel.ColumnCount; c++)
       {
         double defaultWidth = gridModel.ColumnWidths[c];
@@ -800,7 +800,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
       }
       // All data columns from HeaderColumnCount through columnMax get one shared width, the widest
       // preferred width found in any data cell. The range is applied only when columnMax is past
-      // HeaderColumnCount. Example: 1 header column and 10 columns give columnMax = min(9, 9) = 9,
+      // HeaderColumnCount. Example: 1 header column and 10 columns give columnMax = 9,
       // so columns 1 to 9 become equal. With 1 header column and 2 columns, columnMax is 1 and no
       // range is set.
       if (columnMax > HeaderColumnCount) gridModel.ColumnWidths.SetRange(HeaderColumnCount, columnMax, totalWidth);
