@@ -14,7 +14,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
     {
         /// <summary>
         /// Item for the site list. ToString returns Text, so the combo box shows the site name and
-        /// FindString matches against it.
+        /// FindStringExact matches against it.
         /// </summary>
         internal class ComboBoxItem
         {
@@ -191,7 +191,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
 
             // Restores the last chosen site, or falls back to the first item. A change of index
             // fires the selection handler, which fills Server, WebSite and the server box.
-            SiteCombobox.SelectedIndex = SiteCombobox.FindString(SelectedSite) == -1 ? 0 : SiteCombobox.FindString(SelectedSite);
+            SiteCombobox.SelectedIndex = SiteCombobox.FindStringExact(SelectedSite) == -1 ? 0 : SiteCombobox.FindStringExact(SelectedSite);
         }
 
 
