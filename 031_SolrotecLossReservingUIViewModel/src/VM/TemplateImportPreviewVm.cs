@@ -108,8 +108,8 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
             {
                 // Reported as the other file saves do: logged, then shown in the shell's error dialog.
                 Belnevan.Client.Common.ErrorHandler.Log("Failed to save the report to file.", ex, nameof(SaveToFile));
-                CommonServiceLocator.ServiceLocator.Current.GetInstance<ProjectController>().ReportErrorRequest.Raise(
-                    new Notification { Content = "Could not save report to " + fileName + ": " + ex.Message, Title = "Error" });
+                await CommonServiceLocator.ServiceLocator.Current.GetInstance<ProjectController>().RaiseErrorMessageAsync(
+                    "Could not save report to " + fileName + ": " + ex.Message);
                 return;
             }
             using (var sr = new System.IO.StreamWriter(stream))
