@@ -21,12 +21,12 @@ namespace Solrotec.LossReserving.UI.Views.Actions
                 INotification confirmation;
                 IConfirmation confirmationRequest;
                 AriusDialog dlg;
-                CredentialsDialog tmp;
+                CredentialsDialog credentialsDialog;
                 try
                 {
                     args = (InteractionRequestedEventArgs)parameter;
 
-                    tmp = new CredentialsDialog();
+                    credentialsDialog = new CredentialsDialog();
                     confirmation = args.Context;
                     confirmationRequest = confirmation as IConfirmation;
 
@@ -37,7 +37,7 @@ namespace Solrotec.LossReserving.UI.Views.Actions
 
                     dlg = new AriusDialog(true)
                     {
-                        Content = tmp,
+                        Content = credentialsDialog,
                         DataContext = datacontext,
                     };
 
@@ -69,7 +69,7 @@ namespace Solrotec.LossReserving.UI.Views.Actions
                         confirmationRequest.Confirmed = true;
                         // The credentials are read from the control only on a confirmed result,
                         // and they replace Content for the requester.
-                        confirmation.Content = tmp.GetCredentials();
+                        confirmation.Content = credentialsDialog.GetCredentials();
                     }
                 }
                 catch (Exception e)
