@@ -58,8 +58,7 @@ namespace Solrotec.LossReserving.UI.Views.Actions
         private Confirmation ParseParameters(InteractionRequestedEventArgs args)
         {
             if (args == null) return null;
-            var confirmation = args.Context as Confirmation;
-            return confirmation;
+            return args.Context as Confirmation;
         }
 
         private FileDialog SetupDialog(PickFileOptions options)
