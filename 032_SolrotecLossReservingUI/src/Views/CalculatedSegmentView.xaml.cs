@@ -52,8 +52,7 @@ namespace Solrotec.LossReserving.UI.Views
         private bool NameFilter(object obj)
         {
             var row = obj as SegmentTableMathItemConfigurationViewModel;
-            bool result = nameText == null || row == null || row.Name.IndexOf(nameText, StringComparison.OrdinalIgnoreCase) >= 0;
-            return result;
+            return nameText == null || row == null || row.Name.IndexOf(nameText, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
         public CalculatedSegmentView()
