@@ -1170,8 +1170,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
 		private Size GetPreferredCellSize(GridModel m, int r, int c, GridQueryBounds bounds)
 		{
 			GridStyleInfo style = m[r, c];
-			var size = style.CellModel.CalculatePreferredCellSize(r, c, style, bounds);
-			return size;
+			return style.CellModel.CalculatePreferredCellSize(r, c, style, bounds);
 		}
 
 		private void OutputDesiredSize(DependencyObject parent)
@@ -1630,8 +1629,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
 
 			private string CellCopyCut(int row, int column, bool isCut, AriusGridUndoState undoState)
 			{
-                var ret = _owner.GetExportValue(row, column, isCut, undoState);
-				return ret;
+                return _owner.GetExportValue(row, column, isCut, undoState);
 			}
 
 			private string FromDouble(double d)
