@@ -378,7 +378,7 @@ namespace Solrotec.LossReserving.UI.Views
                 var item = builder.Add<NavigationObjects>("Data", "Data");
                 item.IsSelected = true;
                 DependencyObject result = item;
-                datanode = (DependencyObject) result;
+                datanode = result;
                 SelectedNavNode = result;
 
                 if (_licenseService == null || _licenseService.IsLicensed("Deterministic"))
@@ -401,7 +401,7 @@ namespace Solrotec.LossReserving.UI.Views
                     var agg = builder.Add<StochasticItemsView>("Aggregation Results", "Aggregation Results");
                     agg.IsSelected = true;
                     DependencyObject result = agg;
-                    datanode = (DependencyObject) result;
+                    datanode = result;
                     SelectedNavNode = result;
                 }
             }
@@ -410,13 +410,12 @@ namespace Solrotec.LossReserving.UI.Views
 
             foreach (object item in items)
             {
-                object item1 = item;
                 // Each group is added in its own Background-priority operation and awaited.
                 // Pending layout and render work runs in between, so the window stays responsive
                 // while groups appear.
                 await this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
                     new Action(
-                        () => { NavNodeItems.Add(item1); }));
+                        () => { NavNodeItems.Add(item); }));
                 if (item == datanode)
                 {
                     // Selecting the first tree item is queued after the data node has been added
