@@ -524,8 +524,8 @@ namespace Solrotec.LossReserving.UI.Views
         }
         private void Search()
         {
-            var my = SelectedNavNode as NavigationObjects;
-            var node = my?.SelectedTreeItem as NavigationTree;
+            var selectedGroup = SelectedNavNode as NavigationObjects;
+            var node = selectedGroup?.SelectedTreeItem as NavigationTree;
 
             foreach (object nodeItem in NavNodeItems)
             {
@@ -534,15 +534,15 @@ namespace Solrotec.LossReserving.UI.Views
             }
             OnPropertyChanged("NavNodeItems");
 
-            if (my != null && node != null)
+            if (selectedGroup != null && node != null)
             {
-                my.SelectTreeItem(node.Path);
+                selectedGroup.SelectTreeItem(node.Path);
             }
         }
         private void ClearSearch()
         {
-            var my = SelectedNavNode as NavigationObjects;
-            var node = my?.SelectedTreeItem as NavigationTree;
+            var selectedGroup = SelectedNavNode as NavigationObjects;
+            var node = selectedGroup?.SelectedTreeItem as NavigationTree;
 
             SearchString = null;
 
@@ -553,9 +553,9 @@ namespace Solrotec.LossReserving.UI.Views
             }
             OnPropertyChanged("NavNodeItems");
 
-            if (my != null && node != null)
+            if (selectedGroup != null && node != null)
             {
-                my.SelectTreeItem(node.Path);
+                selectedGroup.SelectTreeItem(node.Path);
             }
         }
 
