@@ -1341,8 +1341,7 @@ namespace Solrotec.LossReserving.UI.Views.Behaviors
 
             var size = GetPreferredCellSize(m, r, c, 0);
 
-            var m1 = val ?? max;
-            return Tuple.Create(size, m1);
+            return Tuple.Create(size, val ?? max);
         }
 
         /// <summary>Computes preferred size of a grid cell</summary>
