@@ -1,5 +1,5 @@
 // Stand-in for the ZentaBex ("Enterprise") web API, which can't be had: a console program that
-// serves the routes of 007's IZentaBexWebApi.2.cs that 008's jobs use, on 127.0.0.1, with its
+// serves the routes of 007's IZentaBexWebApi.CurrentRoutes.cs that 008's jobs use, on 127.0.0.1, with its
 // state in memory, seeded from a JSON file (seed.json beside the program by default).
 //   mono ZentaBexServer.exe PORT [seed.json]
 // The SDK reaches it with SiteUrl http://127.0.0.1:PORT/api and a token named in the seed.

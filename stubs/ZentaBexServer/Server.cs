@@ -1,5 +1,5 @@
 // Stand-in for the ZentaBex ("Enterprise") web API: the HTTP side. Serves, under /api (or the
-// root), the routes of 007's IZentaBexWebApi.2.cs that 008's jobs use. Every call needs
+// root), the routes of 007's IZentaBexWebApi.CurrentRoutes.cs that 008's jobs use. Every call needs
 // "Authorization: Bearer <token>" of a seeded user (401 otherwise); an X-AE-USERKEY header, when
 // not empty, must be that user's key (403 otherwise). Workspace and database ids are one id space;
 // a user reaches only the workspaces the seed gives them (403 otherwise). Unknown items answer 404,
