@@ -372,23 +372,23 @@ namespace Belnevan.Client.BIL.BusinessLogic
 
             int i;
             int c = 1;
-            int lD19 = ActiveDS.numexp;
-            int[] i5 = { 0 };
+            int numExposures = ActiveDS.numexp;
+            int[] latestDevs = { 0 };
 
             // Window sizes run from numexp-3 down by 2 while above 2, with 0 at each end. For
             // example, numexp 10 gives {0,7,5,3,0}, and numexp 5 gives {0,0}. This loop must stay
             // in step with VolWtdLabelsProcessor.
-            for (i = lD19 - 3; i > 2; i -= 2)
+            for (i = numExposures - 3; i > 2; i -= 2)
             {
                 c++;
-                Array.Resize(ref i5, c);
-                i5[c - 1] = i;
+                Array.Resize(ref latestDevs, c);
+                latestDevs[c - 1] = i;
             }
             c++;
-            Array.Resize(ref i5, c);
-            i5[c - 1] = 0;
+            Array.Resize(ref latestDevs, c);
+            latestDevs[c - 1] = 0;
 
-            VolWtdAverageLinkRatioMatrix volWtdAvgMatrix = new VolWtdAverageLinkRatioMatrix(new LossTriangle(Paid_CumTri, false, ActiveDS), i5, Paid_TFMean);
+            VolWtdAverageLinkRatioMatrix volWtdAvgMatrix = new VolWtdAverageLinkRatioMatrix(new LossTriangle(Paid_CumTri, false, ActiveDS), latestDevs, Paid_TFMean);
 
             return volWtdAvgMatrix.VolumeWeightedAverage;
         }
@@ -400,13 +400,13 @@ namespace Belnevan.Client.BIL.BusinessLogic
 
             int i;
             int c = 1;
-            int lD19 = ActiveDS.numexp;
+            int numExposures = ActiveDS.numexp;
             string[] Ave_Labels = { "All Periods" };
 
             // This produces the same window sizes as VolWtdMatrixProcessor, then adds two labels.
             // For numexp 10 that gives "All Periods", "Latest 7", "Latest 5", "Latest 3",
             // "Selected ", "CDF to Ult.".
-            for (i = lD19 - 3; i > 2; i -= 2)
+            for (i = numExposures - 3; i > 2; i -= 2)
             {
                 c++;
                 Array.Resize(ref Ave_Labels, c);
