@@ -322,7 +322,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
                 double[] avelinkratiosForLRT = avelinkratios.VWAforLRT;
                 double[] avelinkratiosForUlt = avelinkratios.VolumeWeightedAverageToUltimate;
 
-                return (VIE.RequestItem.AdditionalParms.IsIncremental == true) ? (object)avelinkratiosForLRT : avelinkratiosForUlt;
+                return (VIE.RequestItem.AdditionalParms.IsIncremental == true) ? avelinkratiosForLRT : avelinkratiosForUlt;
             }
                         
             return null;
@@ -389,7 +389,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
                
                 // IsPaid selects the ratio against prior paid. Otherwise the ratio against prior
                 // incurred is returned.
-                return (VIE.RequestItem.AdditionalParms.IsPaid == true) ? (object)casetoPaidDev : (object)casetoIncDev;
+                return (VIE.RequestItem.AdditionalParms.IsPaid == true) ? casetoPaidDev : casetoIncDev;
                 
             }
 
@@ -609,7 +609,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
 
                 // The leading 0 stands for the all-periods average, matching "All Periods" in
                 // VolWtdLabelsProcessor.
-                int[] latestDevs = new int[]{(int)0};
+                int[] latestDevs = new int[]{0};
 
                 if (numExposures == double.NaN)
                 return double.NaN;
@@ -629,7 +629,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
                 // and the label list aligned.
                 j++;
                 Array.Resize(ref latestDevs, j);
-                latestDevs[j - 1] = (int)0;
+                latestDevs[j - 1] = 0;
 
 
                 string dependencyName = VIE.RequestItem.AdditionalParms.DependentTags[0];
