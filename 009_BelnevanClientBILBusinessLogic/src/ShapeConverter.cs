@@ -581,7 +581,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
                         }
 
                     }
-                    ModObject = (object)modObj;
+                    ModObject = modObj;
 
                 }
             }
@@ -607,7 +607,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
                     }
 
                 }
-                ModObject = (object)modObj;
+                ModObject = modObj;
             }
 
             return true;
@@ -656,7 +656,7 @@ namespace Belnevan.Client.BIL.BusinessLogic
                 }
             }
 
-            ModObject = (object)modObj;
+            ModObject = modObj;
 
 
             return true;
