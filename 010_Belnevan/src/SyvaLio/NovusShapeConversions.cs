@@ -145,7 +145,7 @@ namespace SyvaLio
                     // Text is parsed in the invariant culture; unparsable text throws
                     // FormatException.
                     var parsedValue = Source[position, i].ToString().N_ToDouble();
-                    rv[i] = (double)parsedValue;
+                    rv[i] = parsedValue;
                 }
             }
             return rv;
