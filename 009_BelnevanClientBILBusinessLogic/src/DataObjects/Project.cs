@@ -54,11 +54,11 @@ namespace Belnevan.Client.BIL.BusinessLogic.DataObjects
         {
             try
             {
-                object obj2 = "";
+                object value = "";
                 // The lookup uses the Location that was passed in.
-                if (this.GetValueSync(DMI, VI, out obj2, Location))
+                if (this.GetValueSync(DMI, VI, out value, Location))
                 {
-                    return obj2;
+                    return value;
                 }
                 return FailsafeValue;
             }
