@@ -52,12 +52,12 @@ namespace insthelp
 			}
 
 			// This runs with no arguments or with any unrecognised switch.
-			UninstallController controller2 = new UninstallController();
+			UninstallController uninstallController = new UninstallController();
 
 			// if Arius is installed, go ahead and uninstall it
 			// otherwise, do nothing
-			if (controller2.IsAriusInstalled)
-				controller2.SetupForm();
+			if (uninstallController.IsAriusInstalled)
+				uninstallController.SetupForm();
 
 			// The result is 0 whether or not an uninstall ran.
 			return 0;
