@@ -635,9 +635,9 @@ namespace ZentaBex.DesktopIntegration.WebApi.Sdk
             // Passes the same correlation id, so the update and the check-in can be followed in
             // one log trail. No token is passed, so the check-in runs with the default
             // CancellationToken.
-            var ret2 = await this.CheckInProject(correlationId, project.WorkspaceId, project.ProjectId);
-            _logger.Information("[CorrelationId = {CorrelationId}] CheckInProject returned {Ret}", correlationId, ret2);
-            return ret2;
+            var checkedIn = await this.CheckInProject(correlationId, project.WorkspaceId, project.ProjectId);
+            _logger.Information("[CorrelationId = {CorrelationId}] CheckInProject returned {Ret}", correlationId, checkedIn);
+            return checkedIn;
         }
 
         public async Task<bool> UndoCheckOutProject(int workspaceId, int projectId, CancellationToken cts = new CancellationToken())
