@@ -692,8 +692,7 @@ namespace ZentaBex.DesktopIntegration.WebApi
             try
             {
                 var webApi = await ZentaBexWebApi;
-                var resultData = await webApi.GetCheckoutStatus(workspaceId, projects, cancellationToken);
-                return resultData;
+                return await webApi.GetCheckoutStatus(workspaceId, projects, cancellationToken);
             }
             catch (ApiException apiEx)
             {
@@ -957,8 +956,7 @@ namespace ZentaBex.DesktopIntegration.WebApi
                 var webApi = await ZentaBexWebApi;
                 // UserKey is awaited after the proxy, inside the argument list, so a failure in
                 // the key lookup still lands in this try block.
-                var result = await webApi.PostMapper(await UserKey, databaseId, dto, cancellationToken);
-                return result;
+                return await webApi.PostMapper(await UserKey, databaseId, dto, cancellationToken);
             }
             catch (ApiException apiEx)
             {
@@ -976,8 +974,7 @@ namespace ZentaBex.DesktopIntegration.WebApi
             try
             {
                 var webApi = await ZentaBexWebApi;
-                var result = await webApi.GetMappers(await UserKey, databaseId, cancellationToken);
-                return result;
+                return await webApi.GetMappers(await UserKey, databaseId, cancellationToken);
             }
             catch (ApiException apiEx)
             {
@@ -1014,8 +1011,7 @@ namespace ZentaBex.DesktopIntegration.WebApi
             try
             {
                 var webApi = await ZentaBexWebApi;
-                var result = await webApi.GetMapper(await UserKey, databaseId, mapperId, cancellationToken);
-                return result;
+                return await webApi.GetMapper(await UserKey, databaseId, mapperId, cancellationToken);
             }
             catch (ApiException apiEx)
             {
@@ -1102,8 +1098,7 @@ namespace ZentaBex.DesktopIntegration.WebApi
             try
             {
                 var webApi = await ZentaBexWebApi;
-                var result = await webApi.GetExportedLists(await UserKey, databaseId, exportListType, cancellationToken);
-                return result;
+                return await webApi.GetExportedLists(await UserKey, databaseId, exportListType, cancellationToken);
             }
             catch (ApiException apiEx)
             {
@@ -1124,8 +1119,7 @@ namespace ZentaBex.DesktopIntegration.WebApi
             try
             {
                 var webApi = await ZentaBexWebApi;
-                var result = await webApi.PostExportedLists(await UserKey, databaseId, exportedList, cancellationToken);
-                return result;
+                return await webApi.PostExportedLists(await UserKey, databaseId, exportedList, cancellationToken);
             }
             catch (ApiException apiEx)
             {
