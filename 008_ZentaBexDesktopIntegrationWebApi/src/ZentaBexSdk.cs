@@ -691,9 +691,7 @@ namespace ZentaBex.DesktopIntegration.WebApi.Sdk
         {
             var correlationId = Guid.NewGuid();
 
-            var result = _zentaBexWebApiClient.Value.GetCheckoutStatus(correlationId, workspaceId, projects, cts);
-
-            return result;
+            return _zentaBexWebApiClient.Value.GetCheckoutStatus(correlationId, workspaceId, projects, cts);
         }
 
         public async Task<bool> UpdateProjectStatus(int workspaceId, int projectId, string status, CancellationToken cts = new CancellationToken())
