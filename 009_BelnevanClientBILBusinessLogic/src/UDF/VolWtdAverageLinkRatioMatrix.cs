@@ -41,23 +41,23 @@ namespace Belnevan.Client.BIL.BusinessLogic.UDF
             var ATAMatrix = AgeToAgeMatrix.AgeToAgeFact(LT.cumTriangle);
             var ATAMatrixTranspose = ATAMatrix.Transpose;
 
-            var input = 0;
-            var input2 = 0;
+            var latestIndex = 0;
+            var column = 0;
             double[,] Denominator = new double[latest.Length, numAccidents - 1];
 
-            for (input = 0; input < latest.Length; input++)
+            for (latestIndex = 0; latestIndex < latest.Length; latestIndex++)
             {
-                for (input2 = 0; input2 < numAccidents - 1; input2++)
+                for (column = 0; column < numAccidents - 1; column++)
                 {
                     // Reading each column bottom-up with NaN cells dropped, Skip(1) removes the
                     // latest diagonal cell, which has no next-age value. The denominator then uses
                     // only cells that the next column's sum can pair with.
-                    var temp1 = data.Column(input2).ToArray().Reverse().Where(n => !double.IsNaN(n)).Skip(1);
+                    var columnValues = data.Column(column).ToArray().Reverse().Where(n => !double.IsNaN(n)).Skip(1);
                     // A latest value of 0 means use every available period; any other value is
                     // capped at what the column holds. With no usable cells the denominator
                     // becomes NaN, and so does the ratio.
-                    var temp2 = latest[input] == 0 ? temp1.Count() : Math.Min(latest[input], temp1.Count());
-                    Denominator[input, input2] = temp2 > 0 ? temp1.Take(temp2).Sum() : double.NaN;
+                    var numTempRows = latest[latestIndex] == 0 ? columnValues.Count() : Math.Min(latest[latestIndex], columnValues.Count());
+                    Denominator[latestIndex, column] = numTempRows > 0 ? columnValues.Take(numTempRows).Sum() : double.NaN;
                 }
             }
 
@@ -68,12 +68,12 @@ namespace Belnevan.Client.BIL.BusinessLogic.UDF
             {
                 for (int indexx = 1; indexx < numAccidents; indexx++)
                 {
-                    var temp1 = data.Column(indexx).ToArray().Reverse().Where(n => !double.IsNaN(n));
+                    var columnValues = data.Column(indexx).ToArray().Reverse().Where(n => !double.IsNaN(n));
                     // The same count rule as the denominator applies here. Column indexx is paired
                     // with denominator column indexx - 1, so each ratio divides age k+1 volume by
                     // age k volume.
-                    var numTempRows = latest[index] == 0 ? temp1.Count() : Math.Min(latest[index], temp1.Count());
-                    var NumbWithIndex = temp1.Take(numTempRows).Sum();
+                    var numTempRows = latest[index] == 0 ? columnValues.Count() : Math.Min(latest[index], columnValues.Count());
+                    var NumbWithIndex = columnValues.Take(numTempRows).Sum();
                     Output[index, indexx - 1] = NumbWithIndex / Denominator[index, indexx - 1];
                 }
             }
