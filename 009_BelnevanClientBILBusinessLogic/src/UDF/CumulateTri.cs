@@ -11,7 +11,7 @@ namespace Belnevan.Client.BIL.BusinessLogic.UDF
         public static double[,] cumulateTri(double[,] LT)
         {
             var tagMatrix = MatrixModule.ofArray2D(LT);
-            var TriCoBOO = new double[tagMatrix.NumRows, tagMatrix.NumCols];
+            var result = new double[tagMatrix.NumRows, tagMatrix.NumCols];
             for (int i = 0; i < tagMatrix.NumRows; i++)
             {
                 var n = tagMatrix[i, 0];
@@ -19,13 +19,13 @@ namespace Belnevan.Client.BIL.BusinessLogic.UDF
                 for (int k = 1; k < tagMatrix.NumCols; k++)
                 {
                     var m = tagMatrix[i, k];
-                    TriCoBOO[i, j] = (double.IsNaN(n) || double.IsNaN(m)) ? n : n + m;
+                    result[i, j] = (double.IsNaN(n) || double.IsNaN(m)) ? n : n + m;
                     n = tagMatrix[i, k];
                     j++;
                 }
-                TriCoBOO[i, j] = n;
+                result[i, j] = n;
             }
-            return TriCoBOO;
+            return result;
         }
     }
 }
