@@ -15,8 +15,8 @@ namespace Belnevan.Client.BIL.BusinessLogic.UDF
             // Convert array of (percent) doubles to array of strings with percent sign
             IEnumerable<string> listOfDevToUltWithPctSign = y.Select(n => string.Format("{0}%", n * 100.0));
 
-            IEnumerable<string> a = toSuitable.listOfTitles.Concat(listOfDevToUltWithPctSign);
-            colHeaders = a.ToArray();
+            IEnumerable<string> headers = toSuitable.listOfTitles.Concat(listOfDevToUltWithPctSign);
+            colHeaders = headers.ToArray();
         }
     }
 }
