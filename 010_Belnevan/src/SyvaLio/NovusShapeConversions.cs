@@ -204,10 +204,10 @@ namespace SyvaLio
             var ret = new double[args.Length, length];
             for (var index = 0; index < args.Length; index++)
             {
-                var temp = getValue<double>(args[index]);
-                for (var i = 0; i < temp.Length; i++)
+                var row = getValue<double>(args[index]);
+                for (var i = 0; i < row.Length; i++)
                 {
-                    ret[index, i] = temp[i];
+                    ret[index, i] = row[i];
                 }
             }
             return ret;
@@ -223,10 +223,10 @@ namespace SyvaLio
             var ret = new double[length, args.Length];
             for (var i = 0; i < args.Length; i++)
             {
-                var temp = getValue<double>(args[i]);
-                for (var j = 0; j < temp.Length; j++)
+                var column = getValue<double>(args[i]);
+                for (var j = 0; j < column.Length; j++)
                 {
-                    ret[j, i] = temp[j];
+                    ret[j, i] = column[j];
                 }
             }
             return ret;
