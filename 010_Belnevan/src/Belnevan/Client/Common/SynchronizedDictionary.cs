@@ -253,7 +253,7 @@ namespace Belnevan.Client.Common
             // The lock statement ensures that only one thread will execute at a time.
             lock (this.syncRoot)
             {
-                return new List<KeyValuePair<TKey, TValue>>((IEnumerable<KeyValuePair<TKey, TValue>>)InternalDictionary).GetEnumerator();
+                return new List<KeyValuePair<TKey, TValue>>(InternalDictionary).GetEnumerator();
             }
         }
 
