@@ -52,16 +52,16 @@ namespace Belnevan.Client.MIL.Services
                     {
                         Status = ModelStatusType.Failure;
                         Output.AddObject<string>("xml", "");
-                        string s0 = @"<StatusMessage>";
+                        string openingTag = @"<StatusMessage>";
                         // The message is the text between the first opening and closing
                         // StatusMessage tags. For example, if the opening tag starts at index 10,
-                        // then n0 = 10 + 15 = 25. If the closing tag is at 40, then n1 = 15
+                        // then messageStart = 10 + 15 = 25. If the closing tag is at 40, then messageLength = 15
                         // characters. Anything that throws while reading this text is caught below
                         // and reported as a failure.
-                        int n0 = strOut.IndexOf(s0) + s0.Length;
-                        string s1 = @"</StatusMessage>";
-                        int n1 = strOut.IndexOf(s1) - n0;
-                        var msg = strOut.Substring(n0, n1);
+                        int messageStart = strOut.IndexOf(openingTag) + openingTag.Length;
+                        string closingTag = @"</StatusMessage>";
+                        int messageLength = strOut.IndexOf(closingTag) - messageStart;
+                        var msg = strOut.Substring(messageStart, messageLength);
                         StatusMessages.Add(@"Matlab message:" + msg);
                     }
                 }
