@@ -62,9 +62,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder.Builders
                     // Cells outside DataPart become NaN. For example, with a 10x9 DataPart and 12
                     // column headers, columns 9 to 11 are NaN in every row.
                     if ((i < preprocessedDataPart.GetLength(0)) && (j < preprocessedDataPart.GetLength(1)))
-                          this.Data.SetValue((object)preprocessedDataPart[i, j], i, j);
+                          this.Data.SetValue(preprocessedDataPart[i, j], i, j);
                     else
-                          this.Data.SetValue((object)double.NaN, i, j);
+                          this.Data.SetValue(double.NaN, i, j);
                 }
             }
         }
