@@ -96,7 +96,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder.Builders
             {
                 if (i < tbl.ColHdrPart.GetLength(0))
                 {
-                    this.ColumnHeaders.SetValue((object)tbl.ColHdrPart[i], i);
+                    this.ColumnHeaders.SetValue(tbl.ColHdrPart[i], i);
                 }
                 else
                 {
