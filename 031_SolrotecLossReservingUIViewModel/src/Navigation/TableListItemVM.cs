@@ -194,7 +194,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Navigation
             // Some fixed system tables and every historical ultimate table cannot be copied.
             get
             {
-                //Table 81 cannot be copied (TD #97213)
+                //Table 81 cannot be copied
                 if (RPID == 101000023 || RPID == 101000024 || RPID == 101000025 || RPID == 101000026 || RPID == 101000027)
                     return false;
 
