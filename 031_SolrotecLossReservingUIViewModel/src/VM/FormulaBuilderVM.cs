@@ -1473,42 +1473,42 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
                 case DataObjectCategory.Report:
 
                     // prefer the lower category when a name matches both
-                    var item4 = _dataSources.OfType<FormulaListItem>()
+                    var reportItem = _dataSources.OfType<FormulaListItem>()
                                             .Where(s => string.Equals(s.Name, qName.Item1)
                                                          && (s.Category == DataObjectCategory.Report || s.Category == DataObjectCategory.Result))
                                             .OrderBy(s => s.Category)
                                             .FirstOrDefault();
-                    if (item4 == null)
+                    if (reportItem == null)
                     {
                         return null;
                     }
-                    return new FormulaToken(item4.Name, string.Format("DO{0}", item4.Id));
+                    return new FormulaToken(reportItem.Name, string.Format("DO{0}", reportItem.Id));
 
                 case DataObjectCategory.ReportColumn:
-                    var item3 = _dataSources.OfType<FormulaListItem>()
+                    var columnItem = _dataSources.OfType<FormulaListItem>()
                                             .LastOrDefault(s => s.Category == DataObjectCategory.ReportColumn && s.Name == qName.Item1);
-                    if (item3 == null)
+                    if (columnItem == null)
                     {
                         return null;
                     }
-                    if (ColumnFormulaReferencesSelf(item3.Id))
+                    if (ColumnFormulaReferencesSelf(columnItem.Id))
                     {
                         SetHint(string.Format("{0} references self", qName.Item1));
                         return new FormulaToken(name);
                     }
-                    if (ColumnFormulaReferencesColumnToTheRight(item3.Id))
+                    if (ColumnFormulaReferencesColumnToTheRight(columnItem.Id))
                     {
                         SetHint(string.Format("{0} references column to the right", qName.Item1));
                         return new FormulaToken(name);
                     }
-                    return new FormulaToken(item3.Name, item3.Id, item3.Category);
+                    return new FormulaToken(columnItem.Name, columnItem.Id, columnItem.Category);
 
                 default:
                     var cat = qName.Item2;
-                    var item2 = _dataSources.OfType<FormulaListItem>()
+                    var qualifiedItem = _dataSources.OfType<FormulaListItem>()
                                             .FirstOrDefault(s => s.Category == cat
                                                                  && string.Equals(s.Name, qName.Item1));
-                    if (item2 == null)
+                    if (qualifiedItem == null)
                     {
                         return null;
                     }
@@ -1516,13 +1516,13 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
                     // ambiguous or when its suffix is not empty, so the text stays unique.
                     if (_duplicateNames.Contains(qName.Item1))
                     {
-                        return new FormulaToken(item2.QualifiedName, string.Format("DO{0}", item2.Id));
+                        return new FormulaToken(qualifiedItem.QualifiedName, string.Format("DO{0}", qualifiedItem.Id));
                     }
-                    if (item2.Name != item2.QualifiedName)
+                    if (qualifiedItem.Name != qualifiedItem.QualifiedName)
                     {
-                        return new FormulaToken(item2.QualifiedName, string.Format("DO{0}", item2.Id));
+                        return new FormulaToken(qualifiedItem.QualifiedName, string.Format("DO{0}", qualifiedItem.Id));
                     }
-                    return new FormulaToken(item2.Name, string.Format("DO{0}", item2.Id));
+                    return new FormulaToken(qualifiedItem.Name, string.Format("DO{0}", qualifiedItem.Id));
             }
         }
 
