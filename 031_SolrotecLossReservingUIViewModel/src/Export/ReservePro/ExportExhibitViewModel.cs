@@ -96,7 +96,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export.ReservePro
                 }
                 else if (cellData.ValueType == CellValueType.CellValueTypeDate)
                 {
-                    DateTime date = (DateTime)cellData.GetDateValue();
+                    DateTime date = cellData.GetDateValue();
                     columnHeaders[col - 1] = FormatDate(date);
                 }
             }
@@ -115,7 +115,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export.ReservePro
 
                 if (cellData.ValueType == CellValueType.CellValueTypeDate)
                 {
-                    DateTime date = (DateTime)cellData.GetDateValue();
+                    DateTime date = cellData.GetDateValue();
                     rowHeaders[row - 1] = FormatDate(date);
                 }
                 else if (cellData.ValueType == CellValueType.CellValueTypeString)
