@@ -101,7 +101,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export.ReservePro
                 }
                 else if (cellData.ValueType == CellValueType.Date)
                 {
-                    DateTime dateTime = (DateTime)(cellData.GetDateValue());
+                    DateTime dateTime = cellData.GetDateValue();
                     part[i - 1] = FormatDate(dateTime);
                 }
             }
@@ -121,7 +121,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export.ReservePro
                 InputViewModel.GetCellInfo(i, 0, ref cellData);
                 if (cellData.ValueType == CellValueType.Date)
                 {
-                    DateTime dateTime = (DateTime)(cellData.GetDateValue());
+                    DateTime dateTime = cellData.GetDateValue();
                     part[i - 1] = FormatDate(dateTime);
                 }
                 else if (cellData.ValueType == CellValueType.Text)
