@@ -290,7 +290,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export.ReservePro
                 {
                     // Date header cells are formatted with the project's date format rather than
                     // written as raw dates.
-                    DateTime dateTime = (DateTime)(cellData.GetDateValue());
+                    DateTime dateTime = cellData.GetDateValue();
                     part[i - 1] = FormatDate(dateTime);
                 }
             }
@@ -308,7 +308,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export.ReservePro
                 MethodViewModel.GetCellInfo(i, 0, ref cellData);
                 if (cellData.ValueType == CellValueType.Date)
                 {
-                    DateTime dateTime = (DateTime)(cellData.GetDateValue());
+                    DateTime dateTime = cellData.GetDateValue();
                     part[i - 1] = FormatDate(dateTime);
                 }
                 else if (cellData.ValueType == CellValueType.Text)
@@ -345,7 +345,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Export.ReservePro
                 MethodViewModel.GetCellInfo(i + methodViewModelRowCount, 0, ref cellData);
                 if (cellData.ValueType == CellValueType.Date)
                 {
-                    DateTime dateTime = (DateTime)(cellData.GetDateValue());
+                    DateTime dateTime = cellData.GetDateValue();
                     part[i] = FormatDate(dateTime);
                 }
                 else if (cellData.ValueType == CellValueType.Text)
