@@ -102,7 +102,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder.Builders
                 {
                     // Padding uses spaces rather than an empty string, so the extra header cells
                     // still hold text.
-                    this.ColumnHeaders.SetValue((object)"     ", i);
+                    this.ColumnHeaders.SetValue("     ", i);
                 }
             }
         }
