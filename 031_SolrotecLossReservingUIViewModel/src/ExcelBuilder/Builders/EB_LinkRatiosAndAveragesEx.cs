@@ -61,7 +61,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.ExcelBuilder.Builders
             {
                 // A single space is used instead of an empty string, so each header cell still
                 // holds text while looking blank.
-                this.ColumnHeaders.SetValue((object)" ", i);
+                this.ColumnHeaders.SetValue(" ", i);
             }
         }
 
