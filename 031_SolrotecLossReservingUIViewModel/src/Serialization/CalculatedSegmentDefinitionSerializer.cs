@@ -48,7 +48,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Serialization
 
         public static Newtonsoft.Json.Linq.JObject Serialize(CalculatedSegmentDefinition source)
         {
-            CalculatedSegmentDefinition segment = source as CalculatedSegmentDefinition;
+            CalculatedSegmentDefinition segment = source;
             if (segment == null) { return null; }
 
             // ToDictionary throws if two sources share a segment Guid.
