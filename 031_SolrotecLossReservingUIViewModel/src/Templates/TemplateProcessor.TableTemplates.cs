@@ -17,11 +17,11 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
             // whatever the new T starts with.
             if(def.id != null)
             {
-                ((TableTemplateBase)template).LocalId = def.id;
+                template.LocalId = def.id;
             }
 
-            ((TableTemplateBase)template).Name = def.name;
-            ((TableTemplateBase)template).ShortName = def.shortName;
+            template.Name = def.name;
+            template.ShortName = def.shortName;
 
             return template;
         }
@@ -35,9 +35,9 @@ namespace Solrotec.LossReserving.UI.ViewModel.Templates
         {
             T template = CreateTemplate<T>(def);
 
-            ((TableTemplateBase)template).Decimals = def.decimals ?? (short)-1;
-            ((TableTemplateBase)template).DisplayType = GetDisplayType(def.displayType);
-            ((TableTemplateBase)template).Expression = def.formula;
+            template.Decimals = def.decimals ?? (short)-1;
+            template.DisplayType = GetDisplayType(def.displayType);
+            template.Expression = def.formula;
 
             return template;
         }
