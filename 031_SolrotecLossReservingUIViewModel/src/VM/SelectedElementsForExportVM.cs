@@ -1845,14 +1845,14 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<SegmentToExport>));
                     fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.None);
-                    var temp = (ObservableCollection<SegmentToExport>)serializer.Deserialize(fs);
+                    var loadedSegments = (ObservableCollection<SegmentToExport>)serializer.Deserialize(fs);
 
                     bool isSomeSegmentNotMatched = false;
                     // Saved segments are matched to the current project by display name (Item1),
                     // and Item2 is replaced with the current value so later matching by Item2
                     // works even if that value has changed since saving. Unmatched segments are
                     // kept but flagged.
-                    foreach (var segmentToExport in temp)
+                    foreach (var segmentToExport in loadedSegments)
                     {
                         segmentToExport.SegmentTuple.IsMatched = false;
                         foreach (var option in Segment_SegmentAll_Aggregation_LIST)
@@ -1881,7 +1881,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.VM
                     }
                     // The list is replaced only after matching so the warning and the list stay
                     // consistent.
-                    EXHIBITS_TO_EXPORT = temp;
+                    EXHIBITS_TO_EXPORT = loadedSegments;
                 }
             }
             catch (Exception ex)
