@@ -44,7 +44,7 @@ namespace Calvovia
                 // A server that never opened its pipe is stopped rather than left waiting.
                 if (!m_process.HasExited)
                     m_process.Kill();
-                con();
+                CloseConnection();
                 throw;
             }
             m_helper = new StreamHelper(m_pipe);
@@ -52,7 +52,7 @@ namespace Calvovia
         }
 
 
-        private void con()
+        private void CloseConnection()
         {
             if (m_helper != null)
             {
@@ -113,11 +113,11 @@ namespace Calvovia
         {
             return SendCommand(command, null, ref data);
         }
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
-                this.con();
+                this.CloseConnection();
             }
         }
         public void Dispose()
