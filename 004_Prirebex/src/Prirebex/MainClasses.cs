@@ -186,10 +186,10 @@ namespace Prirebex
                 switch (partcode)
                 {
                     case PartCode.Loss:
-                        comparenodename = (string)"OverrideRow";
+                        comparenodename = "OverrideRow";
                         break;
                     case PartCode.SAndS:
-                        comparenodename = (string)"SelectedInterpolatedOverrideRow";
+                        comparenodename = "SelectedInterpolatedOverrideRow";
                         break;
                     default:
                         return;
@@ -220,19 +220,19 @@ namespace Prirebex
                 switch (partcode)
                 {
                     case PartCode.FDUltimate_Loss:
-                        comparenodename = (string)"ReservePro_FDUltimate_Loss";
+                        comparenodename = "ReservePro_FDUltimate_Loss";
                         break;
                     case PartCode.FDUltimate_ALAE:
-                        comparenodename = (string)"ReservePro_FDUltimate_ALAE";
+                        comparenodename = "ReservePro_FDUltimate_ALAE";
                         break;
                     case PartCode.FDUltimate_Claims:
-                        comparenodename = (string)"ReservePro_FDUltimate_Claims";
+                        comparenodename = "ReservePro_FDUltimate_Claims";
                         break;
                     case PartCode.FDUltimate_S_and_S:
-                        comparenodename = (string)"ReservePro_FDUltimate_S_and_S";
+                        comparenodename = "ReservePro_FDUltimate_S_and_S";
                         break;
                     case PartCode.FDUltimate_Premiums:
-                        comparenodename = (string)"ReservePro_FDUltimate_Premiums";
+                        comparenodename = "ReservePro_FDUltimate_Premiums";
                         break;
                     default:
                         return;
