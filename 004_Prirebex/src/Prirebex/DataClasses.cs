@@ -76,16 +76,12 @@ namespace Prirebex
 
         public SerialDate(double d)
         {
-            DateTime _dateTime = DateTime.FromOADate(d);
-
-            m_date = _dateTime;
+            m_date = DateTime.FromOADate(d);
         }
 
         public override string ToString()
         {
-            var ret = m_date.ToOADate();
-
-            return ret.ToString();
+            return m_date.ToOADate().ToString();
         }
         /// <summary>
         /// Throws if the text is not a number, or if the number is outside the range that
@@ -97,9 +93,7 @@ namespace Prirebex
 
             double d = double.Parse(str);
 
-            DateTime _dateTime = DateTime.FromOADate(d);
-
-            retVal.m_date = _dateTime;
+            retVal.m_date = DateTime.FromOADate(d);
 
             return retVal;
         }
@@ -252,15 +246,11 @@ namespace Prirebex
         /// </summary>
         public override void SetAt(int x, int y, object obj)
         {
-            bool value = (bool)obj;
-
-            m_value = value;
+            m_value = (bool)obj;
         }
         public override string ToString()
         {
-            var ret = m_value;
-
-            return ret.ToString();
+            return m_value.ToString();
         }
     }
     internal class StringDataObject : DataObject
@@ -280,9 +270,7 @@ namespace Prirebex
         /// </summary>
         public override void SetAt(int x, int y, object obj)
         {
-            string value = (string)obj;
-
-            m_value = value;
+            m_value = (string)obj;
         }
         public override string ToString()
         {
@@ -311,9 +299,7 @@ namespace Prirebex
         }
         public override string ToString()
         {
-            var ret = m_value;
-
-            return ret.ToString();
+            return m_value.ToString();
         }
     }
     internal class IntegerDataObject : DataObject
@@ -334,9 +320,7 @@ namespace Prirebex
         }
         public override string ToString()
         {
-            var ret = m_value;
-
-            return ret.ToString();
+            return m_value.ToString();
         }
     }
     internal class TrendRateDataObject : DataObject
@@ -356,15 +340,11 @@ namespace Prirebex
         }
         public override void SetAt(int x, int y, object obj)
         {
-            var val = Module1.YesNoToTrendRate(obj);
-
-            m_value = val;
+            m_value = Module1.YesNoToTrendRate(obj);
         }
         public override string ToString()
         {
-            var ret = m_value;
-
-            return ret.ToString();
+            return m_value.ToString();
         }
     }
     internal class VectorDataObject : DataObject
@@ -381,9 +361,7 @@ namespace Prirebex
         }
         public override int GetNumCols()
         {
-            var ret = m_value.Length;
-
-            return ret;
+            return m_value.Length;
         }
         /// <summary>
         /// Checks the index that GetAt and SetAt use: y always, and x too when y is 0.
@@ -418,9 +396,7 @@ namespace Prirebex
         /// </summary>
         public override string ToString()
         {
-            var ret = m_value;
-
-            return string.Join(",", ret.Select(input => input.ToString()));
+            return string.Join(",", m_value.Select(input => input.ToString()));
         }
     }
     internal class MatrixDataObject : DataObject
@@ -441,15 +417,11 @@ namespace Prirebex
         }
         public override int GetNumRows()
         {
-            var ret = m_value.GetLength(0);
-
-            return ret;
+            return m_value.GetLength(0);
         }
         public override int GetNumCols()
         {
-            var ret = m_value.GetLength(1);
-
-            return ret;
+            return m_value.GetLength(1);
         }
         /// <summary>
         /// Checks bounds on both axes, e.g. a 3x4 matrix accepts x from 0 to 2 and y from 0 to 3.
