@@ -18,7 +18,7 @@ internal static partial class Module1
     internal static unsafe BstrWrapper* AllocateBstrData(BstrWrapper* _this, sbyte* s)
     {
         var pdata = (BstrWrapper.Data_t*)@new(12u);
-        bool flag = false;
+        bool completed = false;
         BstrWrapper.Data_t* result;
         try
         {
@@ -33,11 +33,11 @@ internal static partial class Module1
             {
                 result = null;
             }
-            flag = true;
+            completed = true;
         }
         finally
         {
-            if (!flag)
+            if (!completed)
             {
                 delete(pdata);
             }
@@ -114,26 +114,26 @@ internal static partial class Module1
         {
             throw new ArgumentOutOfRangeException("Size of string exceeds INT_MAX.");
         }
-        uint num = (uint)MultiByteToWideChar(3u, 0u, _str, (int)_count, null, 0);
-        if (num == 0u && _count != 0u)
+        uint wideLength = (uint)MultiByteToWideChar(3u, 0u, _str, (int)_count, null, 0);
+        if (wideLength == 0u && _count != 0u)
         {
             throw new ArgumentException(
                     "Conversion from MultiByte to WideChar failed.  Please check the content of the string and/or locale settings."
                 );
         }
-        return num + 1u;
+        return wideLength + 1u;
     }
 
     internal static unsafe void ConvertMultiByteToWide(char* _dest, uint _size, sbyte* _src, uint _count)
     {
         if (_size <= 2147483647u && _count <= 2147483647u)
         {
-            uint num = (uint)MultiByteToWideChar(3u, 0u, _src, (int)_count, _dest, (int)_size);
+            uint convertedLength = (uint)MultiByteToWideChar(3u, 0u, _src, (int)_count, _dest, (int)_size);
             // The converted length must leave room for the terminator. A zero result is accepted
             // only when the buffer holds exactly one unit, which is the case for an empty source.
-            if (num < _size && (num != 0u || _size == 1u))
+            if (convertedLength < _size && (convertedLength != 0u || _size == 1u))
             {
-                *(short*)((int)(num * 2u) + (nint)_dest) = 0;
+                *(short*)((int)(convertedLength * 2u) + (nint)_dest) = 0;
             }
             else
             {
@@ -470,16 +470,16 @@ internal static partial class Module1
         }
         if (bAllocNow != 0)
         {
-            uint num;
+            uint blockSize;
             if (hashSize <= 1073741823u)
             {
-                num = hashSize << 2;
+                blockSize = hashSize << 2;
             }
             else
             {
-                num = uint.MaxValue;
+                blockSize = uint.MaxValue;
             }
-            void* pvBlock = AllocateNativeArray(num);
+            void* pvBlock = AllocateNativeArray(blockSize);
             *(int*)((nint)_this + 4) = (int)pvBlock;
             if (pvBlock == null)
             {
@@ -503,16 +503,16 @@ internal static partial class Module1
         }
         if (bAllocNow != 0)
         {
-            uint num;
+            uint blockSize;
             if (hashSize <= 1073741823u)
             {
-                num = hashSize << 2;
+                blockSize = hashSize << 2;
             }
             else
             {
-                num = uint.MaxValue;
+                blockSize = uint.MaxValue;
             }
-            void* pvBlock = AllocateNativeArray(num);
+            void* pvBlock = AllocateNativeArray(blockSize);
             *(int*)((nint)_this + 4) = (int)pvBlock;
             if (pvBlock == null)
             {
@@ -538,10 +538,10 @@ internal static partial class Module1
     /// </summary>
     internal static unsafe ComBstr* AssignComBstr(ComBstr* _this, ComBstr* src)
     {
-        uint num = (uint)(*(int*)_this);
-        if ((int)num != *(int*)src)
+        uint oldBstr = (uint)(*(int*)_this);
+        if ((int)oldBstr != *(int*)src)
         {
-            SysFreeString((char*)num);
+            SysFreeString((char*)oldBstr);
             char* copy = CopyComBstrToBstr(src);
             *(int*)_this = (int)copy;
             if (*(int*)src != 0 && copy == null)
@@ -632,11 +632,11 @@ internal static partial class Module1
     /// </summary>
     internal static uint MultiplyChecked(uint tLeft, uint tRight)
     {
-        ulong num = (ulong)tLeft * tRight;
+        ulong product = (ulong)tLeft * tRight;
         uint result = 0;
-        if (num <= uint.MaxValue)
+        if (product <= uint.MaxValue)
         {
-            result = (uint)num;
+            result = (uint)product;
         }
         else
         {
@@ -651,10 +651,10 @@ internal static partial class Module1
     /// </summary>
     internal static unsafe char* GetWideBuffer(WideStringBuffer* _this, uint nElements)
     {
-        uint num = MultiplyChecked(nElements, 2u);
-        if (num > 128u)
+        uint nBytes = MultiplyChecked(nElements, 2u);
+        if (nBytes > 128u)
         {
-            AllocateWideBuffer(_this, num);
+            AllocateWideBuffer(_this, nBytes);
         }
         else
         {
@@ -671,16 +671,16 @@ internal static partial class Module1
     internal static int GetLastWin32ErrorHResult()
     {
         uint dwErrCode = GetLastError();
-        uint num;
+        uint hr;
         if ((int)dwErrCode <= 0)
         {
-            num = dwErrCode;
+            hr = dwErrCode;
         }
         else
         {
-            num = (dwErrCode & 65535u) | 2147942400u;
+            hr = (dwErrCode & 65535u) | 2147942400u;
         }
-        return (int)num;
+        return (int)hr;
     }
 
     internal static unsafe ComBstr* InitializeComBstr(ComBstr* _this, char* pSrc)
@@ -730,12 +730,12 @@ internal static partial class Module1
     /// </summary>
     internal static unsafe char* CopyComBstrToBstr(ComBstr* _this)
     {
-        uint num = (uint)(*(int*)_this);
-        if (num == 0u)
+        uint bstr = (uint)(*(int*)_this);
+        if (bstr == 0u)
         {
             return null;
         }
-        return SysAllocStringByteLen((sbyte*)num, SysStringByteLen((char*)num));
+        return SysAllocStringByteLen((sbyte*)bstr, SysStringByteLen((char*)bstr));
     }
 
     internal static unsafe ComBstr* InitializeComBstr(ComBstr* _this, ComBstr* src)
@@ -887,28 +887,28 @@ internal static partial class Module1
     /// </summary>
     internal static void RemoveMatchingProperty(XElement xdo, string propname_, string rpid_)
     {
-        IEnumerable<XElement> content = xdo.Elements("SimpleProperty");
-        IEnumerable<XElement> collection = xdo.Elements("ComplexProperty");
-        IEnumerable<XElement> enumerable = content.Union<XElement>(collection);
-        string text = null;
-        XElement xelement = null;
-        using (IEnumerator<XElement> enumerator = enumerable.GetEnumerator())
+        IEnumerable<XElement> simpleProperties = xdo.Elements("SimpleProperty");
+        IEnumerable<XElement> complexProperties = xdo.Elements("ComplexProperty");
+        IEnumerable<XElement> properties = simpleProperties.Union<XElement>(complexProperties);
+        string foundRpid = null;
+        XElement foundProperty = null;
+        using (IEnumerator<XElement> enumerator = properties.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
-                XElement xelement2 = enumerator.Current;
-                string value = xelement2.Attribute("Name").Value;
-                if (value == "RPID")
+                XElement property = enumerator.Current;
+                string name = property.Attribute("Name").Value;
+                if (name == "RPID")
                 {
-                    text = xelement2.Value;
+                    foundRpid = property.Value;
                 }
-                else if (value == propname_)
+                else if (name == propname_)
                 {
-                    xelement = xelement2;
+                    foundProperty = property;
                 }
-                if (text != null && xelement != null && text == rpid_)
+                if (foundRpid != null && foundProperty != null && foundRpid == rpid_)
                 {
-                    xelement.Remove();
+                    foundProperty.Remove();
                     break;
                 }
             }
@@ -1046,12 +1046,12 @@ internal static partial class Module1
     internal static TrendRate YesNoToTrendRate(object obj)
     {
         string value;
-        string a = (string)obj;
-        if (string.Compare(a, "Yes", true) == 0)
+        string text = (string)obj;
+        if (string.Compare(text, "Yes", true) == 0)
         {
             value = "Input1";
         }
-        else if (string.Compare(a, "No", true) == 0)
+        else if (string.Compare(text, "No", true) == 0)
         {
             value = "None";
         }
@@ -1223,16 +1223,16 @@ internal static partial class Module1
         }
         if (bAllocNow != 0)
         {
-            uint num;
+            uint blockSize;
             if (hashSize <= 1073741823u)
             {
-                num = hashSize << 2;
+                blockSize = hashSize << 2;
             }
             else
             {
-                num = uint.MaxValue;
+                blockSize = uint.MaxValue;
             }
-            void* pvBlock = AllocateNativeArray(num);
+            void* pvBlock = AllocateNativeArray(blockSize);
             *(int*)((nint)_this + 4) = (int)pvBlock;
             if (pvBlock == null)
             {
