@@ -1799,9 +1799,9 @@ namespace Prirebex.Model.ReservePro
                 // Worked example for columns 2..4 with factors 1.2, 1.1 and 1.05, whose product is
                 // 1.386. Volume gives k = 3, so each column becomes 1.386^(1/3), about 1.115.
                 // Development gives 3·4/2 = 6 shares and a base of 1.386^(1/6), about 1.0559.
-                var num5 = range.SmoothingType == ExhibitSmoothingType.Volume ? k : (k * (k + 1.0)) / 2.0;
-                var num6 = Math.Pow(startingValue, 1.0 / num5);
-                var num7 = num6;
+                var shares = range.SmoothingType == ExhibitSmoothingType.Volume ? k : (k * (k + 1.0)) / 2.0;
+                var baseFactor = Math.Pow(startingValue, 1.0 / shares);
+                var factor = baseFactor;
                 // The range is filled from the end backwards. With Development smoothing each step
                 // back multiplies by the base once more. In the example above, column 4 gets
                 // 1.0559, column 3 about 1.1149 and column 2 about 1.1772, and the three still
@@ -1815,10 +1815,10 @@ namespace Prirebex.Model.ReservePro
                     }
                     else
                     {
-                        _smoothedValues[j] = num7;
+                        _smoothedValues[j] = factor;
                         if (range.SmoothingType == ExhibitSmoothingType.Development)
                         {
-                            num7 *= num6;
+                            factor *= baseFactor;
                         }
                     }
                 }
