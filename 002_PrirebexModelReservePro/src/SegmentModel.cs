@@ -94,11 +94,11 @@ namespace Prirebex.Model.ReservePro
 
             // Notes are reapplied to any inputs already cached during construction, such as the
             // ultimate inputs loaded for the summary reports above.
-            foreach (KeyValuePair<int, WeakReference<IInputModel>> var in inputs)
+            foreach (KeyValuePair<int, WeakReference<IInputModel>> entry in inputs)
             {
-                IInputModel model2;
-                if (var.Value.TryGetTarget(out model2))
-                    model2.ReapplyNotes(GetNotesContainer(var.Key));
+                IInputModel input;
+                if (entry.Value.TryGetTarget(out input))
+                    input.ReapplyNotes(GetNotesContainer(entry.Key));
             }
         }
 
@@ -1048,15 +1048,15 @@ namespace Prirebex.Model.ReservePro
 
             RemoveSmoothingRangesFromTriangleByRow(0);
             int colsToBeDeleted = 0;
-            var incurred_present_m_pInptsLossPaidDiagAlt_38_03 = GetInput(101000016);
-            var inc_tbl = incurred_present_m_pInptsLossPaidDiagAlt_38_03.Cumulative != null ? incurred_present_m_pInptsLossPaidDiagAlt_38_03.Cumulative : incurred_present_m_pInptsLossPaidDiagAlt_38_03.Incremental;
-            if (inc_tbl != null)
+            var paidLoss = GetInput(101000016);
+            var paidLossTable = paidLoss.Cumulative != null ? paidLoss.Cumulative : paidLoss.Incremental;
+            if (paidLossTable != null)
             {
                 // The difference between the lengths of the first two rows of this input gives the
                 // number of columns the removed row had beyond the next one. That number is used
                 // to trim default-row smoothing ranges.
-                int firstRowCount = DataTableHelper.GetRow(inc_tbl, 0).Count();
-                int secondRowCount = DataTableHelper.GetRow(inc_tbl, 1).Count();
+                int firstRowCount = DataTableHelper.GetRow(paidLossTable, 0).Count();
+                int secondRowCount = DataTableHelper.GetRow(paidLossTable, 1).Count();
                 colsToBeDeleted = firstRowCount - secondRowCount;
             }
             RemoveSmoothingRangesFromDefaultRowByNumberOfColumnsDeleted(colsToBeDeleted);
@@ -1218,12 +1218,12 @@ namespace Prirebex.Model.ReservePro
                 RemoveSmoothingRangesFromTriangleByRow(0);
 
             int colsToBeDeleted = 0;
-            var incurred_present_m_pInptsLossPaidDiagAlt_38_03 = GetInput(101000016);
-            var inc_tbl = incurred_present_m_pInptsLossPaidDiagAlt_38_03.Cumulative != null ? incurred_present_m_pInptsLossPaidDiagAlt_38_03.Cumulative : incurred_present_m_pInptsLossPaidDiagAlt_38_03.Incremental;
-            if (inc_tbl != null)
+            var paidLoss = GetInput(101000016);
+            var paidLossTable = paidLoss.Cumulative != null ? paidLoss.Cumulative : paidLoss.Incremental;
+            if (paidLossTable != null)
             {
-                int firstRowCount = DataTableHelper.GetRow(inc_tbl, 0).Count();
-                int secondRowCount = DataTableHelper.GetRow(inc_tbl, 1).Count();
+                int firstRowCount = DataTableHelper.GetRow(paidLossTable, 0).Count();
+                int secondRowCount = DataTableHelper.GetRow(paidLossTable, 1).Count();
                 colsToBeDeleted = firstRowCount - secondRowCount;
             }
             RemoveSmoothingRangesFromDefaultRowByNumberOfColumnsDeleted(colsToBeDeleted);
