@@ -56,8 +56,8 @@ namespace Prirebex.Model.ReservePro
         double GetInterpolated(int rowIndex, int devIndev);
         string GetInterpolatedTitle(int rowIndex);
         new IEnumerable<KeyValuePair<CellIndexes, string>> GetCellNotes();
-        string GetAlternateStatisticsTitle(int item1, int item2);
-        void KeepTailAnalysis(bool v);
+        string GetAlternateStatisticsTitle(int statIndex, int statRow);
+        void KeepTailAnalysis(bool keep);
         /// <summary>
         /// update defers the recalculation when false.
         /// </summary>
