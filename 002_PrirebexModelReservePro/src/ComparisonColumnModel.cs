@@ -247,12 +247,12 @@ namespace Prirebex.Model.ReservePro
 				return GetAverageColumn(index - _sources.Count * 2);
 			}
 
-			private ISeriesModel GetAverageColumn(int v)
+			private ISeriesModel GetAverageColumn(int slot)
 			{
 				// Average columns follow the source columns. Slot 0 holds the straight average
 				// when it is shown and the weighted average otherwise, and slot 1 is reached only
 				// when both are shown.
-				switch (v)
+				switch (slot)
 				{
 					case 0:
 						return ShowAverage ? _average : _weigtedAverage;
