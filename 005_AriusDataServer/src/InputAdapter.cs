@@ -77,11 +77,11 @@ namespace AriusDataServer
             series.BeginUpdate();
             try
             {
-                var arry = value as Array;
-                if (arry == null)
+                var array = value as Array;
+                if (array == null)
                     return false;
 
-                var helper = new ArrayHelper(arry, true);
+                var helper = new ArrayHelper(array, true);
                 for (int iExposure = 0; iExposure < e; iExposure++)
                 {
                     for (int iDevelopment = 0; iDevelopment < d; iDevelopment++)
