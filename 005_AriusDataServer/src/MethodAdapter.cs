@@ -73,10 +73,10 @@ namespace AriusDataServer
             if (string.IsNullOrEmpty(partref as string))
                 return this.GetData(columns, this._model.Axis);
 
-            var s1 = partref as string;
-            if (s1 != null)
+            var name = partref as string;
+            if (name != null)
             {
-                IEnumerable<string> partname = GetTokensFromName(s1);
+                IEnumerable<string> partname = GetTokensFromName(name);
                 // Names are compared token by token, case-insensitively, so spacing or case
                 // differences in partref do not matter; the first matching column wins.
                 ISeriesModel seriesModel = columns.Where(s => GetTokensFromMethodColumnName(s.Title).SequenceEqual(partname, StringComparer.OrdinalIgnoreCase)).FirstOrDefault();
