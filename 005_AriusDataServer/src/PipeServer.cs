@@ -80,10 +80,10 @@ namespace AriusDataServer
             Console.WriteLine("Preparing to open pipe: {0}", pipeName);
             using (var stream = new NamedPipeServerStream(pipeName, PipeDirection.InOut))           
             {
-                var thread = Thread.CurrentThread.ManagedThreadId;
+                var threadId = Thread.CurrentThread.ManagedThreadId;
                 stream.WaitForConnection();
 
-                Console.WriteLine("Client connected on thread[{0}].", thread);
+                Console.WriteLine("Client connected on thread[{0}].", threadId);
                 try
                 {
                     var ioStream = new StreamString(stream);
