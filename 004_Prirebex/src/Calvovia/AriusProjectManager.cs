@@ -31,19 +31,19 @@ namespace Calvovia
         public unsafe AriusProjectProxy GetAPJProject(char* bstrFilename)
         {
             AriusProjectProxy item = null;
-            string s = (bstrFilename == null) ? null : new string(bstrFilename);
-            s = (s == null) ? string.Empty : s.Trim();
-            int length = s.Length;
+            string filename = (bstrFilename == null) ? null : new string(bstrFilename);
+            filename = (filename == null) ? string.Empty : filename.Trim();
+            int length = filename.Length;
             // Only paths longer than four characters that end in .APJ, in any case, are opened;
             // others return null. Keys compare case-sensitively, so the same path in another case
             // gets a second proxy.
-            if (((length > 4) && (string.Compare(s.Substring(length - 4, 4), ".APJ", true) == 0)) && !this.m_dict.TryGetValue(s, out item))
+            if (((length > 4) && (string.Compare(filename.Substring(length - 4, 4), ".APJ", true) == 0)) && !this.m_dict.TryGetValue(filename, out item))
             {
                 // A failed load throws here, so nothing is stored.
-                item = new AriusProjectProxy(s);
+                item = new AriusProjectProxy(filename);
                 if (item != null)
                 {
-                    this.m_dict[s] = item;
+                    this.m_dict[filename] = item;
                 }
             }
             return item;
