@@ -22,20 +22,20 @@ namespace Prirebex.Model.SegmentMath
     /// </summary>
     public virtual IDataTable GetTable(CatalogItemReference tableRef)
     {
-      var op = calculatedSegmentDefinition.GetTableSources(tableRef);
-      if (op != null)
+      var sources = calculatedSegmentDefinition.GetTableSources(tableRef);
+      if (sources != null)
       {
-        return new TableCalculationEngine(op.Select(a => GetTableSource(a, tableRef)));
+        return new TableCalculationEngine(sources.Select(a => GetTableSource(a, tableRef)));
       }
       return null;
     }
 
     public IFactorSeriesHolder GetExhibit(CatalogItemReference tableRef)
     {
-      var op = calculatedSegmentDefinition.GetTableSources(tableRef);
-      if (op != null)
+      var sources = calculatedSegmentDefinition.GetTableSources(tableRef);
+      if (sources != null)
       {
-        return new ExhibitCalculationEngine(op.Select(a => GetExhibitSource(a, tableRef)));
+        return new ExhibitCalculationEngine(sources.Select(a => GetExhibitSource(a, tableRef)));
       }
       return null;
     }
