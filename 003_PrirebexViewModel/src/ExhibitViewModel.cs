@@ -1331,7 +1331,7 @@ namespace Prirebex.ViewModel
 			var triangleHeight = _model.ExposureAxis.Count;
 			// Development exhibits lose their last column, and lose one more when the last period
 			// differs from the period length.
-			var triangleWidth = IsDevelopmentExhibit2() ?
+			var triangleWidth = IsDevelopmentExhibitOrDevelopmentFormula() ?
 				totalLength != devPeriodLength ? _model.DevelopmentAxis.Count - 2 :
 				_model.DevelopmentAxis.Count - 1 : _model.DevelopmentAxis.Count;
 
@@ -1378,7 +1378,7 @@ namespace Prirebex.ViewModel
 			var totalLength = _model.DevelopmentAxis.LastPeriod;
 			var interval = exposurePeriodLength / devPeriodLength;
 			var triangleHeight = _model.ExposureAxis.Count;
-			var triangleWidth = IsDevelopmentExhibit2() ?
+			var triangleWidth = IsDevelopmentExhibitOrDevelopmentFormula() ?
 				totalLength != devPeriodLength ? _model.DevelopmentAxis.Count - 2 :
 				_model.DevelopmentAxis.Count - 1 : _model.DevelopmentAxis.Count;
 			
@@ -1416,7 +1416,7 @@ namespace Prirebex.ViewModel
 		/// Treated as a development exhibit either by its type or by any formula token whose
 		/// internal text contains "Develop".
 		/// </summary>
-		private bool IsDevelopmentExhibit2()
+		private bool IsDevelopmentExhibitOrDevelopmentFormula()
 		{
 			if (_model.ExhibitType == ExhibitType.DevelopmentFactors) { return true; }
 			foreach (FormulaToken item in _model.Formula)
