@@ -45,13 +45,13 @@ namespace Prirebex.Model.ReservePro
             // Two update types are dropped from the general handler. Selected-factor changes in
             // particular do not re-enter OnAdapterUpdated.
             _adapter.Updated
-                .Where(tu => tu.UpdateType != RpUpdateType.RpSelectedFactorChanged && tu.UpdateType != (RpUpdateType)0xFF01)
+                .Where(tu => tu.UpdateType != RpUpdateType.RpSelectedFactorChanged && tu.UpdateType != RpUpdateType.InterpolationUpdated)
                 .Subscribe(OnAdapterUpdated, OnAdapterCompleted);
 
             // Only this update type refreshes the cached catalog reference, which later RPID
             // lookups rely on.
             _adapter.Updated
-                .Where(tu => tu.UpdateType == (RpUpdateType)0x1000)
+                .Where(tu => tu.UpdateType == RpUpdateType.DefinitionUpdated)
                 .Subscribe(tu => CatalogRef = _adapter.CatalogRef);
 
             // Blocks are configured before the first synthetic update, so block activation and
@@ -163,7 +163,7 @@ namespace Prirebex.Model.ReservePro
                 // payment-pattern recalculation. The schedule key is per table, so repeated
                 // updates share one delayed run. That run goes ahead only if the table is still a
                 // payment-pattern source.
-                if (tu.UpdateType == (RpUpdateType)0x1001)
+                if (tu.UpdateType == RpUpdateType.DefinitionDeleted)
                 {
                     _segment.ClearFormulaDrivenSource(CatalogRef.RPID, true);
                 }
@@ -188,10 +188,10 @@ namespace Prirebex.Model.ReservePro
         /// </summary>
         private bool IsShapeUpdate(TableUpdate tu)
         {
-            return tu.UpdateType != (RpUpdateType)0x1001 &&
-                   tu.UpdateType != (RpUpdateType)0xFF01 &&
-                   tu.UpdateType != (RpUpdateType)0xFF02 &&
-                   tu.UpdateType != (RpUpdateType)0x1003;
+            return tu.UpdateType != RpUpdateType.DefinitionDeleted &&
+                   tu.UpdateType != RpUpdateType.InterpolationUpdated &&
+                   tu.UpdateType != RpUpdateType.InterpolatedFactorUpdated &&
+                   tu.UpdateType != RpUpdateType.Selections;
         }
 
         private void OnShapeUpdated()
@@ -784,7 +784,7 @@ namespace Prirebex.Model.ReservePro
             // This block value routes to the tail-analysis block with the flag bit set on the
             // index, so that block resolves a curve type to a row position; without a tail
             // analysis there is no curve to point at.
-            if (block == (ExhibitBlockType) 0x100)
+            if (block == ExhibitBlockType.TailFactorCurve)
             {
                 return GetBlock(ExhibitBlockType.TailAnalysis)?.GetReference(relativeIndex | 0x100);
             }
@@ -1170,7 +1170,7 @@ namespace Prirebex.Model.ReservePro
         {
             // Selection changes use a non-shape update type, so they schedule payment-pattern
             // updates without rebuilding the blocks.
-            OnAdapterUpdated(new TableUpdate((RpUpdateType) 0x1003));
+            OnAdapterUpdated(new TableUpdate(RpUpdateType.Selections));
         }
 
         internal void InitializeSmoothingRanges(IEnumerable<ExhibitSmoothingRange> smoothingRanges)
@@ -1973,7 +1973,7 @@ namespace Prirebex.Model.ReservePro
                     // blocks, so a statistics row becomes its StatisticsFactors row and a curve
                     // type becomes an enabled-curve position.
                     case ExhibitBlockType.Statistics:
-                    case (ExhibitBlockType) 0x100:
+                    case ExhibitBlockType.TailFactorCurve:
                         // any one defined by code.
                         return _owner.GetBlockReference(reference.Block, reference.Index);
                 }
