@@ -245,11 +245,11 @@ namespace Prirebex.Model.ReservePro
 
 		public string Footnote { get => this._target.Footnote; set => this._target.Footnote = value; }
 
-		public bool NotificationsDelayed => ((ILockable)this._target).NotificationsDelayed;
+		public bool NotificationsDelayed => this._target.NotificationsDelayed;
 
-		public void AddRange(IEnumerable<KeyValuePair<CellIndexes, string>> notes) => ((ICellNoteContainer)this._target).AddRange(notes);
-		public void BeginUpdate() => ((ILockable)this._target).BeginUpdate();
-		public bool CanHaveCellNote(int row, int col) => ((ICellNoteContainer)this._target).CanHaveCellNote(row, col);
+		public void AddRange(IEnumerable<KeyValuePair<CellIndexes, string>> notes) => this._target.AddRange(notes);
+		public void BeginUpdate() => this._target.BeginUpdate();
+		public bool CanHaveCellNote(int row, int col) => this._target.CanHaveCellNote(row, col);
 		public void ClearAll()
 		{
 			// All manual factors are replaced with NaN, which turns every adjusted cell to NaN on
@@ -268,7 +268,7 @@ namespace Prirebex.Model.ReservePro
 			this._target.CopyTo(data, false);
 		}
 
-		public void DeleteCellNote(int row, int col) => ((ICellNoteContainer)this._target).DeleteCellNote(row, col);
+		public void DeleteCellNote(int row, int col) => this._target.DeleteCellNote(row, col);
 		public void DeleteCellNotes()
 		{
 			this._target.DeleteCellNotes();
@@ -276,11 +276,11 @@ namespace Prirebex.Model.ReservePro
 
 		public void EndUpdate()
 		{
-			((ILockable)this._target).EndUpdate();
+			this._target.EndUpdate();
 
 			// Note that notification is deferred until all of the delayed nested locks have been released
 			// so that notification only occurs once and with the latest state.
-			if (!((ILockable)this._target).NotificationsDelayed && this._notificationPending)
+			if (!this._target.NotificationsDelayed && this._notificationPending)
 			{
 				this._notificationPending = false;
 
@@ -318,10 +318,10 @@ namespace Prirebex.Model.ReservePro
 
 		#region ICellNoteContainer
 
-		public string GetCellNote(int row, int col) => ((ICellNoteContainer)this._target).GetCellNote(row, col);
-		public IEnumerable<KeyValuePair<CellIndexes, string>> GetCellNotes() => ((ICellNoteContainer)this._target).GetCellNotes();
-		public bool HasCellNote(int row, int col) => ((ICellNoteContainer)this._target).HasCellNote(row, col);
-		public void InsertOrUpdateCellNote(int row, int col, string note) => ((ICellNoteContainer)this._target).InsertOrUpdateCellNote(row, col, note);
+		public string GetCellNote(int row, int col) => this._target.GetCellNote(row, col);
+		public IEnumerable<KeyValuePair<CellIndexes, string>> GetCellNotes() => this._target.GetCellNotes();
+		public bool HasCellNote(int row, int col) => this._target.HasCellNote(row, col);
+		public void InsertOrUpdateCellNote(int row, int col, string note) => this._target.InsertOrUpdateCellNote(row, col, note);
 
 		public void LoadLegacyCellNotes(IInputAdapter adapter) => this._target.LoadLegacyCellNotes(adapter);
 		public void LoadLegacyCellNotes() => this._target.LoadLegacyCellNotes();
