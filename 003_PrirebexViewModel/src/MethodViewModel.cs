@@ -531,7 +531,7 @@ namespace Prirebex.ViewModel
 			else
 			{
 				cell.IsReadOnly = (state == CellState.IsCalculated);
-				cell.SetValue(val, ((IFormatStringProvider)c).NumberFormat, isChangeable);
+				cell.SetValue(val, c.NumberFormat, isChangeable);
 			}
 			if (_autoSelector?.GetSelectedSource(row) == c)
 				cell.Highlight = CellHighlight.Reference;
@@ -548,7 +548,7 @@ namespace Prirebex.ViewModel
 			cell.IsHeader = true; // prevent selection
 			var r = _extraRows[row];
 
-			cell.SetValue(column.GetAggregate(r.Function, r.SubIndex), r.FormatOverride ?? ((IFormatStringProvider)column).NumberFormat, r.SuppressSymbols);
+			cell.SetValue(column.GetAggregate(r.Function, r.SubIndex), r.FormatOverride ?? column.NumberFormat, r.SuppressSymbols);
 		}
 
 		private void GetColumnHeaderCell(int column, ref CellData cell)
@@ -784,9 +784,7 @@ namespace Prirebex.ViewModel
 			var absAxis = model.Axis as IAbsoluteAxis;
 			if (absAxis != null)
 			{
-				// The cast assumes absolute axes also implement IDateAxis. Without it the cast
-				// throws.
-				if (((IDateAxis)absAxis).HasAllPrior && row == 0)
+				if (absAxis.HasAllPrior && row == 0)
 					return "Prior";
 
 				return FormatDate(absAxis.GetPeriodEnd(row));
