@@ -266,10 +266,10 @@ namespace AriusDataServer
             if (name != null)
             {
                 if (NameMatchesOneOf(NAMES_SDF, name))
-                    return this.UpdateFactors((Array)value, ((IFactorSeriesHolder)this._model).Selected);
+                    return this.UpdateFactors((Array)value, this._model.Selected);
 
                 if (NameMatchesOneOf(NAMES_SDF_INTERPOLATED, name))
-                    return this.UpdateFactors((Array)value, ((IFactorSeriesHolder)this._model).Interpolated);
+                    return this.UpdateFactors((Array)value, this._model.Interpolated);
             }
             return false;
         }
