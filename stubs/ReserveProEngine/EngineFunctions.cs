@@ -187,7 +187,7 @@ internal unsafe partial class Module1
     private static DateTime EndOfMonth(DateTime d) => new DateTime(d.Year, d.Month, DateTime.DaysInMonth(d.Year, d.Month));
 
     /// <summary>is calculated layer: every layer keeps its own values here.</summary>
-    internal static int die(CProject* p, int layer)
+    internal static int RPIsCalculatedLayer(CProject* p, int layer)
     {
         var s = P(p).State;
         if (layer < 1 || layer > s.NumLayers)

@@ -410,7 +410,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 layer3 = Layer.Gross;
             }
             layer1 = layer3;
-            if (Module1.die(project1, (int)layer1) == 0)
+            if (Module1.RPIsCalculatedLayer(project1, (int)layer1) == 0)
             {
                 num1 = 0;
             }
