@@ -196,7 +196,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>partial period: the last calendar period is shorter than an exposure period.</summary>
-    internal static bool dlx(CProject* p)
+    internal static bool RPIsPartialPeriod(CProject* p)
     {
         var s = P(p).State;
         return s.LastCalMonth > 0 && s.LastCalMonth < s.ExpLen;

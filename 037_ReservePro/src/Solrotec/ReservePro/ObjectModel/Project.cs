@@ -936,7 +936,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 int num1;
                 CProject* project1;
                 project1 = this.m_hProject;
-                if (((project1 != null) && (Module1.dlx(project1))))
+                if (((project1 != null) && (Module1.RPIsPartialPeriod(project1))))
                 {
                     num1 = 1;
                 }
