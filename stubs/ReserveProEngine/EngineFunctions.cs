@@ -543,7 +543,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>delete object: 0 when it was removed.</summary>
-    internal static int dlr(CProject* p, int id)
+    internal static int RPDeleteObject(CProject* p, int id)
     {
         var project = P(p);
         var node = project.FindObject(id);

@@ -751,7 +751,7 @@ namespace Solrotec.ReservePro.ObjectModel
             // A return of 0 from the native delete is treated as success. Only then are cached
             // adapters with this id removed and notified. On any other result the cache is left
             // untouched and the code is returned to the caller.
-            num1 = Module1.dlr(this.m_hProject, id);
+            num1 = Module1.RPDeleteObject(this.m_hProject, id);
             if ((0 == num1))
             {
                 this.TryDisposeInput(id);
