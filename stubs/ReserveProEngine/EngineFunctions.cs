@@ -689,7 +689,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>initialise exhibit types: the types are kept on the exhibits themselves.</summary>
-    internal static void dir(CProject* p) { P(p); }
+    internal static void RPInitializeExhibitTypes(CProject* p) { P(p); }
 
     /// <summary>deinitialise exhibit types.</summary>
     internal static void diq(CProject* p) { P(p); }

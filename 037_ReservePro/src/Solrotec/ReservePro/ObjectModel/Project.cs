@@ -668,7 +668,7 @@ namespace Solrotec.ReservePro.ObjectModel
             project1 = this.m_hProject;
             if (project1 != null)
             {
-                Module1.dir(project1);
+                Module1.RPInitializeExhibitTypes(project1);
             }
             GC.KeepAlive(this);
         }
