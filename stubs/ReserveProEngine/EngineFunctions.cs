@@ -692,7 +692,7 @@ internal unsafe partial class Module1
     internal static void RPInitializeExhibitTypes(CProject* p) { P(p); }
 
     /// <summary>deinitialise exhibit types.</summary>
-    internal static void diq(CProject* p) { P(p); }
+    internal static void RPDeInitializeExhibitTypes(CProject* p) { P(p); }
 
     #endregion
 

@@ -679,7 +679,7 @@ namespace Solrotec.ReservePro.ObjectModel
             project1 = this.m_hProject;
             if (project1 != null)
             {
-                Module1.diq(project1);
+                Module1.RPDeInitializeExhibitTypes(project1);
             }
             GC.KeepAlive(this);
         }
