@@ -699,7 +699,7 @@ internal unsafe partial class Module1
     #region Summary reports and statistics
 
     /// <summary>is summary report.</summary>
-    internal static int dlu(CProject* p, int id)
+    internal static int RPIsSummaryReport(CProject* p, int id)
     {
         var node = P(p).FindObject(id % 1000000000);
         return node != null && node.IsSummaryReport ? 1 : 0;

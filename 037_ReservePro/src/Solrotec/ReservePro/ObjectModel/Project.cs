@@ -484,7 +484,7 @@ namespace Solrotec.ReservePro.ObjectModel
             project1 = this.m_hProject;
             // A graph id is never treated as a summary report, even when the native check matches
             // it.
-            if ((((project1 != null) && (0 != Module1.dlu(project1, id))) && (!XEngine.IsIDForGraph(id))))
+            if ((((project1 != null) && (0 != Module1.RPIsSummaryReport(project1, id))) && (!XEngine.IsIDForGraph(id))))
             {
                 num1 = 1;
             }
