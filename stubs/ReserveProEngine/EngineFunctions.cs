@@ -755,7 +755,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>refresh statistics: the exhibits recompute them when read.</summary>
-    internal static void did(CProject* p)
+    internal static void RPRefreshStats(CProject* p)
     {
         var project = P(p);
         foreach (var exhibit in project.Objects().Where(n => n.Section == Sections.Exhibits).ToList())

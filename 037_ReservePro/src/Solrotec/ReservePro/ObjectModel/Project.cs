@@ -973,7 +973,7 @@ namespace Solrotec.ReservePro.ObjectModel
             project1 = this.m_hProject;
             if (project1 != null)
             {
-                Module1.did(project1);
+                Module1.RPRefreshStats(project1);
                 GC.KeepAlive(this);
             }
         }
