@@ -763,7 +763,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>recalculate: values are computed when read, so the adapters are told to reread.</summary>
-    internal static void djc(CProject* p)
+    internal static void RPRecalculate(CProject* p)
     {
         P(p).NotifyAll(EngineCodes.Table);
     }

@@ -530,7 +530,7 @@ namespace Solrotec.ReservePro.ObjectModel
             this.MarkAdaptersForRefresh();
             if (project1 != null)
             {
-                Module1.djc(project1);
+                Module1.RPRecalculate(project1);
             }
             this.CompleteRefreshAdapters();
             GC.KeepAlive(this);
@@ -635,7 +635,7 @@ namespace Solrotec.ReservePro.ObjectModel
             project1 = this.m_hProject;
             if (project1 != null)
             {
-                Module1.djc(project1);
+                Module1.RPRecalculate(project1);
             }
             GC.KeepAlive(this);
         }
