@@ -774,7 +774,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>update weight (id1 the report, id2 the weights object).</summary>
-    internal static void dhw(CProject* p, int id1, int id2, int row, double value)
+    internal static void RPUpdateWeight(CProject* p, int id1, int id2, int row, double value)
     {
         var weights = new WeightsObject { Project = P(p), WeightObjectId = id2 };
         if (row >= 0 && row < weights.Rows)

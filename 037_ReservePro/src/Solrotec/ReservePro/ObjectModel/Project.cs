@@ -1067,7 +1067,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 exception1 = new InvalidOperationException();
                 throw exception1;
             }
-            Module1.dhw(project1, id1, id2, row, value);
+            Module1.RPUpdateWeight(project1, id1, id2, row, value);
             GC.KeepAlive(this);
         }
 
