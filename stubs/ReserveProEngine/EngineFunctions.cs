@@ -782,7 +782,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>clear weights.</summary>
-    internal static void dhy(CProject* p)
+    internal static void RPClearWeights(CProject* p)
     {
         var project = P(p);
         project.State.Weights.Clear();

@@ -1039,7 +1039,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 exception1 = new InvalidOperationException();
                 throw exception1;
             }
-            Module1.dhy(project1);
+            Module1.RPClearWeights(project1);
             GC.KeepAlive(this);
         }
 
