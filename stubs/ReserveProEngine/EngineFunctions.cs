@@ -790,7 +790,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>refresh the formulas that read weights.</summary>
-    internal static void dhx(CProject* p)
+    internal static void RPRefreshFormulasWithGetWeightsFunction(CProject* p)
     {
         P(p).NotifyAll(EngineCodes.Table);
     }

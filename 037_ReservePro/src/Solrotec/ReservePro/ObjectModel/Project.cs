@@ -1053,7 +1053,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 exception1 = new InvalidOperationException();
                 throw exception1;
             }
-            Module1.dhx(project1);
+            Module1.RPRefreshFormulasWithGetWeightsFunction(project1);
             GC.KeepAlive(this);
         }
 
