@@ -807,7 +807,7 @@ internal unsafe partial class Module1
     #region Historical factors and interpolation
 
     /// <summary>has historical selected factor libraries.</summary>
-    internal static bool dil(CProject* p) => P(p).State.HistoricalLibraries.Count > 0;
+    internal static bool RPHasHistoricalSelectedFactorsLibraries(CProject* p) => P(p).State.HistoricalLibraries.Count > 0;
 
     /// <summary>reset prior SDFs of every exhibit.</summary>
     internal static void din(CProject* p)

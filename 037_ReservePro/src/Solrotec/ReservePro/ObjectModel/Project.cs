@@ -705,7 +705,7 @@ namespace Solrotec.ReservePro.ObjectModel
             {
                 return false;
             }
-            flag1 = Module1.dil(project1);
+            flag1 = Module1.RPHasHistoricalSelectedFactorsLibraries(project1);
             GC.KeepAlive(this);
             return flag1;
         }
