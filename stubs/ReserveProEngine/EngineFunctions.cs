@@ -810,7 +810,7 @@ internal unsafe partial class Module1
     internal static bool RPHasHistoricalSelectedFactorsLibraries(CProject* p) => P(p).State.HistoricalLibraries.Count > 0;
 
     /// <summary>reset prior SDFs of every exhibit.</summary>
-    internal static void din(CProject* p)
+    internal static void RPResetExhibitsPriorSdfs(CProject* p)
     {
         foreach (var data in P(p).AllData())
             data.HistoricalFactors.Clear();

@@ -690,7 +690,7 @@ namespace Solrotec.ReservePro.ObjectModel
             project1 = this.m_hProject;
             if (project1 != null)
             {
-                Module1.din(project1);
+                Module1.RPResetExhibitsPriorSdfs(project1);
                 GC.KeepAlive(this);
             }
         }
