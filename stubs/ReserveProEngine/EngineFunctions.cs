@@ -862,7 +862,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>interpolation count: one row per selection.</summary>
-    internal static int dij(CProject* p) => P(p).State.Interpolation.Selections.Count;
+    internal static int RPGetInterpolationCount(CProject* p) => P(p).State.Interpolation.Selections.Count;
 
     /// <summary>interpolation results of one selection.</summary>
     internal static CDataObject* dih(CProject* p, CExhibit* exhibit, int row)

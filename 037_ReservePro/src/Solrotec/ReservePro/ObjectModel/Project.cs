@@ -1238,7 +1238,7 @@ namespace Solrotec.ReservePro.ObjectModel
             {
                 return 0;
             }
-            num1 = Module1.dij(project1);
+            num1 = Module1.RPGetInterpolationCount(project1);
             GC.KeepAlive(this);
             return num1;
         }
