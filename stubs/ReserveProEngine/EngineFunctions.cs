@@ -865,7 +865,7 @@ internal unsafe partial class Module1
     internal static int RPGetInterpolationCount(CProject* p) => P(p).State.Interpolation.Selections.Count;
 
     /// <summary>interpolation results of one selection.</summary>
-    internal static CDataObject* dih(CProject* p, CExhibit* exhibit, int row)
+    internal static CDataObject* RPGetInterpolationResults(CProject* p, CExhibit* exhibit, int row)
     {
         throw new EngineUnavailableException("interpolated factors");
     }

@@ -1254,7 +1254,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 exception1 = new InvalidOperationException();
                 throw exception1;
             }
-            object1 = Module1.dih(project1, pNativeExhibit, rowIndex);
+            object1 = Module1.RPGetInterpolationResults(project1, pNativeExhibit, rowIndex);
             GC.KeepAlive(this);
             return object1;
         }
