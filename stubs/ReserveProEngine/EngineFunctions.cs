@@ -874,7 +874,7 @@ internal unsafe partial class Module1
     /// interpolated factors: on the project's own development ages (first age and period length)
     /// no interpolation is needed, so they are the factors as given; other ages need the engine.
     /// </summary>
-    internal static CDataObject* dic(CProject* p, EXHIBITTYPE exhibitType, CDataObject* factors, int firstPeriod, int periodLength)
+    internal static CDataObject* RPGetInterpolatedFactors(CProject* p, EXHIBITTYPE exhibitType, CDataObject* factors, int firstPeriod, int periodLength)
     {
         var s = P(p).State;
         if (firstPeriod == s.MonthsFirstDev && periodLength == s.DevLen)

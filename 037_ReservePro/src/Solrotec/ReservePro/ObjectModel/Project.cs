@@ -994,7 +994,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 exception1 = new InvalidOperationException();
                 throw exception1;
             }
-            object1 = Module1.dic(project1, exhibitType, pDF, iFirstPeriod, iPeriodLen);
+            object1 = Module1.RPGetInterpolatedFactors(project1, exhibitType, pDF, iFirstPeriod, iPeriodLen);
             GC.KeepAlive(this);
             return object1;
         }
