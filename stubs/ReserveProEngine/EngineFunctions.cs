@@ -883,7 +883,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>interpolated factors for a payment pattern.</summary>
-    internal static CDataObject* dib(CProject* p, ENUM_CURVE_TYPE curveType, CDataObject* factors, int firstPeriod, int periodLength)
+    internal static CDataObject* RPGetInterpolatedFactorsForPPA(CProject* p, ENUM_CURVE_TYPE curveType, CDataObject* factors, int firstPeriod, int periodLength)
     {
         throw new EngineUnavailableException("interpolated payment pattern factors");
     }

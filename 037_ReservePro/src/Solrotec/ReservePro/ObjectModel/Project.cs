@@ -1010,7 +1010,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 exception1 = new InvalidOperationException();
                 throw exception1;
             }
-            object1 = Module1.dib(project1, curveType, pDF, iFirstPeriod, iPeriodLen);
+            object1 = Module1.RPGetInterpolatedFactorsForPPA(project1, curveType, pDF, iFirstPeriod, iPeriodLen);
             GC.KeepAlive(this);
             return object1;
         }
