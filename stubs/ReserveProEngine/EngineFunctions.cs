@@ -889,7 +889,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>historical factor settings: the curve and input used for historical factors.</summary>
-    internal static void dia(CProject* p, ENUM_CURVE_TYPE curveType, ENUM_INPUT_TYPE inputType)
+    internal static void RPSetHistoricalFactorsSettings(CProject* p, ENUM_CURVE_TYPE curveType, ENUM_INPUT_TYPE inputType)
     {
         var i = P(p).State.Interpolation;
         i.HistoricalCurveType = (int)curveType;

@@ -1025,7 +1025,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 exception1 = new InvalidOperationException();
                 throw exception1;
             }
-            Module1.dia(project1, (ENUM_CURVE_TYPE)selection.CurveType, (ENUM_INPUT_TYPE)selection.InputType);
+            Module1.RPSetHistoricalFactorsSettings(project1, (ENUM_CURVE_TYPE)selection.CurveType, (ENUM_INPUT_TYPE)selection.InputType);
             GC.KeepAlive(this);
         }
 
