@@ -897,7 +897,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>construct an interpolation helper in the block the glue allocated.</summary>
-    internal static CInterpolationHelper* dlw(CInterpolationHelper* mem)
+    internal static CInterpolationHelper* RPConstructInterpolationHelper(CInterpolationHelper* mem)
     {
         return (CInterpolationHelper*)NativeHandle.Bind(mem, new InterpolationHelper());
     }

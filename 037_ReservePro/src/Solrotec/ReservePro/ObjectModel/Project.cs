@@ -1205,7 +1205,7 @@ namespace Solrotec.ReservePro.ObjectModel
             {
                 if (helperPtr2 != null)
                 {
-                    helperPtr1 = Module1.dlw(helperPtr2);
+                    helperPtr1 = Module1.RPConstructInterpolationHelper(helperPtr2);
                 }
                 flag1 = true;
             }
