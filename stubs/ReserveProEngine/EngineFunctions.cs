@@ -903,7 +903,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>bind an interpolation helper to a project.</summary>
-    internal static void dlv(CInterpolationHelper* helper, CProject* p)
+    internal static void RPBindInterpolationHelper(CInterpolationHelper* helper, CProject* p)
     {
         NativeHandle.Get<InterpolationHelper>(helper).Project = P(p);
     }

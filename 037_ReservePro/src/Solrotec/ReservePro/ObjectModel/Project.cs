@@ -1221,7 +1221,7 @@ namespace Solrotec.ReservePro.ObjectModel
             }
             // This line binds the new helper to this project. It runs outside the try block, so a
             // failure here does not free the helper.
-            Module1.dlv(helperPtr1, project1);
+            Module1.RPBindInterpolationHelper(helperPtr1, project1);
             GC.KeepAlive(this);
             return helperPtr1;
         }
