@@ -1,6 +1,6 @@
 // Stand-in for the native ReservePro engine (compiled into 037): the engine functions the C++/CLI
 // glue calls, as static members of Module1 (the names the glue uses: RPLoadFile, RPCreateFile,
-// the short-named project operations, the CFormula/CMethod/CScalar getters), over the in-memory
+// the project operations, the CFormula/CMethod/CScalar getters), over the in-memory
 // projects of EngineModel.cs and EngineObjects.cs. Native pointers are opaque handles
 // (NativeHandle.cs). Results the stand-in cannot compute throw EngineUnavailableException.
 using System;
