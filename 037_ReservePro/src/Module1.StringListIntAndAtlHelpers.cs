@@ -185,13 +185,13 @@ internal partial class Module1
         // The cap at line 168 is ulong.MaxValue / 2, so this product is at most
         // 18446744073709551614 and never wraps.
         var num = _Count * 2;
-        // Requests of 4096 bytes or more go through byu and smaller ones through @new. A zero
+        // Requests of 4096 bytes or more go through AllocateLargeBlock and smaller ones through @new. A zero
         // count gives null rather than a zero-byte block. For example, 100 elements of 2 bytes is
-        // 200 bytes and uses @new, while 2048 elements is exactly 4096 bytes and uses byu.
+        // 200 bytes and uses @new, while 2048 elements is exactly 4096 bytes and uses AllocateLargeBlock.
         void* result;
         if (num >= 4096)
         {
-            result = byu(num);
+            result = AllocateLargeBlock(num);
         }
         else
         {
@@ -218,7 +218,7 @@ internal partial class Module1
         void* result;
         if (num >= 4096)
         {
-            result = byu(num);
+            result = AllocateLargeBlock(num);
         }
         else
         {
@@ -278,7 +278,7 @@ internal partial class Module1
         void* result;
         if (num >= 4096)
         {
-            result = byu(num);
+            result = AllocateLargeBlock(num);
         }
         else
         {
@@ -660,10 +660,10 @@ internal partial class Module1
         var num = _Count * 4;
         void* result;
         // The same 4096-byte split applies as in the other allocators. For example, 1023 ints
-        // (4092 bytes) use @new and 1024 ints (4096 bytes) use byu.
+        // (4092 bytes) use @new and 1024 ints (4096 bytes) use AllocateLargeBlock.
         if (num >= 4096)
         {
-            result = byu(num);
+            result = AllocateLargeBlock(num);
         }
         else
         {

@@ -153,7 +153,7 @@ internal partial class Module1
         void* memory;
         if (_Count >= 4096uL)
         {
-            memory = byu(_Count);
+            memory = AllocateLargeBlock(_Count);
         }
         else if (_Count != 0)
         {
@@ -204,7 +204,7 @@ internal partial class Module1
     {
         if (_Bytes >= 4096uL)
         {
-            return byu(_Bytes);
+            return AllocateLargeBlock(_Bytes);
         }
         if (_Bytes != 0)
         {
@@ -435,7 +435,7 @@ internal partial class Module1
         void* memory;
         if (bytes >= 4096uL)
         {
-            memory = byu(bytes);
+            memory = AllocateLargeBlock(bytes);
         }
         else if (bytes != 0)
         {
@@ -656,7 +656,7 @@ internal partial class Module1
         void* memory;
         if (bytes >= 4096uL)
         {
-            memory = byu(bytes);
+            memory = AllocateLargeBlock(bytes);
         }
         else if (bytes != 0)
         {

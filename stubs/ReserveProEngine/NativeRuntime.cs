@@ -31,7 +31,7 @@ internal unsafe partial class Module1
     internal static void delete(void* p, ulong size) => delete(p);
 
     /// <summary>Large-block allocation of the standard library.</summary>
-    internal static void* byu(ulong size) => @new(size);
+    internal static void* AllocateLargeBlock(ulong size) => @new(size);
 
     internal static void* memmove(void* destination, void* source, ulong count)
     {
