@@ -129,7 +129,7 @@ internal partial class Module1
     {
         if (_Count > 9223372036854775807ul)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         // The count is capped first so that doubling cannot wrap past 64 bits.
         return _Count * 2;
@@ -180,7 +180,7 @@ internal partial class Module1
     {
         if (_Count > 9223372036854775807ul)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         // The cap at line 168 is ulong.MaxValue / 2, so this product is at most
         // 18446744073709551614 and never wraps.
@@ -207,10 +207,10 @@ internal partial class Module1
     internal static unsafe std.StringAllocator* AllocateBlockBuffer(std.NodeAllocator* self, ulong _Count)
     {
         // The cap is ulong.MaxValue / 24, rounded down, so the byte count at line 195 cannot wrap.
-        // Larger counts go to bwx instead.
+        // Larger counts go to ThrowAllocationTooLarge instead.
         if (_Count > 768614336404564650ul)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         // The limit keeps the multiply inside 64 bits: 768614336404564650 * 24 =
         // 18446744073709551600, just under ulong.MaxValue, and one more element would wrap.
@@ -272,7 +272,7 @@ internal partial class Module1
     {
         if (_Count > 768614336404564650ul)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         var num = _Count * 24;
         void* result;
@@ -336,7 +336,7 @@ internal partial class Module1
     {
         if (_Count > 768614336404564650ul)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         // This is capped at ulong.MaxValue / 24 so the 24-byte element size cannot wrap the
         // result.
@@ -635,7 +635,7 @@ internal partial class Module1
     {
         if (_Count > 4611686018427387903ul)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         // This is capped at ulong.MaxValue / 4 so the 4-byte int size cannot wrap the result.
         return _Count * 4;
@@ -653,7 +653,7 @@ internal partial class Module1
     {
         if (_Count > 4611686018427387903ul)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         // The cap at line 601 is ulong.MaxValue / 4, so this product is at most
         // 18446744073709551612 and never wraps.

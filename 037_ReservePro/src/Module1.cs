@@ -426,10 +426,10 @@ internal partial class Module1
     internal unsafe static double* AllocateDoubles(std.DoubleIterator* self, ulong _Count)
     {
         // Guards the multiply below: above this count, count times 8 would overflow 64 bits, so
-        // bwx is called instead of allocating a short block.
+        // ThrowAllocationTooLarge is called instead of allocating a short block.
         if (_Count > 2305843009213693951uL)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         ulong bytes = _Count * 8;
         void* memory;
@@ -493,7 +493,7 @@ internal partial class Module1
     {
         if (_Count > 2305843009213693951uL)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         return _Count * 8;
     }
@@ -650,7 +650,7 @@ internal partial class Module1
         // in 64 bits.
         if (_Count > 1537228672809129301uL)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         ulong bytes = _Count * 12;
         void* memory;
@@ -697,7 +697,7 @@ internal partial class Module1
     {
         if (_Count > 1537228672809129301uL)
         {
-            bwx();
+            ThrowAllocationTooLarge();
         }
         return _Count * 12;
     }

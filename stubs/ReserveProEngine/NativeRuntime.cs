@@ -43,7 +43,7 @@ internal unsafe partial class Module1
 
     #region C runtime and Win32
 
-    internal static void bwx() => throw new OutOfMemoryException("vector too long");
+    internal static void ThrowAllocationTooLarge() => throw new OutOfMemoryException("vector too long");
     internal static void _invalid_parameter_noinfo() => throw NoRuntime(nameof(_invalid_parameter_noinfo));
     internal static int* _errno() => throw NoRuntime(nameof(_errno));
     internal static int csf(void* destination, ulong destinationSize, void* source, ulong count) => throw NoRuntime("memmove_s");
