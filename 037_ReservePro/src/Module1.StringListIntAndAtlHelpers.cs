@@ -740,7 +740,7 @@ internal partial class Module1
         var num = default(int);
         // This returns 0 on success. On failure it returns the last error converted as in
         // HRESULT_FROM_WIN32.
-        if (EnterCriticalSectionEx((_RTL_CRITICAL_SECTION*)self, 0u, 0u) == 0)
+        if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)self, 0u, 0u) == 0)
         {
             error = GetLastError();
             uint x;

@@ -53,7 +53,7 @@ internal unsafe partial class Module1
     internal static void czr() => throw NoRuntime(nameof(czr));
     internal static void RaiseException(uint code, uint flags, uint argumentCount, ulong* arguments) => throw NoRuntime(nameof(RaiseException));
     internal static uint GetLastError() => throw NoRuntime(nameof(GetLastError));
-    internal static int EnterCriticalSectionEx(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags) => throw NoRuntime("InitializeCriticalSectionEx");
+    internal static int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags) => throw NoRuntime("InitializeCriticalSectionEx");
     internal static void DeleteCriticalSection(_RTL_CRITICAL_SECTION* section) => throw NoRuntime(nameof(DeleteCriticalSection));
     internal static void __ExceptionPtrDestroy(exception_ptr* p) => throw NoRuntime(nameof(__ExceptionPtrDestroy));
     internal static void __ExceptionPtrCopy(exception_ptr* p, exception_ptr* other) => throw NoRuntime(nameof(__ExceptionPtrCopy));
