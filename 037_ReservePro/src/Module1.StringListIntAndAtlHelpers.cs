@@ -184,18 +184,18 @@ internal partial class Module1
         }
         // The cap at line 168 is ulong.MaxValue / 2, so this product is at most
         // 18446744073709551614 and never wraps.
-        var num = _Count * 2;
+        var bytes = _Count * 2;
         // Requests of 4096 bytes or more go through AllocateLargeBlock and smaller ones through @new. A zero
         // count gives null rather than a zero-byte block. For example, 100 elements of 2 bytes is
         // 200 bytes and uses @new, while 2048 elements is exactly 4096 bytes and uses AllocateLargeBlock.
         void* result;
-        if (num >= 4096)
+        if (bytes >= 4096)
         {
-            result = AllocateLargeBlock(num);
+            result = AllocateLargeBlock(bytes);
         }
         else
         {
-            result = (num != 0) ? @new(num) : null;
+            result = (bytes != 0) ? @new(bytes) : null;
         }
         return (short*)result;
     }
@@ -214,15 +214,15 @@ internal partial class Module1
         }
         // The limit keeps the multiply inside 64 bits: 768614336404564650 * 24 =
         // 18446744073709551600, just under ulong.MaxValue, and one more element would wrap.
-        var num = _Count * 24;
+        var bytes = _Count * 24;
         void* result;
-        if (num >= 4096)
+        if (bytes >= 4096)
         {
-            result = AllocateLargeBlock(num);
+            result = AllocateLargeBlock(bytes);
         }
         else
         {
-            result = (num != 0) ? @new(num) : null;
+            result = (bytes != 0) ? @new(bytes) : null;
         }
         return (std.StringAllocator*)result;
     }
@@ -274,15 +274,15 @@ internal partial class Module1
         {
             ThrowAllocationTooLarge();
         }
-        var num = _Count * 24;
+        var bytes = _Count * 24;
         void* result;
-        if (num >= 4096)
+        if (bytes >= 4096)
         {
-            result = AllocateLargeBlock(num);
+            result = AllocateLargeBlock(bytes);
         }
         else
         {
-            result = (num != 0) ? @new(num) : null;
+            result = (bytes != 0) ? @new(bytes) : null;
         }
         return (std.NodePointer*)result;
     }
@@ -657,17 +657,17 @@ internal partial class Module1
         }
         // The cap at line 601 is ulong.MaxValue / 4, so this product is at most
         // 18446744073709551612 and never wraps.
-        var num = _Count * 4;
+        var bytes = _Count * 4;
         void* result;
         // The same 4096-byte split applies as in the other allocators. For example, 1023 ints
         // (4092 bytes) use @new and 1024 ints (4096 bytes) use AllocateLargeBlock.
-        if (num >= 4096)
+        if (bytes >= 4096)
         {
-            result = AllocateLargeBlock(num);
+            result = AllocateLargeBlock(bytes);
         }
         else
         {
-            result = (num != 0) ? @new(num) : null;
+            result = (bytes != 0) ? @new(bytes) : null;
         }
         return (int*)result;
     }
