@@ -737,7 +737,7 @@ internal partial class Module1
     internal static unsafe int InitializeCriticalSectionChecked(ATL.CComCriticalSection* self)
     {
         uint error = default(uint);
-        var num = default(int);
+        var hr = default(int);
         // This returns 0 on success. On failure it returns the last error converted as in
         // HRESULT_FROM_WIN32.
         if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)self, 0u, 0u) == 0)
@@ -752,9 +752,9 @@ internal partial class Module1
             {
                 x = error;
             }
-            num = (int)x;
+            hr = (int)x;
         }
-        return num;
+        return hr;
     }
 
     internal static unsafe int DeleteCriticalSectionChecked(ATL.CComCriticalSection* self)
