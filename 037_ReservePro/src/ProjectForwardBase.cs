@@ -21,27 +21,27 @@ internal abstract class ProjectForwardBase
 		}
 		// The array is sized from the count read above, so the collection must not change while
 		// the loop runs.
-		int[] array = new int[count];
-		int num = 0;
+		int[] results = new int[count];
+		int index = 0;
 		foreach (Project project in XEngine.m_projects)
 		{
-			array[num++] = this.Execute(project);
+			results[index++] = this.Execute(project);
 		}
 		// Every project runs and its result is stored, but only the first project's result is
 		// returned; with several open projects the others are not compared here.
-		return array[0];
+		return results[0];
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	protected virtual bool RESULTS_ARE_CONSISTENT(int[] values)
 	{
-		int num2 = values.Length;
-		if (0 < num2)
+		int count = values.Length;
+		if (0 < count)
 		{
-			int num3 = values[0];
-			for (int num = 0; num < num2; num++)
+			int first = values[0];
+			for (int index = 0; index < count; index++)
 			{
-				if (num3 != values[num])
+				if (first != values[index])
 				{
 					return false;
 				}
