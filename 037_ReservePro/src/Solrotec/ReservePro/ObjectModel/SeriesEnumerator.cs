@@ -29,15 +29,15 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             // Count is read on every call, so enumeration ends at the series' current length.
             // Example: Count 3 yields indexes 0, 1 and 2, and the fourth call returns false.
-            var num = series.Count;
-            var num2 = current;
-            if (num2 > num)
+            var count = series.Count;
+            var position = current;
+            if (position > count)
             {
                 return false;
             }
             else
             {
-                current = num2 + 1;
+                current = position + 1;
                 return current < series.Count;
             }
         }
