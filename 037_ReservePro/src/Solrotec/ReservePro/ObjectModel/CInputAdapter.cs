@@ -223,10 +223,10 @@ namespace Solrotec.ReservePro.ObjectModel
                 linked.BeginUpdate();
                 try
                 {
-                    for (int num = 0; num < ExposureCount; num++)
+                    for (int exposure = 0; exposure < ExposureCount; exposure++)
                     {
-                        var val = GetCumulativeValue(num, 0);
-                        linked.SetCumulativeValue(num, val);
+                        var val = GetCumulativeValue(exposure, 0);
+                        linked.SetCumulativeValue(exposure, val);
                     }
                 }
                 finally
