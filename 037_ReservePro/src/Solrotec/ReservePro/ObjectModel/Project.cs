@@ -103,7 +103,7 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             CInputAdapterBase adapter;
             CatalogItem item1;
-            int num2;
+            int adapterId;
             adapter = null;
             item1 = this.GetCatalogEntry(Module1.DelGraphIDOf(id), DataObjectType.DO_CINPUT);
             if (object.ReferenceEquals(item1, null))
@@ -111,22 +111,22 @@ namespace Solrotec.ReservePro.ObjectModel
                 GC.KeepAlive(this);
                 return null;
             }
-            num2 = Module1.DelGraphIDOf(item1.Id);
+            adapterId = Module1.DelGraphIDOf(item1.Id);
             adapter = null;
             // Adapters are cached per project under the id with its graph part removed. Repeated
             // calls for one table return the same instance until it is deleted or the project is
             // disposed.
-            if (this.m_inputs.TryGetValue(num2, out adapter))
+            if (this.m_inputs.TryGetValue(adapterId, out adapter))
             {
                 GC.KeepAlive(this);
                 return adapter;
             }
-            adapter = new CInputAdapter(this, num2);
+            adapter = new CInputAdapter(this, adapterId);
             // An adapter is cached only after it connects. One that fails to connect is disposed
             // and null is returned, so failures are never cached.
             if (((CInputAdapter)adapter).Connect(true))
             {
-                this.m_inputs[num2] = adapter;
+                this.m_inputs[adapterId] = adapter;
                 GC.KeepAlive(this);
                 return adapter;
             }
@@ -152,7 +152,7 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             CInputAdapterBase adapter;
             CatalogItem item1;
-            int num2;
+            int adapterId;
             adapter = null;
             item1 = this.GetCatalogEntry(Module1.DelGraphIDOf(id), DataObjectType.DO_CSCALAR);
             if (object.ReferenceEquals(item1, null))
@@ -160,17 +160,17 @@ namespace Solrotec.ReservePro.ObjectModel
                 GC.KeepAlive(this);
                 return null;
             }
-            num2 = Module1.DelGraphIDOf(item1.Id);
+            adapterId = Module1.DelGraphIDOf(item1.Id);
             adapter = null;
-            if (this.m_inputs.TryGetValue(num2, out adapter))
+            if (this.m_inputs.TryGetValue(adapterId, out adapter))
             {
                 GC.KeepAlive(this);
                 return adapter;
             }
-            adapter = new CScalarAdapter(this, num2);
+            adapter = new CScalarAdapter(this, adapterId);
             if (((CScalarAdapter)adapter).Connect())
             {
-                this.m_inputs[num2] = adapter;
+                this.m_inputs[adapterId] = adapter;
                 GC.KeepAlive(this);
                 return adapter;
             }
@@ -191,7 +191,7 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             CMethodAdapter adapter;
             CatalogItem item1;
-            int num2;
+            int adapterId;
             adapter = null;
             item1 = this.GetCatalogEntry(Module1.DelGraphIDOf(id), DataObjectType.DO_METHOD);
             if (object.ReferenceEquals(item1, null))
@@ -201,14 +201,14 @@ namespace Solrotec.ReservePro.ObjectModel
             }
             // Methods are keyed by the full catalog id, without the graph part removed. This
             // differs from inputs and exhibits.
-            num2 = item1.Id;
+            adapterId = item1.Id;
             adapter = null;
-            if (this.m_methods.TryGetValue(num2, out adapter))
+            if (this.m_methods.TryGetValue(adapterId, out adapter))
             {
                 GC.KeepAlive(this);
                 return adapter;
             }
-            adapter = new CMethodAdapter(this, num2);
+            adapter = new CMethodAdapter(this, adapterId);
             // With lazyConnect set, the adapter is cached without connecting. Callers must then
             // connect it before use.
             if (!lazyConnect && !adapter.Connect())
@@ -220,7 +220,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 GC.KeepAlive(this);
                 return null;
             }
-            this.m_methods[num2] = adapter;
+            this.m_methods[adapterId] = adapter;
             GC.KeepAlive(this);
             return adapter;
         }
@@ -239,7 +239,7 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             CInputAdapterBase adapter;
             CatalogItem item1;
-            int num2;
+            int adapterId;
             adapter = null;
             id = Module1.DelGraphIDOf(id);
             // Ids of 1000 or less are accepted without any type check. Larger ids must have data
@@ -266,17 +266,17 @@ namespace Solrotec.ReservePro.ObjectModel
             // example, 201000012 becomes 1000012. It shares the m_inputs dictionary with ordinary
             // inputs, so this offset keeps its key distinct from the method's own id, which is
             // cached in m_methods.
-            num2 = item1.Id - 200000000;
+            adapterId = item1.Id - 200000000;
             adapter = null;
-            if (this.m_inputs.TryGetValue(num2, out adapter))
+            if (this.m_inputs.TryGetValue(adapterId, out adapter))
             {
                 GC.KeepAlive(this);
                 return adapter;
             }
-            adapter = new CInputAdapter(this, num2);
+            adapter = new CInputAdapter(this, adapterId);
             if (((CInputAdapter)adapter).Connect(true))
             {
-                this.m_inputs[num2] = adapter;
+                this.m_inputs[adapterId] = adapter;
                 GC.KeepAlive(this);
                 return adapter;
             }
@@ -297,7 +297,7 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             CMethodAdapter adapter;
             CatalogItem item1;
-            int num2;
+            int adapterId;
             CMethodAdapter m1;
             adapter = null;
             item1 = this.GetCatalogEntry(Module1.DelGraphIDOf(id), DataObjectType.DO_REPORT);
@@ -306,9 +306,9 @@ namespace Solrotec.ReservePro.ObjectModel
                 GC.KeepAlive(this);
                 return null;
             }
-            num2 = item1.Id;
+            adapterId = item1.Id;
             adapter = null;
-            if (this.m_methods.TryGetValue(num2, out adapter))
+            if (this.m_methods.TryGetValue(adapterId, out adapter))
             {
                 GC.KeepAlive(this);
                 return adapter;
@@ -317,11 +317,11 @@ namespace Solrotec.ReservePro.ObjectModel
             // methods. A given id therefore resolves to whichever adapter was created first.
             if (this.IsSummaryReport(id))
             {
-                m1 = new CSummaryReportAdapter(this, num2);
+                m1 = new CSummaryReportAdapter(this, adapterId);
             }
             else
             {
-                m1 = new CMethodAdapter(this, num2);
+                m1 = new CMethodAdapter(this, adapterId);
             }
             adapter = m1;
             if (!lazyConnect && !m1.Connect())
@@ -333,7 +333,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 GC.KeepAlive(this);
                 return null;
             }
-            this.m_methods[num2] = adapter;
+            this.m_methods[adapterId] = adapter;
             GC.KeepAlive(this);
             return adapter;
         }
@@ -352,7 +352,7 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             CExhibitAdapter adapter;
             CatalogItem item1;
-            int num2;
+            int adapterId;
             adapter = null;
             item1 = this.GetCatalogEntry(Module1.DelGraphIDOf(id), DataObjectType.DO_EXHIBIT);
             if (object.ReferenceEquals(item1, null))
@@ -360,17 +360,17 @@ namespace Solrotec.ReservePro.ObjectModel
                 GC.KeepAlive(this);
                 return null;
             }
-            num2 = Module1.DelGraphIDOf(item1.Id);
+            adapterId = Module1.DelGraphIDOf(item1.Id);
             adapter = null;
-            if (this.m_exhibits.TryGetValue(num2, out adapter))
+            if (this.m_exhibits.TryGetValue(adapterId, out adapter))
             {
                 GC.KeepAlive(this);
                 return adapter;
             }
-            adapter = new CExhibitAdapter(this, num2);
+            adapter = new CExhibitAdapter(this, adapterId);
             if (adapter.Connect())
             {
-                this.m_exhibits[num2] = adapter;
+                this.m_exhibits[adapterId] = adapter;
                 GC.KeepAlive(this);
                 return adapter;
             }
