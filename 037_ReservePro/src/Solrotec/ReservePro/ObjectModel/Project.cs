@@ -550,7 +550,7 @@ namespace Solrotec.ReservePro.ObjectModel
             IInputAdapter adapter5;
             IInputAdapter adapter6;
             IInputAdapter adapter7;
-            int num1;
+            int columnCount;
             // The resize runs when the stored count, or the count read back from the payment
             // pattern table, differs from numcols, or when forceUpdate is set. Passing the current
             // count with forceUpdate false does nothing and raises no shape event.
@@ -560,46 +560,46 @@ namespace Solrotec.ReservePro.ObjectModel
                 // The total column count is the development periods plus the extrapolation
                 // periods. For example, 10 development periods with 5 extrapolation periods gives
                 // 15 columns.
-                num1 = ((int)(this.m_numdevprds)) + numcols;
+                columnCount = ((int)(this.m_numdevprds)) + numcols;
                 adapter1 = this.GetInput(101000801);
                 if ((adapter1 != null) && (adapter1.IsResizable))
                 {
-                    adapter1.Resize(1, num1);
+                    adapter1.Resize(1, columnCount);
                 }
                 adapter2 = this.GetInput(101000476);
                 if ((adapter2 != null) && (adapter2.IsResizable))
                 {
-                    adapter2.Resize(1, num1);
+                    adapter2.Resize(1, columnCount);
                 }
                 adapter3 = this.GetInput(101000477);
                 if ((adapter3 != null) && (adapter3.IsResizable))
                 {
-                    adapter3.Resize(1, num1);
+                    adapter3.Resize(1, columnCount);
                 }
                 adapter4 = this.GetInput(101000478);
                 if ((adapter4 != null) && (adapter4.IsResizable))
                 {
-                    adapter4.Resize(1, num1);
+                    adapter4.Resize(1, columnCount);
                 }
                 adapter5 = this.GetInput(101000125);
                 if ((adapter5 != null) && (adapter5.IsResizable))
                 {
-                    adapter5.Resize(1, num1);
+                    adapter5.Resize(1, columnCount);
                 }
                 adapter6 = this.GetInput(101000450);
                 if ((adapter6 != null) && (adapter6.IsResizable))
                 {
-                    adapter6.Resize(1, num1);
+                    adapter6.Resize(1, columnCount);
                 }
                 adapter7 = this.GetInput(101000451);
                 if ((adapter7 != null) && (adapter7.IsResizable))
                 {
-                    adapter7.Resize(1, num1);
+                    adapter7.Resize(1, columnCount);
                 }
                 // The row arrays are resized to the same column count so they stay aligned with
                 // the pattern tables. This happens before the shape event, so subscribers see
                 // tables that already have the new size.
-                this.ResizeResizableRowArrays(num1, clearData);
+                this.ResizeResizableRowArrays(columnCount, clearData);
                 // Only the extrapolation flag is raised here, which tells subscribers that the
                 // exposure and development shape did not change.
                 this.OnShapeChange(false, false, false, true);
@@ -728,38 +728,38 @@ namespace Solrotec.ReservePro.ObjectModel
 
         internal void ResizeResizableRowArrays(int numcols, [MarshalAs(UnmanagedType.U1)] bool clearData)
         {
-            int num1;
+            int rowArrayId;
             IInputAdapter adapter1;
-            num1 = 201000501;
+            rowArrayId = 201000501;
             // This walks every id from 201000501 to 201000995 inclusive, 495 ids in all. Ids with
             // no catalog entry, or whose table is not resizable, are skipped.
             do
             {
-                adapter1 = this.GetInput(num1);
+                adapter1 = this.GetInput(rowArrayId);
                 if (((adapter1 != null) && (adapter1.IsResizable)))
                 {
                     adapter1.Resize(1, numcols);
                 }
-                num1 = (num1 + 1);
+                rowArrayId = (rowArrayId + 1);
             }
-            while (num1 <= 201000995);
+            while (rowArrayId <= 201000995);
         }
 
         internal unsafe int DeleteObject(int id)
         {
-            int num1;
+            int deleteResult;
             // A return of 0 from the native delete is treated as success. Only then are cached
             // adapters with this id removed and notified. On any other result the cache is left
             // untouched and the code is returned to the caller.
-            num1 = Module1.RPDeleteObject(this.m_hProject, id);
-            if ((0 == num1))
+            deleteResult = Module1.RPDeleteObject(this.m_hProject, id);
+            if ((0 == deleteResult))
             {
                 this.TryDisposeInput(id);
                 this.TryDisposeMethod(id);
                 this.TryDisposeExhibit(id);
             }
             GC.KeepAlive(this);
-            return num1;
+            return deleteResult;
         }
 
         internal void PublishDataStatusChanged(RpDataStatus status)
@@ -951,14 +951,14 @@ namespace Solrotec.ReservePro.ObjectModel
 
         public CatalogItem GetParentTable(CatalogItem ci)
         {
-            int num1;
+            int rpid;
             CatalogItem item1;
-            num1 = ci.Id;
+            rpid = ci.Id;
             // Only ids with data type 1 or 7 and data-object type 1 or 2 are mapped to a parent
             // exhibit. The lookup uses the last three digits of the id, the same as id % 1000.
             // Every other id, and any id whose exhibit is not in the catalog, returns the item
             // passed in.
-            if (((((1 == Module1.GetIDDataType(num1)) && ((1 == Module1.GetIDDOType(num1)) || (2 == Module1.GetIDDOType(num1)))) || ((7 == Module1.GetIDDataType(num1)) && ((1 == Module1.GetIDDOType(num1)) || (2 == Module1.GetIDDOType(num1))))) && (!object.ReferenceEquals((item1 = this.GetCatalogEntry((num1 - ((num1 / 1000) * 1000)), DataObjectType.DO_EXHIBIT)), null))))
+            if (((((1 == Module1.GetIDDataType(rpid)) && ((1 == Module1.GetIDDOType(rpid)) || (2 == Module1.GetIDDOType(rpid)))) || ((7 == Module1.GetIDDataType(rpid)) && ((1 == Module1.GetIDDOType(rpid)) || (2 == Module1.GetIDDOType(rpid))))) && (!object.ReferenceEquals((item1 = this.GetCatalogEntry((rpid - ((rpid / 1000) * 1000)), DataObjectType.DO_EXHIBIT)), null))))
             {
                 GC.KeepAlive(this);
                 return item1;
@@ -1166,16 +1166,16 @@ namespace Solrotec.ReservePro.ObjectModel
 
         internal static unsafe Project Create(ushort numexpprds, ushort expprdlength, ushort yrfirstexpprd, ushort intervalfirstexpprd, ushort numdevprds, ushort devprdlength, ushort nummonthsfirstdevprd, ushort lastcalprdmonth)
         {
-            int num1;
-            num1 = expprdlength;
+            int periodLength;
+            periodLength = expprdlength;
             // Both period lengths must be 1, 3, 6 or 12. Any other value returns null and no
             // native file is created.
-            if ((((1 != num1) && (3 != num1)) && ((6 != num1) && (12 != num1))))
+            if ((((1 != periodLength) && (3 != periodLength)) && ((6 != periodLength) && (12 != periodLength))))
             {
                 return null;
             }
-            num1 = devprdlength;
-            if ((((1 != num1) && (3 != num1)) && ((6 != num1) && (12 != num1))))
+            periodLength = devprdlength;
+            if ((((1 != periodLength) && (3 != periodLength)) && ((6 != periodLength) && (12 != periodLength))))
             {
                 return null;
             }
@@ -1186,11 +1186,11 @@ namespace Solrotec.ReservePro.ObjectModel
         internal unsafe CInterpolationHelper* GetInterpolationHelper()
         {
             CInterpolationHelper* helperPtr1;
-            bool flag1;
+            bool constructed;
             CProject* project1;
             CInterpolationHelper* helperPtr2;
             helperPtr1 = null;
-            flag1 = false;
+            constructed = false;
             project1 = this.m_hProject;
             if (project1 == null)
             {
@@ -1207,14 +1207,14 @@ namespace Solrotec.ReservePro.ObjectModel
                 {
                     helperPtr1 = Module1.RPConstructInterpolationHelper(helperPtr2);
                 }
-                flag1 = true;
+                constructed = true;
             }
             finally
             {
                 // This flag only becomes true once construction returns normally. Any exception
                 // before that point leaves it false, so the raw allocation is freed rather than
                 // leaked. A successful construction is never freed here.
-                if (!flag1)
+                if (!constructed)
                 {
                     Module1.delete((void*)helperPtr2, 272ul);
                 }
@@ -1231,16 +1231,16 @@ namespace Solrotec.ReservePro.ObjectModel
         /// </summary>
         internal unsafe int GetInterpolationCount()
         {
-            int num1;
+            int count;
             CProject* project1;
             project1 = this.m_hProject;
             if (project1 == null)
             {
                 return 0;
             }
-            num1 = Module1.RPGetInterpolationCount(project1);
+            count = Module1.RPGetInterpolationCount(project1);
             GC.KeepAlive(this);
-            return num1;
+            return count;
         }
 
         internal unsafe CDataObject* GetInterpolationResults(CExhibit* pNativeExhibit, int rowIndex)
@@ -1340,9 +1340,9 @@ namespace Solrotec.ReservePro.ObjectModel
         /// </summary>
         private void UpdateExcludingFirstRowFlag([MarshalAs(UnmanagedType.U1)] bool hasPriorRow, StatOptions statOpt)
         {
-            bool flag1;
+            bool excludeFirstRow;
             StatOptions options1;
-            flag1 = false;
+            excludeFirstRow = false;
             if (hasPriorRow)
             {
                 if (!object.ReferenceEquals(statOpt, null))
@@ -1353,11 +1353,11 @@ namespace Solrotec.ReservePro.ObjectModel
                 {
                     options1 = this.GetStatOptions();
                 }
-                flag1 = options1.ExcludeAPInStats;
+                excludeFirstRow = options1.ExcludeAPInStats;
             }
-            if ((flag1 != this.m_IsExcludingFirstRow))
+            if ((excludeFirstRow != this.m_IsExcludingFirstRow))
             {
-                this.m_IsExcludingFirstRow = flag1;
+                this.m_IsExcludingFirstRow = excludeFirstRow;
             }
         }
 
@@ -1605,7 +1605,7 @@ namespace Solrotec.ReservePro.ObjectModel
 
         private void UpdateSummaryReport(METHODTYPES oldType)
         {
-            int num1;
+            int reportId;
             CatalogItem item1;
             CMethodAdapter adapter1;
             adapter1 = null;
@@ -1615,27 +1615,27 @@ namespace Solrotec.ReservePro.ObjectModel
             {
                 case METHODTYPES.UNKNOWN:
                 {
-                    num1 = 12;
+                    reportId = 12;
                     break;
                 }
                 case METHODTYPES.CHAINLADDER:
                 {
-                    num1 = 21;
+                    reportId = 21;
                     break;
                 }
                 case METHODTYPES.CAPECOD:
                 {
-                    num1 = 3;
+                    reportId = 3;
                     break;
                 }
                 case METHODTYPES.BORNHUET:
                 {
-                    num1 = 28;
+                    reportId = 28;
                     break;
                 }
                 case METHODTYPES.BFCAPEDCOD:
                 {
-                    num1 = 56;
+                    reportId = 56;
                     break;
                 }
                 default:
@@ -1643,7 +1643,7 @@ namespace Solrotec.ReservePro.ObjectModel
                     return;
                 }
             }
-            item1 = this.GetCatalogEntry(num1, DataObjectType.DO_REPORT);
+            item1 = this.GetCatalogEntry(reportId, DataObjectType.DO_REPORT);
             if (!object.ReferenceEquals(item1, null))
             {
                 adapter1 = null;
