@@ -984,15 +984,13 @@ namespace Solrotec.ReservePro.ObjectModel
         public unsafe CDataObject* GetInterpolatedFactors(EXHIBITTYPE exhibitType, CDataObject* pDF, int iFirstPeriod, int iPeriodLen)
         {
             CProject* project1;
-            InvalidOperationException exception1;
             CDataObject* object1;
             project1 = this.m_hProject;
             // A released or never-created project throws here instead of passing a null handle to
             // native code.
             if (project1 == null)
             {
-                exception1 = new InvalidOperationException();
-                throw exception1;
+                throw new InvalidOperationException();
             }
             object1 = Module1.RPGetInterpolatedFactors(project1, exhibitType, pDF, iFirstPeriod, iPeriodLen);
             GC.KeepAlive(this);
@@ -1002,13 +1000,11 @@ namespace Solrotec.ReservePro.ObjectModel
         public unsafe CDataObject* GetInterpolatedFactorsForPPA(ENUM_CURVE_TYPE curveType, CDataObject* pDF, int iFirstPeriod, int iPeriodLen)
         {
             CProject* project1;
-            InvalidOperationException exception1;
             CDataObject* object1;
             project1 = this.m_hProject;
             if (project1 == null)
             {
-                exception1 = new InvalidOperationException();
-                throw exception1;
+                throw new InvalidOperationException();
             }
             object1 = Module1.RPGetInterpolatedFactorsForPPA(project1, curveType, pDF, iFirstPeriod, iPeriodLen);
             GC.KeepAlive(this);
@@ -1018,12 +1014,10 @@ namespace Solrotec.ReservePro.ObjectModel
         public unsafe void SetHistoricalFactorsSettings(InterpolationSelection selection)
         {
             CProject* project1;
-            InvalidOperationException exception1;
             project1 = this.m_hProject;
             if (project1 == null)
             {
-                exception1 = new InvalidOperationException();
-                throw exception1;
+                throw new InvalidOperationException();
             }
             Module1.RPSetHistoricalFactorsSettings(project1, (ENUM_CURVE_TYPE)selection.CurveType, (ENUM_INPUT_TYPE)selection.InputType);
             GC.KeepAlive(this);
@@ -1032,12 +1026,10 @@ namespace Solrotec.ReservePro.ObjectModel
         public unsafe void ClearWeights()
         {
             CProject* project1;
-            InvalidOperationException exception1;
             project1 = this.m_hProject;
             if (project1 == null)
             {
-                exception1 = new InvalidOperationException();
-                throw exception1;
+                throw new InvalidOperationException();
             }
             Module1.RPClearWeights(project1);
             GC.KeepAlive(this);
@@ -1046,12 +1038,10 @@ namespace Solrotec.ReservePro.ObjectModel
         public unsafe void RefreshFormulasWithGetWeightsFunction()
         {
             CProject* project1;
-            InvalidOperationException exception1;
             project1 = this.m_hProject;
             if (project1 == null)
             {
-                exception1 = new InvalidOperationException();
-                throw exception1;
+                throw new InvalidOperationException();
             }
             Module1.RPRefreshFormulasWithGetWeightsFunction(project1);
             GC.KeepAlive(this);
@@ -1060,12 +1050,10 @@ namespace Solrotec.ReservePro.ObjectModel
         public unsafe void UpdateWeight(int id1, int id2, int row, Double value)
         {
             CProject* project1;
-            InvalidOperationException exception1;
             project1 = this.m_hProject;
             if (project1 == null)
             {
-                exception1 = new InvalidOperationException();
-                throw exception1;
+                throw new InvalidOperationException();
             }
             Module1.RPUpdateWeight(project1, id1, id2, row, value);
             GC.KeepAlive(this);
@@ -1246,13 +1234,11 @@ namespace Solrotec.ReservePro.ObjectModel
         internal unsafe CDataObject* GetInterpolationResults(CExhibit* pNativeExhibit, int rowIndex)
         {
             CProject* project1;
-            InvalidOperationException exception1;
             CDataObject* object1;
             project1 = this.m_hProject;
             if (project1 == null)
             {
-                exception1 = new InvalidOperationException();
-                throw exception1;
+                throw new InvalidOperationException();
             }
             object1 = Module1.RPGetInterpolationResults(project1, pNativeExhibit, rowIndex);
             GC.KeepAlive(this);
@@ -1294,7 +1280,6 @@ namespace Solrotec.ReservePro.ObjectModel
         private CatalogItem GetItem(Dictionary<int, CatalogItem> catalog, Dictionary<int, string> namemap, int id)
         {
             CatalogItem item1;
-            int num1;
             string name1;
             item1 = null;
             // A catalog miss is filled once and then memoized in the supplied dictionary. An id
@@ -1313,8 +1298,7 @@ namespace Solrotec.ReservePro.ObjectModel
                     }
                     else
                     {
-                        num1 = id;
-                        name1 = num1.ToString();
+                        name1 = id.ToString();
                     }
                     item1 = new CatalogItem(id, name1, Module1.GetDataObjectType(id), null);
                     // Id 1010 alone gets scalar 803 attached as a child when it is built this way.
