@@ -561,37 +561,37 @@ namespace Solrotec.ReservePro.ObjectModel
                 // periods. For example, 10 development periods with 5 extrapolation periods gives
                 // 15 columns.
                 columnCount = ((int)(this.m_numdevprds)) + numcols;
-                adapter1 = this.GetInput(101000801);
+                adapter1 = this.GetInput(PaymentPatternTableRpid);
                 if ((adapter1 != null) && (adapter1.IsResizable))
                 {
                     adapter1.Resize(1, columnCount);
                 }
-                adapter2 = this.GetInput(101000476);
+                adapter2 = this.GetInput(AlaePaymentPatternTableRpid);
                 if ((adapter2 != null) && (adapter2.IsResizable))
                 {
                     adapter2.Resize(1, columnCount);
                 }
-                adapter3 = this.GetInput(101000477);
+                adapter3 = this.GetInput(SalvageAndSubrogationPaymentPatternTableRpid);
                 if ((adapter3 != null) && (adapter3.IsResizable))
                 {
                     adapter3.Resize(1, columnCount);
                 }
-                adapter4 = this.GetInput(101000478);
+                adapter4 = this.GetInput(InterestRateNetOfMarginPaymentPatternTableRpid);
                 if ((adapter4 != null) && (adapter4.IsResizable))
                 {
                     adapter4.Resize(1, columnCount);
                 }
-                adapter5 = this.GetInput(101000125);
+                adapter5 = this.GetInput(UlaePaymentPatternRpid);
                 if ((adapter5 != null) && (adapter5.IsResizable))
                 {
                     adapter5.Resize(1, columnCount);
                 }
-                adapter6 = this.GetInput(101000450);
+                adapter6 = this.GetInput(InputTable450Rpid);
                 if ((adapter6 != null) && (adapter6.IsResizable))
                 {
                     adapter6.Resize(1, columnCount);
                 }
-                adapter7 = this.GetInput(101000451);
+                adapter7 = this.GetInput(InputTable451Rpid);
                 if ((adapter7 != null) && (adapter7.IsResizable))
                 {
                     adapter7.Resize(1, columnCount);
