@@ -54,11 +54,11 @@ namespace Solrotec.ReservePro.ObjectModel
                 if (Module1.GetIDDataType(id) == 2
                     && (Module1.GetIDDOType(id) == 1 || Module1.GetIDDOType(id) == 2))
                 {
-                    entry = GetProject().GetCatalogEntry(id - id / 1000 * 1000, (DataObjectType)6000);
+                    entry = GetProject().GetCatalogEntry(id - id / 1000 * 1000, DataObjectType.DO_METHOD);
                 }
                 else
                 {
-                    entry = GetProject().GetCatalogEntry(id, (DataObjectType)1000);
+                    entry = GetProject().GetCatalogEntry(id, DataObjectType.DO_CINPUT);
                 }
 
                 GC.KeepAlive(this);
