@@ -60,7 +60,7 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             get
             {
-                return GetProject().GetCatalogEntry(GetId(), (DataObjectType)5000).CatalogRef;
+                return GetProject().GetCatalogEntry(GetId(), DataObjectType.DO_EXHIBIT).CatalogRef;
             }
         }
 
