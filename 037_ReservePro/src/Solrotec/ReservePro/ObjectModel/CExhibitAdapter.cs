@@ -212,13 +212,13 @@ namespace Solrotec.ReservePro.ObjectModel
                 if (m_interpolatedResults != null)
                 {
                     m_interpolatedResults = null;
-                    ForceUpdate((RpUpdateType)0xFF01);
+                    ForceUpdate(RpUpdateType.InterpolationUpdated);
                 }
                 base.OnUpdateInternal(wParam, lParam);
             }
             else
             {
-                ForceUpdate((RpUpdateType)0xFF02);
+                ForceUpdate(RpUpdateType.InterpolatedFactorUpdated);
             }
         }
 
