@@ -484,16 +484,16 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
         /// <summary>
         /// Side objects are kept apart from the XML data and matched by key without regard to case.
         /// </summary>
-        private readonly Dictionary<string, object> _data2 = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, object> _objects = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         public void AddObject<T>(string key, T val)
         {
-            _data2[key] = val;
+            _objects[key] = val;
         }
 
         public T GetObject<T>(string key)
         {
-            if (_data2.ContainsKey(key))
-                return (T)_data2[key];
+            if (_objects.ContainsKey(key))
+                return (T)_objects[key];
 
             return default;
         }
@@ -501,7 +501,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
         public bool TryGetObject<T>(string key, out T data)
         {
 #pragma warning disable CS8601 // Possible null reference assignment.
-            if (_data2.TryGetValue(key, out var obj))
+            if (_objects.TryGetValue(key, out var obj))
             {
                 data = (T)obj;
                 return true;
