@@ -790,16 +790,16 @@ namespace UDOCU
 
         private int GetNextId(IEnumerable<ABCatalogItem> children, string currentId)
         {
-            var id = children.Where(c => c.Id.ToString().Substring(6, 3) == currentId).FirstOrDefault();
-            if ((children.Count() == 0) || (id == null))
+            var child = children.Where(c => c.Id.ToString().Substring(6, 3) == currentId).FirstOrDefault();
+            if ((children.Count() == 0) || (child == null))
             {
                 return Int32.Parse(currentId);
             }
 
             for (int i = 501; i < 1000; i++)
             {
-                id = children.Where(c => c.Id.ToString().Substring(6, 3) == i.ToString()).FirstOrDefault();
-                if (id == null)
+                child = children.Where(c => c.Id.ToString().Substring(6, 3) == i.ToString()).FirstOrDefault();
+                if (child == null)
                 {
                     return i;
                 }
