@@ -107,7 +107,7 @@ namespace UDOCU
             {
                 return false;
             }
-            return _fdaDisplayTotals[(int)id % 1000];
+            return _fdaDisplayTotals[id % 1000];
         }
         private void StoreExtendedAriusProjectData(XDocument sourceNovusXml)
         {
