@@ -15,7 +15,7 @@ using ABFormulaNamespace = Belnevan.Client.Common.Formula.FormulaNamespace;
 using ABIFormulaNamespace = Belnevan.Client.Common.Interfaces.IFormulaNamespace;
 using NavigationTree = Solrotec.ReservePro.Service.Domain.NavigationTree;
 using Interface = Prirebex.Model.Interface;
-using MilIm = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 using Newtonsoft.Json;
 
 namespace UDOCU
@@ -215,10 +215,10 @@ namespace UDOCU
             bool? result = dlg.ShowDialog();
             if ((result == true) && (_selectedFile != dlg.FileName))
             {
-                MilIm.Cursor holdCursor = MilIm.Cursor.Current;
+                WinForms.Cursor holdCursor = WinForms.Cursor.Current;
                 try
                 {
-                    MilIm.Cursor.Current = MilIm.Cursors.WaitCursor;
+                    WinForms.Cursor.Current = WinForms.Cursors.WaitCursor;
                     lblFile.Text = string.Empty;
                     lblFile.Visibility = Visibility.Hidden;
                     _selectedFile = dlg.FileName;
@@ -226,7 +226,7 @@ namespace UDOCU
                 }
                 finally
                 {
-                    MilIm.Cursor.Current = holdCursor;
+                    WinForms.Cursor.Current = holdCursor;
                 }
             }
             var file = string.IsNullOrEmpty(_selectedFile) ? null : Path.GetDirectoryName(_selectedFile);
@@ -378,13 +378,13 @@ namespace UDOCU
 
         private void btnSelectDirectory_Click(object sender, RoutedEventArgs e)
         {
-            using (MilIm.FolderBrowserDialog dlg = new MilIm.FolderBrowserDialog())
+            using (WinForms.FolderBrowserDialog dlg = new WinForms.FolderBrowserDialog())
             {
                 if (lblFile.Text != null && !string.IsNullOrWhiteSpace(lblFile.Text.ToString()))
                 {
                     dlg.SelectedPath = Path.GetDirectoryName(lblFile.Text.ToString());
                 }
-                if (dlg.ShowDialog() == MilIm.DialogResult.OK)
+                if (dlg.ShowDialog() == WinForms.DialogResult.OK)
                 {
                     _selectedDirectory = dlg.SelectedPath;
                     this.PopulateProjects();
@@ -423,8 +423,8 @@ namespace UDOCU
         private void btnCopy_Click(object sender, RoutedEventArgs e)
         {
             Hashtable htIds = new Hashtable();
-            MilIm.Cursor holdCursor = MilIm.Cursor.Current;
-            MilIm.Cursor.Current = MilIm.Cursors.WaitCursor;
+            WinForms.Cursor holdCursor = WinForms.Cursor.Current;
+            WinForms.Cursor.Current = WinForms.Cursors.WaitCursor;
             try
             {
                 foreach (DataRowView item in grdUDOs.SelectedItems)
@@ -671,7 +671,7 @@ namespace UDOCU
             }
             finally
             {
-                MilIm.Cursor.Current = holdCursor;
+                WinForms.Cursor.Current = holdCursor;
             }
         }
 
