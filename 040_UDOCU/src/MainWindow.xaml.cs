@@ -613,10 +613,10 @@ namespace UDOCU
                                                 }
                                             }
                                         }
-                                        catch (Exception sd)
+                                        catch (Exception ex)
                                         {
                                             newRow[_NEW_ID] = _FAILED;
-                                            var exceptionMsg = sd.Message + AddTag(sd.InnerException);
+                                            var exceptionMsg = ex.Message + AddTag(ex.InnerException);
                                             if (Err.Length == 0)
                                             {
                                                 Err.Append(exceptionMsg);
