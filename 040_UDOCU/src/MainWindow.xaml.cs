@@ -616,7 +616,7 @@ namespace UDOCU
                                         catch (Exception ex)
                                         {
                                             newRow[_NEW_ID] = _FAILED;
-                                            var exceptionMsg = ex.Message + AddTag(ex.InnerException);
+                                            var exceptionMsg = ex.Message + FormatInnerMessages(ex.InnerException);
                                             if (Err.Length == 0)
                                             {
                                                 Err.Append(exceptionMsg);
@@ -779,11 +779,11 @@ namespace UDOCU
             return list;
         }
 
-        private string AddTag(Exception exception)
+        private string FormatInnerMessages(Exception exception)
         {
             if (exception != null && !string.IsNullOrWhiteSpace(exception.ToString()))
             {
-                return " | " + exception.Message + this.AddTag(exception.InnerException);
+                return " | " + exception.Message + this.FormatInnerMessages(exception.InnerException);
             }
             return string.Empty;
         }
