@@ -404,7 +404,7 @@ internal partial class Module1
 
     internal static unsafe void CopyMemoryChecked(void* _S1, ulong _S1max, void* _S2, ulong _N) => AfxCrtErrorCheck(CopyBytesSafely(_S1, _S1max, _S2, _N));
 
-    internal static unsafe void MoveMemoryChecked(void* _S1, ulong _S1max, void* _S2, ulong _N) => AfxCrtErrorCheck(csf(_S1, _S1max, _S2, _N));
+    internal static unsafe void MoveMemoryChecked(void* _S1, ulong _S1max, void* _S2, ulong _N) => AfxCrtErrorCheck(memmove_s(_S1, _S1max, _S2, _N));
 
     internal static unsafe void RaiseSehException(uint dwExceptionCode, uint dwExceptionFlags) => RaiseException(dwExceptionCode, dwExceptionFlags, 0u, null);
 

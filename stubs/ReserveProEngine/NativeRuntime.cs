@@ -46,7 +46,7 @@ internal unsafe partial class Module1
     internal static void ThrowAllocationTooLarge() => throw new OutOfMemoryException("vector too long");
     internal static void _invalid_parameter_noinfo() => throw NoRuntime(nameof(_invalid_parameter_noinfo));
     internal static int* _errno() => throw NoRuntime(nameof(_errno));
-    internal static int csf(void* destination, ulong destinationSize, void* source, ulong count) => throw NoRuntime("memmove_s");
+    internal static int memmove_s(void* destination, ulong destinationSize, void* source, ulong count) => throw NoRuntime("memmove_s");
     internal static int _atexit_m(delegate*<void> function) => throw NoRuntime(nameof(_atexit_m));
     internal static void csn() => throw NoRuntime(nameof(csn));
     internal static void czj() => throw NoRuntime(nameof(czj));
