@@ -396,7 +396,7 @@ internal partial class Module1
     {
         // A short read, returning fewer bytes than nCount, is treated as an error and raises an
         // archive exception rather than returning partial data.
-        if (dhq(archive, lpBuf, nCount) != nCount)
+        if (ReadArchive(archive, lpBuf, nCount) != nCount)
         {
             AfxThrowArchiveException(3, null);
         }

@@ -72,7 +72,7 @@ internal unsafe partial class Module1
     internal static void AfxThrowInvalidArgException() => throw new ArgumentException("Invalid argument (MFC).");
     internal static void AfxThrowOleException(int hr) => throw new COMException("OLE error", hr);
     internal static void AfxThrowArchiveException(int cause, char* fileName) => throw NoRuntime(nameof(AfxThrowArchiveException));
-    internal static uint dhq(CArchive* archive, void* buffer, uint count) => throw NoRuntime("CArchive::Read");
+    internal static uint ReadArchive(CArchive* archive, void* buffer, uint count) => throw NoRuntime("CArchive::Read");
     internal static void chj(jw* self) => throw NoRuntime("CHandle::Close");
 
     #endregion
