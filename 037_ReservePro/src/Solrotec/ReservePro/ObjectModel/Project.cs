@@ -298,7 +298,7 @@ namespace Solrotec.ReservePro.ObjectModel
             CMethodAdapter adapter;
             CatalogItem item1;
             int adapterId;
-            CMethodAdapter m1;
+            CMethodAdapter newAdapter;
             adapter = null;
             item1 = this.GetCatalogEntry(Module1.DelGraphIDOf(id), DataObjectType.DO_REPORT);
             if (object.ReferenceEquals(item1, null))
@@ -317,14 +317,14 @@ namespace Solrotec.ReservePro.ObjectModel
             // methods. A given id therefore resolves to whichever adapter was created first.
             if (this.IsSummaryReport(id))
             {
-                m1 = new CSummaryReportAdapter(this, adapterId);
+                newAdapter = new CSummaryReportAdapter(this, adapterId);
             }
             else
             {
-                m1 = new CMethodAdapter(this, adapterId);
+                newAdapter = new CMethodAdapter(this, adapterId);
             }
-            adapter = m1;
-            if (!lazyConnect && !m1.Connect())
+            adapter = newAdapter;
+            if (!lazyConnect && !newAdapter.Connect())
             {
                 if (!object.ReferenceEquals(adapter, null))
                 {
@@ -1429,7 +1429,7 @@ namespace Solrotec.ReservePro.ObjectModel
         private void OnTableDefinitionUpdated(int id)
         {
             CExhibitAdapter adapter1;
-            CMethodAdapter c1;
+            CMethodAdapter methodAdapter;
             adapter1 = null;
             CInputAdapterBase adapter2;
             adapter2 = null;
@@ -1437,10 +1437,10 @@ namespace Solrotec.ReservePro.ObjectModel
             {
                 adapter2.OnDefinitionChanged();
             }
-            c1 = null;
-            if (this.m_methods.TryGetValue(id, out c1))
+            methodAdapter = null;
+            if (this.m_methods.TryGetValue(id, out methodAdapter))
             {
-                c1.OnDefinitionChanged();
+                methodAdapter.OnDefinitionChanged();
             }
             adapter1 = null;
             if (this.m_exhibits.TryGetValue(id, out adapter1))
