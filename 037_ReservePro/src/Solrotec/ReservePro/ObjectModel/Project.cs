@@ -77,7 +77,6 @@ namespace Solrotec.ReservePro.ObjectModel
             CProject* project1;
             Layer layer1;
             Layer layer3;
-            Project project2;
             // The filename is passed to native code as a BSTR. It is freed right after the call,
             // so the native loader must not keep the pointer.
             ptr1 = Marshal.StringToBSTR(filename);
@@ -95,8 +94,7 @@ namespace Solrotec.ReservePro.ObjectModel
                 layer3 = Layer.Gross;
             }
             layer1 = layer3;
-            project2 = new Project(project1, (int)layer1);
-            return project2;
+            return new Project(project1, (int)layer1);
         }
 
         public IInputAdapter GetInput(int id)
@@ -424,9 +422,7 @@ namespace Solrotec.ReservePro.ObjectModel
 
         public void SetCumulativeData(int id, IDataTable source)
         {
-            IInputAdapter input1;
-            input1 = this.GetInput(id);
-            input1.SetCumulativeValues(source);
+            this.GetInput(id).SetCumulativeValues(source);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
