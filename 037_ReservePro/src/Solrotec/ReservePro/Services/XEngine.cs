@@ -466,8 +466,7 @@ namespace Solrotec.ReservePro.Services
                     uniform &= kvp.Value == null || kvp.Value.Count == 0;
                 }
             }
-            var result = new DependencyCollection(dependencies, uniform);
-            return result;
+            return new DependencyCollection(dependencies, uniform);
         }
 
         private static IEnumerable<int> FindDependents(Project project, int id)
