@@ -96,8 +96,7 @@ namespace Belnevan.Client.MIL.ServiceExecutionLayer
             Utilities util = new Utilities();
             // The site list is read from the run directory. The remembered account and site live
             // under ConfigurationDir.
-            string XML = util.ReadInitializationFile(Utilities.GetRunDirectory(true) + "ConfigurationData\\" + SITES_FILENAME);
-            return XML;
+            return util.ReadInitializationFile(Utilities.GetRunDirectory(true) + "ConfigurationData\\" + SITES_FILENAME);
             
         }
 
