@@ -256,10 +256,10 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphStyleManager.ViewModel
                 Title = "Arius style Export",
                 FileName = SelectionCursorStyle.Entry.Name
             };
-            bool? num = saveFileDialog.ShowDialog();
+            bool? dialogResult = saveFileDialog.ShowDialog();
             // ShowDialog returns null or false when the dialog is cancelled; only an explicit true
             // goes on to write the file.
-            bool valueOrDefault = num == true;
+            bool valueOrDefault = dialogResult == true;
             if (valueOrDefault)
             {
                 File.WriteAllText(path: saveFileDialog.FileName, contents: SelectionCursorStyle.Export());
@@ -280,8 +280,8 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphStyleManager.ViewModel
                 AddExtension = true,
                 Title = "Select file for style import"
             };
-            bool? num = openFileDialog.ShowDialog();
-            bool valueOrDefault = num == true;
+            bool? dialogResult = openFileDialog.ShowDialog();
+            bool valueOrDefault = dialogResult == true;
             if (!valueOrDefault)
             {
                 return;
