@@ -259,8 +259,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphStyleManager.ViewModel
             bool? dialogResult = saveFileDialog.ShowDialog();
             // ShowDialog returns null or false when the dialog is cancelled; only an explicit true
             // goes on to write the file.
-            bool valueOrDefault = dialogResult == true;
-            if (valueOrDefault)
+            if (dialogResult == true)
             {
                 File.WriteAllText(path: saveFileDialog.FileName, contents: SelectionCursorStyle.Export());
             }
@@ -281,8 +280,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphStyleManager.ViewModel
                 Title = "Select file for style import"
             };
             bool? dialogResult = openFileDialog.ShowDialog();
-            bool valueOrDefault = dialogResult == true;
-            if (!valueOrDefault)
+            if (dialogResult != true)
             {
                 return;
             }
@@ -312,8 +310,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphStyleManager.ViewModel
             {
                 // Each stashed entry wraps style.SourceModel in a new adapter, so later edits made
                 // through the live adapters are not meant to reach the stash.
-                IStyleConfigModelAdapter item = new StyleConfigModelAdapter(style.SourceModel);
-                _stash.Add(item);
+                _stash.Add(new StyleConfigModelAdapter(style.SourceModel));
             }
         }
 
