@@ -220,13 +220,13 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphStyleManager.ViewModel
         /// </summary>
         public void UpdateStylesBack()
         {
-            List<IStyleConfigModelAdapter> list = (from x in StylesRepository.Styles
+            List<IStyleConfigModelAdapter> toRemove = (from x in StylesRepository.Styles
                                                    where Styles.All((IStyleConfigModelAdapter y) => y.Entry.Id != x.Entry.Id)
                                                    select x).ToList();
             List<IStyleConfigModelAdapter> toAdd = (from x in Styles
                                                     where StylesRepository.Styles.All((IStyleConfigModelAdapter y) => y.Entry.Id != x.Entry.Id)
                                                     select x).ToList();
-            foreach (IStyleConfigModelAdapter style in list)
+            foreach (IStyleConfigModelAdapter style in toRemove)
             {
                 StylesRepository.Styles.Remove(style);
             }
