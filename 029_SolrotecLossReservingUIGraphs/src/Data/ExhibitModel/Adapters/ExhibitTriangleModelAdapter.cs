@@ -156,8 +156,8 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
         {
             if (!this.MappedToColumn.HasValue)
             {
-                int num = this.SourceModel.ExposureAxis.Count;
-                this.IsEnabled = this.RowIndex >= num - (this.DisplaySettings.NumChartRecentRows ?? num);
+                int exposureCount = this.SourceModel.ExposureAxis.Count;
+                this.IsEnabled = this.RowIndex >= exposureCount - (this.DisplaySettings.NumChartRecentRows ?? exposureCount);
             }
         }
 
