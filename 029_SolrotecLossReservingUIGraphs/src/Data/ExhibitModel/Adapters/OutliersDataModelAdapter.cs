@@ -98,10 +98,10 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
 
                 // Excluded rows arrive as NaN and are dropped here, so the fences come only from
                 // included, non-zero values within the recent window.
-                var ala = values.Last(step).Where(a => !double.IsNaN(a) && !a.AboutEqual(0)).ToArray();
+                var recentValues = values.Last(step).Where(a => !double.IsNaN(a) && !a.AboutEqual(0)).ToArray();
 
                 // We calculate percentile with custom formula
-                var percentileFn = Statistics.QuantileCustomFunc(ala, QuantileDefinition.R6);
+                var percentileFn = Statistics.QuantileCustomFunc(recentValues, QuantileDefinition.R6);
 
                 var highPerc = percentileFn(0.75D);
                 var lowPerc = percentileFn(0.25D);
@@ -112,7 +112,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
                 var lFence = lowPerc - maxSpread;
 
                 // With fewer than three values no point is flagged.
-                if (ala.Length > 2)
+                if (recentValues.Length > 2)
                 {
                     var currentColumn = i;
 
