@@ -194,9 +194,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
         public bool CanExclude(int row, int col)
         {
             // Cells inside a smoothing range cannot be excluded.
-            var res = !SourceModel.IsInASmoothingRange(ExhibitBlockType.MainBlock, row, col);
-
-            return res;
+            return !SourceModel.IsInASmoothingRange(ExhibitBlockType.MainBlock, row, col);
         }
     }
 }
