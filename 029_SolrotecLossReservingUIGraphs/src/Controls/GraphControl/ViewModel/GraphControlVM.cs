@@ -260,7 +260,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.GraphControl.ViewModel
 			get
 			{
 				// Report entries always print as "Reports".
-				if ((int)Model.SourceModelBase.CatalogRef.ObjectType == (int)Prirebex.Model.DataObjectType.Report)
+				if (Model.SourceModelBase.CatalogRef.ObjectType == Prirebex.Model.DataObjectType.Report)
 				{
 					return "Reports";
 				}
