@@ -30,7 +30,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters
             {
                 // Row 5 is titled with the project valuation date in short date format; without
                 // project settings the date part is empty.
-                if (RowIndex == 5)
+                if (RowIndex == (int)SelectedBlockRow.RatioToUltimate)
                     return "Selections at " + ObjectManager.Instance?.ProjectSettings?.ValuationDate.ToString("d");
                 return base.Name;
             }
