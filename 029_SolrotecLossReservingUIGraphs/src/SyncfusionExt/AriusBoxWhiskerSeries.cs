@@ -17,7 +17,7 @@ namespace Solrotec.LossReserving.UI.Graphs.SyncfusionExt
 
         public object ViewModel
         {
-            get { return (object)GetValue(ViewModelProperty); }
+            get { return GetValue(ViewModelProperty); }
             set { SetValue(ViewModelProperty, value); }
         }
 
