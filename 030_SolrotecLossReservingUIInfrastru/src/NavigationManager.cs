@@ -198,7 +198,7 @@ namespace Solrotec.LossReserving.UI.Infrastructure
 
         public static object GetViewInstance(DependencyObject o)
         {
-            return (object)o.GetValue(ViewInstanceProperty);
+            return o.GetValue(ViewInstanceProperty);
         }
 
         private static void OnNavigatorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
