@@ -71,8 +71,7 @@ namespace Solrotec.LossReserving.UI.Infrastructure
             }
             else
             {
-                IEnumerable<object> values = Enum.GetValues(EnumType).OfType<object>();
-                rv = values;
+                rv = Enum.GetValues(EnumType).OfType<object>();
             }
 
             SetValues(rv);
