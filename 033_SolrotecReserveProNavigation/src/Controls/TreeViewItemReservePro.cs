@@ -24,13 +24,13 @@ namespace Solrotec.ReservePro.Navigation.Controls
 		private void TreeViewItemReservePro_Loaded(object sender, RoutedEventArgs e) {
 			// Assumes the item sits inside a TreeViewReservePro, since the transform needs that
 			// ancestor.
-			var tvrp = MyVisualTreeHelper.FindAncestor<TreeViewReservePro>(this);
-			var transform = this.TransformToAncestor(tvrp);
-			var newp = transform.Transform(new Point(0, 0));
+			var tree = MyVisualTreeHelper.FindAncestor<TreeViewReservePro>(this);
+			var transform = this.TransformToAncestor(tree);
+			var offset = transform.Transform(new Point(0, 0));
 
-			var rr1 = FrameworkExtension.FindName<System.Windows.Shapes.Rectangle>(this, "Hl");
-			if (rr1 != null)
-				Canvas.SetLeft(rr1, 0 - newp.X);
+			var highlight = FrameworkExtension.FindName<System.Windows.Shapes.Rectangle>(this, "Hl");
+			if (highlight != null)
+				Canvas.SetLeft(highlight, 0 - offset.X);
 		}
 
 		/// <summary>
