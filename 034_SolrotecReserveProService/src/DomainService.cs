@@ -284,7 +284,7 @@ namespace Solrotec.ReservePro.Service
         [MethodImpl(MethodImplOptions.Synchronized)]
         public IReadOnlyList<INavigationElement> GetNavigationTree(string navObjectType)
         {
-            IList<NavigationTree> l = null;
+            IList<NavigationTree> tree = null;
             // Loads from the engine's catalog on first use when no source has supplied one yet.
             if (_exhibits == null)
             {
@@ -297,31 +297,31 @@ namespace Solrotec.ReservePro.Service
             switch (navObjectType)
             {
                 case "Data":
-                    l = _inputs;
+                    tree = _inputs;
                     break;
                 case "Inputs":
-                    l = _inputs;
+                    tree = _inputs;
                     break;
                 case "Exhibits":
-                    l = _exhibits;
+                    tree = _exhibits;
                     break;
                 case "Methods":
-                    l = _methods;
+                    tree = _methods;
                     break;
                 case "Reports":
-                    l = _reports;
+                    tree = _reports;
                     break;
                 case "Ultimates":
-                    l = _ultimates;
+                    tree = _ultimates;
                     break;
                 case "Graphs":
-                    l = _graphs;
+                    tree = _graphs;
                     break;
             }
-            if (l == null)
+            if (tree == null)
                 return EmptyTree;
             // Returns a new list, so callers cannot add or remove entries in the cached section.
-            return l.Select(n => (INavigationElement)n).ToList<INavigationElement>();
+            return tree.Select(n => (INavigationElement)n).ToList<INavigationElement>();
         }
 
         /// <summary>
