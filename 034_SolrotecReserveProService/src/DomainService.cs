@@ -245,25 +245,25 @@ namespace Solrotec.ReservePro.Service
         /// The node cache is reset only when the source object changes, so a refresh from the same
         /// source keeps node identity.
         /// </summary>
-        private void InitSourceCatalog(INavigationSource obj)
+        private void InitSourceCatalog(INavigationSource navigationSource)
         {
-            if (source != obj)
+            if (source != navigationSource)
             {
                 _nodes = new Dictionary<int, NavigationTree>();
-                source = obj;
+                source = navigationSource;
             }
-            if (obj != null)
+            if (navigationSource != null)
             {
-                LoadCatalog(obj.GetCatalogRoot());
+                LoadCatalog(navigationSource.GetCatalogRoot());
             }
             else
             {
                 ClearCatalog();
             }
         }
-        private void NavigationSourceChanged(INavigationSource obj)
+        private void NavigationSourceChanged(INavigationSource navigationSource)
         {
-            InitSourceCatalog(obj);
+            InitSourceCatalog(navigationSource);
         }
         public void RefreshNavigationTree(INavigationSource obj)
         {
