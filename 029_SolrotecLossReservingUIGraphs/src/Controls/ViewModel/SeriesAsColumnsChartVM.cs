@@ -150,13 +150,13 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
                 selectedBlock.UseSelectedAsName = true;
             }
 
-            foreach (var vm in triangle.Where(a => a != null))
+            foreach (var triangleAdapter in triangle.Where(a => a != null))
             {
                 var columnSeries = new ChartSeriesCollection();
 
                 // The triangle row itself is the first series of its column. ShowColumn takes the
                 // column title from it.
-                var selectionAdapter = new SeriesAsColumnsChartSeriesVM<IDataAdapter>(this, vm);
+                var selectionAdapter = new SeriesAsColumnsChartSeriesVM<IDataAdapter>(this, triangleAdapter);
                 var selectionSeries = new AriusLineSeries { ViewModel = selectionAdapter };
                 columnSeries.Add(selectionSeries);
 
