@@ -65,13 +65,12 @@ namespace Belnevan.Client.BIL.ReportProcessor
 
 		private List<ReportItem> FindSegmentImages(List<ReportItem> AllImages, string SegmentName)
 		{
-			var result = AllImages.Where(RI =>
+			return AllImages.Where(RI =>
 			{
 				// Items with a null or empty segment match every segment, so unsegmented images
 				// appear in each segment's template.
 				return string.Compare(SegmentName, RI.SegmentName) == 0 || string.IsNullOrEmpty(RI.SegmentName);
 			}).ToList();
-			return result;
 		}
 
 		private void WriteImageIndex()
