@@ -119,7 +119,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel
                 var count = MappedToColumn.HasValue ? _model.DevelopmentAxis.Count : _model.ExposureAxis.Count;
                 _adaptersRepository.Add(ExhibitBlockType.Triangle,
                                         Enumerable.Range(0, count)
-                                                  .Select(num => CreateTriangleAdapter(num)).ToCollection());
+                                                  .Select(rowIndex => CreateTriangleAdapter(rowIndex)).ToCollection());
             }
 
             // Returns a fresh collection each time, so callers cannot alter the cached adapter
@@ -190,10 +190,10 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel
 
         #region Data Adapters creation
 
-        protected virtual IExhibitDataModelAdapter CreateTriangleAdapter(int num)
+        protected virtual IExhibitDataModelAdapter CreateTriangleAdapter(int rowIndex)
         {
             return
-                new ExhibitTriangleModelAdapter(this, num, _mappedToColumn);
+                new ExhibitTriangleModelAdapter(this, rowIndex, _mappedToColumn);
         }
 
         protected virtual IExhibitDataModelAdapter CreateSelectedSeriesAdapter(SelectedBlockRow block)
@@ -207,10 +207,10 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel
                 new SelectedAsDefaultDataAdapter(this, _mappedToColumn);
         }
 
-        protected virtual IExhibitDataModelAdapter CreateExhibitDataModelAdapter(ExhibitBlockType blockType, int num)
+        protected virtual IExhibitDataModelAdapter CreateExhibitDataModelAdapter(ExhibitBlockType blockType, int rowIndex)
         {
             return
-                new ExhibitDataModelAdapter(this, blockType, num, _mappedToColumn);
+                new ExhibitDataModelAdapter(this, blockType, rowIndex, _mappedToColumn);
         }
 
         private ICollection<IExhibitDataModelAdapter> GetDataModelAdapters(ExhibitBlockType blockType)
@@ -220,7 +220,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel
                 // A block of length zero caches an empty read-only list, so the model is not
                 // queried again for that block type.
                 _adaptersRepository.Add(blockType, Enumerable.Range(0, _model.GetBlockLength(blockType))
-                .Select(num => CreateExhibitDataModelAdapter(blockType, num)).ToList().AsReadOnly());
+                .Select(rowIndex => CreateExhibitDataModelAdapter(blockType, rowIndex)).ToList().AsReadOnly());
             }
             return _adaptersRepository[blockType];
         }

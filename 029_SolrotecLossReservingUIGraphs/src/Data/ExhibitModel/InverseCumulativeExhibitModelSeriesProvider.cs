@@ -65,9 +65,9 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel
 		{
 			return new IExhibitDataModelAdapter[] { GetCumulativeDataModelAdapter() };
 		}
-		protected override IExhibitDataModelAdapter CreateTriangleAdapter(int num)
+		protected override IExhibitDataModelAdapter CreateTriangleAdapter(int rowIndex)
 		{
-			return new PostProcessedModelAdapter(this, base.CreateTriangleAdapter(num));
+			return new PostProcessedModelAdapter(this, base.CreateTriangleAdapter(rowIndex));
 		}
 		protected override IExhibitDataModelAdapter CreateSelectedSeriesAdapter(SelectedBlockRow block)
 		{
@@ -84,9 +84,9 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel
 			return new PostProcessedModelAdapter(this, base.CreateSelectedDataModelAdapter());
 		}
 
-		protected override IExhibitDataModelAdapter CreateExhibitDataModelAdapter(ExhibitBlockType blockType, int num)
+		protected override IExhibitDataModelAdapter CreateExhibitDataModelAdapter(ExhibitBlockType blockType, int rowIndex)
 		{
-			return new PostProcessedModelAdapter(this, base.CreateExhibitDataModelAdapter(blockType, num));
+			return new PostProcessedModelAdapter(this, base.CreateExhibitDataModelAdapter(blockType, rowIndex));
 		}
 	}
 }
