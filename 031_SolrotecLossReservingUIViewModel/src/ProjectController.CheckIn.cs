@@ -60,15 +60,15 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             var catalogUpdates = new List<CatalogUpdate>();
 
-            var task2 = this.CreateNewTask();
+            var saveTask = this.CreateNewTask();
             try
             {
-                task2.AsyncStart();
-                task2.Status = "Saving and checking in project in database...";
+                saveTask.AsyncStart();
+                saveTask.Status = "Saving and checking in project in database...";
 
                 if (tableLibraryHasChanges)
                 {
-                    task2.Status = "Saving UDO library in database....";
+                    saveTask.Status = "Saving UDO library in database....";
                     // Fetches the server copy so the merge runs against the latest shared
                     // definitions. It is also kept as the target if the user later declines and
                     // the library is downgraded.
@@ -78,12 +78,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     udoDefinitions = this.MergeTableLibraries(workspaceId, existingUdoDefinitions, catalogUpdates);
                 }
 
-                task2.Execute(false);
-                task2.Close();
+                saveTask.Execute(false);
+                saveTask.Close();
             }
             catch (TemplateMergeException exception)
             {
-                task2.Close("Failed to save UDO library in database");
+                saveTask.Close("Failed to save UDO library in database");
                 this.UpdateCommands();
                 await this.ShowEnterpriseTableConflicts(exception.Errors);
 
@@ -91,14 +91,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
             catch (UnauthorizedAccessException exception)
             {
-                this.ReportEnterpriseProjectSaveError(task2, "You are not authorized to access this functionality.", exception);
+                this.ReportEnterpriseProjectSaveError(saveTask, "You are not authorized to access this functionality.", exception);
                 this.UpdateCommands();
 
                 return false;
             }
             catch (Exception exception)
             {
-                this.ReportEnterpriseProjectSaveError(task2, "Failed to save and check in project in database", exception);
+                this.ReportEnterpriseProjectSaveError(saveTask, "Failed to save and check in project in database", exception);
 
                 return false;
             }
@@ -111,7 +111,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             // A second batch check, because the merge itself may produce changes.
             if (tableLibraryHasChanges && this.IsRunningBatch)
             {
-                this.ReportEnterpriseProjectSaveError(task2, "Failed - Should not update UDO Library.", new Exception("Failed - Should not update UDO Library."));
+                this.ReportEnterpriseProjectSaveError(saveTask, "Failed - Should not update UDO Library.", new Exception("Failed - Should not update UDO Library."));
 
                 return false;
             }
@@ -194,7 +194,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             this.ContinueSavingProjectConfirmationRequest.Raise(confirmation);
             if (!confirmation.Confirmed)
             {
-                task2.Status = "Project not saved in database";
+                saveTask.Status = "Project not saved in database";
                 this.UpdateCommands();
 
                 return false;
@@ -220,10 +220,10 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
             try
             {
-                var task3 = this.TaskManager.CreateNewTask(false);
+                var uploadTask = this.TaskManager.CreateNewTask(false);
                 try
                 {
-                    task3.AsyncStart();
+                    uploadTask.AsyncStart();
                     // The library is written before the project, so the saved project refers to a
                     // library version that already exists on the server.
                     if (tableLibraryHasChanges)
@@ -239,7 +239,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                             // Stores the new server library version on the project, so the
                             // check-in below records it.
                             currentProjectViewModel.TableLibraryVersion = result;
-                            task3.Status = "UDO library saved in database";
+                            uploadTask.Status = "UDO library saved in database";
                         }
                     }
                     var saved = false;
@@ -258,7 +258,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                             await this.UpdateLocalTableLibrary(workspaceId);
                         }
                     }
-                    task3.Execute(false);
+                    uploadTask.Execute(false);
                     // A save that completes but reports no workspace update is treated as a
                     // failure.
                     if (!hasWorkspaceLCUpdated)
@@ -266,35 +266,35 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         throw new Exception("Failed to save and check in project in database");
                     }
                 }
-                catch (UnauthorizedAccessException exception8)
+                catch (UnauthorizedAccessException exception)
                 {
-                    this.ReportEnterpriseProjectSaveError(task3, exception8.Message, exception8);
+                    this.ReportEnterpriseProjectSaveError(uploadTask, exception.Message, exception);
 
                     return false;
                 }
-                catch (Exception exception9)
+                catch (Exception exception)
                 {
-                    this.ReportEnterpriseProjectSaveError(task3, "Failed to save project in database", exception9);
+                    this.ReportEnterpriseProjectSaveError(uploadTask, "Failed to save project in database", exception);
 
                     return false;
                 }
-                task3.Close();
+                uploadTask.Close();
 
-                var task4 = this.TaskManager.CreateNewTask(false);
+                var deleteInterimTask = this.TaskManager.CreateNewTask(false);
                 try
                 {
                     // The check-in has already succeeded at this point. Failures from here on are
                     // reported separately and do not undo the save.
-                    hasWorkspaceLCUpdated = await task4.ExecuteAsync(async () =>
+                    hasWorkspaceLCUpdated = await deleteInterimTask.ExecuteAsync(async () =>
                     {
-                        task4.AsyncStart();
-                        task4.Status = "Deleting interim project...";
+                        deleteInterimTask.AsyncStart();
+                        deleteInterimTask.Status = "Deleting interim project...";
                         var deleted = await Task.Run(async () => await this.ZentaBexFacade.DeleteInterimProject(projectViewModel.Descriptor));
-                        task4.Status = "Interim project deleted";
+                        deleteInterimTask.Status = "Interim project deleted";
                         // Clears the check-out markers only after the interim copy is gone.
                         projectViewModel.CheckedOutUser = string.Empty;
                         projectViewModel.CheckedOutTimestamp = string.Empty;
-                        task4.Status = "Project saved and checked in database";
+                        deleteInterimTask.Status = "Project saved and checked in database";
 
                         return deleted;
                     }, false);
@@ -309,10 +309,10 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     // It triggers the notification below and a false return even though the
                     // project was checked in.
                     wasInterimProjectDeleted = true;
-                    task4.Status = "Project saved and checked in database but failed to delete interim project";
+                    deleteInterimTask.Status = "Project saved and checked in database but failed to delete interim project";
                     Belnevan.Client.Common.ErrorHandler.Log("Project saved and checked in database but failed to delete interim project", exception, "SaveAndCheckInProjectToDatabase");
                 }
-                task4.Close();
+                deleteInterimTask.Close();
 
                 if (wasInterimProjectDeleted)
                 {
@@ -352,9 +352,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 return false;
             }
 
-            var task2 = this.CreateNewTask();
-            task2.AsyncStart();
-            task2.Status = "Undoing project check out...";
+            var undoTask = this.CreateNewTask();
+            undoTask.AsyncStart();
+            undoTask.Status = "Undoing project check out...";
             try
             {
                 var projectViewModel = this.ProjectVM;
@@ -363,7 +363,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
             catch (Exception exception)
             {
-                ReportEnterpriseProjectSaveError(task2, "Failed to undo project check out", exception);
+                ReportEnterpriseProjectSaveError(undoTask, "Failed to undo project check out", exception);
 
                 // if project is not found,
                 if (exception is ResourceNotFoundException)
@@ -373,7 +373,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                 return false;
             }
-            task2.Close();
+            undoTask.Close();
             return true;
         }
     }
