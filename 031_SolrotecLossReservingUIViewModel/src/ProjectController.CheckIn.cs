@@ -42,7 +42,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (this.SelectedWorkspace == null) { return false; }
 
             var hasWorkspaceLCUpdated = false;
-            var wasInterimProjectDeleted = false;
+            var interimProjectDeleteFailed = false;
             var workspaceId = this.SelectedWorkspace.WorkspaceId;
             WorkspaceUdoDefinitionsDto udoDefinitions = null;
             WorkspaceUdoDefinitionsDto existingUdoDefinitions = null;
@@ -300,21 +300,21 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     }, false);
                     if (!hasWorkspaceLCUpdated)
                     {
-                        wasInterimProjectDeleted = true;
+                        interimProjectDeleteFailed = true;
                     }
                 }
                 catch (Exception exception)
                 {
-                    // Despite its name, this flag is set when the delete threw or returned false.
+                    // Set when the delete threw or returned false.
                     // It triggers the notification below and a false return even though the
                     // project was checked in.
-                    wasInterimProjectDeleted = true;
+                    interimProjectDeleteFailed = true;
                     deleteInterimTask.Status = "Project saved and checked in database but failed to delete interim project";
                     Belnevan.Client.Common.ErrorHandler.Log("Project saved and checked in database but failed to delete interim project", exception, "SaveAndCheckInProjectToDatabase");
                 }
                 deleteInterimTask.Close();
 
-                if (wasInterimProjectDeleted)
+                if (interimProjectDeleteFailed)
                 {
                     this.DeleteInterimProjectFailedNotificationRequest.Raise(new Notification { Content = "Project saved and checked in database but the interim project file was not deleted.", Title = "Error" });
                     this.UpdateCommands();
