@@ -253,7 +253,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     }
                     // The confirmation carries the entered amount in Content, which must unbox to
                     // int.
-                    limit = (int)((Notification)confirmation).Content;
+                    limit = (int)confirmation.Content;
                 }
 
                 DataLoadRequest req = new DataLoadRequest
@@ -460,9 +460,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
             TodFactDatabaseDto response = await GetTodFactDatabase(todFactDatabase, edm.URL);
 
 
-            // The fetched database is cast to WorkspaceDto to read its Permissions; the load
-            // permission is judged from that list alone.
-            return HasLoadDataFromTodPermission(((WorkspaceDto)response).Permissions);
+            // The load permission is judged from the fetched database's Permissions list alone.
+            return HasLoadDataFromTodPermission(response.Permissions);
         }
     }
 }
