@@ -9,7 +9,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		public int Id {
 			// Takes the last three digits of RPID, so two references whose RPIDs differ by a
 			// multiple of 1000 get the same Id.
-			get { return (int)(Ultimate.RPID % 1000); }
+			get { return Ultimate.RPID % 1000; }
 		}
 
 		public string Name {
