@@ -547,7 +547,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {             
                 BusinessUnit = businessUnit,
                 Description2 = description2,
-                UID = (string)xProject.Tag,
+                UID = xProject.Tag,
             };
 
             return EnsureDefaultDimensions(segment);

@@ -168,16 +168,16 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     case DataObjectType.LossInput:
                         // The null coalescing matters for the check below: a table with no
                         // footnote still gets a flag entry, stored as an empty string.
-                        footnote = ((ITableModel)firstSegment.GetInputModel(item.Id)).Footnote ?? string.Empty;
+                        footnote = firstSegment.GetInputModel(item.Id).Footnote ?? string.Empty;
                         break;
                     case DataObjectType.MethodTable:
-                        footnote = ((ITableModel)firstSegment.GetMethodModel(item.Id)).Footnote ?? string.Empty;
+                        footnote = firstSegment.GetMethodModel(item.Id).Footnote ?? string.Empty;
                         break;
                     case DataObjectType.ReportTable:
-                        footnote = ((ITableModel)firstSegment.GetReportModel(item.Id)).Footnote ?? string.Empty;
+                        footnote = firstSegment.GetReportModel(item.Id).Footnote ?? string.Empty;
                         break;
                     case DataObjectType.ExhibitRetro:
-                        footnote = ((ITableModel)firstSegment.GetExhibitModel(item.Id)).Footnote ?? string.Empty;
+                        footnote = firstSegment.GetExhibitModel(item.Id).Footnote ?? string.Empty;
                         break;
                     // Linked exhibits never get an application flag, so HasCustomFootnotes treats
                     // them as custom.
