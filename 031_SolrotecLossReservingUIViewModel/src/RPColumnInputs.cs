@@ -50,7 +50,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		protected void SetLastDiagonal(Inputs rpid, double[] data)
 		{
 			var input = RPProject.GetInput((int)rpid);
-			((ILockable)input).BeginUpdate();
+			input.BeginUpdate();
 			try
 			{
 				for (int i = 0; i < input.ExposureCount; i++)
@@ -58,7 +58,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 			}
 			finally
 			{
-				((ILockable)input).EndUpdate();
+				input.EndUpdate();
 			}
 		}
 
