@@ -266,7 +266,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
             else
             {
-                IInputDataModel rpInput = (IInputDataModel)segmentModel.GetInput(inputRef.Id);
+                IInputDataModel rpInput = segmentModel.GetInput(inputRef.Id);
                 DataTableHelper.SetColumn(rpInput.Cumulative, data);
             }
         }
@@ -1355,7 +1355,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             var HistoricalFactorsList = new List<Belnevan.Client.Common.ExhibitHistoricalFactors>();
 
-            source.GetExhibitHistoricalSelectedFactors((int)exhibit.Id, HistoricalFactorsList);
+            source.GetExhibitHistoricalSelectedFactors(exhibit.Id, HistoricalFactorsList);
 
             if (HistoricalFactorsList.Count == 0)
                 return;
@@ -2231,17 +2231,17 @@ namespace Solrotec.LossReserving.UI.ViewModel
             switch (tableIdentifier.TableType)
             {
                 case DataObjectType.ReservePro_InputVM:
-                    ((ITableModel)GetInputModel(tableIdentifier.Id)).Footnote = footnote;
+                    GetInputModel(tableIdentifier.Id).Footnote = footnote;
                     break;
                 case DataObjectType.ReservePro_Method:
-                    ((ITableModel)GetMethodModel(tableIdentifier.Id)).Footnote = footnote;
+                    GetMethodModel(tableIdentifier.Id).Footnote = footnote;
                     break;
                 case DataObjectType.ReservePro_FDUltimate_Loss:
-                    ((ITableModel)GetReportModel(tableIdentifier.Id)).Footnote = footnote;
+                    GetReportModel(tableIdentifier.Id).Footnote = footnote;
                     break;
                 // Any other table type is treated as an exhibit.
                 default:
-                    ((ITableModel)GetExhibitModel(tableIdentifier.Id)).Footnote = footnote;
+                    GetExhibitModel(tableIdentifier.Id).Footnote = footnote;
                     break;
             }
         }
