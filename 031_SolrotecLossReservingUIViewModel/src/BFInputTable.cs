@@ -171,7 +171,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 // receive the same lower and upper interval bounds and the ratio distribution
                 // chosen in the BF model options.
                 PERCENTILE_LOWER = ObjectManager.ProjectStructure.LiveCalculations.
-                    DistPercentileProcessor((PercentilType)1, _aPrioriLossRatios, _CV, EnableRatioDist_Lower, EnableRatioDist_Upper, BFModelOptionsInstance.GetRatioDist());
+                    DistPercentileProcessor(PercentilType.LOWER, _aPrioriLossRatios, _CV, EnableRatioDist_Lower, EnableRatioDist_Upper, BFModelOptionsInstance.GetRatioDist());
                 // The table and the grid are only notified on success. The catch path replaces the
                 // values without raising change notification.
                 Resync(() => PERCENTILE_LOWER);
@@ -195,7 +195,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             try
             {
                 PERCENTILE_UPPER = ObjectManager.ProjectStructure.LiveCalculations.
-                    DistPercentileProcessor((PercentilType)0, _aPrioriLossRatios, _CV, EnableRatioDist_Lower, EnableRatioDist_Upper, BFModelOptionsInstance.GetRatioDist());
+                    DistPercentileProcessor(PercentilType.UPPER, _aPrioriLossRatios, _CV, EnableRatioDist_Lower, EnableRatioDist_Upper, BFModelOptionsInstance.GetRatioDist());
                 Resync(() => PERCENTILE_UPPER);
                 OnPropertyChanged(() => PERCENTILE_UPPER);
             }
