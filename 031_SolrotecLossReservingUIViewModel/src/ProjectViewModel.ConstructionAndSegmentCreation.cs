@@ -312,8 +312,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public CatalogItem GetCatalogRoot()
         {
-            var itemsRoot = XEngine.GetCatalog();
-            return itemsRoot;
+            return XEngine.GetCatalog();
         }
 
         public void DeletedTableCleanup(CatalogItemReference catalogRef)

@@ -378,8 +378,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             // Returns the last day of the month of the given date, for example 29 for February of
             // a leap year.
             var days = DateTime.DaysInMonth(newDate.Year, newDate.Month);
-            var retVal = new DateTime(newDate.Year, newDate.Month, days);
-            return retVal;
+            return new DateTime(newDate.Year, newDate.Month, days);
         }
 
         public void ResetPriorSdfInXEngine()

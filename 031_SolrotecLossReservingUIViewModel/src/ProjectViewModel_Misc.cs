@@ -58,8 +58,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 var id = item.Id;
                 tasks.Add(Task.Run(() =>
                 {
-                    var sdfDependencies = this.GetExhibitTemplateRelationships(catalog[id]);
-                    return sdfDependencies;
+                    return this.GetExhibitTemplateRelationships(catalog[id]);
                 }));
             }
             // Results from all tasks are flattened and ordered by the dependent item's type, then
@@ -282,9 +281,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                 var result = DialogService.RunTaskWithSpinner(() =>
                 {
-                    var task = operation(reporter);
-                    var returnValue = task;
-                    return returnValue;
+                    return operation(reporter);
                 });
 
                 return result;
@@ -466,8 +463,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             // Matches comparison reports by the last three digits of their id against this fixed
             // set of type codes.
             var ultimates = new[] { 3, 12, 21, 28, 56 };
-            var comparisonOfUltimateReports = this.ObjectDefinitionManager.GetCatalogRoot().TraverseLeafs().Where(i => i.DataObjectType == XEngine.USER_COMPARISON_REPORTS_UI && ultimates.Contains(i.Id % 1000)).Select(i => i.CatalogRef).ToList();
-            return comparisonOfUltimateReports;
+            return this.ObjectDefinitionManager.GetCatalogRoot().TraverseLeafs().Where(i => i.DataObjectType == XEngine.USER_COMPARISON_REPORTS_UI && ultimates.Contains(i.Id % 1000)).Select(i => i.CatalogRef).ToList();
         }
 
         public async Task ClearManualSelections(IEnumerable<Segment> segments,
