@@ -214,9 +214,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 result = await task.ExecuteAsync(async () =>
                 {
-                    var undone = await ZentaBexFacade.UndoCheckOutProject(SelectedWorkspace.WorkspaceId, projectViewModel.Id);
-
-                    return undone;
+                    return await ZentaBexFacade.UndoCheckOutProject(SelectedWorkspace.WorkspaceId, projectViewModel.Id);
 
                 }, false);
 
@@ -253,9 +251,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 result = await task.ExecuteAsync(async () =>
                 {
-                    var deleted = await ZentaBexFacade.DeleteInterimProject(projectViewModel.Descriptor);
-
-                    return deleted;
+                    return await ZentaBexFacade.DeleteInterimProject(projectViewModel.Descriptor);
 
                 }, false);
 
@@ -535,16 +531,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public async Task<IEnumerable<MeasureMapperDTO>> GetMeasureMappersFromDb(int databaseId)
         {
-            IEnumerable<MeasureMapperDTO> dtos = await this.ZentaBexFacade.GetMeasureMappers(databaseId);
-
-            return dtos;
+            return await this.ZentaBexFacade.GetMeasureMappers(databaseId);
         }
 
         public async Task<MeasureMapperDTO> GetMeasureMapperFromDb(int databaseId, int mapperId)
         {
-            MeasureMapperDTO dto = await this.ZentaBexFacade.GetMeasureMapper(databaseId, mapperId);
-
-            return dto;
+            return await this.ZentaBexFacade.GetMeasureMapper(databaseId, mapperId);
         }
 
         public IDictionary<string, int> GetMappingFromMapper(MeasureMapperDTO dto)
@@ -956,9 +948,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public async Task<BatchScriptDto> GetBatchScript(int workspaceId, int batchScriptId)
         {
-            BatchScriptDto bsd = await this.ZentaBexFacade.GetBatchScript(workspaceId, batchScriptId);
-
-            return bsd;
+            return await this.ZentaBexFacade.GetBatchScript(workspaceId, batchScriptId);
         }
         public object BatchScriptParameter { get; set; }
 
