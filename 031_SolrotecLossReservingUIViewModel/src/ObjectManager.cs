@@ -113,8 +113,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public NovusFile CreateFileLoader(bool isSystem = false)
         {
-            var fileImpl = new NovusFileImpl(new Options.ChartContractResolver(), isSystem);
-            return fileImpl;
+            return new NovusFileImpl(new Options.ChartContractResolver(), isSystem);
         }
 
         /// <summary>
