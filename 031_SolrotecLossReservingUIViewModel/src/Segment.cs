@@ -1110,9 +1110,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             // Returns the summary report's override column wrapped as an input, keeping the
             // input's catalog reference.
-            IInputModel result = new MethodColumnToInputAdapter(summaryReport, summaryReport.AutoSelector.Override, null, null, inputModel.CatalogRef);
-  
-            return result;
+            return new MethodColumnToInputAdapter(summaryReport, summaryReport.AutoSelector.Override, null, null, inputModel.CatalogRef);
         }
 
         /// <summary>
