@@ -721,9 +721,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         protected string GetDateFormatForGraphs()
         {
-            string result = this.GetDataFormat();
-
-            return result;
+            return this.GetDataFormat();
         }
 
         protected string GetDateFormatForTables()
