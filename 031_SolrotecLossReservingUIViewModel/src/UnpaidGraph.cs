@@ -143,8 +143,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         public override bool RenderToExcel()
         {
-            bool returnValue = true;
-            return returnValue;
+            return true;
         }
        
         /// <summary>
