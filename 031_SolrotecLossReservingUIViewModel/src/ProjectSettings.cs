@@ -1322,8 +1322,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
     private bool DataLossOKWithUser()
     {
-      bool dataLossOKWithUser = true;
-      return dataLossOKWithUser;
+      return true;
     }
 
     private void ResetState()
