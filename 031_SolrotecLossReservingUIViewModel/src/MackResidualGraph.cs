@@ -82,16 +82,16 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 }
 
                 this.needsUpdate = true;
-                int num = result.GetLength(0);
-                double[] array = new double[num];
-                double[] array2 = new double[num];
-                for (int i = 0; i < num; i++)
+                int pointCount = result.GetLength(0);
+                double[] xValues = new double[pointCount];
+                double[] yValues = new double[pointCount];
+                for (int i = 0; i < pointCount; i++)
                 {
                     // X is in column 0 and Y is in column 1
-                    array[i] = result[i, 0];
-                    array2[i] = result[i, 1];
+                    xValues[i] = result[i, 0];
+                    yValues[i] = result[i, 1];
                 }
-                action(array, array2);
+                action(xValues, yValues);
             });
         }
 
