@@ -28,16 +28,16 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             dt.TransformMatrix2(tagName, result =>
             {
-                int num = result.GetLength(1);
-                double[] array = new double[num];
-                double[] array2 = new double[num];
-                for (int i = 0; i < num; i++)
+                int pointCount = result.GetLength(1);
+                double[] relativeStDev = new double[pointCount];
+                double[] relativeRange = new double[pointCount];
+                for (int i = 0; i < pointCount; i++)
                 {
                     // X is in row 0 and Y is in row 1
-                    array[i] = result[0,i];
-                    array2[i] = result[1,i];
+                    relativeStDev[i] = result[0,i];
+                    relativeRange[i] = result[1,i];
                 }
-                this.SetGraphData(result, array, array2);
+                this.SetGraphData(result, relativeStDev, relativeRange);
             });
         }
     }
