@@ -81,58 +81,58 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// </summary>
         public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
         {
-            string str = null;
-            string str2 = null;
+            string key = null;
+            string matrixText = null;
 
-            str = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmResPlots1";
-            if (KVPInfo.ContainsKey(str))
+            key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmResPlots1";
+            if (KVPInfo.ContainsKey(key))
             {
-                str2 = KVPInfo[str];
+                matrixText = KVPInfo[key];
                 // The scatter plot goes through a different conversion from the six mean-residual
                 // matrices below.
-                PaidResPlots1 = Belnevan.Client.Common.ConvertSpecial.SpecialResidualPlotsConvert(str2.N_FromMatrixString<double>());
+                PaidResPlots1 = Belnevan.Client.Common.ConvertSpecial.SpecialResidualPlotsConvert(matrixText.N_FromMatrixString<double>());
             }
 
-            str = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidPriorToHeteroExpo";
-            if (KVPInfo.ContainsKey(str))
+            key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidPriorToHeteroExpo";
+            if (KVPInfo.ContainsKey(key))
             {
-                str2 = KVPInfo[str];
-                PaidMeanResidPriorToHeteroExpo = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(str2.N_FromMatrixString<double>());
+                matrixText = KVPInfo[key];
+                PaidMeanResidPriorToHeteroExpo = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(matrixText.N_FromMatrixString<double>());
             }
 
-            str = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidAfterHeteroExpo";
-            if (KVPInfo.ContainsKey(str))
+            key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidAfterHeteroExpo";
+            if (KVPInfo.ContainsKey(key))
             {
-                str2 = KVPInfo[str];
-                PaidMeanResidAfterHeteroExpo = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(str2.N_FromMatrixString<double>());
+                matrixText = KVPInfo[key];
+                PaidMeanResidAfterHeteroExpo = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(matrixText.N_FromMatrixString<double>());
             }
 
-            str = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidPriorToHeteroDevl";
-            if (KVPInfo.ContainsKey(str))
+            key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidPriorToHeteroDevl";
+            if (KVPInfo.ContainsKey(key))
             {
-                str2 = KVPInfo[str];
-                PaidGlmMeanResidPriorToHeteroDevl = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(str2.N_FromMatrixString<double>());
+                matrixText = KVPInfo[key];
+                PaidGlmMeanResidPriorToHeteroDevl = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(matrixText.N_FromMatrixString<double>());
             }
 
-            str = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidAfterHeteroDevl";
-            if (KVPInfo.ContainsKey(str))
+            key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidAfterHeteroDevl";
+            if (KVPInfo.ContainsKey(key))
             {
-                str2 = KVPInfo[str];
-                PaidGlmMeanResidAfterHeteroDevl = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(str2.N_FromMatrixString<double>());
+                matrixText = KVPInfo[key];
+                PaidGlmMeanResidAfterHeteroDevl = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(matrixText.N_FromMatrixString<double>());
             }
 
-            str = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidPriorToHeteroCalr";
-            if (KVPInfo.ContainsKey(str))
+            key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidPriorToHeteroCalr";
+            if (KVPInfo.ContainsKey(key))
             {
-                str2 = KVPInfo[str];
-                PaidGlmMeanResidPriorToHeteroCalr = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(str2.N_FromMatrixString<double>());
+                matrixText = KVPInfo[key];
+                PaidGlmMeanResidPriorToHeteroCalr = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(matrixText.N_FromMatrixString<double>());
             }
 
-            str = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidAfterHeteroCalr";
-            if (KVPInfo.ContainsKey(str))
+            key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmMeanResidAfterHeteroCalr";
+            if (KVPInfo.ContainsKey(key))
             {
-                str2 = KVPInfo[str];
-                PaidGlmMeanResidAfterHeteroCalr = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(str2.N_FromMatrixString<double>());
+                matrixText = KVPInfo[key];
+                PaidGlmMeanResidAfterHeteroCalr = Belnevan.Client.Common.ConvertSpecial.SpecialConvert(matrixText.N_FromMatrixString<double>());
             }
 
             // Periods are derived before the base load runs, so the base class already sees the
