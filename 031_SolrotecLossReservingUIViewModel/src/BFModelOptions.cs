@@ -290,8 +290,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
             KVPInfo.AddOrUpdate(KeyName, Value);
             // NB: we need both Mack and BF Model Options to have the same exposure base specification.
-            // Thus we are overwriting the Mack's exposure basis. This behavior was first spec'd in
-            // US 6345.
+            // Thus we are overwriting the Mack's exposure basis.
             KeyName = Utilities.CreateLOBPrefix(SegmentIndex) + "MackExposureBase";
             // Value still holds the exposure base here, so the Mack key receives the same string.
             KVPInfo.AddOrUpdate(KeyName, Value);
