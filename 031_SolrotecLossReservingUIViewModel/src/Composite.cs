@@ -380,7 +380,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             var eventTableType = args.ObjectType.ToString();
             var testTableType = GetTableType2(Token.Id);
 
-            // Bug 30444 - don't want userdefined objects of different types to be updated
+            // Don't want userdefined objects of different types to be updated
             if (eventTableType != testTableType)
                 return;
 
