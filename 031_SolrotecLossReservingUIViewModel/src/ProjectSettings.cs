@@ -2042,7 +2042,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
     public void DetermineStructureChangeRule(StructureChangeType type)
     {
-      // DA#576604 - enable user to edit the aggregations
+      // Enable user to edit the aggregations
       MyViewModel.Locked = false;
       // The old lengths are recorded for every change type; Calc_New_Based_On_Old uses both.
       this.oldLenLastCalPeriod = this.LenLastCalPeriod;
