@@ -362,7 +362,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="rpid"></param>
         /// <returns></returns>
 
-        private string GetTableType2(int rpid)
+        private string GetDataObjectTypeName(int rpid)
         {
             // These two ids are reported as "Model" without asking XEngine.
             if (rpid == int.MaxValue || rpid == int.MinValue)
@@ -378,7 +378,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 return;
 
             var eventTableType = args.ObjectType.ToString();
-            var testTableType = GetTableType2(Token.Id);
+            var testTableType = GetDataObjectTypeName(Token.Id);
 
             // Don't want userdefined objects of different types to be updated
             if (eventTableType != testTableType)
