@@ -316,7 +316,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         // Files that do not store the layer load as "Net".
                         String layer = this.GetLayer(segElement) ?? "Net";
                         String uid = GetAttribute(segElement, AttributeName.UID);
-                        Segment seg = this.CreateSegment2(project, name, description, uid, layer);
+                        Segment seg = this.CreateSegmentForLoad(project, name, description, uid, layer);
 
                         this.ProcessSegment(segElement, project, seg, false);
                         segs.Add(seg);
@@ -389,9 +389,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return project.AddSegment(name, description, segmentID, layer);
         }
 
-        private Segment CreateSegment2(IProjectViewModel project, String name, String description, String segmentID, String layer)
+        private Segment CreateSegmentForLoad(IProjectViewModel project, String name, String description, String segmentID, String layer)
         {
-            return project.CreateSegment2(name, description, segmentID, layer);
+            return project.CreateSegmentForLoad(name, description, segmentID, layer);
         }
 
         private String GetLayer(XElement segmentElement)

@@ -372,7 +372,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             currentTask.Close();
         }
 
-        public Segment CreateSegment2(string name, string description, string uid, string layer)
+        public Segment CreateSegmentForLoad(string name, string description, string uid, string layer)
         {
             if (string.IsNullOrEmpty(name))
             {
@@ -463,7 +463,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 var currentTask = Global.TaskManager.CurrentTask;
                 NewSegment = CreateSegment(name, description, businessUnit, description2, xProject);
                 // A segment added to the project follows its stochastic input choices. (A file
-                // load creates its segments through CreateSegment2; LoadProject maps them once
+                // load creates its segments through CreateSegmentForLoad; LoadProject maps them once
                 // their data has been read back.)
                 NewSegment.Data?.SetMapping(Settings.StochasticTableMapper);
                 // The collection is changed through the task manager's Invoke, since it is bound

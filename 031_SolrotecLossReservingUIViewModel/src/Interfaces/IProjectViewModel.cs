@@ -17,7 +17,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Interfaces
         /// <summary>
         /// Has the same parameters as the string overload of AddSegment.
         /// </summary>
-        Segment CreateSegment2(string name, string description, string uid, string layer);
+        Segment CreateSegmentForLoad(string name, string description, string uid, string layer);
         void AddSegments(IEnumerable<Segment> segments);
 
         IObjectDefinitionManager ObjectDefinitionManager { get; }
