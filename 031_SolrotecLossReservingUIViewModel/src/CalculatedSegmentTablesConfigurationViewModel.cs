@@ -158,19 +158,19 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 filter = NoFilter;
             }
 
-            var tablesCatalogFolder = this.GetDataInputsBranch();
-            var inputMappingTables = LoadTableCategory(tablesCatalogFolder,
+            var dataInputsFolder = this.GetDataInputsBranch();
+            var inputMappingTables = LoadTableCategory(dataInputsFolder,
                                                        ci => filter(ci) && ci.DataObjectType != DataObjectType.LI_Paid,
                                                        DataObjectCategory.DataInput);
 
-            var tablesCatalogFolder2 = this.GetCurrentUltimatesBranch();
-            var currentUltimates = LoadTableCategory(tablesCatalogFolder2, filter, DataObjectCategory.DataCurrent);
+            var currentUltimatesFolder = this.GetCurrentUltimatesBranch();
+            var currentUltimates = LoadTableCategory(currentUltimatesFolder, filter, DataObjectCategory.DataCurrent);
 
-            var tablesCatalogFolder3 = this.GetHistoricalUltimatesBranch();
-            var historicalUltimates = LoadTableCategory(tablesCatalogFolder3, filter, DataObjectCategory.DataHistorical);
+            var historicalUltimatesFolder = this.GetHistoricalUltimatesBranch();
+            var historicalUltimates = LoadTableCategory(historicalUltimatesFolder, filter, DataObjectCategory.DataHistorical);
 
-            var tablesCatalogFolder4 = this.GetDataUserDefinedBranch();
-            var userDefinedTables = LoadTableCategory(tablesCatalogFolder4, filter, DataObjectCategory.DataInput);
+            var userDefinedFolder = this.GetDataUserDefinedBranch();
+            var userDefinedTables = LoadTableCategory(userDefinedFolder, filter, DataObjectCategory.DataInput);
 
             // The result is lazy. Each enumeration creates new item view models, so callers must
             // materialise it once, as the constructor does with ToList, or applied state will not
