@@ -304,11 +304,11 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 if (item.Key == SegmentUID)
                 {
-                    foreach (var item2 in item.Value)
+                    foreach (var objectEntry in item.Value)
                     {
-                        if (item2.Value.GetObjectExportID() == ExportID)
+                        if (objectEntry.Value.GetObjectExportID() == ExportID)
                         {
-                            AList.Add(item2.Value);
+                            AList.Add(objectEntry.Value);
                         }
                     }
                 }
