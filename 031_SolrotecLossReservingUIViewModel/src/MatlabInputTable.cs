@@ -216,12 +216,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
         {
             var keyPrefix = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex);
-            var key2 = keyPrefix + this.GetMapName("", "PaidGlmISPResiduals");
+            var key = keyPrefix + this.GetMapName("", "PaidGlmISPResiduals");
 
             // If the key is absent, the current DataPart is left unchanged rather than cleared.
-            if (KVPInfo.ContainsKey(key2))
+            if (KVPInfo.ContainsKey(key))
             {
-                string tempDataPart = KVPInfo[key2];
+                string tempDataPart = KVPInfo[key];
                 this.DataPart = tempDataPart.DoubleMatrixFromString();
             }
 
