@@ -1368,9 +1368,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 // Index values missing from the map get DateTime's default value.
                 hsflvdList.TryGetValue(f.Index, out DateTime date);
-                var factors1 = new double?[f.Factors.Count];
+                var factorValues = new double?[f.Factors.Count];
                 for (int i = 0; i < f.Factors.Count; i++)
-                    factors1[i] = f.Factors[i];
+                    factorValues[i] = f.Factors[i];
                 yield return new HistoricalFactor
                 {
                     Type = HistoricalFactorsType.Factors,
@@ -1381,7 +1381,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     LengthOfExposurePeriod = f.LengthOfExposurePeriod,
                     ExposureType = "Accident Period",
                     FirstPeriod = f.FirstPeriod,
-                    Factors = factors1
+                    Factors = factorValues
                 };
             }
         }
