@@ -2,8 +2,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
 {
 	public class ComparisonSourceReference
 	{
-		public ComparisonSourceReference(Prirebex.Model.CatalogItemReference a) {
-			Ultimate = a;
+		public ComparisonSourceReference(Prirebex.Model.CatalogItemReference ultimate) {
+			Ultimate = ultimate;
 		}
 
 		public int Id {
