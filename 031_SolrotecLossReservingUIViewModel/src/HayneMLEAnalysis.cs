@@ -32,17 +32,17 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
         }
 
-        public HayneMLEAnalysis(Segment segment, TableExtension.eMethodTableTypes t1, TableExtension.eMethodTableTypesEx t2)
+        public HayneMLEAnalysis(Segment segment, TableExtension.eMethodTableTypes tableType, TableExtension.eMethodTableTypesEx tableTypeEx)
         {
-            TableType = t1;
-            TableTypeEx = t2;
+            TableType = tableType;
+            TableTypeEx = tableTypeEx;
 
             // Every child table is tagged with this analysis's table types and recorded in
             // _childTables as it is constructed.
             Action<Table> tblReg = (table) =>
             {
-                table.TableType = t1;
-                table.TableTypeEx = t2;
+                table.TableType = tableType;
+                table.TableTypeEx = tableTypeEx;
                 _childTables.Add(table);
             };
 
