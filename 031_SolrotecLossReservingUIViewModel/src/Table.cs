@@ -41,7 +41,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Registered through the weak-event manager, so the global refresh object does not keep
         /// this table alive.
         /// </summary>
-        private void InitMagic()
+        private void ListenToSystemRefresh()
         {
             //appropriately keeps titles up to date
             System.ComponentModel.PropertyChangedEventManager.AddListener(Common.Global.SystemRefreshNotificationObject, this, String.Empty);
@@ -278,7 +278,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public bool RunLocal { set; get; } = true;
         public Table()
         {
-            InitMagic();
+            ListenToSystemRefresh();
             ShortName = string.Empty;
             CompositeTitle = string.Empty;
             IsAggregation = false;
@@ -286,7 +286,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public Table(Solrotec.LossReserving.UI.ViewModel.Segment theMyLOB, Action<Table> initAction) : base(theMyLOB) 
         {
             initAction(this);
-            InitMagic();
+            ListenToSystemRefresh();
         }
 
         public string MackName { set; get; } = "MackPaid";
