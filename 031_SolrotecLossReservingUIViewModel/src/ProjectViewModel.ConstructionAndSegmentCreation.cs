@@ -88,7 +88,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             Segments = new ObservableCollection<Segment>();
             Segments.CollectionChanged += OnSegmentCollectionChanged;
             _segmentsCollView = CollectionViewSource.GetDefaultView(Segments);
-            InitMagic();
+            InitializeProjectObjects();
             _externalFactorsLibraries = new List<ExternalFactorsLibrary>();
             HistoricalFactorsLibraryDictionary = new Dictionary<HistoricalFactorScale, Dictionary<Tuple<DateTime, HistoricalFactorsType>, HistoricalFactorsLibrary>>(new HistoricalFactorScaleComparer());
 

@@ -292,7 +292,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return await operation(s => { });
         }
 
-        public void InitMagic()
+        public void InitializeProjectObjects()
         {
             // With no segments loaded, the aggregation starts with no names instead of failing.
             var names = this.Segments?.Select(s => s.Name) ?? Enumerable.Empty<string>();
