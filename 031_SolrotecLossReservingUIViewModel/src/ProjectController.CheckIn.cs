@@ -234,11 +234,10 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         }
                         else
                         {
-                            var currentProjectViewModel = projectViewModel;
                             var result = await this.UpdateServerTableLibrary(udoDefinitions);
                             // Stores the new server library version on the project, so the
                             // check-in below records it.
-                            currentProjectViewModel.TableLibraryVersion = result;
+                            projectViewModel.TableLibraryVersion = result;
                             uploadTask.Status = "UDO library saved in database";
                         }
                     }
