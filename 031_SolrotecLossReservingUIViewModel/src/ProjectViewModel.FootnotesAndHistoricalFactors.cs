@@ -43,7 +43,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             {
                 // Reference equality on purpose: only this exact instance gets the given footnote,
                 // even if another segment would compare equal to it.
-                if((object)seg == (object)segment)
+                if(seg == segment)
                 {
                     seg.UpdateFootnote(tableIdentifier, footnote);
                 }
