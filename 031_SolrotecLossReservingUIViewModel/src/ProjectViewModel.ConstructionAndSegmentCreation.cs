@@ -473,7 +473,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     Segments.Add(NewSegment);
                 });
 
-                //Fix CF/UDO Integration:the segment has been added to the project. need to resize.
+                //The segment has been added to the project. need to resize.
                 if (resize)
                     this.ObjectManager.Resize(ObjectManager.BehaviorScope.PROJECT_LEVEL_ONLY, null, 0);
                 // Recalculation runs whether or not a resize was requested.
@@ -492,7 +492,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 // Automation-created segments always use the default model selections, set after
                 // the segment joins the collection.
                 NewSegment.UseDefaultModelSelections = true;
-                //Fix CF/UDO Integration:the segment has been added to the project. need to resize.
+                //The segment has been added to the project. need to resize.
                 if (resize)
                     this.ObjectManager.Resize(ObjectManager.BehaviorScope.PROJECT_LEVEL_ONLY, null, 0);
                 this.ObjectManager.ReCalculate(ObjectManager.BehaviorScope.PROJECT_LEVEL_ONLY);
