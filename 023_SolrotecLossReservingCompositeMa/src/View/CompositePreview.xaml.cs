@@ -223,35 +223,35 @@ namespace Solrotec.LossReserving.CompositeManager.View {
     private void AdjustGridColumns(int newNumberOfColumns)
     {
       // ensure there are no extra columns (too many)
-      int num = ContentGrid.ColumnDefinitions.Count;
-      while (num > newNumberOfColumns)
+      int columnCount = ContentGrid.ColumnDefinitions.Count;
+      while (columnCount > newNumberOfColumns)
       {
-        --num;
-        ContentGrid.ColumnDefinitions.RemoveAt(num);
+        --columnCount;
+        ContentGrid.ColumnDefinitions.RemoveAt(columnCount);
       }
       // then fill in the missing columns
       // this is an alternative to something like ContentGrid.ColumnDefinitions.AddRange(...);
-      while (num < newNumberOfColumns)
+      while (columnCount < newNumberOfColumns)
       {
         ContentGrid.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Star) });
-        ++num;
+        ++columnCount;
       }
     }
 
     private void AdjustGridRows(int newNumberOfRows)
     {
       // ensure there are no extra rows (too many)
-      int num = ContentGrid.RowDefinitions.Count;
-      while (num > newNumberOfRows)
+      int rowCount = ContentGrid.RowDefinitions.Count;
+      while (rowCount > newNumberOfRows)
       {
-        --num;
-        ContentGrid.RowDefinitions.RemoveAt(num);
+        --rowCount;
+        ContentGrid.RowDefinitions.RemoveAt(rowCount);
       }
       // then fill in the missing rows
-      while (num < newNumberOfRows)
+      while (rowCount < newNumberOfRows)
       {
         ContentGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1.0, GridUnitType.Star) });
-        ++num;
+        ++rowCount;
       }
     }
 
