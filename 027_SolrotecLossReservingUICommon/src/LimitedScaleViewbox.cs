@@ -177,10 +177,10 @@ namespace Solrotec.LossReserving.UI.Common
                 Size unscaledChildSize = child.DesiredSize;
                 // The result is a scale factor, not a size; multiplying by the unscaled size gives
                 // the space the viewbox asks for.
-                Size size2 = ComputeScaleFactor(constraint, unscaledChildSize, minScale);
+                Size scale = ComputeScaleFactor(constraint, unscaledChildSize, minScale);
 
-                size.Width = size2.Width * unscaledChildSize.Width;
-                size.Height = size2.Height * unscaledChildSize.Height; ;
+                size.Width = scale.Width * unscaledChildSize.Width;
+                size.Height = scale.Height * unscaledChildSize.Height; ;
             }
             return size;
         }
@@ -215,27 +215,27 @@ namespace Solrotec.LossReserving.UI.Common
         {
             double widthFactor = 1;
             double heightFactor = 1;
-            bool flag = !double.IsPositiveInfinity(availableSize.Width);
-            bool flag2 = !double.IsPositiveInfinity(availableSize.Height);
-            if (flag || flag2)
+            bool isConstrainedWidth = !double.IsPositiveInfinity(availableSize.Width);
+            bool isConstrainedHeight = !double.IsPositiveInfinity(availableSize.Height);
+            if (isConstrainedWidth || isConstrainedHeight)
             {
                 // Near-zero content sizes give a factor of 0 instead of dividing by zero, and
                 // minScale then lifts it.
                 widthFactor = ((contentSize.Width < 0.00000000000003) ? 0.0 : (availableSize.Width / contentSize.Width));
                 heightFactor = ((contentSize.Height < 0.00000000000003) ? 0.0 : (availableSize.Height / contentSize.Height));
-                if (!flag)
+                if (!isConstrainedWidth)
                 {
                     widthFactor = heightFactor;
                 }
-                else if (!flag2)
+                else if (!isConstrainedHeight)
                 {
                     heightFactor = widthFactor;
                 }
                 else
                 {
-                    double num = ((widthFactor < heightFactor) ? widthFactor : heightFactor);
-                    heightFactor = num;
-                    widthFactor = num;
+                    double minFactor = ((widthFactor < heightFactor) ? widthFactor : heightFactor);
+                    heightFactor = minFactor;
+                    widthFactor = minFactor;
                 }
 
                 if (widthFactor < minScale)
