@@ -98,9 +98,9 @@ namespace Solrotec.LossReserving.UI.PrintingViews.ContentItems.Graphs
 			{
 				// The bound is the largest absolute residual across all four charts, so every
 				// chart shares one scale centred on zero.
-				double i = Math.Max(Math.Abs((double)range.Max), Math.Abs((double)range.Min));
-				if (i > max)
-					max = i;
+				double bound = Math.Max(Math.Abs((double)range.Max), Math.Abs((double)range.Min));
+				if (bound > max)
+					max = bound;
 			}
 			// Ten percent headroom keeps the outermost points off the plot edge; a largest
 			// residual of 2.0 gives a range of ±2.2.
