@@ -98,7 +98,7 @@ namespace Solrotec.LossReserving.UI.PrintingViews.ContentItems.Graphs
 			{
 				// The bound is the largest absolute residual across all four charts, so every
 				// chart shares one scale centred on zero.
-				double bound = Math.Max(Math.Abs((double)range.Max), Math.Abs((double)range.Min));
+				double bound = Math.Max(Math.Abs(range.Max), Math.Abs(range.Min));
 				if (bound > max)
 					max = bound;
 			}
