@@ -626,7 +626,7 @@ namespace Solrotec.LossReserving.CompositeManager
             var pc = ServiceLocator.Current.GetInstance<ProjectController>();
             var seg = pc.ProjectVM.CurrentLOB;
             var id = ViewModel.CompositeId;
-            var key = new Tuple<Segment, int>((Segment)seg, (int)id);
+            var key = new Tuple<Segment, int>(seg, id);
             // An existing entry for the same segment and composite id is replaced, so the key maps
             // to this window.
             if (pc.OpenedCompositeWindowDictionary.ContainsKey(key))
