@@ -17,7 +17,7 @@ namespace Solrotec.LossReserving.UI.Common
 
         public object DataSource
         {
-            get { return (object)GetValue(DataSourceProperty); }
+            get { return GetValue(DataSourceProperty); }
             set { SetValue(DataSourceProperty, value); }
         }
 
