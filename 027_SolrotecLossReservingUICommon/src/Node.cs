@@ -96,7 +96,7 @@ namespace Solrotec.LossReserving.UI.Common
         /// <value>The data source.</value>
         public object DataSource
         {
-            get { return (object) GetValue(DataSourceProperty); }
+            get { return GetValue(DataSourceProperty); }
             set { SetValue(DataSourceProperty, value); }
         }
 
