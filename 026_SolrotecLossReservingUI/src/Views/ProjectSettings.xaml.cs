@@ -44,11 +44,11 @@ namespace Solrotec.LossReserving.UI.Views
                 {
                     // The discount list, view rate and index files and rates are put back to their
                     // Original values by hand before CancelEdit.
-                    TermDiscountVM TermDiscountVM1 = currentProjSettings.TermDiscountVM;
-                    TermDiscountVM1.TermDiscountList = TermDiscountVM1.OriginalDiscountList;
-                    TermDiscountVM1.ViewRate = TermDiscountVM1.OriginalViewRate;
-                    TermDiscountVM1.LastIndexFiles = TermDiscountVM1.OriginalIndexFiles;
-                    TermDiscountVM1.LastIndexRates = TermDiscountVM1.OriginalIndexRates;
+                    TermDiscountVM termDiscountVM = currentProjSettings.TermDiscountVM;
+                    termDiscountVM.TermDiscountList = termDiscountVM.OriginalDiscountList;
+                    termDiscountVM.ViewRate = termDiscountVM.OriginalViewRate;
+                    termDiscountVM.LastIndexFiles = termDiscountVM.OriginalIndexFiles;
+                    termDiscountVM.LastIndexRates = termDiscountVM.OriginalIndexRates;
 
                     currentProjSettings.CancelEdit();
                 }
