@@ -74,9 +74,9 @@ namespace Solrotec.LossReserving.UI.Views.ContentItems.Graphs
             this.graphdata = GraphDataObject.GetInstance(DataContext);
             // Unsubscribe from the old data set before subscribing to the new one; otherwise each
             // DataContext change adds another handler.
-            if (e.OldValue is IGlmResidualGraphDataSet vm1)
+            if (e.OldValue is IGlmResidualGraphDataSet oldVm)
             {
-                vm1.PropertyChanged -= OnSourceDataChanged;
+                oldVm.PropertyChanged -= OnSourceDataChanged;
             }
             var vm = DataContext as IGlmResidualGraphDataSet;
             _residuals.Data = vm;
@@ -155,16 +155,16 @@ namespace Solrotec.LossReserving.UI.Views.ContentItems.Graphs
         {
             // The half-range starts at 1.0, so the axis never spans less than -1.1 to 1.1.
             var limit = 1.0;
-            foreach (var byDevPeriod in new[] { _residuals.ByExpPeriod })
+            foreach (var byExpPeriod in new[] { _residuals.ByExpPeriod })
             {
-                var range = byDevPeriod.GetRange(new PropertyPath("Y"));
+                var range = byExpPeriod.GetRange(new PropertyPath("Y"));
                 // The axis is symmetric about zero around the larger magnitude. For example, a
                 // range of -3 to 2 gives 3, and after the 10% margin the axis runs from -3.3 to
                 // 3.3.
-                var range2 = Math.Max(Math.Abs(range.Max), Math.Abs(range.Min));
-                if (range2 > limit)
+                var localMax = Math.Max(Math.Abs(range.Max), Math.Abs(range.Min));
+                if (localMax > limit)
                 {
-                    limit = range2;
+                    limit = localMax;
                 }
             }
             limit = limit * 1.1;
