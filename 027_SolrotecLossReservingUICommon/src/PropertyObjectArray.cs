@@ -60,19 +60,19 @@ namespace Solrotec.LossReserving.UI.Common
 					};
 			_propAdapter = new PropertyObject<ArrayAdapter>(
 				(context => {
-					var input2 = _propInput.Get(context);
+					var inputValue = _propInput.Get(context);
 					ArrayAdapter newAdapter;
-					if (input2 is PropertyObjectArray)
+					if (inputValue is PropertyObjectArray)
 					{
-						newAdapter = ((PropertyObjectArray)input2)._propAdapter.Get(context);
+						newAdapter = ((PropertyObjectArray)inputValue)._propAdapter.Get(context);
 					}
-					else if (input2 is ArrayAdapter)
+					else if (inputValue is ArrayAdapter)
 					{
-						newAdapter = (ArrayAdapter)input2;
+						newAdapter = (ArrayAdapter)inputValue;
 					}
-					else if (input2 is System.Array)
+					else if (inputValue is System.Array)
 					{
-						var array = (System.Array)input2;
+						var array = (System.Array)inputValue;
 						switch (array.Rank)
 						{
 							case 1:
