@@ -83,18 +83,18 @@ namespace Solrotec.LossReserving.UI.Common
 				propertys = _propCache.GetOrCreateValue(source);
 			}
 
-			PropertyObject po2 = null;
+			PropertyObject propertyObject = null;
 			// In existing-only mode a missing name returns null here instead of building a new
 			// wrapper.
-			if (propertys.TryGetValue(propertyName, out po2) || existingInstanceOnly)
+			if (propertys.TryGetValue(propertyName, out propertyObject) || existingInstanceOnly)
 			{
-				return po2;
+				return propertyObject;
 			}
 
 			if (String.IsNullOrEmpty(propertyName))
 			{
-				po2 = new PropertyObject(() => source);
-				AttachToSource(po2, source, propertyName);
+				propertyObject = new PropertyObject(() => source);
+				AttachToSource(propertyObject, source, propertyName);
 			}
 			else
 			{
@@ -105,7 +105,7 @@ namespace Solrotec.LossReserving.UI.Common
 					if (returnType == typeof(PropertyObject))
 					{
 						// The class already provides the PropertyObject. Just return it.
-						po2 = (PropertyObject)source.GetType().InvokeMember(propertyName, BindingFlags.GetProperty, null, source, null);
+						propertyObject = (PropertyObject)source.GetType().InvokeMember(propertyName, BindingFlags.GetProperty, null, source, null);
 					}
 					else
 					{
@@ -113,21 +113,21 @@ namespace Solrotec.LossReserving.UI.Common
 						Type propertyType = typeof(PropertyObject<>).MakeGenericType(returnType);
 						// The property type is only known at run time, so the typed Create is
 						// reached through a generated delegate on the closed generic type.
-						po2 = FactoryBuilder.Generate<Func<object, PropertyInfo, PropertyObject>>(propertyType, "Create")(source, prop);
-						po2.Source = source;
-						AttachToSource(po2, source, propertyName);
+						propertyObject = FactoryBuilder.Generate<Func<object, PropertyInfo, PropertyObject>>(propertyType, "Create")(source, prop);
+						propertyObject.Source = source;
+						AttachToSource(propertyObject, source, propertyName);
 					}
 				}
 				else
 				{
 					// An unknown property name is cached as a NullPropertyObject, so later lookups
 					// do not search again.
-					po2 = new NullPropertyObject();
+					propertyObject = new NullPropertyObject();
 				}
 			}
 
-			propertys[propertyName] = po2;
-			return po2;
+			propertys[propertyName] = propertyObject;
+			return propertyObject;
 		}
 
 		/// <summary>
