@@ -32,17 +32,17 @@ namespace Solrotec.LossReserving.CompositeManager.Common {
     }
 
     internal static double ReturnPixels(ObservableCollection<CompositeElement> observableCollection, NameTypes enu) {
-      var lg = 0;
+      var maxNameLength = 0;
       if (enu == NameTypes.CvmComponent) {
         try {
           // Max throws on an empty list; the catch leaves the length at zero, then raised to the
           // minimum.
-          lg = observableCollection.Select(ce => ce.Token?.Name?.Length ?? 0).Max();
+          maxNameLength = observableCollection.Select(ce => ce.Token?.Name?.Length ?? 0).Max();
         } catch {                  }
       }
       // Width never drops below 20 characters, 121 pixels.
-      if (lg < MIMIMUM) lg = MIMIMUM;
-      return MULTIPLIER * Convert.ToDouble(lg);
+      if (maxNameLength < MIMIMUM) maxNameLength = MIMIMUM;
+      return MULTIPLIER * Convert.ToDouble(maxNameLength);
     }
   }
 }
