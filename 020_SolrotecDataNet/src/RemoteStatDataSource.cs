@@ -133,8 +133,7 @@ namespace Solrotec.Data.Net {
       };
 
       var response = await SendRequest(request);
-      var payload = await response.Content.ReadAsAsync<IList<SegmentListDataObject>>();
-      return payload;
+      return await response.Content.ReadAsAsync<IList<SegmentListDataObject>>();
     }
 
 
