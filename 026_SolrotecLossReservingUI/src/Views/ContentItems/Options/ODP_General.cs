@@ -41,7 +41,7 @@ namespace Solrotec.LossReserving.UI.Views.ContentItems.Options
          SolidColorBrush textColor = enabled ? SystemColors.ControlTextBrush : SystemColors.GrayTextBrush;
          chkEnableRZA.IsEnabled = enabled;
          txtUseLastXP.IsEnabled = enabled;
-         CB1.IsEnabled = enabled;
+         cboResidualSD.IsEnabled = enabled;
          lblUseLastXP.Foreground = textColor;
          lblEnableRZ.Foreground = textColor;
          lblResidualSD.Foreground = textColor;
