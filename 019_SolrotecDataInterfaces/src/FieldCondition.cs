@@ -38,9 +38,9 @@ namespace Solrotec.Data.Interfaces
 						if(ps.RecordConditions != null) {
 							// FieldConditions is never null here, because RecordCondition replaces
 							// null with an empty array.
-							foreach (var ar in ps.RecordConditions.SelectMany(rc =>  rc.FieldConditions.Select(fc => fc.Name)))
+							foreach (var fieldName in ps.RecordConditions.SelectMany(rc =>  rc.FieldConditions.Select(fc => fc.Name)))
 							{
-								yield return ar;
+								yield return fieldName;
 							}
 						}
 
