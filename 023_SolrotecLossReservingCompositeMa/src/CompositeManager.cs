@@ -466,18 +466,18 @@ namespace Solrotec.LossReserving.CompositeManager
                          if (titlePropInfo != null)
                          {
                              string title = string.Empty;
-                             object x = titlePropInfo.GetGetMethod().Invoke(view.DataContext, null);
-                             if (x != null)
+                             object compositeTitle = titlePropInfo.GetGetMethod().Invoke(view.DataContext, null);
+                             if (compositeTitle != null)
                              {
-                                 var obj = token as ViewReference;
-                                 if (obj != null)
+                                 var viewReference = token as ViewReference;
+                                 if (viewReference != null)
                                  {
                                      var type = "Models";
                                      // Aggregations omit the segment. For example, model "M" in
                                      // segment "S" gives "Models > M" for an aggregation and "S >
                                      // Models > M" otherwise.
-                                     var isAggregation = obj.IsAggregation || obj.DataPath.Contains("Aggregation");
-                                     var name = obj.Name;
+                                     var isAggregation = viewReference.IsAggregation || viewReference.DataPath.Contains("Aggregation");
+                                     var name = viewReference.Name;
                                      title = (isAggregation) ?
                                          type + " > " + name :
                                          (seg?.Name ?? string.Empty) + " > " + type + " > " + name;
