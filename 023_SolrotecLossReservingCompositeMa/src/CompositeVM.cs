@@ -109,10 +109,10 @@ namespace Solrotec.LossReserving.CompositeManager
 
         public Composite NewCompositeView(Composite PreCreated = null)
         {
-            var temp = PreCreated;
-            if (temp == null)
-                temp = new Composite("", NextCompositeID(), "");
-            return temp;
+            var composite = PreCreated;
+            if (composite == null)
+                composite = new Composite("", NextCompositeID(), "");
+            return composite;
         }
 
         public int CopyCollection(string NewName, int ID)
