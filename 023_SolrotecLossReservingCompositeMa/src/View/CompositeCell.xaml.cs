@@ -270,12 +270,12 @@ namespace Solrotec.LossReserving.CompositeManager.View
     {
       if (e.LeftButton == MouseButtonState.Pressed && AllowDrag && Token != null)
       {
-        var ac = AllowDrop;
+        var savedAllowDrop = AllowDrop;
         // Drop is turned off on the dragged cell itself so it cannot be its own target; restored
         // after the blocking drag ends.
         AllowDrop = false;
         DragDrop.DoDragDrop((DependencyObject) sender, this, DragDropEffects.Move);
-        AllowDrop = ac;
+        AllowDrop = savedAllowDrop;
       }
     }
 
