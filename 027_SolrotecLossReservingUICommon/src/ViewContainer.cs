@@ -36,9 +36,7 @@ namespace Solrotec.LossReserving.UI.Common
 
         public static IRegionManager GetRegionManager(DependencyObject o)
         {
-            IRegionManager manager = o.GetValue(RegionManagerProperty) as IRegionManager;
-
-            return manager;
+            return o.GetValue(RegionManagerProperty) as IRegionManager;
         }
 
         /// <summary>
