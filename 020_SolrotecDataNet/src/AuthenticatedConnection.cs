@@ -99,13 +99,13 @@ namespace Solrotec.Data.Net
 						uri = new Uri(uri, "currentuser");
 					var authParams = await AuthenticationParameters.CreateFromResourceUrlAsync(uri);
 
-					var cid = _clientId;
+					var clientId = _clientId;
 					// When the server's resource is a GUID it is used as the client id as well.
-					if (Guid.TryParse(authParams.Resource, out var ignore))
-						cid = ignore.ToString();
+					if (Guid.TryParse(authParams.Resource, out var resourceGuid))
+						clientId = resourceGuid.ToString();
 
 					_authContext = new AuthenticationContext(LookupSpecificFromCache(authParams.Authority, authParams.Resource), TokenCache);
-					var ret = await _authContext.AcquireTokenAsync(authParams.Resource, cid, new Uri(redirectUri),
+					var ret = await _authContext.AcquireTokenAsync(authParams.Resource, clientId, new Uri(redirectUri),
 						new PlatformParameters(forceChangeUser ? PromptBehavior.Always : PromptBehavior.Auto));
 
 					return ret.AccessToken;
