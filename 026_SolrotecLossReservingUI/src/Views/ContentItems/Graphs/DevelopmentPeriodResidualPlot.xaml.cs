@@ -174,11 +174,11 @@ namespace Solrotec.LossReserving.UI.Views.ContentItems.Graphs
         void SetYAxes()
         {
             double r = 1.0;
-            var axX = new[] { _residuals.ByDevPeriod };
-            foreach (GraphPointCollection gpc in axX)
+            var datasets = new[] { _residuals.ByDevPeriod };
+            foreach (GraphPointCollection gpc in datasets)
             {
-                Range x = gpc.GetRange(new PropertyPath("Y"));
-                double newR = Math.Max(Math.Abs(x.Max), Math.Abs(x.Min));
+                Range range = gpc.GetRange(new PropertyPath("Y"));
+                double newR = Math.Max(Math.Abs(range.Max), Math.Abs(range.Min));
 
                 if (newR > r)
                     r = newR;
