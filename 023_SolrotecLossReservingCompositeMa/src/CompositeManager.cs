@@ -171,16 +171,16 @@ namespace Solrotec.LossReserving.CompositeManager
             if (cvm != null)
             {
                 var ctx = new CompositeEditorVM(new CompositeListImpl(MyViewModel, null, null), cvm, _eventAggregator, CompositeID) { Name = CompositeName };
-                var _cew = new CompositeWindow(ctx, _eventAggregator, true);
+                var editorWindow = new CompositeWindow(ctx, _eventAggregator, true);
 
                 // Only the last path element is prefixed. For example, path ["A","B"] with name
                 // "C" gives "B > C".
                 if (path != null && !String.IsNullOrWhiteSpace(path.LastOrDefault()))
                     ctx.Name = path.LastOrDefault() + " > " + CompositeName;
 
-                _cew.Show();
+                editorWindow.Show();
                 
-                _cew.AddToOpenedCompositeWindowsList();  // Given that we don't want two windows open for the same collection, this method will reference the collection with a tuple.
+                editorWindow.AddToOpenedCompositeWindowsList();  // Given that we don't want two windows open for the same collection, this method will reference the collection with a tuple.
             }
 
             return false;
@@ -252,12 +252,12 @@ namespace Solrotec.LossReserving.CompositeManager
 
                 // The cast assumes every entry in the dictionary is a CompositeWindow. Any other
                 // window type throws InvalidCastException here.
-                var cf = (CompositeWindow)window;
+                var compositeWindow = (CompositeWindow)window;
                 //This is a little hokey, but basically we need to see if the existing opened composite window is a view-only
                 //version.  If it is, we need to close it and create a new one first and then open it up.
-                if (cf.ViewModeOnly)
+                if (compositeWindow.ViewModeOnly)
                 {
-                    cf.Close();
+                    compositeWindow.Close();
                     // The entry is removed explicitly so that the new window's registration does
                     // not find the old key.
                     controller.OpenedCompositeWindowDictionary.Remove(key);
@@ -277,10 +277,10 @@ namespace Solrotec.LossReserving.CompositeManager
                 var ctx = new CompositeEditorVM(new CompositeListImpl(MyViewModel, null, compositeNode), cvm,
                     _eventAggregator, CompositeID) { Name = CompositeName };
                 
-                var _cew = new CompositeWindow(ctx, _eventAggregator, false);
+                var editorWindow = new CompositeWindow(ctx, _eventAggregator, false);
 
-                _cew.Show();
-                _cew.AddToOpenedCompositeWindowsList();  // Given that we don't want two windows open for the same collection, this method will reference the collection with a tuple.
+                editorWindow.Show();
+                editorWindow.AddToOpenedCompositeWindowsList();  // Given that we don't want two windows open for the same collection, this method will reference the collection with a tuple.
             }
 
             return false;
@@ -304,8 +304,8 @@ namespace Solrotec.LossReserving.CompositeManager
                       {
                           Name = CompositeName
                       };
-            var _cew = new CompositeWindow(ctx, _eventAggregator, false);
-            _cew.Show();
+            var editorWindow = new CompositeWindow(ctx, _eventAggregator, false);
+            editorWindow.Show();
         }
 
 
