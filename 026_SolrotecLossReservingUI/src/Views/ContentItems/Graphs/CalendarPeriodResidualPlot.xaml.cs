@@ -328,9 +328,9 @@ namespace Solrotec.LossReserving.UI.Views.ContentItems.Graphs
             int numExpPeriods = ObjectManager.Instance.ProjectStructure.NumExpPeriods;
             // The dialog gets the current GLM string, or an empty one when there is no segment, so
             // it can open even without a model. The parameter is stored only when a model exists.
-            var _addParamVM = new GlmAddParameterVM(model?.GLM?.ModelOptions?.GlmString ?? string.Empty, GlmGraphSource.Residual, GetSelectionRange(), numDevPeriods, numExpPeriods);
+            var addParamVM = new GlmAddParameterVM(model?.GLM?.ModelOptions?.GlmString ?? string.Empty, GlmGraphSource.Residual, GetSelectionRange(), numDevPeriods, numExpPeriods);
 
-            var dlg = new GLM_AddParameter() { DataContext = _addParamVM };
+            var dlg = new GLM_AddParameter() { DataContext = addParamVM };
             var result = dlg.ShowDialog();
 
             if(result is true && model != null)
@@ -340,11 +340,11 @@ namespace Solrotec.LossReserving.UI.Views.ContentItems.Graphs
                 // parameter with no leading space.
                 if(!string.IsNullOrEmpty(parmString))
                 {
-                    parmString += " " + _addParamVM.ParameterString;
+                    parmString += " " + addParamVM.ParameterString;
                 }
                 else
                 {
-                    parmString = _addParamVM.ParameterString;
+                    parmString = addParamVM.ParameterString;
                 }
 
                 model.GLM.ModelOptions.GlmString = parmString;
