@@ -52,7 +52,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
-        public override bool LoadFromMatlabResults(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string prefix = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex);
             string sKeyName = prefix + TableExtension.GetMapName(this, "", "AvE", true, true, true);
@@ -86,7 +86,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
-        public override bool LoadFromProjectKVPs(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return this.LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

@@ -338,7 +338,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // A priori ratios and CVs are sent as column vectors. The Mack values and the
             // percentiles are sent as row vectors. LoadFromProjectKVPs reads each key back in the
@@ -391,7 +391,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Only the Mack suggested ratio and CV come back from the engine. The percentiles are
             // computed locally through the live calculations, not read from the results.
@@ -547,7 +547,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string ItemIn = (Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "BF_aPrioriLossRatios", false, true, true));
             // A missing key yields an empty string, which is then handed to the vector parser.

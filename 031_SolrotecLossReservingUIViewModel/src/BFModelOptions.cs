@@ -273,7 +273,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// the matching Incd key, so the engine always sees identical paid and incurred settings.
         /// AddOrUpdate replaces any value already present for a key.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             String KeyName = null;
             String Value = null;
@@ -360,7 +360,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// the Method_PaidBF_ExposureBase read replaces it, so the stored field always ends up with
         /// the BF key's value.
         /// </summary>
-        public override Boolean LoadFromProjectKVPs(Dictionary<String, String> KVPInfo, Int32 SegmentIndex = -1)
+        public override Boolean LoadFromProjectKVPs(Dictionary<String, String> KVPInfo, Int32 SegmentIndex = ModelExtensions.NoneIndex)
         {
 
             String KeyName = null;

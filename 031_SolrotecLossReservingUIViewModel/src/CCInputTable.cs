@@ -211,7 +211,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo">The KVP info.</param>
         /// <param name="SegmentIndex">Index of the segment.</param>
         /// <returns>True/False depending on success.</returns>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string key = null;
             string value = null;
@@ -331,7 +331,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo">The KVP info.</param>
         /// <param name="SegmentIndex">Index of the segment.</param>
         /// <returns>True/False depending on success.</returns>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string id = null;
             string value = null;

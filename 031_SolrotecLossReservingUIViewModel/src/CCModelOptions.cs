@@ -149,7 +149,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// segment, e.g. "Method_PaidCC_DecayRate". AddOrUpdate lets an existing key be
         /// overwritten, so a repeat export with the same SegmentIndex replaces the values.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string strKey = null;
             string strValue = null;
@@ -189,7 +189,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Reads back the keys written by AddToMatlabInput. A missing text key leaves that option
         /// empty rather than at its default.
         /// </summary>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string strKey = null;
             string strValue = null;

@@ -238,7 +238,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1) {
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex) {
             return this.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 

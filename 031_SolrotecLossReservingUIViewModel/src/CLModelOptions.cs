@@ -461,7 +461,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// the base class add its own keys. AddOrUpdate overwrites keys that are already present,
         /// so calling this again replaces earlier values rather than adding duplicates.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string _KeyName = null;
             string _KeyValue = null;
@@ -593,7 +593,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// "Mack_" prefix, which matches what is written for non-Mack tables. Setting the
         /// properties raises change notifications for each value.
         /// </summary>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string _KeyName = null;
 

@@ -119,7 +119,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         //{Segment # } indicates that we can have up to 3 segments (kernels)
         //{PERC_COL_HDR,'PAID_CF_EXTRAP_DATE_TOTAL', 'INCD_CF_EXTRAP_DATE_TOTAL'} is row headers for each triange
         //{'PERC_COL_HDR'} is a common set of column headers for all methods for all kernels
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string name = null;
             string entry = null;
@@ -152,7 +152,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
         //We had to do this because cash flow sometimes is executed locally and retries remotly because of asssertion.
-        public bool LoadFromMatlabResults2(Dictionary<string, string> KVPInfo, int SegmentIndex = -1, bool runLocal = true)
+        public bool LoadFromMatlabResults2(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex, bool runLocal = true)
         {
             // RunLocal has to be set before loading because it changes the key names that
             // GetMapName builds.
@@ -160,7 +160,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }
         //Controls the mapping between project data and matlab model data.
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string name = null;
             string entry = null;
@@ -215,14 +215,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Project storage uses the same keys as the engine input, so saving and reloading go
             // through the same mapping.
             return AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

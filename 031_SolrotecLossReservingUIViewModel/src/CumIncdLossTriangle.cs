@@ -66,7 +66,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             base.SetToDefaultValues();
         }
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string myKey = null;
             string myValue = null;
@@ -81,12 +81,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
         }
 
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Project saving writes the same key-value pair as the model input.
             return this.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string myKey = null;
             string myValue = null;

@@ -61,7 +61,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             base.SetToDefaultValues();
         }
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string myKey = null;
             string myValue = null;
@@ -77,7 +77,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.Resize(NumberExposures, NumberDevelopmentPeriods, NumberSegments, rowOffset);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
 
             string myKey = null;

@@ -214,7 +214,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public bool IncurredToFollowPaid { get; set; }
 
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string VarPrefix = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex);
             // Every type other than incurred, including Mack, writes under the "Paid_" prefix.
@@ -252,7 +252,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
          // Every type other than incurred, including Mack, reads from the "Paid_" prefix, matching
          // AddToMatlabInput.
@@ -309,7 +309,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
          base.RemoveServiceProvidedData(includeAssumptions);
       }
       
-      public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+      public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
       {
          return LoadFromMatlabResults(KVPInfo, SegmentIndex);  // since the service returns same file format
       }

@@ -150,7 +150,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
          }
       }
 
-      public override bool AddToMatlabInput(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+      public override bool AddToMatlabInput(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
       {
          string KeyName = null;
          string KeyValue = null;
@@ -172,7 +172,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
          return base.AddToMatlabInput(KVPInfo, SegmentIndex);
       }
 
-      public override bool LoadFromMatlabResults(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+      public override bool LoadFromMatlabResults(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
       {
          string KeyName = null;
          string KeyValue = null;

@@ -223,7 +223,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1) {
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex) {
             return this.LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }
 

@@ -68,7 +68,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Loads every child from the computation results and invalidates it. Returns false if any
         /// child throws, but children loaded before the failure keep their new data.
         /// </summary>
-        public bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var ok = true;
 

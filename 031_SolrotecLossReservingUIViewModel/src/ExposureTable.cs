@@ -163,7 +163,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// The engine keys use "EarnedExposures" for the Ultimate Exposures column.
         /// LoadFromProjectKVPs reads the same keys, so keep the two methods in step.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string sPre_ = "";
             string s = "";
@@ -234,7 +234,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// A missing key parses an empty string, so that column is loaded from whatever empty input
         /// gives and its total follows from it.
         /// </summary>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string sPre_ = "";  // string representing prefix for kvp keys
             string s = "";      // placeholder to hold string output from retrieving key-values

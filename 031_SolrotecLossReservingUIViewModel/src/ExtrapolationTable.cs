@@ -213,7 +213,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Both rows are written even while they are still NaN defaults, and an existing key is
         /// overwritten.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // ExtrapExtMean
             string key = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "ExtrapExtMean");
@@ -232,7 +232,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// A row is replaced only when its key is present, so a missing key leaves the previous
         /// values in place.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // ExtrapExtMean
             string key = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "ExtrapExtMean");

@@ -118,7 +118,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Shared with the local function and read only right after it returns true.
             double result = 0;

@@ -54,7 +54,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var Key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "PredIncTri", true, true, true);
             // The copy keeps the row 0 override below away from the stored fitted values.
@@ -82,7 +82,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var Key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "PredIncTri", true, true, true);
             // If the key is absent, the previous fitted values remain in place.
@@ -108,7 +108,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

@@ -43,7 +43,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         // KvpInfo to this datapart
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var DP_KeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "PaidGlmAvE", true, true, true);
             if (KVPInfo.ContainsKey(DP_KeyName))
@@ -74,7 +74,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Project files use the same keys as calculation results, so loading a project goes
             // through the same path.

@@ -37,7 +37,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     ObjectManager.ProjectStructure.NumDevPeriods);
             }
         }
-        public override bool LoadFromMatlabResults(Dictionary<String, String> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<String, String> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var Key = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "PaidGlmHSPResiduals", true, true, true);
             if (KVPInfo.ContainsKey(Key))
@@ -67,7 +67,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <summary>
         /// Project KVPs use the same key as the service results, so loading follows the same path.
         /// </summary>
-        public override bool LoadFromProjectKVPs(Dictionary<String, String> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<String, String> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

@@ -42,7 +42,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         // KvpInfo to this datapart
         private string _dataPart = string.Empty;
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Keys carry a segment prefix, so each segment reads its own triangle.
             var DP_KeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "PaidGlmFitted", true, true, true);
@@ -68,7 +68,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

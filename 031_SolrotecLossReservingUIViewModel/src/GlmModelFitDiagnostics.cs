@@ -85,7 +85,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <summary>
         /// A missing key leaves its value as it was.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var prefix = Utilities.CreateLOBPrefix(SegmentIndex);
 

@@ -74,7 +74,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         // this data is kind of a mixed bag
         // all sorts of parameters get crossed across the Glm module into this class (hacky-hacky)
         // mixed in with some other data retrieved by matlab pieces
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Each short key maps to a setter. The full key is the segment prefix plus "PaidGlm"
             // plus this name, so a name here must match the calculation output exactly.

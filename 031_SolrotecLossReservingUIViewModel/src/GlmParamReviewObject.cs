@@ -72,7 +72,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Each coefficient row is split into three columns and a fourth value by SetCoefficents; a
         /// missing key leaves the current coefficients unchanged.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var key = Utilities.CreateLOBPrefix(SegmentIndex) + "PaidGlmCoefficients";
             if (KVPInfo.ContainsKey(key))

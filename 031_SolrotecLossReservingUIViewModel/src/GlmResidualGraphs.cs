@@ -79,7 +79,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// value was there before. The keys are prefixed per segment, and the default SegmentIndex
         /// of -1 is passed straight to CreateLOBPrefix.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string key = null;
             string matrixText = null;
@@ -167,7 +167,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <summary>
         /// A saved project uses the same keys as engine results, so both load through one path.
         /// </summary>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

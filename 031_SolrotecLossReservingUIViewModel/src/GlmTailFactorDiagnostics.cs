@@ -56,7 +56,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
-        public override bool LoadFromMatlabResults(Dictionary<String, String> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<String, String> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var Key = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "PaidGlmTailStats", true, true, true);
             if (KVPInfo.ContainsKey(Key))

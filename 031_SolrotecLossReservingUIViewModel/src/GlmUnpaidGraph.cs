@@ -48,7 +48,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             this.KernDensity = null;
         }
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Each tag sets only its own array. A missing key keeps the previous array, and
             // HistFreq and HistX lengths are not checked against each other here.

@@ -154,7 +154,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         } // InitializeUserInput()
 
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string Key = null;
             string Value = null;
@@ -191,7 +191,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         } // AddToMatlabInput()
 
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string Key = null;
             string Value = null;
@@ -301,7 +301,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         } // RemoveServiceProvidedData()
 
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Project KVPs share key names with the engine results, so the same loader serves
             // both.

@@ -54,7 +54,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var Key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "HSPResiduals", true, true, true);
             // The data is copied first so that overwriting row 0 for the engine does not change
@@ -83,7 +83,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // This must match the key used in AddToMatlabInput and the name used in Serialize; if
             // the key is missing, the existing data stays.
@@ -107,7 +107,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Project files store this table under the engine key, so loading goes through the
             // results path.

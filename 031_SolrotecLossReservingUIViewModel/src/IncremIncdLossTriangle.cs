@@ -56,7 +56,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 DataPart = NovusTypeConversions.MatrixSetToDefaultValues<double>(double.NaN, ObjectManager.ProjectStructure.NumExpPeriods, ObjectManager.ProjectStructure.NumDevPeriods);
             }
         }
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string myKey = null;
             string myValue = null;
@@ -96,7 +96,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.ReCalculate(OverrideDirtyFlag);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string myKey = null;
             string myValue = null;

@@ -54,7 +54,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 DataPart = NovusTypeConversions.MatrixSetToDefaultValues<double>(double.NaN, ObjectManager.ProjectStructure.NumExpPeriods, ObjectManager.ProjectStructure.NumDevPeriods);
             }
         }
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string myKey = null;
             string myValue = null;
@@ -98,14 +98,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.ReCalculate(OverrideDirtyFlag);
         }
 
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Project saving reuses the model input keys, so the saved key matches the one
             // LoadFromProjectKVPs reads.
             return this.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string myKey = null;
             string myValue = null;

@@ -178,7 +178,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// </summary>
 		/// <param name="KVPInfo">KVP info.</param>
 		/// <param name="SegmentIndex">Segment index.</param>
-		public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+		public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
 		{
 			//  pull out the data
 			string AXMLData;
@@ -213,7 +213,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// <returns><c>true</c>, if matlab results 2 was loaded, <c>false</c> otherwise.</returns>
 		/// <param name="KVPInfo">KVP info.</param>
 		/// <param name="SegmentIndex">Segment index.</param>
-		public bool LoadFromMatlabResults2(Dictionary<string, string> KVPInfo, int SegmentIndex = -1, bool runLocal = true) {
+		public bool LoadFromMatlabResults2(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex, bool runLocal = true) {
 			// Sets RunLocal before loading because the map names used for the lookup depend on it.
 			RunLocal = runLocal;
 			return LoadFromMatlabResults(KVPInfo, SegmentIndex);
@@ -224,7 +224,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// </summary>
 		/// <param name="KVPInfo">XML node info.</param>
 		/// <param name="SegmentIndex">Segment index.</param>
-		public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+		public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
 		{
 			string AXMLData;
 			string AXMLTag;
@@ -285,7 +285,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// <returns><c>true</c> if the add succeeded.</returns>
 		/// <param name="KVPInfo">KVP info.</param>
 		/// <param name="SegmentIndex">Segment index.</param>
-		public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+		public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
 		{
 			// Project save writes the same keys as the service input does.
 			return AddToMatlabInput(KVPInfo, SegmentIndex);
@@ -297,7 +297,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// <returns><c>true</c>, if from project kvps was loaded, <c>false</c> otherwise.</returns>
 		/// <param name="KVPInfo">KVP info.</param>
 		/// <param name="SegmentIndex">Segment index.</param>
-		public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+		public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
 		{
 			return LoadFromMatlabResults(KVPInfo, SegmentIndex);
 		}

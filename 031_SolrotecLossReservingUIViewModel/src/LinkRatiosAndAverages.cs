@@ -228,7 +228,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// Keys carry the segment prefix. A missing key leaves the current matrix untouched. The
 		/// base load runs after both exports are read.
 		/// </summary>
-		public override bool LoadFromMatlabResults(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex=-1)
+		public override bool LoadFromMatlabResults(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex=ModelExtensions.NoneIndex)
 		{
 			// LINKRATIOS EXPORT
 			string szKey = Utilities.CreateLOBPrefix(SegmentIndex) + TableExtension.GetMapName(this, "", "LinkRatios", true, true, true);

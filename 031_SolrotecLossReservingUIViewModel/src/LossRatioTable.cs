@@ -115,7 +115,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             DataPartTotal = SyvaLio.NovusTypeConversions.VectorSetToDefaultValues(double.NaN, 15);
         }
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "ExposureType";
             // The exposure type is sent first so the engine knows how to read the loss-ratio
@@ -173,14 +173,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return 0;
         }
 
-        public bool LoadFromMatlabResults2(Dictionary<string, string> KVPInfo, int SegmentIndex = -1, bool runLocal = true)
+        public bool LoadFromMatlabResults2(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex, bool runLocal = true)
         {
             RunLocal = runLocal;
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }
 
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // The labels are refreshed before loading, so the headers match the project even when
             // the result keys are missing.
@@ -248,7 +248,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return AddToMatlabInput(KVPInfo, SegmentIndex);
         }
@@ -259,7 +259,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

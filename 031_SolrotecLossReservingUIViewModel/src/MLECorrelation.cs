@@ -93,7 +93,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Writes the matrix and the degrees of freedom under keys that carry the segment prefix,
         /// then lets the base class add its own entries.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string theKey;
             string theValue;
@@ -115,7 +115,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Each key is optional; if a key is absent, the current value is left as it is rather than
         /// being reset.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string theKey;
             string theValue = string.Empty;
@@ -189,12 +189,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Project storage uses the same keys and format as the engine exchange, so a project save
         /// round-trips through the same code path.
         /// </summary>
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return this.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return this.LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

@@ -53,7 +53,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return;
         }
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // The whole matrix is written under one fixed key. AddOrUpdate replaces an entry left
             // by an earlier call on the same dictionary.
@@ -213,7 +213,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Basic handling of inputs coming from matlab to the UI app
         /// </summary>
         /// <param name="KVPInfo"></param>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var keyPrefix = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex);
             var key = keyPrefix + this.GetMapName("", "PaidGlmISPResiduals");
@@ -244,7 +244,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return this.LoadFromMatlabResults(KVPInfo, SegmentIndex); //some triangles can be loaded either way
         }

@@ -336,7 +336,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Writes the flags under the segment-prefixed "MethodShow" key, replacing any earlier
         /// value, before handing on to the base class.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string SegmentPrefix  = Utilities.CreateLOBPrefix(SegmentIndex);
             string labelName = SegmentPrefix + "MethodShow";
@@ -346,7 +346,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string SegmentPrefix = Utilities.CreateLOBPrefix(SegmentIndex);
             string labelName = SegmentPrefix + "MethodShow";

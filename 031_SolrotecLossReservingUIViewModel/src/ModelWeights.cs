@@ -89,7 +89,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "MethodWeights";
             // Each value is changed on a copy, so the stored weights and the grid still show 0
@@ -174,7 +174,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Saving to a project writes the stored weights into KVPInfo.
             var KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "MethodWeights";
@@ -191,7 +191,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "MethodWeights";
             var KVPvalue = string.Empty;

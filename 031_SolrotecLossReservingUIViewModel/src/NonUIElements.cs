@@ -27,7 +27,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// The degrees-of-freedom switches for paid and incurred are always sent as "No"; no user
         /// setting reaches these keys.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // The prefix keeps keys from different segments apart when several segments share one
             // dictionary; -1 is the default segment index.

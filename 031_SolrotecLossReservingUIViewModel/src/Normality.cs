@@ -366,7 +366,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
     /// as matrix strings and counts and statistics as scalars, so NaN defaults are sent as they
     /// are. Each key must match the one read back in LoadFromMatlabResults.
     /// </summary>
-    public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, Int32 SegmentIndex = -1)
+    public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, Int32 SegmentIndex = ModelExtensions.NoneIndex)
     {
       string Key = null;
       string @Value = null;
@@ -613,7 +613,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
     /// untouched, so a partial result set mixes new values with older or default ones. Vectors are
     /// written as rows but read back as column vectors.
     /// </summary>
-    public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, Int32 SegmentIndex = -1)
+    public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, Int32 SegmentIndex = ModelExtensions.NoneIndex)
     {
       string Key = null;
       string @Value = null;

@@ -931,7 +931,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Allocates the incoming dictionary to define the matlab input method for all objects in the project
         /// </summary>
         /// <param name="SegmentIndex">the segment where to select input from 0 is no segment</param>
-        public bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return true;
 
@@ -943,19 +943,19 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return true;
         }
 
 
-        public bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
 
             return true;
         }
 
-        public bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
 
             return true;
@@ -1212,7 +1212,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                 // Project-level data is always loaded with index -1, whatever the running segment
                 // counter holds.
-                if (SegmentUID == ProjectLevelLabel) SegmentIndex = -1;
+                if (SegmentUID == ProjectLevelLabel) SegmentIndex = ModelExtensions.NoneIndex;
 
 
                 if (ProjectDictionary.ContainsKey(SegmentUID))
@@ -1249,7 +1249,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
 
                         }
-                        else if (SegmentIndex == -1)
+                        else if (SegmentIndex == ModelExtensions.NoneIndex)
                         {
                             var ProjectSettings = item as ProjectSettings;
                             if (ProjectSettings != null)

@@ -59,7 +59,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var Key = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("_", "Outliers", true, true, true);
             // The engine input is built from a copy so that forcing the first row below leaves the
@@ -89,7 +89,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         }
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // The key must match the one written by AddToMatlabInput, or the results will not
             // round-trip.
@@ -113,7 +113,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             base.RemoveServiceProvidedData(includeAssumptions);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Saved project values use the same keys as engine results, so loading reuses the
             // results path.

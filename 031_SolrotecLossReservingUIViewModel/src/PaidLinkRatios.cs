@@ -26,7 +26,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             DataPart = NovusTypeConversions.MatrixSetToDefaultValues(System.Double.NaN, 9, 9);
         }
 
-        public override bool AddToMatlabInput(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex=-1)
+        public override bool AddToMatlabInput(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex=ModelExtensions.NoneIndex)
         {
             string PrefixName = Utilities.CreateLOBPrefix(SegmentIndex);
 
@@ -41,7 +41,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         }
 
-        public override bool LoadFromMatlabResults(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex=-1)
+        public override bool LoadFromMatlabResults(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex=ModelExtensions.NoneIndex)
         {
             string PrefixName = Utilities.CreateLOBPrefix(SegmentIndex);
             string tagName = PrefixName + "PaidLinkRatios";

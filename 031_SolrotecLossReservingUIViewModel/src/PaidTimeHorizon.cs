@@ -43,7 +43,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Hides the base loader rather than overriding it, so a call through a PaidUltimate
         /// reference skips the CDR table.
         /// </summary>
-        public bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1, bool runLocal = true)
+        public bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex, bool runLocal = true)
         {
             var ok = true;
 

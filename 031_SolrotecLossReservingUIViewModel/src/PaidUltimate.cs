@@ -95,7 +95,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Loads and invalidates each child in turn. Returns false on the first exception, and
         /// earlier children keep the new data.
         /// </summary>
-        public bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1, bool runLocal = true)
+        public bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex, bool runLocal = true)
         {
             var ok = true;
 

@@ -72,7 +72,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// This table sends only the p-value matrix, with no degrees of freedom, then hands off to
         /// the base class for shared entries.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string theKey;
             string theValue;
@@ -87,7 +87,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <summary>
         /// If the PValue key is absent, the current matrix is kept unchanged.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string theKey;
             string theValue;
@@ -154,12 +154,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Project storage reuses the engine key format, so saving and loading go through one
         /// mapping.
         /// </summary>
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return this.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return this.LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

@@ -1662,12 +1662,12 @@ namespace Solrotec.LossReserving.UI.ViewModel
       _Percentiles = new double[] { 0.5, 0.75, 0.8, 0.85, 0.9, 0.95, 0.975, 0.99, 0.995, 0.999 };
     }
 
-    public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+    public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
     {
       return AddToMatlabInput(KVPInfo, SegmentIndex);
     }
 
-    public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+    public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
     {
       string key = Utilities.CreateLOBPrefix(SegmentIndex) + "ProjectName";
       _ProjectName = KVPInfo.ContainsKey(key) ? KVPInfo[key] : string.Empty;
@@ -1746,7 +1746,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
       return eDataObjectType.Project_Settings;
     }
 
-    public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+    public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
     {
       string key = Utilities.CreateLOBPrefix(SegmentIndex) + "ProjectName";
       KVPInfo.AddOrUpdate(key, _ProjectName);
@@ -1833,7 +1833,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
       return base.AddToMatlabInput(KVPInfo, SegmentIndex);
     }
 
-    public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+    public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
     {
       string key = "LOBAggr_DiscFactors";
       if (KVPInfo.ContainsKey(key))

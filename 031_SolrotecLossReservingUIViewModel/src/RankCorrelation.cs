@@ -47,7 +47,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// The engine returns the matrix as the aggregate's correlation of simulated results; a
         /// missing key keeps the current matrix.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string theKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", @"LOBAggr_CorrMatrixRHO");
             if (KVPInfo.TryGetValue(theKey, out var theValue))

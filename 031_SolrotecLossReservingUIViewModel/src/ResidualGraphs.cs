@@ -107,7 +107,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         public override double[] AccSerialDates { get { return _accPeriods ?? base.AccSerialDates; } }
         public override double[] CalSerialDates { get { return _calPeriods ?? base.CalSerialDates; } }
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string KeyPrefix = null;
             string KeyValue = null;
@@ -179,7 +179,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string KeyPrefix = null;
             String KeyValue = null;
@@ -369,7 +369,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         #region Saving and Loading Project Members
 
         public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo,
-            int SegmentIndex = -1)
+            int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Projects store these charts under the same keys as the engine results. Loading
             // therefore shares the parsing and also rebuilds the period axes.

@@ -193,7 +193,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// the Matlab engine.
         /// </summary>
         /// <returns></returns>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             //PercentileColumnHeader
             var KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + "PERC_COL_HDR";
@@ -223,7 +223,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 ColumnHeaderPart = ObjectManager.ProjectStructure.LiveCalculations.PercColHeaderProcessor(projectSettings.Percentiles);
         }
 
-        public bool LoadFromMatlabResults2(Dictionary<string, string> KVPInfo, int SegmentIndex = -1, bool runLocal = true)
+        public bool LoadFromMatlabResults2(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex, bool runLocal = true)
         {
             // RunLocal is set before loading because it decides which result key name GetMapName
             // builds.
@@ -234,7 +234,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <summary>
         /// Takes the results from the Calculation and pulls out the values into local variables.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Aggregation tables have no owning segment, so they read their results under the "_"
             // prefix instead of "Method".
@@ -281,7 +281,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Saving a project writes only the label keys, not the run-off numbers. The numbers
             // are saved through Serialize under "RunoffStats".
@@ -294,7 +294,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo"></param>
         /// <param name="SegmentIndex"></param>
         /// <returns></returns>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

@@ -122,7 +122,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// These keys are built without GetMapName, while LoadFromMatlabResults reads the mapped
         /// names.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // AGETOAGE_COLHEADERS
             var key = Utilities.CreateLOBPrefix(SegmentIndex) + "AGETOAGE_COLHEADERS";
@@ -144,7 +144,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var prefix = Utilities.CreateLOBPrefix(SegmentIndex);
 
@@ -246,7 +246,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Saved project values use the same keys as service results, so both are loaded the same
         /// way.
         /// </summary>
-        public override bool LoadFromProjectKVPs(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(System.Collections.Generic.Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

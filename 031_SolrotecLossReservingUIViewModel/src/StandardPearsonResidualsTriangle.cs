@@ -78,7 +78,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             if (this.ObjectManager.ProjectStructure != null) this.DataPart = NovusTypeConversions.MatrixSetToDefaultValues<double>(Double.NaN, this.ObjectManager.ProjectStructure.NumExpPeriods, this.ObjectManager.ProjectStructure.NumDevPeriods);
         }
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Uses the same key as LoadFromMatlabResults, so residuals sent out can be read back
             // under that name.
@@ -94,7 +94,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// A missing key leaves DataPart unchanged, so a run with no residuals does not clear the
         /// earlier ones.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // get key name
             string sPre_ = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", "ISPResiduals", true, true, true);
@@ -147,7 +147,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Project files use the same keys as engine results, so loading goes through the same
         /// path.
         /// </summary>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

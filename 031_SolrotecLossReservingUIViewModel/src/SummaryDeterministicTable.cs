@@ -102,7 +102,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Keys get the segment prefix so several segments can share one dictionary. AddOrUpdate
         /// replaces values left from an earlier export.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             String varName = Utilities.CreateLOBPrefix(SegmentIndex) + "EXPDATE_TOTAL";
             String strToStore = CalsavexMatlabFormatConversions.N_ToRowVectorString(RowHdrPart);
@@ -133,7 +133,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// A missing key leaves the current value as it was, so a partial result set only updates
         /// what it holds.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             String varName = Utilities.CreateLOBPrefix(SegmentIndex) + "EXPDATE_TOTAL";
             String theData = string.Empty;
@@ -229,7 +229,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         #region ExportFromDS
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string varName = Utilities.CreateLOBPrefix(SegmentIndex) + "EnableShiftDist";
             // A missing key reads as empty, which turns the flag off. Setting the property can

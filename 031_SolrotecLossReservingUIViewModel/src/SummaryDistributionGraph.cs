@@ -97,7 +97,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Writes all fourteen arrays into the request dictionary under the segment prefix;
         /// AddOrUpdate lets a second call overwrite the same keys instead of failing on duplicates.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // get the prefix to use for this segment
             string bstrName = Utilities.CreateLOBPrefix(SegmentIndex);
@@ -172,7 +172,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// array, which may be NaN defaults or earlier results, so one array in a pair can be newer
         /// than its partner.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // The prefix is rebuilt before every lookup because bstrName is overwritten with
             // prefix plus key name each time.

@@ -156,7 +156,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 			}
 		}
 
-		public override bool LoadFromMatlabResults(Dictionary<String, String> KVPInfo, Int32 SegmentIndex = -1)
+		public override bool LoadFromMatlabResults(Dictionary<String, String> KVPInfo, Int32 SegmentIndex = ModelExtensions.NoneIndex)
 		{
 			// The segment prefix scopes every key to one segment; a key that is absent leaves the
 			// current value in place rather than clearing it.
@@ -236,7 +236,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 			base.RemoveServiceProvidedData(includeAssumptions);
 		}
 
-		public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+		public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
 		{
 			// Project keys use the same names as the results, so the same loader serves both.
 			return this.LoadFromMatlabResults(KVPInfo, SegmentIndex);

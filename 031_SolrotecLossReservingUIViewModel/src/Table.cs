@@ -781,7 +781,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             }
         }
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string tStr;
 
@@ -812,7 +812,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         }
 
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Row labels are refreshed before the base class loads its results.
             if (this.ObjectManager.ProjectStructure != null)
@@ -841,7 +841,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             return base.ReCalculate(OverrideDirtyFlag);
         }
 
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return this.LoadFromMatlabResults(KVPInfo, SegmentIndex);
         }

@@ -414,7 +414,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         ///     Add Named KVP items to the named Matlab Inputs
         ///         - This has context specific data to include
         /// <summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string LOBPrefix = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex);
             string key;
@@ -467,7 +467,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         ///     Load Named KVP items from the named Matlab Results
         ///         - This has context specific data to include
         /// <summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string LOBPrefix = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex);
             string key;
@@ -641,7 +641,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         ///     True if it has results in object.
         ///     False otherwise
         /// </returns>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Project files use the same keys as the engine results, so loading shares the same
             // path and the same setter checks.

@@ -169,7 +169,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// </Summary>
 		/// <param name="KVPInfo">content.</param>
 		/// <param name="SegmentIndex">Segment index.</param>
-		public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+		public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
 		{
 			bool RetVal;
 
@@ -218,7 +218,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 		/// <returns><c>true</c> if loading succeeded, <c>false</c> otherwise.</returns>
 		/// <param name="KVPInfo">KVP info.</param>
 		/// <param name="SegmentIndex">Segment index.</param>
-		public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+		public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
 		{
 			//  Load from the XML (all incremental triangles for this object type HAVE to be loaded, as
 			//  their deviations are bona fide service output collected during simulation)...

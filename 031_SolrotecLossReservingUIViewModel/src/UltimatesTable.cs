@@ -205,7 +205,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <returns>
         ///   <c>true</c> if success, <c>false</c> otherwise.
         /// </returns>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Prefix for each key, built from the segment index, so keys for several segments in
             // one dictionary do not collide.
@@ -279,7 +279,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Loads from matlab results.
         /// </summary>
         /// <returns><c>true</c> if [load from matlab results] [the specified KVP info]; otherwise, <c>false</c>.</returns>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Labels are refreshed first so they match the size of the data that is loaded next.
             this.UpdateRowLabels();
@@ -370,7 +370,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo">The KVP info.</param>
         /// <param name="SegmentIndex">Index of the segment.</param>
         /// <returns></returns>
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Project save data reuses the engine input keys, so saving and calculation input
             // share one format.
@@ -383,7 +383,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <param name="KVPInfo">The KVP info.</param>
         /// <param name="SegmentIndex">Index of the segment.</param>
         /// <returns></returns>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             // Saving writes the data under the "Method" key even without a segment owner, where
             // LoadFromMatlabResults looks for the "_" key, so the saved key is read here first.

@@ -185,7 +185,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// KernDensity. AddOrUpdate lets a repeated key overwrite an earlier entry instead of
         /// throwing. The base entries are added last.
         /// </summary>
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var key = "";
             var value = "";
@@ -296,7 +296,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Sets RunLocal before loading because it decides which key the Paid CL vectors are read
         /// from.
         /// </summary>
-        public bool LoadFromMatlabResults2(Dictionary<string, string> KVPInfo, int SegmentIndex = -1, bool runLocal = true)
+        public bool LoadFromMatlabResults2(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex, bool runLocal = true)
         {
             RunLocal = runLocal;
             return LoadFromMatlabResults(KVPInfo, SegmentIndex);
@@ -306,7 +306,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// or default NaN vector in place, so a partial result set mixes old and new data. The base
         /// class loads after this class.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var key = "";
             var value = "";
@@ -510,7 +510,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         }
 
         //Additional functions needed to get graph to work
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return AddToMatlabInput(KVPInfo, SegmentIndex);
         }
@@ -519,7 +519,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// Project loads go through the engine-result parser. The aggregate vectors are then
         /// read back under the Method_LOBAggr_ keys that AddToProjectKVPs writes.
         /// </summary>
-        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             var result = LoadFromMatlabResults(KVPInfo, SegmentIndex);
             var key = Utilities.CreateLOBPrefix(SegmentIndex) + "Method_LOBAggr_HistFreq";

@@ -313,7 +313,7 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             this.SetToDefaultValues();
         }
 
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1) {
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex) {
             return this.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 

@@ -77,7 +77,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         #region Table External Methods Implementation
 
-        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToMatlabInput(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string theKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", @"CorrCoefMatrix");
             KVPInfo.AddOrUpdate(theKey, CalsavexMatlabFormatConversions.NN_ToMatrixString(DataPart));
@@ -91,7 +91,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <summary>
         /// Each key is optional; an absent key keeps the current value, and an empty DoF reads as 0.
         /// </summary>
-        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool LoadFromMatlabResults(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             string theKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("", @"CorrCoefMatrix");
             if (KVPInfo.TryGetValue(theKey, out var theValue))
@@ -211,7 +211,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
         #region IProjectAudit Implementation
 
-        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = -1)
+        public override bool AddToProjectKVPs(Dictionary<string, string> KVPInfo, int SegmentIndex = ModelExtensions.NoneIndex)
         {
             return this.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
