@@ -204,12 +204,11 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
         {
             if (!CanMoveUp(chartSeries)) return;
 
-            // Despite its name, this is the index of the next series, whose Order is swapped with
-            // this one's.
-            var indexBefore = StackingSeries.IndexOf(chartSeries) + 1;
+            // The index of the next series, whose Order is swapped with this one's.
+            var indexAfter = StackingSeries.IndexOf(chartSeries) + 1;
 
-            var order = StackingSeries[indexBefore].Adapter.Order;
-            StackingSeries[indexBefore].Adapter.Order = chartSeries.Adapter.Order;
+            var order = StackingSeries[indexAfter].Adapter.Order;
+            StackingSeries[indexAfter].Adapter.Order = chartSeries.Adapter.Order;
             chartSeries.Adapter.Order = order;
 
             // Redraw before saving so the chart shows the new stacking order even if saving fails.
