@@ -390,7 +390,7 @@ namespace Solrotec.ReservePro.ObjectModel
         {
             Layer layer1;
             Layer layer3;
-            int num1;
+            int isCalculated;
             CProject* project1;
             project1 = this.m_hProject;
             if (project1 == null)
@@ -410,14 +410,14 @@ namespace Solrotec.ReservePro.ObjectModel
             layer1 = layer3;
             if (Module1.RPIsCalculatedLayer(project1, (int)layer1) == 0)
             {
-                num1 = 0;
+                isCalculated = 0;
             }
             else
             {
-                num1 = 1;
+                isCalculated = 1;
             }
             GC.KeepAlive(this);
-            return num1 != 0;
+            return isCalculated != 0;
         }
 
         public void SetCumulativeData(int id, IDataTable source)
@@ -475,21 +475,21 @@ namespace Solrotec.ReservePro.ObjectModel
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool IsSummaryReport(int id)
         {
-            int num1;
+            int isSummaryReport;
             CProject* project1;
             project1 = this.m_hProject;
             // A graph id is never treated as a summary report, even when the native check matches
             // it.
             if ((((project1 != null) && (0 != Module1.RPIsSummaryReport(project1, id))) && (!XEngine.IsIDForGraph(id))))
             {
-                num1 = 1;
+                isSummaryReport = 1;
             }
             else
             {
-                num1 = 0;
+                isSummaryReport = 0;
             }
             GC.KeepAlive(this);
-            return ((byte)num1 != 0);
+            return ((byte)isSummaryReport != 0);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -694,16 +694,16 @@ namespace Solrotec.ReservePro.ObjectModel
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool HasHistoricalSelectedFactordsLibraries()
         {
-            bool flag1;
+            bool hasLibraries;
             CProject* project1;
             project1 = this.m_hProject;
             if (project1 == null)
             {
                 return false;
             }
-            flag1 = Module1.RPHasHistoricalSelectedFactorsLibraries(project1);
+            hasLibraries = Module1.RPHasHistoricalSelectedFactorsLibraries(project1);
             GC.KeepAlive(this);
-            return flag1;
+            return hasLibraries;
         }
 
         public IObservable<RpShape> ShapeChanged
@@ -929,19 +929,19 @@ namespace Solrotec.ReservePro.ObjectModel
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                int num1;
+                int isPartial;
                 CProject* project1;
                 project1 = this.m_hProject;
                 if (((project1 != null) && (Module1.RPIsPartialPeriod(project1))))
                 {
-                    num1 = 1;
+                    isPartial = 1;
                 }
                 else
                 {
-                    num1 = 0;
+                    isPartial = 0;
                 }
                 GC.KeepAlive(this);
-                return ((byte)num1 != 0);
+                return ((byte)isPartial != 0);
             }
         }
 
