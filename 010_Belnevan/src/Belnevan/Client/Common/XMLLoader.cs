@@ -338,11 +338,12 @@ namespace Belnevan.Client.Common
             {
                 if (Child.Key == ProjectLevelLabel)
                     continue;
-                ApplyPaidLimitHistorical(ProjectLevelDictionary, Child.Value, LOBIndex);
-                ApplyIncurredLimitHistorical(ProjectLevelDictionary, Child.Value, LOBIndex);
-                ApplyPaidLimitFuture(ProjectLevelDictionary, Child.Value, LOBIndex);
-                ApplyIncurredLimitFuture(ProjectLevelDictionary, Child.Value, LOBIndex);
-                ApplyBFFutureIncrementals(ProjectLevelDictionary, Child.Value, LOBIndex);
+                string LOBPrefix = GetSegmentPrefix(Child.Value, LOBIndex);
+                ApplyPaidLimitHistorical(ProjectLevelDictionary, Child.Value, LOBPrefix);
+                ApplyIncurredLimitHistorical(ProjectLevelDictionary, Child.Value, LOBPrefix);
+                ApplyPaidLimitFuture(ProjectLevelDictionary, Child.Value, LOBPrefix);
+                ApplyIncurredLimitFuture(ProjectLevelDictionary, Child.Value, LOBPrefix);
+                ApplyBFFutureIncrementals(ProjectLevelDictionary, Child.Value, LOBPrefix);
                 LOBIndex = LOBIndex + 1;
 
             }
@@ -357,39 +358,34 @@ namespace Belnevan.Client.Common
             return Utilities.CreateLOBPrefix(Index);
         }
 
-        private void ApplyPaidLimitHistorical(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, int Index)
+        private void ApplyPaidLimitHistorical(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, string LOBPrefix)
         {
-            string LOBPrefix = GetSegmentPrefix(Segment, Index);
             // Normalizes the flag to exactly "Yes" or "No" according to N_FromBool. A missing key
             // is added as "No".
             var Value = Segment.TryGetValueDefault(LOBPrefix + "Method_PaidCL_EnableLimitIncHistorical", "No").N_FromBool() ? "Yes" : "No";
             Segment.AddOrUpdate(LOBPrefix + "Method_PaidCL_EnableLimitIncHistorical", Value);
         }
 
-        private void ApplyIncurredLimitHistorical(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, int Index)
+        private void ApplyIncurredLimitHistorical(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, string LOBPrefix)
         {
-            string LOBPrefix = GetSegmentPrefix(Segment, Index);
             var Value = Segment.TryGetValueDefault(LOBPrefix + "Method_IncdCL_EnableLimitIncHistorical", "No").N_FromBool() ? "Yes" : "No";
             Segment.AddOrUpdate(LOBPrefix + "Method_IncdCL_EnableLimitIncHistorical", Value);
         }
 
-        private void ApplyPaidLimitFuture(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, int Index)
+        private void ApplyPaidLimitFuture(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, string LOBPrefix)
         {
-            string LOBPrefix = GetSegmentPrefix(Segment, Index);
             var Value = Segment.TryGetValueDefault(LOBPrefix + "Method_PaidCL_EnableLimitIncFuture", "No").N_FromBool() ? "Yes" : "No";
             Segment.AddOrUpdate(LOBPrefix + "Method_PaidCL_EnableLimitIncFuture", Value);
         }
 
-        private void ApplyIncurredLimitFuture(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, int Index)
+        private void ApplyIncurredLimitFuture(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, string LOBPrefix)
         {
-            string LOBPrefix = GetSegmentPrefix(Segment, Index);
             var Value = Segment.TryGetValueDefault(LOBPrefix + "Method_IncdCL_EnableLimitIncFuture", "No").N_FromBool() ? "Yes" : "No";
             Segment.AddOrUpdate(LOBPrefix + "Method_IncdCL_EnableLimitIncFuture", Value);
         }
 
-        private void ApplyBFFutureIncrementals(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, int Index)
+        private void ApplyBFFutureIncrementals(Dictionary<string, string> ProjectLevel, Dictionary<string, string> Segment, string LOBPrefix)
         {
-            string LOBPrefix = GetSegmentPrefix(Segment, Index);
             // Copies the paid BF model into the incurred key, overwriting any incurred value.
             // Defaults to "Deterministic" when absent.
             var Value = Segment.TryGetValueDefault(LOBPrefix + "Method_PaidBF_BfModel", "Deterministic");
