@@ -50,9 +50,7 @@ namespace Prirebex.ViewModel
                     var index = args.NewStartingIndex;
                     foreach (T item in args.NewItems)
                     {
-                        var selectableItem = new SelectableItem<T>(item);
-                        selectableItem.PropertyChanged += SelectableItem_PropertyChanged;
-                        InsertItem(index++, selectableItem);
+                        InsertItem(index++, Wrap(item));
                     }
                     break;
                 case NotifyCollectionChangedAction.Remove:
@@ -71,9 +69,7 @@ namespace Prirebex.ViewModel
                     index = args.NewStartingIndex;
                     foreach (T item in args.NewItems)
                     {
-                        var replacement = new SelectableItem<T>(item);
-                        replacement.PropertyChanged += SelectableItem_PropertyChanged;
-                        SetItem(index++, replacement);
+                        SetItem(index++, Wrap(item));
                     }
                     SelectableItem_PropertyChanged(this, new PropertyChangedEventArgs("IsSelected"));
                     break;
@@ -95,10 +91,15 @@ namespace Prirebex.ViewModel
         {
             foreach (var item in _source)
             {
-                var selectableItem = new SelectableItem<T>(item);
-                selectableItem.PropertyChanged += SelectableItem_PropertyChanged;
-                Add(selectableItem);
+                Add(Wrap(item));
             }
+        }
+
+        private SelectableItem<T> Wrap(T item)
+        {
+            var selectableItem = new SelectableItem<T>(item);
+            selectableItem.PropertyChanged += SelectableItem_PropertyChanged;
+            return selectableItem;
         }
 
         private void SelectableItem_PropertyChanged(object sender, PropertyChangedEventArgs e)
