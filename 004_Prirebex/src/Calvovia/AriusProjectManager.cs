@@ -31,8 +31,7 @@ namespace Calvovia
         public unsafe AriusProjectProxy GetAPJProject(char* bstrFilename)
         {
             AriusProjectProxy item = null;
-            string filename = (bstrFilename == null) ? null : new string(bstrFilename);
-            filename = (filename == null) ? string.Empty : filename.Trim();
+            string filename = (bstrFilename == null) ? string.Empty : new string(bstrFilename).Trim();
             int length = filename.Length;
             // Only paths longer than four characters that end in .APJ, in any case, are opened;
             // others return null. Keys compare case-sensitively, so the same path in another case
