@@ -284,7 +284,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 {
                     // The check-in has already succeeded at this point. Failures from here on are
                     // reported separately and do not undo the save.
-                    hasWorkspaceLCUpdated = await deleteInterimTask.ExecuteAsync(async () =>
+                    interimProjectDeleteFailed = !await deleteInterimTask.ExecuteAsync(async () =>
                     {
                         deleteInterimTask.AsyncStart();
                         deleteInterimTask.Status = "Deleting interim project...";
@@ -297,10 +297,6 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                         return deleted;
                     }, false);
-                    if (!hasWorkspaceLCUpdated)
-                    {
-                        interimProjectDeleteFailed = true;
-                    }
                 }
                 catch (Exception exception)
                 {
