@@ -201,13 +201,13 @@ namespace Solrotec.LossReserving.UI.ViewModel
             foreach (int exhibitId in udoLossExhibits)
             {
                 RecordExhibitType(ExhibitType.Loss, exhibitId);
-                SetRpidToStatisticsVisibilityDictionary(exhibitId % 1000, true);
+                SetRpidToStatisticsVisibilityDictionary(exhibitId, true);
             }
 
             foreach (int exhibitId in udoRatioExhibits)
             {
                 RecordExhibitType(ExhibitType.Ratio, exhibitId);
-                SetRpidToStatisticsVisibilityDictionary(exhibitId % 1000, false);
+                SetRpidToStatisticsVisibilityDictionary(exhibitId, false);
             }
         }
 
@@ -322,9 +322,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
         /// <exclude/>
         public void SetRpidToStatisticsVisibilityDictionary(int rpid, bool visible)
         {
-            // Unlike the other visibility members this setter stores the rpid as given, without
-            // reducing it modulo 1000, so callers are expected to pass the reduced id.
-            StatisticsVisibilityDictionary[rpid] = visible;
+            int id = rpid % 1000;
+            StatisticsVisibilityDictionary[id] = visible;
         }
 
         /// <exclude/>

@@ -393,7 +393,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
 
                 // Only ultimate and ultimate-LDF exhibit templates start as visible in statistics.
                 var showInStats = item.ExhibitType == ExhibitType.ULT || item.ExhibitType == ExhibitType.ULDF;
-                SetRpidToStatisticsVisibilityDictionary(item.LocalId % 1000, showInStats);
+                SetRpidToStatisticsVisibilityDictionary(item.LocalId, showInStats);
             }
 
             // Runs after every template has recorded its exhibit type.
