@@ -49,10 +49,7 @@ namespace Solrotec.LossReserving.UI.Graphs.Controls.ViewModel
                     {
                         // Shows the paired row at CurrentRow; if no comparison rows exist yet, the
                         // source rows stay on screen.
-                        if (ComparisonRows.Count > 0 && CurrentRow >= ComparisonRows.Count)
-                        {
-                            CurrentRow = ComparisonRows.Count - 1;
-                        }
+                        UpdateCurrentRow();
                         ShowComparisonRow(CurrentRow);
                     }
                     else
