@@ -192,8 +192,7 @@ namespace Solrotec.LossReserving.CompositeManager
                     foreach (var element in (IEnumerable<CompositeElement>)sender)
                     {
                         await UpdateCell(element, string.Empty);
-                        if (element.Row >= 0 && element.Row < occupied.GetLength(0)
-                            && element.Column >= 0 && element.Column < occupied.GetLength(1))
+                        if (GetCellAt(element.Row, element.Column) != null)
                             occupied[element.Row, element.Column] = true;
                     }
                     for (int row = 0; row < _numRows; row++)
