@@ -97,6 +97,12 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
         /// </summary>
         private readonly List<AnonymousDisposable> _seriesWatchers;
 
+        /// <summary>
+        /// The series collection's add and remove subscriptions, ended by Dispose.
+        /// </summary>
+        private readonly IDisposable _itemsAdded;
+        private readonly IDisposable _itemsRemoved;
+
         public PaletteSourceFixed(IList<Configs.ColorEntry> entries, IChartBaseVM chartBase, Action updateStrategy)
         {
             Entries = entries;
@@ -106,8 +112,8 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
 
             // These subscriptions are made before the first fill, so series added later also
             // trigger a refill.
-            ChartBase.Series.WhenItemsAdded(ItemsAdded);
-            ChartBase.Series.WhenItemsRemoved(ItemsRemoved);
+            _itemsAdded = ChartBase.Series.WhenItemsAdded(ItemsAdded);
+            _itemsRemoved = ChartBase.Series.WhenItemsRemoved(ItemsRemoved);
 
             // This virtual call runs from the base constructor, before any derived constructor
             // body has run. Overrides must rely only on the fields set above.
@@ -116,7 +122,6 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
 
         private void ItemsAdded(ObservableCollection<IChartSeriesBaseVM> chartSeriesBaseVms, IList list)
         {
-            if (ChartBase == null) return;
             foreach (var baseVm in list.OfType<IChartSeriesBaseVM<Data.Interfaces.IDataAdapter>>())
             {
                 // One watcher per added series. When its adapter's IsEnabled changes, the palette
@@ -132,7 +137,6 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
 
         private void ItemsRemoved(ObservableCollection<IChartSeriesBaseVM> chartSeriesBaseVms, IList list)
         {
-            if (ChartBase == null) return;
             foreach (var baseVM in list.OfType<IChartSeriesBaseVM<Data.Interfaces.IDataAdapter>>())
             {
                 // SingleOrDefault throws if two watchers share the same owner, so a series must
@@ -155,6 +159,8 @@ namespace Solrotec.LossReserving.UI.Graphs.Classes
 
         public void Dispose()
         {
+            _itemsAdded.Dispose();
+            _itemsRemoved.Dispose();
             ChartBase = null;
             // ChartBase is cleared first; the watchers are disposed after it.
             _seriesWatchers.ForEach(x => x.Dispose());
