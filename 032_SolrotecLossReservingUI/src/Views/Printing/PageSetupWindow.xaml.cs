@@ -487,11 +487,9 @@ namespace Solrotec.LossReserving.UI.Views.Printing
             var result = new FontDialog(viewModel) { Owner = this }.ShowDialog();
             if (result.HasValue && result.Value)
             {
-                color = _centerTableDataColor;
                 font = viewModel.Font;
 
                 _centerTableDataFont = font;
-                _centerTableDataColor = color;
                 ViewModel.CenterTableDataColor = _centerTableDataColor;
                 ViewModel.CenterTableDataFont = _centerTableDataFont;
 

@@ -130,10 +130,8 @@ namespace Solrotec.LossReserving.UI.Views.Printing
             var dialog = fontDialog.ShowDialog();
             if (dialog.HasValue && dialog.GetValueOrDefault())
             {
-                color = _centerTableDataColor;
                 font = fontDialogViewModel.Font;
                 _centerTableDataFont = font;
-                _centerTableDataColor = color;
                 ViewModel.CenterTableDataColor = _centerTableDataColor;
                 ViewModel.CenterTableDataFont = _centerTableDataFont;
             }
