@@ -731,14 +731,11 @@ namespace Solrotec.LossReserving.UI.Views
             bool isResizable = false;
             // With no definition for this id, the editor opens with ExhibitType.None and as not
             // resizable.
-            if( DefinitionManager != null )
+            var tdef = DefinitionManager.GetTableDefinition(id);
+            if( tdef != null )
             {
-                var tdef = DefinitionManager.GetTableDefinition(id);
-                if( tdef != null )
-                {
-                    isResizable = tdef.IsResizable;
-                    exhibitType = tdef.ExhibitType;
-                }
+                isResizable = tdef.IsResizable;
+                exhibitType = tdef.ExhibitType;
             }
             // Every type except Exhibit is titled "Input".
             string type = objType == DataObjectType.Exhibit ? "Exhibit" : "Input";

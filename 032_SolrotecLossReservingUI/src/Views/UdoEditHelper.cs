@@ -51,14 +51,11 @@ namespace Solrotec.LossReserving.UI.Views
             bool containsXmlCoord = false;
             // Without a table definition, the defaults stay in place: not resizable and the
             // default exhibit type.
-            if (DefinitionManager != null)
+            var def = DefinitionManager.GetTableDefinition(id);
+            if (def != null)
             {
-                var def = DefinitionManager.GetTableDefinition(id);
-                if (def != null)
-                {
-                    containsXmlCoord = def.IsResizable;
-                    exhType = def.ExhibitType;
-                }
+                containsXmlCoord = def.IsResizable;
+                exhType = def.ExhibitType;
             }
             // Any type other than ExhibitDefinition is titled "Input".
             string type = objType == DataObjectType.ExhibitDefinition ? "Exhibit" : "Input";
