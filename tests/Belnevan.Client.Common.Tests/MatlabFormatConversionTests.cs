@@ -61,5 +61,12 @@ namespace Belnevan.Client.Common.Tests
             Assert.Equal(new[] { 0, 7, 8, 0 }, new[] { 7, 8 }.N_ReDim(4, 0, 1));
             Assert.Equal(new[,] { { 0, 0 }, { 7, 0 } }, new[,] { { 7 } }.N_ReDim(2, 2, 0, 1));
         }
+
+        [Fact]
+        public void Redimensioning_to_the_same_shape_still_shifts_the_rows()
+        {
+            Assert.Equal(new[] { 0, 7 }, new[] { 7, 8 }.N_ReDim(2, 0, 1));
+            Assert.Equal(new[,] { { 0, 0 }, { 7, 8 } }, new[,] { { 7, 8 }, { 9, 10 } }.N_ReDim(2, 2, 0, 1));
+        }
     }
 }

@@ -55,9 +55,8 @@ namespace SyvaLio
                 int srcRows = Source.GetLength(0);
                 int srcCols = Source.GetLength(1);
 
-                // With the same shape and any offset, the same instance is returned unshifted, so
-                // rowOffset has no effect in this case.
-                if (Rows == srcRows && Cols == srcCols)
+                // With the same shape and no offset, the same instance is returned.
+                if (Rows == srcRows && Cols == srcCols && rowOffset == 0)
                 {
                     //we don't need to do anything.  The "Source" stays around.
                     return Source;
