@@ -131,11 +131,12 @@ namespace Belnevan.Client.BIL.ReportProcessor
                             && AreEqual(s.AlternativeText.ToUpper(), findId.ToUpper()))
                         {
                             var r = s.Range;
+                            WordDoc.Application.Selection.SetRange(r.End, r.End);
                             foreach (string segmentFile in SegmentFiles)
                             {
                                 try
                                 {
-                                    // Segments are inserted at the current selection, not at the
+                                    // Segments are inserted at the selection, set just after the
                                     // placeholder; each file is followed by a page break and the
                                     // selection moves to the end so the next file lands after it.
                                     // Only if this throws is the file inserted at the placeholder

@@ -60,6 +60,46 @@ namespace Belnevan.Client.BIL.BusinessLogic.Tests
             }
         }
 
+        [Fact]
+        public void SegmentsGoWhereTheProjectTemplatePlacesThem()
+        {
+            string images = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\ExportTestImages\\";
+            bool created = !Directory.Exists(images);
+            string work = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(images);
+            Directory.CreateDirectory(work);
+            try
+            {
+                string incd = images + "IncdTri.png";
+                File.WriteAllText(incd, "png");
+                string projectTemplate = Template(work, "project.docx", "Report [ProjectName]\r", "_Insert_Segments.png");
+                var document = XElement.Load(projectTemplate);
+                document.Add(new XElement("run", "Closing\r"));
+                using (var writer = System.Xml.XmlWriter.Create(projectTemplate, new System.Xml.XmlWriterSettings { NewLineHandling = System.Xml.NewLineHandling.Entitize }))
+                    document.Save(writer);
+                string segmentTemplate = Template(work, "segment.docx", "Segment [SegmentName]\r", "IncdTri.png");
+
+                var project = new Project();
+                project.ProjectGlobals.SymbolData.Add("ProjectName", new SymbolEntry("", "ProjectName", "Acme"));
+                var east = new LOB(project) { Name = "East" };
+                project.LOBs.Add(east.UID, east);
+
+                var reporting = Reporting.Instance;
+                Assert.True(reporting.AddItem(incd, "IncdTri", "East"));
+                string report = Path.Combine(work, "report.docx");
+                Assert.True(reporting.CreateReport(project, segmentTemplate, projectTemplate, report));
+
+                string text = string.Concat(XElement.Load(report).Elements("run").Select(r => r.Value));
+                Assert.Equal("Report Acme\rSegment East\rClosing\r", text);
+            }
+            finally
+            {
+                Directory.Delete(work, true);
+                if (created)
+                    Directory.Delete(images, true);
+            }
+        }
+
         /// <summary>A template in the stand-in's file form: a line of text and placeholder pictures.</summary>
         private static string Template(string folder, string name, string text, params string[] placeholders)
         {

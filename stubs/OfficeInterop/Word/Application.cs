@@ -78,6 +78,9 @@ namespace Microsoft.Office.Interop.Word
         /// <summary>A new range at the caret; the caret moves past what is inserted there.</summary>
         public Range Range => new Range(_caret.Document, _caret.Start, _caret.End);
 
+        /// <summary>Sets the caret to [Start, End) of the document.</summary>
+        public void SetRange(int Start, int End) => _caret.SetBounds(Start, End);
+
         /// <summary>Moves the caret to the end of the document.</summary>
         public int EndKey(object Unit, object Extend)
         {
