@@ -49,6 +49,22 @@ namespace Belnevan.Client.Common.Tests
         }
 
         [Fact]
+        public void File_type_tells_a_package_from_an_xml_project_and_other_files()
+        {
+            var apj = Path.Combine(_dir, "typed.apj");
+            using (var project = AriusProject.OpenOrCreate(apj, false))
+                project.Save(new[] { Part("Novus.xml", AriusProject.AriusMimeType, "<Project/>") });
+            var xml = Path.Combine(_dir, "typed.xml");
+            File.WriteAllText(xml, "<?xml version=\"1.0\"?>\n<Project/>\n");
+            var other = Path.Combine(_dir, "typed.bin");
+            File.WriteAllBytes(other, new byte[] { 1, 2, 3, 10 });
+
+            Assert.Equal(Utilities.FileTypes.NovusZipProject, Utilities.getFileType(apj));
+            Assert.Equal(Utilities.FileTypes.NovusProject, Utilities.getFileType(xml));
+            Assert.Equal(Utilities.FileTypes.ReservePro, Utilities.getFileType(other));
+        }
+
+        [Fact]
         public void SaveAs_writes_the_new_file_and_keeps_the_old_one()
         {
             var path = Path.Combine(_dir, "a.apj");

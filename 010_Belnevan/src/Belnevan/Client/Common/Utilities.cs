@@ -333,12 +333,13 @@ namespace Belnevan.Client.Common
         }
 
         /// <summary>
-        /// Only the first line is read. An empty file makes ReadLine return null, and Contains then
-        /// throws.
+        /// Only the first line is read: a zip package ("PK") is a NovusZipProject, an XML first line
+        /// a NovusProject, anything else ReservePro. An empty file makes ReadLine return null, and
+        /// StartsWith then throws.
         /// </summary>
         public static FileTypes getFileType(string filename)
         {
-            FileTypes rval = FileTypes.NovusProject;
+            FileTypes rval = FileTypes.ReservePro;
             string firstLine = string.Empty;
 
             using (var Reader = new StreamReader(filename))
@@ -347,7 +348,9 @@ namespace Belnevan.Client.Common
                 firstLine = Reader.ReadLine();
             }
 
-            if (firstLine.Contains("xml"))
+            if (firstLine.StartsWith("PK"))
+                rval = FileTypes.NovusZipProject;
+            else if (firstLine.Contains("xml"))
                 rval = FileTypes.NovusProject;
 
             return rval;
