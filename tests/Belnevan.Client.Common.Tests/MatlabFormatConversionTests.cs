@@ -19,6 +19,13 @@ namespace Belnevan.Client.Common.Tests
             Assert.Equal(new[,] { { 1, 2 }, { 3, 4 } }, new[,] { { 1, 2 }, { 3, 4 } }.N_ToMatrixString().N_FromMatrixString<int>());
         }
 
+        [Fact]
+        public void A_null_element_leaves_an_empty_slot_in_rows_and_columns()
+        {
+            Assert.Equal("a,,c", new[] { "a", null, "c" }.N_ToRowVectorString());
+            Assert.Equal("a;;c", new[] { "a", null, "c" }.N_ToColumnVectorString());
+        }
+
         [Theory]
         [InlineData("1,,Inf,-Inf", new[] { 1, double.NaN, double.PositiveInfinity, double.NegativeInfinity })]
         [InlineData(" 2.5 ,1e3", new[] { 2.5, 1000 })]

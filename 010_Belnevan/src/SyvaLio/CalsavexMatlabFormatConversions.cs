@@ -107,8 +107,8 @@ namespace SyvaLio
 
 
         /// <summary>
-        /// The same as the row form but with semicolons, so { 1, 2, 3 } gives "1;2;3". Null
-        /// elements are not skipped here.
+        /// The same as the row form but with semicolons, so { 1, 2, 3 } gives "1;2;3" and a null
+        /// element leaves an empty slot.
         /// </summary>
         public static string N_ToColumnVectorString<T>(this T[] Input)
         {
@@ -117,8 +117,10 @@ namespace SyvaLio
             {
                 for (int ind = 0; ind < Input.Length; ind++)
                 {
-
-                    outStrb.Append(N_ToScalarString(Input[ind]));
+                    if (Input[ind] != null)
+                    {
+                        outStrb.Append(N_ToScalarString(Input[ind]));
+                    }
 
                     if (ind != (Input.Length - 1))
                     {
