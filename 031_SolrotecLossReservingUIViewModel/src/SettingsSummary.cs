@@ -849,7 +849,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 {
                     if (IncdDiagnosticsOptionsSettingsInstance != null)
                     {
-                        return IncdDiagnosticsOptionsSettingsInstance.EnableExpoAdjP ? "1" : "0";
+                        return IncdDiagnosticsOptionsSettingsInstance.EnableExpoAdjI ? "1" : "0";
                     }
                     return "0";
                 }
@@ -862,7 +862,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                     {
                         return 0;
                     }
-                    return IncdDiagnosticsOptionsSettingsInstance.ChainLatestNP;
+                    return IncdDiagnosticsOptionsSettingsInstance.ChainLatestNI;
                 }
             }
             public string Data9
@@ -871,7 +871,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
                 {
                     if (IncdDiagnosticsOptionsSettingsInstance != null)
                     {
-                        return IncdDiagnosticsOptionsSettingsInstance.EnableResZeroP ? "Yes" : "No";
+                        return IncdDiagnosticsOptionsSettingsInstance.EnableResZeroI ? "Yes" : "No";
                     }
                     return "No";
                 }
