@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using Solrotec.Data.Interfaces;
@@ -23,6 +24,8 @@ namespace Solrotec.LossReserving.UI.ViewModel
         private DataTable _dataSource;
         private ObservableCollection<ColumnViewModel> _columns;
         private string _filename;
+        // A comma followed by an even number of double quotes, so one outside any quoted field.
+        private const string CsvFieldSeparator = ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)";
 
         private readonly ExternalDataManager externalDataManager ;
 
@@ -92,9 +95,9 @@ namespace Solrotec.LossReserving.UI.ViewModel
                         }
 
                         line = sReader.ReadLine();
-                        // A plain comma split: quoted commas are not handled, and a line with more
-                        // fields than the header throws.
-                        table.Rows.Add(line.Split(','));
+                        // A comma inside double quotes stays in its field; a line with more fields
+                        // than the header throws.
+                        table.Rows.Add(Regex.Split(line, CsvFieldSeparator));
                     }
                 }
 
@@ -368,7 +371,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
             DataTable table = new DataTable();
             // Duplicate or empty header names fail here, because DataTable needs unique column
             // names.
-            foreach (var h in headers.Split(','))
+            foreach (var h in Regex.Split(headers, CsvFieldSeparator))
             {
                 table.Columns.Add(new DataColumn(h, typeof(string)));
             }

@@ -67,6 +67,27 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             }
         }
 
+        [Fact]
+        public void A_quoted_field_with_a_comma_stays_in_its_column_in_the_preview()
+        {
+            // The preview reads only the file, so the data manager the constructor asks for is not needed.
+            var import = (ImportDataFromFileViewModel)FormatterServices.GetUninitializedObject(typeof(ImportDataFromFileViewModel));
+            var csv = Path.GetTempFileName();
+            File.WriteAllText(csv, "AccDate,EvalDate,Insured,Paid\n2010-03-01,2010-06-01,\"Smith, Inc\",100\n2011-02-01,2011-12-01,Jones,\"1,050\"\n");
+            try
+            {
+                import.PopulateGrid(csv);
+
+                Assert.Equal(new[] { "AccDate", "EvalDate", "Insured", "Paid" }, import.DataColumns.Select(c => c.DisplayName));
+                Assert.Equal(new object[] { "2010-03-01", "2010-06-01", "\"Smith, Inc\"", "100" }, import.DataSource.Rows[0].ItemArray);
+                Assert.Equal(new object[] { "2011-02-01", "2011-12-01", "Jones", "\"1,050\"" }, import.DataSource.Rows[1].ItemArray);
+            }
+            finally
+            {
+                File.Delete(csv);
+            }
+        }
+
         private sealed class Locator : ServiceLocatorImplBase
         {
             private readonly Dictionary<Type, object> _services;
