@@ -64,7 +64,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
 
         /// <summary>
         /// Only FitToPage is converted, to one object per page; ManuallyScalePercent keeps its mode
-        /// but has its percent set to 1; the column and row modes are left unchanged; any other
+        /// and its percent; the column and row modes are left unchanged; any other
         /// value is not touched.
         /// </summary>
         public static void ChangePageScalingToNumberOfObjectsPerPage(
@@ -80,7 +80,6 @@ namespace Solrotec.LossReserving.UI.ViewModel.Model.Printing
             else if (pageScaling == PageScaling.ManuallyScalePercent)
             {
                 pageScaling = PageScaling.ManuallyScalePercent;
-                manuallyScalePercent = 1;
             }
             else if (pageScaling == PageScaling.FitColumnsToPage)
             {
