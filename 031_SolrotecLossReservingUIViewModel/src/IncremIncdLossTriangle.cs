@@ -23,15 +23,15 @@ namespace Solrotec.LossReserving.UI.ViewModel
         }
 
         /// <summary>
-        /// The paid classifier is passed here, as in the constructor below.
+        /// The incurred classifier is passed here, as in the constructor below.
         /// </summary>
-        public IncremIncdLossTriangle(Segment theMyLOB) : base(theMyLOB, (t) => t.ClassifyAsPaid())
+        public IncremIncdLossTriangle(Segment theMyLOB) : base(theMyLOB, (t) => t.ClassifyAsIncd())
         {
             SetToDefaultValues();
         }
 
         public IncremIncdLossTriangle(Segment theMyLOB, CumIncdLossTriangle _cumulative) :
-            base(theMyLOB, (t) => t.ClassifyAsPaid())
+            base(theMyLOB, (t) => t.ClassifyAsIncd())
         {
             CumIncdLossInstance = _cumulative;
             SetToDefaultValues();
