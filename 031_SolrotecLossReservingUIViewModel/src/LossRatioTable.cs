@@ -133,13 +133,14 @@ namespace Solrotec.LossReserving.UI.ViewModel
             KVPValue = SyvaLio.CalsavexMatlabFormatConversions.NN_ToRowVectorString(new[] { RowHdrPart });
             KVPInfo.AddOrUpdate(KVPKey, KVPValue);
 
-            // Unlike the load path, this key is always built with the "Method" prefix and the
-            // run-local flag set to true, whatever the table's owner or RunLocal value.
-            KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "LossRatioStats", true, true, true);
+            // As in the load path, the key follows the table's owner, so a project saved here
+            // reads back the same data.
+            var methodOrArray = SegmentOwner != null ? "Method" : "_";
+            KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(methodOrArray, "LossRatioStats", true, true, true);
             KVPValue = SyvaLio.CalsavexMatlabFormatConversions.NN_ToMatrixString(new[] { DataPart });
             KVPInfo.AddOrUpdate(KVPKey, KVPValue);
 
-            KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "LossRatioStatsTotal", true, true, true);
+            KVPKey = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(methodOrArray, "LossRatioStatsTotal", true, true, true);
             KVPValue = SyvaLio.CalsavexMatlabFormatConversions.NN_ToRowVectorString(new[] { DataPartTotal });
             KVPInfo.AddOrUpdate(KVPKey, KVPValue);
 
