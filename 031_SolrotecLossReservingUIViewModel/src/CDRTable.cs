@@ -166,11 +166,14 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.RowHdrPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
-            strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "HorizonUnpaidsStats");
+            // The keys follow the owner as in LoadFromMatlabResults, so a project saved here
+            // reads back the same data.
+            var strMapGroup = this.SegmentOwner != null ? "Method" : "_";
+            strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(strMapGroup, "HorizonUnpaidsStats");
             strKeyValue = CalsavexMatlabFormatConversions.N_ToMatrixString(this.DataPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
-            strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "HorizonUnpaidsStatsTotal");
+            strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(strMapGroup, "HorizonUnpaidsStatsTotal");
             strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.DataPartTotal);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 

@@ -184,13 +184,15 @@ namespace Solrotec.LossReserving.UI.ViewModel
 			string AXMLData;
 			string AXMLTag;
 			// The standard deviations go out under the "MeanIncRecSqr" key, so they have to be
-			// read back from that same key.
-			AXMLTag = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "MeanIncRec", true, true, true);
+			// read back from that same key. Both keys follow the owner as in
+			// LoadFromMatlabResults.
+			string whichName = SegmentOwner != null ? "Method" : "_";
+			AXMLTag = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(whichName, "MeanIncRec", true, true, true);
 			AXMLData = DataPartMean.N_ToMatrixString();
 			// AddOrUpdate replaces any value already stored for this tag, so calling this twice
 			// with the same index leaves one entry.
 			KVPInfo.AddOrUpdate(AXMLTag, AXMLData);
-			AXMLTag = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "MeanIncRecSqr", true, true, true);
+			AXMLTag = Belnevan.Client.Common.Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(whichName, "MeanIncRecSqr", true, true, true);
 			AXMLData = DataPartStd.N_ToMatrixString();
 			KVPInfo.AddOrUpdate(AXMLTag, AXMLData);
 

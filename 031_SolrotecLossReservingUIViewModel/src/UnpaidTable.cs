@@ -177,11 +177,14 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.ColumnHeaderPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
-            strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "ReservesStats");
+            // The keys follow the owner as in LoadFromMatlabResults, so a project saved here
+            // reads back the same data.
+            var strMapGroup = this.SegmentOwner != null ? "Method" : "_";
+            strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(strMapGroup, "ReservesStats");
             strKeyValue = CalsavexMatlabFormatConversions.N_ToMatrixString(this.DataPart);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
-            strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName("Method", "TVaR");
+            strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(strMapGroup, "TVaR");
             strKeyValue = CalsavexMatlabFormatConversions.N_ToMatrixString(this.DataPartTVar);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
