@@ -144,17 +144,18 @@ namespace Solrotec.LossReserving.UI.Graphs.Data.ExhibitModel.Adapters.Cells
 		}
 		private void SelectedBlockChanged(ExhibitReference newReference)
 		{
-			// The link is replaced only when both a new reference and an existing link are
-			// present; a cell created without a link stays unlinked here.
-			if (newReference != null && _linkedBlockType.HasValue)
+			// The link follows every new reference, so a cell created without a link is linked
+			// once its column gets a selection.
+			if (newReference != null)
 			{
-				if (newReference.Block != _linkedBlockType.Value ||
+				if (newReference.Block != _linkedBlockType ||
 					 newReference.Index != _linkedRowIndex)
 				{
 					_linkedBlockType = newReference.Block;
 					_linkedRowIndex = newReference.Index;
 
 					OnPropertyChanged(() => Value);
+					OnPropertyChanged(() => IsSelected);
 				}
 			}
 		}
