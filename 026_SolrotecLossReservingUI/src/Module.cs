@@ -76,7 +76,11 @@ namespace Solrotec.LossReserving.UI
                     // Project Settings
                     if (info.TryGetParameter<ViewModel.ProjectSettings>(out var settingsHolder))
                     {
-                        NovusCommands.ShowDialog.Execute(type);
+                        // Shown here rather than re-sent, so the dialog edits the settings it was given.
+                        var window = FactoryBuilder.Generate<Func<Window>>(type)();
+                        window.DataContext = settingsHolder;
+                        window.Owner = Application.Current.MainWindow;
+                        window.ShowDialog();
                         info.IsHandled = true;
                     }
                 }
