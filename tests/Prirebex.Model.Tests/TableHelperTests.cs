@@ -33,6 +33,16 @@ namespace Prirebex.Model.Tests
             Assert.Equal(new[] { 0.0, 0.0 }, compression.Weights(new[] { 1.0, 2.0 }));
         }
 
+        [Fact]
+        public void OnlyAValueBeyondTheLimitIsAdjusted()
+        {
+            Assert.False(1.5.NotAbove(2.0).IsAdjusted);
+            Assert.False(2.0.NotAbove(2.0).IsAdjusted);
+            Assert.Equal(2.0, 2.5.NotAbove(2.0).Value);
+            Assert.True(2.5.NotAbove(2.0).IsAdjusted);
+            Assert.False(1.5.NotBelow(1.0).IsAdjusted);
+        }
+
         [Theory]
         [InlineData(0, 1)]
         [InlineData(6, 4)]

@@ -14,10 +14,9 @@ namespace Prirebex.Model.Interface {
 			return -epsilon < diff && epsilon > diff;
 		}
 		public static DoubleValue NotAbove(this double val, double ceiling) {
-			// A NaN value or limit passes val through unchanged. This double overload always marks
-			// the result as adjusted, even when nothing changed.
+			// A NaN value or limit passes val through unchanged and unadjusted.
 			return double.IsNaN(ceiling) || double.IsNaN(val) || !(val > ceiling)
-				? new DoubleValue(val, true)
+				? new DoubleValue(val, false)
 				: new DoubleValue(ceiling, true);
 		}
 		public static DoubleValue NotBelow(this double val, double floor) {
