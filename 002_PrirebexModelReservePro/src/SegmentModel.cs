@@ -1315,7 +1315,7 @@ namespace Prirebex.Model.ReservePro
         private void ResetSummaryReportIfNeeded(CatalogItemReference catRef)
         {
             var sumRep = GetSummaryReportForInput(catRef.RPID);
-            sumRep?.AutoSelector.Reset(false);
+            sumRep?.AutoSelector?.Reset(false);
         }
 
         protected int DelGraphId(int rpid)
@@ -1735,7 +1735,7 @@ namespace Prirebex.Model.ReservePro
             if (_calculatedSegmentDefinition == null)
                 return;
             var summaryReport = GetSummaryReportForInput(catRef.RPID);
-            if (summaryReport == null)
+            if (summaryReport?.AutoSelector == null)
                 return;
             DataTableHelper.SetValues(summaryReport.AutoSelector.Override, DataTableHelper.GetColumn(source, 0));
         }

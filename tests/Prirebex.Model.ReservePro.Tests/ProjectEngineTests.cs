@@ -198,6 +198,33 @@ namespace Prirebex.Model.ReservePro.Tests
             }
         }
 
+        [Fact]
+        public void A_calculated_segment_without_summary_reports_takes_an_ultimate_rule()
+        {
+            const int ultimate = 101000025;
+            var a = Guid.NewGuid();
+            var model = Mock.Get(ProjectModel());
+            using (var source = Segment4x4("a", model.Object))
+            {
+                var column = source.GetInput(ultimate).Cumulative;
+                for (int r = 0; r < 4; r++)
+                    column.SetValue(r, 0, 1000 + r);
+                model.Setup(m => m.GetSegment(a)).Returns(source);
+                model.Setup(m => m.GetCalculationEngine(It.IsAny<CalculatedSegmentDefinition>())).Returns((CalculatedSegmentDefinition d) => new SegmentCalculationEngine(model.Object, d));
+
+                using (var calculated = Segment4x4("c", model.Object))
+                {
+                    var definition = new CalculatedSegmentDefinition();
+                    definition.SetTableRule(new CatalogItemReference(ultimate, "Table 25", "25", DataObjectType.Input), new SourceSegmentReference { SegmentGuid = a, Operation = SegmentOperation.Add });
+                    calculated.CalculatedSegmentDefinition = definition;
+
+                    Assert.True(calculated.Calculate());
+                    var values = Enumerable.Range(0, 4).Select(r => calculated.GetInput(ultimate).Cumulative.GetValue(r, 0));
+                    Assert.Equal(new[] { 1000.0, 1001, 1002, 1003 }, values);
+                }
+            }
+        }
+
         private class RoundedComparer : IEqualityComparer<double>
         {
             public bool Equals(double x, double y) => double.IsNaN(x) ? double.IsNaN(y) : Math.Abs(x - y) < 1e-9;
