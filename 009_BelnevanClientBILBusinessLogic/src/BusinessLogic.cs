@@ -58,12 +58,11 @@ namespace Belnevan.Client.BIL.BusinessLogic
                 BW.WorkerReportsProgress = false;
                 BW.WorkerSupportsCancellation = true;
                 BW.DoWork += new DoWorkEventHandler(BW_DoWork);
-                // The worker starts before its signal is added to SignalList. BW_DoWork indexes
-                // SignalList by buffer ID, so it relies on that entry existing by the time the
-                // first buffer pass finishes.
+                // The signal is added before the worker starts, since BW_DoWork indexes SignalList
+                // by buffer ID.
+                SignalList.Add(new AutoResetEvent(false));
                 BW.RunWorkerAsync(i);
                 ThreadList.Add(BW);
-                SignalList.Add(new AutoResetEvent(false));
             }
         }
         public delegate void BLInitialized(bool Status, string Message);
