@@ -1103,7 +1103,7 @@ namespace Solrotec.LossReserving.UI.ViewModel
         {
             IInputModel inputModel = GetInputModel(id);
             var summaryReport = segmentModel.GetSummaryReportForInput(id);
-            if (summaryReport == null)
+            if (summaryReport?.AutoSelector == null)
             {
                 return inputModel;
             }

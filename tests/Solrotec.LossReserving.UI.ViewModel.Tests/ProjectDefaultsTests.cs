@@ -18,7 +18,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
     /// <summary>
     /// The project's data defaults, exhibit defaults, external factors and export choices as the
     /// project file and the import files keep them; data defaults applied to a segment (002's
-    /// SegmentModel over the engine stand-in); the print window's list.
+    /// SegmentModel over the engine stand-in), and an imported column too; the print window's list.
     /// </summary>
     [Collection("XEngine")]
     public class ProjectDefaultsTests
@@ -178,6 +178,32 @@ namespace Solrotec.LossReserving.UI.ViewModel.Tests
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void An_imported_ultimate_column_reaches_a_segment_without_summary_reports()
+        {
+            const int ultimate = 101000025;
+            using (var segment = NewSegment("ultimate", new Project()))
+            {
+                var field = new DataProcessing.DataFieldDescriptor
+                {
+                    TableRef = new Belnevan.Client.Common.CatalogItem(ultimate, "Ultimate", DataObjectType.Input),
+                    TableDef = new TableDefinition { Shape = ValueShape.Row },
+                };
+                var collector = new DataProcessing.TableDataCollectorFactory(5, 5).Create(field);
+                var record = new System.Data.DataTable();
+                record.Columns.Add("Value");
+                record.Rows.Add("1000");
+                using (var reader = record.CreateDataReader())
+                {
+                    reader.Read();
+                    collector.ReadRecord(reader, 0, null);
+                }
+
+                collector.Apply(segment);
+                Assert.Equal(1000, segment.GetInput(ultimate).Cumulative.GetValue(0, 0));
             }
         }
 

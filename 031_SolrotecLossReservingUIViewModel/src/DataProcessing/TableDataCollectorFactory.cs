@@ -173,7 +173,7 @@ namespace Solrotec.LossReserving.UI.ViewModel.DataProcessing
                 // When a summary report uses this input, the same values are also copied into its
                 // auto-selector overrides.
                 var method = segment.GetSummaryReportForInput(TableId);
-                if (method != null)
+                if (method?.AutoSelector != null)
                 {
                     using (Prirebex.Model.TableUpdateLock.Lock(method.AutoSelector))
                     {
