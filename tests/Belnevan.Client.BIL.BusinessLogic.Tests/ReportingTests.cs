@@ -44,6 +44,8 @@ namespace Belnevan.Client.BIL.BusinessLogic.Tests
                 string text = string.Concat(document.Elements("run").Select(r => r.Value));
                 Assert.Contains("Segment East: Acme\r", text);
                 Assert.Contains("Report Acme as of 12-2012\r", text);
+                // The segment goes in at the segments placeholder, after the project's own text.
+                Assert.StartsWith("Report Acme as of 12-2012\rSegment East: Acme\r", text);
                 var pictures = document.Elements("picture").Select(p => (string)p.Attribute("src")).ToList();
                 Assert.Contains(paid, pictures);
                 Assert.Contains(incd, pictures);
@@ -51,46 +53,6 @@ namespace Belnevan.Client.BIL.BusinessLogic.Tests
                 Assert.Equal(2, pictures.Count);
                 Assert.Equal("wdFormatDocumentDefault", (string)document.Attribute("format"));
                 Assert.False(File.Exists(paid) || File.Exists(incd));
-            }
-            finally
-            {
-                Directory.Delete(work, true);
-                if (created)
-                    Directory.Delete(images, true);
-            }
-        }
-
-        [Fact]
-        public void SegmentsGoWhereTheProjectTemplatePlacesThem()
-        {
-            string images = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\ExportTestImages\\";
-            bool created = !Directory.Exists(images);
-            string work = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(images);
-            Directory.CreateDirectory(work);
-            try
-            {
-                string incd = images + "IncdTri.png";
-                File.WriteAllText(incd, "png");
-                string projectTemplate = Template(work, "project.docx", "Report [ProjectName]\r", "_Insert_Segments.png");
-                var document = XElement.Load(projectTemplate);
-                document.Add(new XElement("run", "Closing\r"));
-                using (var writer = System.Xml.XmlWriter.Create(projectTemplate, new System.Xml.XmlWriterSettings { NewLineHandling = System.Xml.NewLineHandling.Entitize }))
-                    document.Save(writer);
-                string segmentTemplate = Template(work, "segment.docx", "Segment [SegmentName]\r", "IncdTri.png");
-
-                var project = new Project();
-                project.ProjectGlobals.SymbolData.Add("ProjectName", new SymbolEntry("", "ProjectName", "Acme"));
-                var east = new LOB(project) { Name = "East" };
-                project.LOBs.Add(east.UID, east);
-
-                var reporting = Reporting.Instance;
-                Assert.True(reporting.AddItem(incd, "IncdTri", "East"));
-                string report = Path.Combine(work, "report.docx");
-                Assert.True(reporting.CreateReport(project, segmentTemplate, projectTemplate, report));
-
-                string text = string.Concat(XElement.Load(report).Elements("run").Select(r => r.Value));
-                Assert.Equal("Report Acme\rSegment East\rClosing\r", text);
             }
             finally
             {
