@@ -780,7 +780,10 @@ internal partial class Module1
     internal static unsafe ATL.CHandle* MoveAssignHandle(ATL.CHandle* self, ATL.CHandle* h)
     {
         // The source handle is read before it is nulled, so moving a handle onto itself leaves it
-        // unchanged. Reading after the null would lose it.
+        // unchanged. Reading after the null would lose it. A handle this wrapper already owns is
+        // closed first, not leaked.
+        if (self != h && *(void**)self != null)
+            CloseHandle(*(void**)self);
         var result = *(void**)h;
         *(void**)h = null;
         *(void**)self = result;

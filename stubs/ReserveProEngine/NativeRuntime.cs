@@ -55,6 +55,7 @@ internal unsafe partial class Module1
     internal static uint GetLastError() => throw NoRuntime(nameof(GetLastError));
     internal static int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags) => throw NoRuntime("InitializeCriticalSectionEx");
     internal static void DeleteCriticalSection(_RTL_CRITICAL_SECTION* section) => throw NoRuntime(nameof(DeleteCriticalSection));
+    internal static int CloseHandle(void* handle) => throw NoRuntime(nameof(CloseHandle));
     internal static void __ExceptionPtrDestroy(exception_ptr* p) => throw NoRuntime(nameof(__ExceptionPtrDestroy));
     internal static void __ExceptionPtrCopy(exception_ptr* p, exception_ptr* other) => throw NoRuntime(nameof(__ExceptionPtrCopy));
 
