@@ -1001,12 +1001,14 @@ namespace Solrotec.LossReserving.UI.Views
 
             DataObjectType objectType = rpItem.DataObjectType;
 
-            // Dependencies are collected before the cleanup and the delete. The cleanup is not
-            // undone if DeleteObject then throws.
+            // Dependencies are collected before the cleanup and the delete. A table that methods
+            // depend on is refused, so the cleanup runs only without them; it is not undone if
+            // DeleteObject throws for another reason.
             try
             {
                 var  dependencies = CheckIfCanDeleteFormulaDrivenAssumptionDependencies(rpItem.RPID);
-                CleanUpFormulaDrivenAssumption(rpItem.RPID);
+                if (dependencies.Count == 0)
+                    CleanUpFormulaDrivenAssumption(rpItem.RPID);
                 DefinitionManager.DeleteObject( rpItem.RPID, dependencies );
                 // Navigation is refreshed only after a successful delete. Both paths then reselect
                 // the object's group.
