@@ -51,10 +51,13 @@ namespace Belnevan.Client.Common.Tests
             Assert.False(dictionary.IsDirty);
 
             dictionary.TryAddValue("Key", 1);
+            Assert.True(dictionary.IsDirty);
+            dictionary.IsDirty = false;
             dictionary.TryAddValue("KEY", 2);
-            Assert.False(dictionary.IsDirty);
+            Assert.True(dictionary.IsDirty);
             Assert.Equal(2, dictionary["key"]);
 
+            dictionary.IsDirty = false;
             var more = new SynchronizedDictionary<string, int>();
             more.Add("key", 9);
             more.Add("other", 3);

@@ -63,7 +63,7 @@ namespace Belnevan.Client.Common
         }
         /// <summary>
         /// Inserts or overwrites under one lock, so the check and the write cannot interleave with
-        /// another locked call. IsDirty is not changed here.
+        /// another locked call. Either way IsDirty becomes true.
         /// </summary>
         public void TryAddValue(TKey key, TValue value)
         {
@@ -79,6 +79,7 @@ namespace Belnevan.Client.Common
                     InternalDictionary[key] = value;
                 }
             }
+            IsDirty = true;
         }
 
         /// <summary>
