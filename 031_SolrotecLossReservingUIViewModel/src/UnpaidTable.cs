@@ -188,6 +188,14 @@ namespace Solrotec.LossReserving.UI.ViewModel {
             strKeyValue = CalsavexMatlabFormatConversions.N_ToMatrixString(this.DataPartTVar);
             KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
 
+            strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(strMapGroup, "ReservesStatsTotal");
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToRowVectorString(this.DataPartTotal);
+            KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
+
+            strKeyName = Utilities.CreateLOBPrefix(SegmentIndex) + this.GetMapName(strMapGroup, "UnpaidPercentiles");
+            strKeyValue = CalsavexMatlabFormatConversions.N_ToMatrixString(this.DataPartPerc);
+            KVPInfo.AddOrUpdate(strKeyName, strKeyValue);
+
             return base.AddToMatlabInput(KVPInfo, SegmentIndex);
         }
 
