@@ -2,6 +2,7 @@ using Solrotec.Data.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -66,7 +67,7 @@ namespace Solrotec.Data.Net {
 
       var builder = new UriBuilder(Append(datasetName, "UploadCsv"));
       var query = HttpUtility.ParseQueryString(string.Empty);
-      query["evalDate"] = evalDate.ToString("d");
+      query["evalDate"] = evalDate.ToString("d", CultureInfo.InvariantCulture);
       builder.Query = query.ToString();
 
       requestMessage.RequestUri = builder.Uri;
@@ -93,7 +94,7 @@ namespace Solrotec.Data.Net {
       var builder = new UriBuilder(Build("api", "SourceData"));
       var query = HttpUtility.ParseQueryString(string.Empty);
       query["name"] = datasetName;
-      query["evalDate"] = evalDate.ToString("d");
+      query["evalDate"] = evalDate.ToString("d", CultureInfo.InvariantCulture);
       builder.Query = query.ToString();
 
       requestMessage.RequestUri = builder.Uri;

@@ -251,7 +251,7 @@ namespace StatDataServer
 			{
 				Id = Interlocked.Increment(ref _lastId).ToString(CultureInfo.InvariantCulture),
 				Name = req.QueryString["name"],
-				EvalDate = DateTime.Parse(req.QueryString["evalDate"], CultureInfo.CurrentCulture),
+				EvalDate = DateTime.Parse(req.QueryString["evalDate"], CultureInfo.InvariantCulture),
 				Definition = def,
 				Header = lines[0].Split(','),
 				Rows = lines.Skip(1).Select(l => l.Split(',')).ToList()

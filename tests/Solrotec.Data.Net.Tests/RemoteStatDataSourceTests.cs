@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -60,6 +61,35 @@ namespace Solrotec.Data.Net.Tests
 
 		private static double?[][] Cells(SegmentDataObject segment) =>
 			segment.Measures.Single().Developments.Select(r => r.ToArray()).ToArray();
+
+		[Fact]
+		public async Task The_evaluation_date_is_sent_in_the_invariant_format_whatever_the_culture()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			var upload = Path.GetTempFileName();
+			try
+			{
+				using (var server = new Loopback())
+				{
+					File.WriteAllText(_csvFile, Csv);
+					File.WriteAllText(upload, Csv);
+					var source = new RemoteStatDataSourceManager(new ServerConnectionManager(), "tok", "KEY").Get(server.Url);
+
+					var seen = server.Answer();
+					Assert.True(await source.CreateAsync(_csvFile, "Claims", new RecordDefinition(), new DateTime(2012, 12, 31), null));
+					Assert.Equal("12/31/2012", (await seen).QueryString["evalDate"]);
+					seen = server.Answer();
+					Assert.True(await source.ImportAsync(upload, server.Url + "api/SourceData/1", new RecordDefinition(), new DateTime(2012, 12, 31), null));
+					Assert.Equal("12/31/2012", (await seen).QueryString["evalDate"]);
+				}
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+				File.Delete(upload);
+			}
+		}
 
 		[Fact]
 		public async Task Statistics_are_fetched_through_a_query_job()
